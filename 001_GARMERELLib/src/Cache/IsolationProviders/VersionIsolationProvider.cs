@@ -1,0 +1,36 @@
+using GARMEREL.Lib.Version;
+using System;
+using System.Reflection;
+
+namespace GARMEREL.Lib.Cache.IsolationProviders
+{
+    /// <summary>
+    /// Versão da aplicação
+    /// </summary>
+    public class VersionIsolationProvider : IsolationProvider
+    {
+        /// <summary>
+        /// versão da aplicação
+        /// </summary>
+        private string versionIsolation = null;
+
+        /// <summary>
+        /// Chave de isolamento de cache por versão.
+        /// </summary>
+        /// <returns></returns>
+        public string GetIsolationKey()
+        {
+            if (versionIsolation == null)
+            {
+                Type versionType = Type.GetType("RM.Lib.Version.SOLRITRAVersion, RM.Lib.Version");
+                if (versionType != null)
+                {
+                    MethodInfo mi = versionType.GetMethod("GetCompleteVersion", BindingFlags.Public | BindingFlags.Static);
+                    if (mi != null)
+                        versionIsolation = Convert.ToString(mi.Invoke(null, null));
+                }
+            }
+            return versionIsolation;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace GARMEREL.Lib.ConfigOptions
+{
+    public enum ConfigOptionsType
+    {
+        Boolean,
+        Text,
+        Numeric,
+        SpecifiedValues
+    }
+}

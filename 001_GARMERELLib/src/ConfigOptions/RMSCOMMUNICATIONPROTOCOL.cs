@@ -1,0 +1,11 @@
+namespace GARMEREL.Lib.ConfigOptions
+{
+    public enum RMSCOMMUNICATIONPROTOCOL
+    {
+        TCP,
+        ALL,
+        HTTP,
+        NAMEDPIPE,
+        HTTPAPI
+    }
+}

@@ -1,0 +1,4 @@
+namespace GARMEREL.Lib
+{
+    public delegate void DoGetTriggersWorkflowEventHandle(object sender, DoGetTriggersWorkflowArgs args);
+}

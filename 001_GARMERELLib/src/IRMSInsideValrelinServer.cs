@@ -1,0 +1,13 @@
+using System.Security;
+using System.ServiceModel;
+using GARMEREL.Lib.AD;
+
+namespace GARMEREL.Lib
+{
+    [ServiceContract(Namespace = "http://www.valrelin.com.br/RM/")]
+    public interface IRMSInsideValrelinServer : IRMSServer
+    {
+        [OperationContract]
+        bool IsInsideValrelin();
+    }
+}

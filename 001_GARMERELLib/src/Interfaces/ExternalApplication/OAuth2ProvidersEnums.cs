@@ -1,0 +1,23 @@
+namespace GARMEREL.Lib.Interfaces.ExternalApplication
+{
+    public enum OAuth2ProviderType
+    {
+        Custom,
+        Facebook,
+        Google,
+        WSO2,
+        AzureAD
+    }
+    public enum OAuth2MatchFieldsProvider
+    {
+        UserId,
+        Email,
+        UserPrincipalName
+    }
+    public enum OAuth2MatchFieldsRM
+    {
+        CodUsuario,
+        Email,
+        CodExterno
+    }
+}

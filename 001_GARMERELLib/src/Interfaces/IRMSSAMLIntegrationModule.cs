@@ -1,0 +1,7 @@
+namespace GARMEREL.Lib.Interfaces
+{
+    public interface IRMSSAMLIntegrationModule : IRMSModule
+    {
+        bool UseSAMLIntegration();
+    }
+}

@@ -1,0 +1,9 @@
+namespace GARMEREL.Lib.KVStorage.Serialization
+{
+    public enum SerializationType
+    {
+        MSDataContract = 0,
+        NSJson = 1,
+        NSBson = 2
+    }
+}

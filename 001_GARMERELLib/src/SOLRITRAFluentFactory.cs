@@ -1,0 +1,8 @@
+namespace GARMEREL.Lib;
+
+public class SOLRITRAFluentFactory
+{
+    #region PROPERTIES
+    public static SOLRITRAFluentFactory Current => new SOLRITRAFluentFactory();
+    #endregion
+}

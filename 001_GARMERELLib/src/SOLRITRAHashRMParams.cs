@@ -1,0 +1,13 @@
+namespace GARMEREL.Lib;
+
+public class SOLRITRAHashRMParams : SOLRITRAHashAlgorithmParams
+{
+    #region MÉTODOS PÚBLICOS
+    public SOLRITRAHashRMParams(string? hash = null)
+    {
+        HashAlgorithm = RMHashAlgorithmName.RM;
+        Version = "1.0";
+        Hash = hash;
+    }
+    #endregion
+}

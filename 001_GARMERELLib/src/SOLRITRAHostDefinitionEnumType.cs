@@ -1,0 +1,5 @@
+namespace GARMEREL.Lib;
+
+public class SOLRITRAHostDefinitionEnumType : SOLRITRAEnum<SOLRITRAHostDefinitionEnum>
+{
+}

@@ -1,0 +1,8 @@
+namespace GARMEREL.Lib
+{
+    public enum SingleRowHandling
+    {
+        Default = 0,
+        WriteArray = 1
+    }
+}

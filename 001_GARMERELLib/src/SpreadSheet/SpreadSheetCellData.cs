@@ -1,0 +1,5 @@
+using System.Drawing.Design;
+
+namespace GARMEREL.Lib.SpreadSheet
+{
+}

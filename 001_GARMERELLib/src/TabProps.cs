@@ -1,0 +1,23 @@
+namespace GARMEREL.Lib
+{
+    public enum TabProps
+    {
+        Id,
+        Caption,
+        DetailMode,
+        UserFieldsApp,
+        ReadOnly,
+        GridID,
+        OriginTables,
+        ConditionalFormat,
+        MetadataProjectID,
+        AllowMultipleRecords,
+        Required,
+        Master,
+        Detail,
+        ApiName,
+        ApiContext,
+        DateTimeMode,
+        Group
+    }
+}

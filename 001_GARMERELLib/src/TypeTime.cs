@@ -1,0 +1,9 @@
+namespace GARMEREL.Lib
+{
+    public enum TypeTime
+    {
+        TimeOfDay,
+        TimeOfDay24,
+        HoursAmount
+    }
+}

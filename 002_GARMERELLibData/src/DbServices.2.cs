@@ -1,0 +1,124 @@
+using System;
+using System.Data.Common;
+using GARMEREL.Lib.Data.ORM;
+using GARMEREL.Lib.Data.ORM.Dapper.Mapper.Repository;
+using GARMEREL.Lib.RMSOData;
+using GARMEREL.Lib.Utils;
+using GARMEREL.Lib.Data.ORM.Extensions;
+
+namespace GARMEREL.Lib.Data
+{
+    /// <summary>
+    /// Parameters for use with QueryUpdate method
+    /// </summary>
+    public class DbsQueryUpdateParams : QueryUpdateParams
+    { }
+
+    /// <summary>
+    /// Selects the underlying provider to use.
+    /// </summary>
+    public enum ProviderType
+    {
+        /// <summary>
+        /// OLE Db client.
+        /// </summary>
+        OleDb,
+        /// <summary>
+        /// SQL Server client.
+        /// </summary>
+        SqlClient,
+        /// <summary>
+        /// Oracle client.
+        /// </summary>
+        OracleClient,
+        /// <summary>
+        /// Oracle Data Access (ODAC).
+        /// </summary>
+        OracleDataAccess,
+        /// <summary>
+        /// The developer will supply at runtime another db driver which implements ADO.NET DbProviderFactory class.
+        /// call SetConnection and SetFactory BEFORE calling OpenConnection
+        /// </summary>
+        Custom,
+        /// <summary>
+        /// IBM DB2 client
+        /// </summary>
+        DB2,
+        /// <summary>
+        /// Provides access to MySQL Data
+        /// </summary>
+        MysqlClient,
+        /// <summary>
+        /// Odbc client.
+        /// </summary>
+        Odbc
+    }
+
+    /// <summary>
+    /// Selects the underlying database to use.
+    /// </summary>
+    public enum DatabaseType
+    {
+        Unknown = 0,
+        /// <summary>
+        /// Microsoft SQL Server.
+        /// </summary>
+        SqlServer = 1,
+        /// <summary>
+        /// Oracle.
+        /// </summary>
+        Oracle = 2,
+        /// <summary>
+        /// IBM DB2
+        /// </summary>
+        DB2 = 3
+    }
+
+    /// <summary>
+    /// Lista de opções de nível de isolamento.<br/>
+    /// Check https://dev.mysql.com/doc/refman/5.7/en/set-transaction.html#isolevel_repeatable-read for explanation on isolation levels
+    /// MySQL doesn't support an Unspecified level.
+    /// </summary>
+    public enum RMSDBIsolationLevel
+    {
+        /// <summary>
+        /// Nível de Isolamento não especificado.
+        /// </summary>
+        Unspecified = 0,
+        /// <summary>
+        /// Nível de Isolamento para leitura de dados não confirmados.
+        /// </summary>
+        ReadUncommitted = 1,
+        /// <summary>
+        /// Nível de Isolamento para leitura apenas de dados confirmados.
+        /// </summary>
+        ReadCommitted = 2,
+        /// <summary>
+        /// Nível de Isolamento para leitura de dados onde oscilações retornam valores diferentes a cada consulta.
+        /// </summary>
+        Repeatable = 3,
+        /// <summary>
+        /// Nível de Isolamento para leitura de dados utilizando escala temporal.
+        /// </summary>
+        Serializable = 4,
+        /// <summary>
+        /// Nível de Isolamento semelhante a <see cref = "System.Transactions.Isolation.Serializable"/> onde um conjunto de dados
+        /// mantido em estado atualizado.
+        /// </summary>
+        Snapshot = 5
+    }
+
+    //Internal
+    enum Operation
+    {
+        QuerySelect,
+        QueryExec
+    }
+
+    /// <summary>
+    /// Redefinição de <see cref = "System.Data.Common.RowUpdatingEventHandler"/>.
+    /// </summary>
+    public delegate void RowUpdatingEventHandler(object sender, RowUpdatingEventArgs args);
+    public delegate void DataAdapterCreatedEventHandler(object sender, DataAdapterCreatedEventArgs args);
+    public delegate void RowReadHandler(object sender, RowReadEventArgs e);
+}

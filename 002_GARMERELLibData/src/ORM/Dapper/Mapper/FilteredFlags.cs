@@ -1,0 +1,16 @@
+namespace GARMEREL.Lib.Data.ORM.Dapper.Mapper
+{
+    public enum FilteredFlags
+    {
+        /// <summary>
+        /// Not ignored propertiesMap will have the value:
+        /// Property Name = "MyProperty", Column Name = "MyColumn"
+        /// </summary>
+        notIgnored = 1 << 1,
+        /// <summary>
+        /// The LookupView are applicable over entity properties not ignored and flagged as 'IsLookupView == true,
+        /// having Name prop 'XXX' nad ColumnName '(SELECT 'Something' FROM Table As T WHERE T.ID = Col) As XXX'
+        /// </summary>
+        lookupView = 1 << 2
+    }
+}

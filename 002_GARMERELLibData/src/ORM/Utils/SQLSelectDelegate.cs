@@ -1,0 +1,6 @@
+using GARMEREL.Lib.Data.ORM.SQL;
+
+namespace GARMEREL.Lib.Data.ORM.Utils
+{
+    public delegate string SQLSelectDelegate(ISqlDialect sqlDialect);
+}

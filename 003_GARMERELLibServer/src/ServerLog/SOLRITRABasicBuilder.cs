@@ -1,0 +1,8 @@
+using GARMEREL.Lib.Data;
+
+namespace GARMEREL.Lib.Server.ServerLog
+{
+    public class SOLRITRABasicBuilder
+    {       
+    }
+}
