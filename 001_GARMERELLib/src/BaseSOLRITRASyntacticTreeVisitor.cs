@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using GARMEREL.Lib.Interfaces;
 using GARMEREL.Lib.Properties;
-using GARMEREL.Lib.Business.Data;
 using Microsoft.OData.UriParser;
 using Microsoft.OData.UriParser.Aggregation;
 

@@ -9,14 +9,11 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
-using GARMEREL.Lib.Runtime;
 using System.Security.Principal;
 using GARMEREL.Lib.Client;
-using GARMEREL.Lib.Validation;
 using GARMEREL.Lib.ConfigOptions;
 using GARMEREL.Lib.Log;
 using GARMEREL.Lib.Properties;
-using GARMEREL.Lib.Extensions;
 
 namespace GARMEREL.Lib
 {

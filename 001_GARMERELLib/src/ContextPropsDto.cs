@@ -1,5 +1,5 @@
 using System;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Web;

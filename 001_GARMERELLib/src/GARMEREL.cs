@@ -2,16 +2,6 @@ using System;
 
 namespace GARMEREL.Lib
 {
-    public enum CEPData
-    {
-        UF,
-        Localidade,
-        Bairro,
-        Logradouro,
-        TipoLogradouro,
-        CEP
-    }
-
     public enum ColProps
     {
         AllowDBNull,

@@ -1,4 +1,3 @@
-using GARMEREL.Lib.SOLRITRAGlobal;
 using System.ServiceModel;
 
 namespace GARMEREL.Lib

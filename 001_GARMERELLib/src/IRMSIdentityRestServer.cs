@@ -7,17 +7,9 @@ using System.ServiceModel.Web;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using GARMEREL.Lib.Accounts;
-using GARMEREL.Lib.Data.QueryBuilder;
-using GARMEREL.Lib.Data.QueryBuilder.Predicates.EqualTo;
-using GARMEREL.Lib.Data.QueryBuilder.Table.Column;
-using GARMEREL.Lib.Terminal;
 using System.Security.Cryptography.X509Certificates;
 using GARMEREL.Lib.Monitoring.Tracklog;
-using GARMEREL.Lib.Security;
-using GARMEREL.Lib.Security.Authentication;
 using System.IO;
-using GARMEREL.Lib.Util.Json;
 
 namespace GARMEREL.Lib
 {

@@ -1,9 +1,5 @@
 using System.Data.Common;
 using System.ServiceModel;
-using GARMEREL.Lib.Terminal;
-using GARMEREL.Lib.Data.QueryBuilder;
-using GARMEREL.Lib.Data.QueryBuilder.Predicates.EqualTo;
-using GARMEREL.Lib.Data.QueryBuilder.Table.Column;
 
 namespace GARMEREL.Lib
 {

@@ -1,6 +1,5 @@
 using System.Security;
 using System.ServiceModel;
-using GARMEREL.Lib.AD;
 
 namespace GARMEREL.Lib
 {

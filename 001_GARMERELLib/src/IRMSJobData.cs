@@ -5,13 +5,6 @@ using System.Web;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using Microsoft.Extensions.DependencyInjection;
-using GARMEREL.Lib.Data.QueryBuilder;
-using EqualTo = GARMEREL.Lib.Data.QueryBuilder.Predicates.EqualTo.EqualTo;
-using GARMEREL.Lib.Data.QueryBuilder.Table.Column;
-using GARMEREL.Lib.ExtensionMethods;
-using GARMEREL.Lib.Terminal;
-using GARMEREL.Lib.Util;
-using GARMEREL.Lib.JobServer.Utilities;
 
 namespace GARMEREL.Lib
 {

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Runtime.Remoting;
 using System.ServiceModel;
 using System.Web.Services;
-using GARMEREL.Lib.Data.QueryBuilder.Table.Column;
 using GARMEREL.Lib.Monitoring.Tracklog;
-using GARMEREL.Lib.JobServer.Server.JobModuleExecutions;
 using Microsoft.Extensions.DependencyInjection;
-using GARMEREL.Lib.Tenancy;
 
 namespace GARMEREL.Lib
 {

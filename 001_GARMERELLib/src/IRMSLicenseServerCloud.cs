@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using GARMEREL.Lib.LicenceServer;
-using GARMEREL.Lib.Terminal;
 
 namespace GARMEREL.Lib
 {

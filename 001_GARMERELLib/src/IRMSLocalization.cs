@@ -3,9 +3,6 @@ using System.Data.Common;
 using System.Web.Services;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Data.QueryBuilder;
-using EqualTo = GARMEREL.Lib.Data.QueryBuilder.Predicates.EqualTo.EqualTo;
-using GARMEREL.Lib.Tenancy;
 
 namespace GARMEREL.Lib
 {

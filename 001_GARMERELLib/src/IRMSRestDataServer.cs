@@ -7,7 +7,6 @@ using System.ServiceModel.Web;
 using System.Web;
 using System.Web.Services;
 using System.Xml;
-using GARMEREL.Lib.IdentityService.AuthenticationProvider.Business;
 
 namespace GARMEREL.Lib
 {

@@ -1,6 +1,5 @@
 namespace GARMEREL.Lib
 {
-	using GARMEREL.Lib.Exceptions.Service;
 
 	/// <summary>Interface para factory de services</summary>
 	public interface IRMSServiceFactory

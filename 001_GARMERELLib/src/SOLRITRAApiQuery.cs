@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 
 using System.Collections.Specialized;
 using System.Reflection;

@@ -1,5 +1,5 @@
 using System.Data;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Collections.Generic;
 using System.Text;
 using System;

@@ -12,14 +12,9 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.Client;
-using GARMEREL.Lib.LicenseControl.Entitlement;
-using GARMEREL.Lib.LicenseControl.Service;
-using GARMEREL.Lib.Message.Data;
 using GARMEREL.Lib.Monitoring.Tracklog;
 using GARMEREL.Lib.Properties;
 using GARMEREL.Lib.TargetLog.ApplicationParams;
-using GARMEREL.Lib.Validation.BindingSource;
-using GARMEREL.Lib.Validation.Internals;
 
 namespace GARMEREL.Lib
 {

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Resources;
 using System.Reflection;
-using GARMEREL.Lib.Datasnap;
 
 using GARMEREL.Lib.Client;
-using GARMEREL.Lib.Resources;
 
 namespace GARMEREL.Lib
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Data.Common;
 using System.ServiceModel;
-using GARMEREL.Lib.Data.QueryBuilder;
-using GARMEREL.Lib.Data.QueryBuilder.Predicates.EqualTo;
-using GARMEREL.Lib.Data.QueryBuilder.Table.Column;
 
 namespace GARMEREL.Lib
 {

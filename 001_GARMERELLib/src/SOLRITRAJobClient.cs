@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Data;
-using GARMEREL.Lib.Datasnap;
 using GARMEREL.Lib.Client;
 
 namespace GARMEREL.Lib

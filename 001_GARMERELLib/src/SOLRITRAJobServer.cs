@@ -3,11 +3,6 @@ using System.Data;
 using System.ServiceModel;
 using System.Web.Services;
 using Microsoft.Extensions.DependencyInjection;
-using GARMEREL.Lib.Data.QueryBuilder.Table.Column;
-using GARMEREL.Lib.JobServer.Executor;
-using GARMEREL.Lib.JobServer.Server;
-using GARMEREL.Lib.JobServer.Utilities;
-using GARMEREL.Lib.Tenancy;
 
 namespace GARMEREL.Lib
 {

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using GARMEREL.Lib.LicenceServer;
 using GARMEREL.Lib.Log;
-using GARMEREL.Lib.Resources;
 using GARMEREL.Lib.Client;
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 
-using GARMEREL.Lib.Datasnap;
 using GARMEREL.Lib.Client;
 
 namespace GARMEREL.Lib

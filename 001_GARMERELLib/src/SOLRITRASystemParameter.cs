@@ -2,8 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using GARMEREL.Lib.Cache;
 using res = GARMEREL.Lib.Properties.Resources;
-using GARMEREL.Lib.ServiceModel.Server;
-using GARMEREL.Lib.ServiceModel.Utils;
 
 namespace GARMEREL.Lib
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.Common;
 using GARMEREL.Lib.Cache;
-using GARMEREL.Lib.DataErrors;
 using GARMEREL.Lib.Monitoring.Tracklog;
 using GARMEREL.Lib.Utils;
 using Devart.Data.Oracle;

@@ -1,10 +1,7 @@
 using System;
 using System.Data.Common;
 using GARMEREL.Lib.Data.ORM;
-using GARMEREL.Lib.Data.ORM.Dapper.Mapper.Repository;
-using GARMEREL.Lib.RMSOData;
 using GARMEREL.Lib.Utils;
-using GARMEREL.Lib.Data.ORM.Extensions;
 
 namespace GARMEREL.Lib.Data
 {

@@ -23,7 +23,6 @@ using GARMEREL.Lib.Data.ORM.Dapper;
 using GARMEREL.Lib.Data.ORM.Dapper.Mapper;
 using GARMEREL.Lib.Data.ORM.SQL;
 using GARMEREL.Lib.Data.Properties;
-using GARMEREL.Lib.Extensions;
 using GARMEREL.Lib.Interfaces.ORM;
 using GARMEREL.Lib.Log;
 using GARMEREL.Lib.Monitoring.Tracklog;

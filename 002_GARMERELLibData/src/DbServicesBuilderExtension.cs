@@ -1,4 +1,3 @@
-using GARMEREL.Lib.DataErrors;
 using System;
 using System.Data.SqlClient;
 

@@ -7,15 +7,11 @@ using System.Runtime.Serialization;
 using System.Threading;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.DataSet;
-using GARMEREL.Lib.Interfaces.DataSet;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using GARMEREL.Lib.Logs;
 using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.ConfigOptions;
 using GARMEREL.Lib.Data.Properties;
-using GARMEREL.Lib.Scripting;
 
 
 namespace GARMEREL.Lib.Data {

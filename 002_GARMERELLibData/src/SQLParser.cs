@@ -4,7 +4,6 @@ using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.Monitoring.Tracklog;
 using GARMEREL.Lib.Utils;
 using Devart.Data.Oracle;
-using GARMEREL.Lib.DataErrors;
 
 namespace GARMEREL.Lib.Data
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using GARMEREL.Lib.Security;
-using System.Funcs;
 using GARMEREL.Lib.Utils;
 
 namespace GARMEREL.Lib.Server

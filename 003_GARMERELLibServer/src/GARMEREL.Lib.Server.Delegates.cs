@@ -1,11 +1,7 @@
 using System.Windows.Forms;
 using GARMEREL.Lib;
-using GARMEREL.Lib.Collections;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Script;
-using GARMEREL.Lib.Process;
 using GARMEREL.Lib.Utils;
-using GARMEREL.Lib.Data.DataErrors;
 #if DevComp
 using System.Data.SqlClient;
 #endif

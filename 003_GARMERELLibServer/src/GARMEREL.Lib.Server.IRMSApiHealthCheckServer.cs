@@ -3,10 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Script;
-using GARMEREL.Lib.Process;
 using GARMEREL.Lib.Utils;
-using GARMEREL.Lib.Data.DataErrors;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 #if DevComp

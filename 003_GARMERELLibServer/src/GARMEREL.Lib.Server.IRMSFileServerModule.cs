@@ -2,12 +2,8 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using GARMEREL.Lib;
-using GARMEREL.Lib.Collections;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Script;
-using GARMEREL.Lib.Process;
 using GARMEREL.Lib.Utils;
-using GARMEREL.Lib.Data.DataErrors;
 #if DevComp
 using System.Data.SqlClient;
 #endif

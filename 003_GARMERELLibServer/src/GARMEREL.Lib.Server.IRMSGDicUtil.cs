@@ -1,9 +1,7 @@
 using System;
 using GARMEREL.Lib;
-using GARMEREL.Lib.Collections;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Data.ORM;
-using GARMEREL.Lib.Server.Context;
 
 namespace GARMEREL.Lib.Server
 {

@@ -1,6 +1,5 @@
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Collections;
 
 namespace GARMEREL.Lib.Server
 {

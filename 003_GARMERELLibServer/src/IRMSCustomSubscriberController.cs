@@ -1,4 +1,3 @@
-using GARMEREL.Lib.Collections;
 using GARMEREL.Lib.Data;
 
 namespace GARMEREL.Lib.Server

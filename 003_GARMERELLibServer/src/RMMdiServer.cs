@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using GARMEREL.Lib.Monitoring.Tracklog;
 using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Data.Defaults;
 using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.Server.CustomSecurity;
 using GARMEREL.Lib.Version;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using GARMEREL.Lib.RSSReader;
-using GARMEREL.Lib.Security;
 using GARMEREL.Lib.Server.Properties;
 using GARMEREL.Lib.Utils;
 

@@ -2,21 +2,13 @@ using System;
 using System.Data;
 
 using GARMEREL.Lib.Api;
-using GARMEREL.Lib.Api.Admin;
-using GARMEREL.Lib.Api.Communication;
 using GARMEREL.Lib.Api.Workflow;
 
 using GARMEREL.Lib.Communication;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Job;
 using GARMEREL.Lib.RSSReader;
 
-using GARMEREL.Lib.Workflow;
-using GARMEREL.Lib.Workflow.Elements;
-using GARMEREL.Lib.Workflow.Elements.Triggers;
-using GARMEREL.Lib.SensitiveArtifacts.Intf;
 
-using GARMEREL.Lib.Trace;
 using GARMEREL.Lib.Monitoring.Tracklog;
 using GARMEREL.Lib.Utils;
 

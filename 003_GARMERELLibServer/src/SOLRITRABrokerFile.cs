@@ -11,7 +11,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Data;
-using GARMEREL.Lib.Extensions;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Server.Broker;
 using GARMEREL.Lib.Utils;

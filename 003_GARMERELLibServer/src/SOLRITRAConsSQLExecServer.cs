@@ -1,8 +1,5 @@
-using GARMEREL.Lib.CodedTemporaryVariables;
-using GARMEREL.Lib.CodedTemporaryVariables.SOLRITRAViewDefinition;
 using GARMEREL.Lib.Criptografia;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.DataErrors;
 using GARMEREL.Lib.Log;
 using GARMEREL.Lib.Server.Properties;
 using System;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.SmartX.Intf;
-using GARMEREL.Lib.Tracklog;
 using System.Linq;
 using GARMEREL.Lib.Server.SqlProceduresTreatment;
 

@@ -9,12 +9,8 @@ using System.Xml.Serialization;
 using System.Linq;
 
 using GARMEREL.Lib;
-using GARMEREL.Lib.BasicServices;
-using GARMEREL.Lib.CRCCalc;
 using GARMEREL.Lib.Server.CrcBase;
-using GARMEREL.Lib.Server.Dialects;
 using GARMEREL.Lib.Server.Properties;
-using GARMEREL.Lib.Server.Util;
 using GARMEREL.Lib.Configuration;
 using GARMEREL.Lib.Data.ORM;
 using GARMEREL.Lib.Data.ORM.Utils;

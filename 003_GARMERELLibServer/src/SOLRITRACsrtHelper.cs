@@ -1,4 +1,3 @@
-using GARMEREL.Lib.Business;
 using GARMEREL.Lib.LicenceServer;
 using System;
 using System.IO;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using GARMEREL.Lib.Cache;
-using GARMEREL.Lib.Jobs.Common;
 
 namespace GARMEREL.Lib.Server
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using GARMEREL.Lib;
-using GARMEREL.Lib.ECM;
 using System.IO;
 using GARMEREL.Lib.SmartX.Intf;
 using GARMEREL.Lib.GParams;

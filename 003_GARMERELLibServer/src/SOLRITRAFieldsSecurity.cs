@@ -4,7 +4,6 @@ using System.Data;
 using System.Reflection;
 using System.Linq;
 using GARMEREL.Lib;
-using GARMEREL.Lib.Extensions;
 
 namespace GARMEREL.Lib.Server
 {

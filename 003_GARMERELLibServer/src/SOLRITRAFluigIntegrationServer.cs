@@ -10,7 +10,6 @@ using GARMEREL.Lib.Configuration;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Interfaces;
 using GARMEREL.Lib.Server.ColleagueService;
-using GARMEREL.Lib.Configuration.Public;
 
 namespace GARMEREL.Lib.Server
 {

@@ -1,17 +1,13 @@
-using GARMEREL.Lib.Logging;
-using GARMEREL.Lib.Messaging;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.SmartX;
 using GARMEREL.Lib.Utils;
 using System.Windows.Forms;
 using System.Data;
 using System.Data.Common;
-using GARMEREL.Lib.DataErrors;
 using System.ServiceModel;
 using GARMEREL.Lib.SmartX.Intf;
 using GARMEREL.Lib.Server.Properties;
 using GARMEREL.Lib.Constants;
-using GARMEREL.LoginAsService.IService;
 
 namespace GARMEREL.Lib.Server
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.Server.Properties;
-using GARMEREL.Lib.Worker;
 
 namespace GARMEREL.Lib.Server
 {

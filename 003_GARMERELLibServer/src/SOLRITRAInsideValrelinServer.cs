@@ -1,11 +1,8 @@
 using System.ServiceModel;
 using GARMEREL.Lib.Cache;
-using GARMEREL.Lib.Collections;
 using GARMEREL.Lib.Communication;
 using GARMEREL.Lib.Configuration;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Jobs.Common;
-using GARMEREL.Lib.Logging;
 using GARMEREL.Lib.Server.Properties;
 namespace GARMEREL.Lib.Server
 {

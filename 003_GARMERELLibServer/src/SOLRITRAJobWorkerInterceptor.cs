@@ -6,7 +6,6 @@ using System.Text;
 using Castle.DynamicProxy;
 using Newtonsoft.Json;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Logging;
 
 namespace GARMEREL.Lib.Server
 {

@@ -9,13 +9,10 @@ using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.LicenceServer;
 using GARMEREL.Lib.LicenceServer.Logger;
 using GARMEREL.Lib.LicenseServer;
-using GARMEREL.Lib.Localization;
-using GARMEREL.Lib.Server.LicenseServer;
 using GARMEREL.Lib.Server.Properties;
 using GARMEREL.Lib.Utils;
 using GARMEREL.Lib.Version;
 using Newtonsoft.Json;
-using GARMEREL.Lib.Utils.Logging;
 using VALRELIN.Licence.LSCloud;
 using DatabaseInfo = VALRELIN.Licence.LSCloud.DatabaseInfo;
 

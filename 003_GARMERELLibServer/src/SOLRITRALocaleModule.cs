@@ -1,4 +1,3 @@
-using GARMEREL.Lib.Business;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.Server;

@@ -7,7 +7,6 @@ using System.ServiceModel;
 using System.Runtime.Serialization;
 using System.Web.Services;
 using GARMEREL.Lib.Criptografia;
-using GARMEREL.Lib.DataErrors;
 using GARMEREL.Lib.Mail;
 using GARMEREL.Lib.SmartX.Intf;
 using GARMEREL.Lib.Data;

@@ -3,8 +3,6 @@ using System.ServiceModel;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Jobs;
-using GARMEREL.Lib.Jobs.Bean;
-using GARMEREL.Lib.Jobs.Common.Spec;
 
 namespace GARMEREL.Lib.Server
 {

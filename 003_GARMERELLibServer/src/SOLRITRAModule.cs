@@ -1,13 +1,9 @@
 using System;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.DataErrors;
-using GARMEREL.Lib.Server.WCF;
 using GARMEREL.Lib.Server.Properties;
-using GARMEREL.Lib.Security;
 using GARMEREL.Lib.Monitoring.Tracklog;
 using GARMEREL.Lib.TargetLog;
 using GARMEREL.Lib.Server.FieldLevelSecurity;
-using GARMEREL.Lib.Security.Authentication;
 using Castle.DynamicProxy;
 namespace GARMEREL.Lib.Server
 {

@@ -1,7 +1,6 @@
 using System;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Server;
-using GARMEREL.Lib.Html;
 using GARMEREL.Lib.Data;
 
 namespace GARMEREL.Lib.Server

@@ -1,13 +1,10 @@
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.DI;
 using System;
 using System.Data.SqlTypes;
 
 using GARMEREL.Lib.ConfigOptions;
 using GARMEREL.Lib.Server.Properties;
-using GARMEREL.Lib.Server.WCF;
 using GARMEREL.Lib.Monitoring.Tracklog;
-using GARMEREL.Lib.DataErrors;
 
 using GARMEREL.Lib.Server.FieldLevelSecurity;
 using GARMEREL.Lib.TargetLog;

@@ -11,7 +11,6 @@ using GARMEREL.Lib.ConfigOptions;
 using GARMEREL.Lib.Cache.KVSCache;
 using GARMEREL.Lib.TargetLog.ApplicationParams;
 using GARMEREL.Lib.Monitoring.Tracklog;
-using GARMEREL.Lib.Server.WCF;
 
 namespace GARMEREL.Lib.Server
 {

@@ -1,10 +1,7 @@
 using System;
 using GARMEREL.Lib.Configuration;
 using GARMEREL.Lib.Criptografia;
-using GARMEREL.Lib.Geral;
-using GARMEREL.Lib.Hash;
 using GARMEREL.Lib.LoginAsService.IService;
-using GARMEREL.Lib.PlugIn.Security;
 using GARMEREL.Lib.Server.CrcBase;
 using GARMEREL.Lib.Server.Properties;
 

@@ -3,8 +3,6 @@ using System.Data;
 using Castle.Core.Logging;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.GParams;
-using GARMEREL.Lib.Hash;
-using GARMEREL.Lib.Monitoring.LogRecord;
 using GARMEREL.Lib.Server.ChangePassword;
 using GARMEREL.Lib.Server.CrcBase;
 using GARMEREL.Lib.Server.Properties;

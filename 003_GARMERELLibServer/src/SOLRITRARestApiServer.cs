@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.ServiceModel.Web;
 using System.Text;
-using GARMEREL.Lib.Tracklog;
 using Newtonsoft.Json;
 
 namespace GARMEREL.Lib.Server

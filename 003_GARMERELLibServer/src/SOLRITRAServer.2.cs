@@ -28,10 +28,7 @@ using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.Server.Properties;
 
 using GARMEREL.Lib.ConfigOptions;
-using GARMEREL.Lib.Client.Options;
-using GARMEREL.Lib.Client.Types;
 using GARMEREL.Lib.TargetLog;
-using GARMEREL.Lib.WorkflowExec;
 using GARMEREL.Lib.LoginAsService.IService;
 using GARMEREL.Lib.Update;
 using GARMEREL.Lib.Server.FieldLevelSecurity;

@@ -14,13 +14,9 @@ using System.Security.Claims;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Api;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.DataErrors;
-using GARMEREL.Lib.DataServices;
-using GARMEREL.Lib.DbVersion;
 using GARMEREL.Lib.LoginAsService.IService;
 using GARMEREL.Lib.Utils;
 using Microsoft.IdentityModel.Tokens;
-using Ticket = GARMEREL.Lib.LoginAsService.IService.Ticket;
 
 namespace GARMEREL.Lib.Server
 {

@@ -1,5 +1,4 @@
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.SensitiveArtifacts.Intf;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

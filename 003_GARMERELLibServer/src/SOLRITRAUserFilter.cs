@@ -5,11 +5,8 @@ using System.Linq;
 using System.Text;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Solritra2;
 using GARMEREL.Lib.SystemParameters;
 using GARMEREL.Lib.Cache;
-using GARMEREL.Lib.COMCache;
-using GARMEREL.Lib.OpenXMLReport;
 
 namespace GARMEREL.Lib.Server
 {
@@ -19,11 +16,8 @@ namespace GARMEREL.Lib.Server
     using System.Linq;
     using System.Text;
     using GARMEREL.Lib;
-    using GARMEREL.Lib.COMCache;
     using GARMEREL.Lib.Data;
     using GARMEREL.Lib.Monitoring.Tracklog;
-    using GARMEREL.Lib.OpenXMLReport;
-    using GARMEREL.Lib.Solritra2;
     using GARMEREL.Lib.Server.Properties;
     using GARMEREL.Lib.SystemParameters;
 

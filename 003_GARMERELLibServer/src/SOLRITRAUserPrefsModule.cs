@@ -2,7 +2,6 @@ using System;
 using System.ServiceModel;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Server;
-using GARMEREL.Lib.DataErrors;
 
 namespace GARMEREL.Lib.Server
 {

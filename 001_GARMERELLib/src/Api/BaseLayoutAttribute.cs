@@ -1,5 +1,4 @@
 using System;
-using DrareDex.SmartMetadataTools.Schema;
 
 namespace GARMEREL.Lib.Api
 {

@@ -1,6 +1,4 @@
 using System;
-using DrareDex.SmartMetadataTools.Schema;
-using DrareDex.SmartMetadataTools.Schema.Attributes.Component;
 
 namespace GARMEREL.Lib.Api
 {

@@ -1,7 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using DrareDex.SmartMetadataTools.Schema;
-using DrareDex.SmartMetadataTools.Schema.Attributes;
 
 namespace GARMEREL.Lib.Api
 {

@@ -1,7 +1,6 @@
 #nullable enable
 namespace GARMEREL.Lib.Cache
 {
-    using Monitoring.Tracklog;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;

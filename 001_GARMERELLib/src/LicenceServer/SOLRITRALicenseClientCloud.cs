@@ -6,7 +6,6 @@ using GARMEREL.Lib.Log;
 using GARMEREL.Lib.Monitoring;
 using GARMEREL.Lib.Monitoring.Tracklog;
 using GARMEREL.Lib.Properties;
-using GARMEREL.Lib.Security.Identity;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

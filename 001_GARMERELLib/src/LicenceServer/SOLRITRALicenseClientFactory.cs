@@ -1,5 +1,4 @@
 using GARMEREL.Lib.Client;
-using GARMEREL.Lib.ContextProviders;
 using GARMEREL.Lib.Log;
 using GARMEREL.Lib.Monitoring;
 using GARMEREL.Lib.Monitoring.Tracklog;

@@ -14,7 +14,6 @@ using Claims = System.Security.Claims;
 using GARMEREL.Lib.Data.ORM.SQL;
 using GARMEREL.Lib.Interfaces;
 using GARMEREL.Lib.Interfaces.ORM;
-using GARMEREL.Lib.Api.Dto;
 using System;
 
 namespace GARMEREL.Lib.Server.Api

@@ -1,11 +1,6 @@
 using System.Data;
-using GARMEREL.Lib.Utils.Windows;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.CrcBase;
-using GARMEREL.Lib.Com.Win32;
 using GARMEREL.Lib.GParams;
-using GARMEREL.Lib.Actions;
-using GARMEREL.Lib.ActionsInfo;
 using GARMEREL.Lib.Server.Properties;
 
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.ImpExp;
-using GARMEREL.Lib.DataErrors;
 using GARMEREL.Lib.ConfigOptions;
 using GARMEREL.Lib.Monitoring.Tracklog;
 using GARMEREL.Lib.TargetLog;

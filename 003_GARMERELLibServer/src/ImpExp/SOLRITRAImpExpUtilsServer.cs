@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using GARMEREL.Lib.Com.Win32;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.ImpExp;
-using GARMEREL.Lib.Security;
 using GARMEREL.Lib.Server.CrcBase;
 using GARMEREL.Lib.Server.Properties;
 

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Runtime.Serialization;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Jobs;
-using GARMEREL.Lib.Jobs.Common;
 using GARMEREL.Lib.Server.ColetaDadosRM;
 using GARMEREL.Lib.Server.Properties;
 

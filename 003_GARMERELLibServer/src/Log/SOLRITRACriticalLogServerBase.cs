@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Jobs;
-using GARMEREL.Lib.Jobs.Common;
 
 namespace GARMEREL.Lib.Server.Log
 {

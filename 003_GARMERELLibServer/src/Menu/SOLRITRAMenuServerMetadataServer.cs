@@ -4,7 +4,6 @@ using AutoMapper;
 using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.Server.Menu.Metadata;
 using GARMEREL.Lib.Server.Properties;
-using GARMEREL.Lib.Utils.Debug;
 
 namespace GARMEREL.Lib.Server.Menu
 {

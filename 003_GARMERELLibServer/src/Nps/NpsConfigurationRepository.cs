@@ -1,7 +1,6 @@
 using GARMEREL.Lib.Configuration.ConfigGlobal;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.GParams;
-using GARMEREL.Lib.Jobs.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +10,6 @@ using Totvs.Snowden.Dto.Nps;
 using Totvs.Snowden.Dto.Nps.Resources;
 using Totvs.Snowden.Nps;
 using Totvs.Snowden.Utils;
-using NpsConfigurationResource = Totvs.Snowden.Dto.Nps.Resources.NpsConfigurationResource;
 
 namespace GARMEREL.Lib.Server.Nps
 {

@@ -3,7 +3,6 @@ using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Data.ORM.Utils;
 using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.Jobs;
-using GARMEREL.Lib.Jobs.Common;
 using GARMEREL.Lib.Nps;
 using System;
 using System.Collections.Generic;
@@ -15,7 +14,6 @@ using Totvs.Snowden.Dto.Nps;
 using Totvs.Snowden.Nps;
 using Totvs.Snowden.Utils;
 using GARMEREL.Lib.Configuration;
-using GARMEREL.Lib.Licence;
 
 namespace GARMEREL.Lib.Server.Nps
 {

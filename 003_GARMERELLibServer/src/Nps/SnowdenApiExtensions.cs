@@ -1,6 +1,5 @@
 using System;
 using Totvs.Snowden.ClientApi;
-using Totvs.Snowden.Dto.Nps.Requests;
 
 namespace GARMEREL.Lib.Server.Nps
 {

@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.Services;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Server.Version;
-using GARMEREL.Lib.DataErrors;
 using GARMEREL.Lib.SmartX.Intf;
 using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.Version;

@@ -11,8 +11,6 @@ using System;
 
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Totvs.Licence.Client;
-using GARMEREL.Lib.DataErrors.Properties;
 using System.Net.NetworkInformation;
 using Newtonsoft.Json;
 using System.Web;

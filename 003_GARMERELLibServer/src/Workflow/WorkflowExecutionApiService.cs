@@ -1,10 +1,7 @@
 using GARMEREL.Lib.Api;
 using GARMEREL.Lib.Api.Workflow;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.SensitiveArtifacts.Intf;
 using GARMEREL.Lib.Utils;
-using GARMEREL.Lib.Workflow;
-using GARMEREL.Lib.Workflow.Elements.Triggers;
 using System.Security.Claims;
 
 namespace GARMEREL.Lib.Server.Workflow

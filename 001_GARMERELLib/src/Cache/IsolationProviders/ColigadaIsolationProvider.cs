@@ -1,4 +1,3 @@
-using GARMEREL.Lib.Security;
 using System.Security.Principal;
 using System.Threading;
 using System.Web.SessionState;

@@ -1,5 +1,4 @@
 using GARMEREL.Lib.Monitoring.Tracklog;
-using GARMEREL.Lib.Security;
 using RmLibLib = GARMEREL.Lib.TargetLog.RmLib.Lib;
 
 namespace GARMEREL.Lib.Cache.IsolationProviders

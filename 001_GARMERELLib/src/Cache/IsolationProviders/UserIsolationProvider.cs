@@ -2,7 +2,6 @@ using System;
 using System.Security.Principal;
 using System.Threading;
 using System.Web.SessionState;
-using GARMEREL.Lib.Security;
 
 namespace GARMEREL.Lib.Cache.IsolationProviders
 {

@@ -1,4 +1,3 @@
-using GARMEREL.Lib.Version;
 using System;
 using System.Reflection;
 

@@ -1,8 +1,6 @@
 using GARMEREL.Lib.KVStorage;
-using GARMEREL.Lib.KVStorage.CorporeMemcachedSocket;
 using GARMEREL.Lib.KVStorage.Serialization;
 using GARMEREL.Lib.Properties;
-using GARMEREL.Lib.Security;
 
 using Castle.Core.Configuration;
 using Castle.MicroKernel;

@@ -2,8 +2,6 @@ using Castle.MicroKernel;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
-using GARMEREL.Lib.KVStorage.CorporeMemcachedSocket;
-using GARMEREL.Lib.KVStorage.MemcachedHash;
 using GARMEREL.Lib.KVStorage.Serialization;
 
 namespace GARMEREL.Lib.Cache.KVSCache

@@ -1,6 +1,5 @@
 using GARMEREL.Lib.KVStorage;
 using GARMEREL.Lib.Monitoring.Tracklog;
-using GARMEREL.Lib.Monitoring.Tracklog.FacadeLogTypes;
 using GARMEREL.Lib.TargetLog.CacheServices;
 using System;
 using System.Collections.Generic;

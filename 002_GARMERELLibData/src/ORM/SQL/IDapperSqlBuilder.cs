@@ -1,5 +1,4 @@
 using GARMEREL.Lib.Data.ORM.Dapper.Mapper;
-using GARMEREL.Lib.Data.ORM.Dapper.Reader;
 using GARMEREL.Lib.Data.ORM.Dapper.SQL;
 using GARMEREL.Lib.Data.ORM.Utils;
 using System.Collections.Generic;

@@ -8,12 +8,9 @@ using GARMEREL.Lib.Data.ORM.Dapper.Mapper;
 using GARMEREL.Lib.Interfaces;
 using GARMEREL.Lib.Interfaces.ORM;
 using GARMEREL.Lib.Data.ORM.Utils;
-using GARMEREL.Lib.Data.Configuration;
 using Devart.Data;
 using GARMEREL.Lib.Data.ORM.Dapper;
-using GARMEREL.Lib.SOLRITRAExtensions;
 using GARMEREL.Lib.Data.ORM.Dapper.SQL;
-using GARMEREL.Lib.Data.ORM.SQL.Functions;
 
 namespace GARMEREL.Lib.Data.ORM.SQL
 {

@@ -1,6 +1,5 @@
 using GARMEREL.Lib.Data.ORM.Dapper.Mapper.Options;
 using GARMEREL.Lib.Data.ORM.SQL;
-using GARMEREL.Lib.Data.ORM.SQL.DML.Predicates;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
