@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Server.Properties;
-using static GARMEREL.Lib.Utils.Helpers;
 
 namespace GARMEREL.Lib.Server.SqlProceduresTreatment
 {
