@@ -3,6 +3,7 @@ namespace GARMEREL.Lib
     public enum SingleRowHandling
     {
         Default = 0,
-        WriteArray = 1
+        WriteArray = 1,
+        AlwaysAsArray = WriteArray
     }
 }

@@ -1,0 +1,117 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Text;
+using GARMEREL.Lib;
+using GARMEREL.Lib.Communications;
+using GARMEREL.Lib.Server;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace GARMEREL.Tests
+{
+    /// <summary>
+    /// Serialização de DataSets: JSON do FrameHTML (SOLRITRAJsonSerializer) e binária do WCF (SOLRITRADataSetSerializer).
+    /// </summary>
+    public class JsonSerializerTests
+    {
+        /// <summary>
+        /// DataSet com schema próprio, como os que os data servers devolvem em ReadSchema.
+        /// </summary>
+        public class FuncionarioDataSet : DataSet
+        {
+            public FuncionarioDataSet()
+            {
+                DataTable func = Tables.Add("PFUNC");
+                func.Columns.Add("CODCOLIGADA", typeof(int));
+                func.Columns.Add("CHAPA", typeof(string));
+                func.Columns.Add("SALARIO", typeof(decimal));
+                func.Columns.Add("DTADMISSAO", typeof(DateTime));
+                func.PrimaryKey = new[] { func.Columns["CODCOLIGADA"], func.Columns["CHAPA"] };
+
+                DataTable dep = Tables.Add("PFDEPEND");
+                dep.Columns.Add("CODCOLIGADA", typeof(int));
+                dep.Columns.Add("CHAPA", typeof(string));
+                dep.Columns.Add("NRODEPEND", typeof(int));
+                dep.Columns.Add("NOME", typeof(string));
+                dep.PrimaryKey = new[] { dep.Columns["CODCOLIGADA"], dep.Columns["CHAPA"], dep.Columns["NRODEPEND"] };
+
+                Relations.Add("PFUNC_PFDEPEND", func.PrimaryKey, new[] { dep.Columns["CODCOLIGADA"], dep.Columns["CHAPA"] });
+            }
+        }
+
+        private static FuncionarioDataSet CriaDataSet()
+        {
+            FuncionarioDataSet ds = new FuncionarioDataSet();
+            ds.Tables["PFUNC"].Rows.Add(1, "00042", 1234.56m, new DateTime(2020, 3, 1, 8, 30, 0));
+            ds.Tables["PFDEPEND"].Rows.Add(1, "00042", 1, "Ana");
+            ds.Tables["PFDEPEND"].Rows.Add(1, "00042", 2, DBNull.Value);
+            ds.AcceptChanges();
+            return ds;
+        }
+
+        /// <summary>Linhas de todas as tabelas, com o estado e os valores originais e atuais.</summary>
+        private static string Dump(DataSet ds)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (DataTable table in ds.Tables)
+            {
+                sb.AppendLine(table.TableName + ": " + string.Join(",", table.Columns.Cast<DataColumn>().Select(c => c.ColumnName + "/" + c.DataType.Name))
+                    + " pk=" + string.Join(",", table.PrimaryKey.Select(c => c.ColumnName)));
+                foreach (DataRow row in table.Rows)
+                {
+                    sb.Append(row.RowState);
+                    foreach (DataRowVersion version in new[] { DataRowVersion.Original, DataRowVersion.Current })
+                        if (row.HasVersion(version))
+                            sb.Append(" " + version + "=" + string.Join("|", table.Columns.Cast<DataColumn>().Select(c => Convert.ToString(row[c, version], System.Globalization.CultureInfo.InvariantCulture))));
+                    sb.AppendLine();
+                }
+            }
+            foreach (DataRelation relation in ds.Relations)
+                sb.AppendLine(relation.RelationName + ": " + relation.ParentTable.TableName + "->" + relation.ChildTable.TableName);
+            return sb.ToString();
+        }
+
+        [Fact]
+        public void DataSet_IdaEVoltaPeloJsonDoFrameHtml()
+        {
+            FuncionarioDataSet ds = CriaDataSet();
+            var settings = new SOLRITRAJsonSerializerSettings() { UseCustomConverters = true };
+
+            string json = SOLRITRAJsonSerializer.Serialize(ds, settings);
+            DataSet dsFromJson = (DataSet)SOLRITRAJsonSerializer.Deserialize(json, ds.GetType(), settings);
+
+            // Uma só linha mestre: objeto com as colunas e a tabela filha aninhada
+            Assert.Equal(JTokenType.Array, JObject.Parse(json)["PFDEPEND"].Type);
+            dsFromJson.AcceptChanges();
+            Assert.Equal(Dump(ds), Dump(dsFromJson));
+        }
+
+        [Fact]
+        public void DataSet_IdaEVoltaPeloSerializadorBinario_PreservaEstadosDasLinhas()
+        {
+            FuncionarioDataSet typed = CriaDataSet();
+            DataSet ds = new DataSet("Funcionarios");
+            ds.Merge(typed);
+            ds.AcceptChanges();
+            ds.Tables["PFUNC"].Rows[0]["SALARIO"] = 2000m;
+            ds.Tables["PFDEPEND"].Rows[0].Delete();
+            ds.Tables["PFDEPEND"].Rows.Add(1, "00042", 3, "Bia");
+            ds.Tables["PFDEPEND"].Rows[1].RowError = "Nome obrigatório";
+
+            SOLRITRADataSetSerializer serializer = new SOLRITRADataSetSerializer(new NetDataContractSerializer());
+            DataSet lido;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, ds);
+                stream.Position = 0;
+                lido = (DataSet)serializer.ReadObject(stream);
+            }
+
+            Assert.Equal(Dump(ds), Dump(lido));
+            Assert.Equal("Nome obrigatório", lido.Tables["PFDEPEND"].Rows[1].RowError);
+        }
+    }
+}
