@@ -840,7 +840,7 @@ namespace GARMEREL.Lib.Server
 			return DBS.QueryValue(string.Empty, @"SELECT NOMEFANTASIA FROM GCOLIGADA WHERE CODCOLIGADA = :CODCOLIGADA", codColigada).ToString();
 		}
 
-		public Version GetOperationSystemVersion()
+		public System.Version GetOperationSystemVersion()
 		{
 			return SOLRITRAHardwareInfo.Instance.OperationSystemVersion;
 		}

@@ -590,5 +590,71 @@ namespace GARMEREL.Lib.ConfigOptions
 
 		[ConfigOptionsAttribute("Indica se deve permitir SOMENTE a importação de objetos do BOOK da VALRELIN", ConfigOptionsType.Boolean, "false", SideOptions.Server)]
 		ALLOWONLYBOOKEDMANAGEMENTOBJECTS = 1030000,
+
+		[ConfigOptionsAttribute("Tamanho máximo do cache de segurança estendida (filtros de segurança já montados)", ConfigOptionsType.Numeric, "10000", SideOptions.Both)]
+		SECURITYCACHESIZE = 1040000,
+
+		[ConfigOptionsAttribute("Indica se o cache de segurança estendida (filtros de segurança já montados) deve ser utilizado", ConfigOptionsType.Boolean, "True", SideOptions.Both)]
+		USESECURITYCACHE = 1050000,
+
+		[ConfigOptionsAttribute("Tempo (em segundos) a partir do qual uma consulta é gravada no log de consultas demoradas", ConfigOptionsType.Numeric, "60", SideOptions.Server)]
+		QueryWaitTimeToLog = 1060000,
+
+		[ConfigOptionsAttribute("Habilita/Desabilita a utilização da biblioteca Devart para conexão com Oracle", ConfigOptionsType.Boolean, "true", SideOptions.Server)]
+		UseDevart = 1070000,
+
+		[ConfigOptionsAttribute("Habilita/Desabilita o modo Direct da biblioteca Devart para conexão com Oracle", ConfigOptionsType.Boolean, "true", SideOptions.Server)]
+		UseDevartDirect = 1080000,
+
+		[ConfigOptionsAttribute("Idioma das mensagens do Oracle", ConfigOptionsType.SpecifiedValues, "pt-BR", SideOptions.Server, Values = new string[] { "pt-BR", "en-US" })]
+		OracleLanguage = 1090000,
+
+		[ConfigOptionsAttribute("Indica se o cache de schema das consultas (somente Oracle) deve ser utilizado", ConfigOptionsType.Boolean, "True", SideOptions.Both)]
+		UseDbSchemaCache = 1100000,
+
+		[ConfigOptionsAttribute("Extensões acrescentadas a todas as strings de conexão com o banco de dados", ConfigOptionsType.Text, "", SideOptions.Both)]
+		DefaultConnectionStringExtensions = 1110000,
+
+		[ConfigOptionsAttribute("Indica se as conexões com o SQL Server devem usar ApplicationIntent=ReadOnly", ConfigOptionsType.Boolean, "False", SideOptions.Both)]
+		UseApplicationIntentReadOnly = 1120000,
+
+		[ConfigOptionsAttribute("Indica se o nível de isolamento das transações pode ser alterado", ConfigOptionsType.Boolean, "True", SideOptions.Both)]
+		EnableChangeIsolationLevel = 1130000,
+
+		[ConfigOptionsAttribute("Tempo limite (em segundos) dos comandos executados no banco de dados", ConfigOptionsType.Numeric, "120", SideOptions.Both)]
+		DbTimeOut = 1140000,
+
+		[ConfigOptionsAttribute("Quantidade máxima de itens do cache de schema das consultas (0 usa o padrão do banco de dados)", ConfigOptionsType.Numeric, "0", SideOptions.Both)]
+		TamanhoCacheSchema = 1150000,
+
+		[ConfigOptionsAttribute("Indica se as colunas de controle (RECCREATEDBY, RECMODIFIEDON...) não devem ser preenchidas", ConfigOptionsType.Boolean, "False", SideOptions.Both)]
+		SkipControlColumns = 1160000,
+
+		[ConfigOptionsAttribute("Indica se o serviço de monitoramento do banco de dados (somente Oracle) deve ser executado no Host", ConfigOptionsType.Boolean, "False", SideOptions.Server)]
+		DBMONITOR_USAR_SERVICO = 1170000,
+
+		[ConfigOptionsAttribute("Desabilita a proteção AntiXSS (HttpOperationBehavior) nas operações HTTP do Host", ConfigOptionsType.Boolean, "false", SideOptions.Server)]
+		ANTI_XSS_PROTECTION = 1180000,
+
+		[ConfigOptionsAttribute("Diretório raiz dos logs de processos (vazio usa o diretório da aplicação)", ConfigOptionsType.Text, "", SideOptions.Server)]
+		IDLoggingProcessFolderLocation = 1190000,
+
+		[ConfigOptionsAttribute("Permite que os servidores que pedem conexão somente leitura usem ApplicationIntent=ReadOnly", ConfigOptionsType.Boolean, "False", SideOptions.Server)]
+		OPT_CLIENT_ENABLE_READ_ONLY_CONNECTION = 1200000,
+
+		[ConfigOptionsAttribute("Habilita/Desabilita a utilização forçada do cache automático de parâmetros", ConfigOptionsType.Boolean, "false", SideOptions.Server)]
+		UseForcedAutomaticCache = 1210000,
+
+		[ConfigOptionsAttribute("Tipo (nome qualificado pelo assembly) do provedor LDAP utilizado na importação automática de usuários", ConfigOptionsType.Text, "", SideOptions.Server)]
+		CONFIGOPTION_SERVER_IMPORTAUTOMATICADELDAP_PROVIDER = 1220000,
+
+		[ConfigOptionsAttribute("Caminho do diretório onde os arquivos serão armazenados no servidor (vazio usa o diretório Arquivos da aplicação)", ConfigOptionsType.Text, "", SideOptions.Server)]
+		fileServerPath = 1230000,
+
+		[ConfigOptionsAttribute("Caminho das actions do cliente inspecionadas na criação do broker", ConfigOptionsType.Text, "", SideOptions.Server)]
+		ACTIONS_PATH = 1240000,
+
+		[ConfigOptionsAttribute("Indica que a importação de objetos acompanha a atualização do Corpore: somente objetos gerenciais são importados", ConfigOptionsType.Boolean, "false", SideOptions.Server)]
+		IMPORT_WITH_RELEASE_CORPORE = 1250000,
     }
 }

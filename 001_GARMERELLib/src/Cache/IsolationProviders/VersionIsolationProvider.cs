@@ -21,7 +21,7 @@ namespace GARMEREL.Lib.Cache.IsolationProviders
         {
             if (versionIsolation == null)
             {
-                Type versionType = Type.GetType("RM.Lib.Version.SOLRITRAVersion, RM.Lib.Version");
+                Type versionType = Type.GetType("GARMEREL.Lib.Version.SOLRITRAVersion, GARMEREL.Lib.Server");
                 if (versionType != null)
                 {
                     MethodInfo mi = versionType.GetMethod("GetCompleteVersion", BindingFlags.Public | BindingFlags.Static);
