@@ -4,11 +4,13 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
+using System.Security.Claims;
 using System.Security.Principal;
 using GARMEREL.Lib.Client;
 using GARMEREL.Lib.ConfigOptions;
@@ -388,6 +390,40 @@ namespace GARMEREL.Lib
         public CorporePrincipal(IIdentity identity, string[] roles)
           : base(identity, roles)
         {
+        }
+
+        /// <summary>
+        /// Identidade que guarda as claims do principal: a primeira das identidades do ClaimsPrincipal
+        /// (o .NET Framework copia nela a identidade recebida) ou, se não houver nenhuma (Mono), a própria identidade.
+        /// </summary>
+        private ClaimsIdentity ClaimsHolder
+        {
+            get { return Identities.FirstOrDefault() ?? (ClaimsIdentity)Identity; }
+        }
+
+        /// <summary>
+        /// Retorna o valor da claim do tipo informado, ou null se o principal não a tem.
+        /// </summary>
+        /// <param name="claimType">Tipo da claim (ver <see cref="SOLRITRAClaimTypes"/>).</param>
+        public string GetClaimValue(string claimType)
+        {
+            Claim claim = ClaimsHolder.FindFirst(claimType);
+            return claim == null ? null : claim.Value;
+        }
+
+        /// <summary>
+        /// Inclui a claim do tipo informado ou troca o seu valor. Com valor null, a claim é retirada.
+        /// </summary>
+        /// <param name="claimType">Tipo da claim (ver <see cref="SOLRITRAClaimTypes"/>).</param>
+        /// <param name="value">Valor da claim.</param>
+        public void AddOrUpdateClaim(string claimType, string value)
+        {
+            ClaimsIdentity holder = ClaimsHolder;
+            foreach (Claim claim in holder.FindAll(claimType).ToList())
+                holder.TryRemoveClaim(claim);
+
+            if (value != null)
+                holder.AddClaim(new Claim(claimType, value));
         }
 
         public bool IsSqlServer

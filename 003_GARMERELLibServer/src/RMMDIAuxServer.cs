@@ -3,7 +3,7 @@ namespace GARMEREL.Lib.Server
     /// <summary>
     /// Server com funcionalidades complementares para a RMMdi.
     /// </summary>
-    [GARMEREL.Lib.Server.SOLRITRAServerInfo()]
+    [SOLRITRAServerInfo()]
     public class RMMDIAuxServer : GARMEREL.Lib.Server.SOLRITRAServer, IRMMDIAuxServer
     {
         /// <summary>

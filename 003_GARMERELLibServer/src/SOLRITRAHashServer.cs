@@ -11,7 +11,7 @@ using GARMEREL.Lib.Constants;
 
 namespace GARMEREL.Lib.Server
 {
-    [GARMEREL.Lib.Server.SOLRITRAServerInfo()]
+    [SOLRITRAServerInfo()]
     public class SOLRITRAHashServer : SOLRITRAServer, IRMSHashServer
     {       
         #region Construtores

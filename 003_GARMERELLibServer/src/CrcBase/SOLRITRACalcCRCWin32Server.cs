@@ -7,7 +7,7 @@ using GARMEREL.Lib.Server.Properties;
 
 namespace GARMEREL.Lib.Server.CrcBase
 {
-  [GARMEREL.Lib.Com.Win32.SOLRITRAServerInfoAttribute]
+  [SOLRITRAServerInfoAttribute]
   public class SOLRITRACalcCRCWin32Server : GARMEREL.Lib.Server.SOLRITRAServer, IRMSCalcCRCWin32Server
   {
     public void CalcCRCFull()

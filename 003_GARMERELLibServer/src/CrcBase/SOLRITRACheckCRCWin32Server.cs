@@ -6,7 +6,7 @@ using GARMEREL.Lib.Server.Properties;
 
 namespace GARMEREL.Lib.Server.CrcBase
 {
-  [GARMEREL.Lib.Com.Win32.SOLRITRAServerInfoAttribute]
+  [SOLRITRAServerInfoAttribute]
   public class SOLRITRACheckCRCWin32Server : SOLRITRAServer, IRMSCheckCRCWin32Server
   {
     public bool CheckCRCParamsAndLicence()

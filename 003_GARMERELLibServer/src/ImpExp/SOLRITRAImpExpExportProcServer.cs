@@ -10,8 +10,8 @@ using GARMEREL.Lib.Server.Properties;
 namespace GARMEREL.Lib.Server.ImpExp
 {
 
-  [GARMEREL.Lib.Com.Win32.SOLRITRAServerInfoAttribute]
-  [GARMEREL.Lib.Com.Win32.SOLRITRAServerSecurityInfoAttribute]
+  [SOLRITRAServerInfoAttribute]
+  [SOLRITRAServerSecurityInfoAttribute]
   public class SOLRITRAImpExpExportProcServer : SOLRITRAProcess, IRMSImpExpExportProcServer
   {
 

@@ -11,7 +11,7 @@ using GARMEREL.Lib.Server.Properties;
 namespace GARMEREL.Lib.Server.ImpExp
 {
 
-  [GARMEREL.Lib.Com.Win32.SOLRITRAServerInfoAttribute]
+  [SOLRITRAServerInfoAttribute]
   public class SOLRITRAImpExpUtilsServer : GARMEREL.Lib.Server.SOLRITRAServer, IRMSImpExpUtilsServer
   {
     public List<short> GetColigadas()
