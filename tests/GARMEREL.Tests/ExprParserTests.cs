@@ -11,8 +11,8 @@ namespace GARMEREL.Tests
         [Fact]
         public void Aritmetica_RespeitaPrecedencia()
         {
-            // ^ antes de * e /, que vêm antes de + e -; "/" entre inteiros dá decimal
-            Assert.Equal(11.5m, new SOLRITRAExprParser().Execute("2 + 3 * 2 ^ 2 - 10 / 4").ToDecimal());
+            // ^ antes de * / MOD, que vêm antes de + e -; "/" entre inteiros dá decimal
+            Assert.Equal(14.5m, new SOLRITRAExprParser().Execute("2 + 3 * 2 ^ 2 - 10 / 4 + 7 MOD 4").ToDecimal());
         }
 
         [Fact]
