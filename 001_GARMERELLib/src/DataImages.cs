@@ -7,7 +7,7 @@ using GARMEREL.Lib.Monitoring.Tracklog;
 
 namespace GARMEREL.Lib
 {
-    using GARMEREL.Lib.TargetLog.RmLib;
+    using static GARMEREL.Lib.TargetLog.RmLib;
 
     [DataContract(Namespace = "http://www.valrelin.com/")]
     public class DataImages

@@ -3,7 +3,7 @@ using GARMEREL.Lib.Monitoring.Tracklog;
 using System;
 using System.Threading;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.TargetLog.RmLib;
+using static GARMEREL.Lib.TargetLog.RmLib;
 using DataError = GARMEREL.Lib.Server.Properties.Resources;
 
 namespace GARMEREL.Lib.Server

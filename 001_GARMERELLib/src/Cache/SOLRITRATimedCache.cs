@@ -6,6 +6,7 @@ namespace GARMEREL.Lib.Cache
     using System.Collections.Generic;
     using System.Linq;
     using System.Runtime.Caching;
+    using GARMEREL.Lib.Monitoring.Tracklog;
 
     /// <summary>
     /// Serviço de Cache temporizado.
