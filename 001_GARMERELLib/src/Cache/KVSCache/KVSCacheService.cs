@@ -1,6 +1,6 @@
 using GARMEREL.Lib.KVStorage;
 using GARMEREL.Lib.Monitoring.Tracklog;
-using GARMEREL.Lib.TargetLog.CacheServices;
+using static GARMEREL.Lib.TargetLog.CacheServices;
 using System;
 using System.Collections.Generic;
 using Wcf = System.ServiceModel;

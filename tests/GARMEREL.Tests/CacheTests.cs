@@ -1,0 +1,89 @@
+using System;
+using System.Threading;
+using GARMEREL.Lib.Cache;
+using GARMEREL.Lib.KVStorage;
+using GARMEREL.Lib.KVStorage.Serialization;
+using Xunit;
+
+namespace GARMEREL.Tests
+{
+    /// <summary>
+    /// Serviços de cache (CacheService) e valores do KVStorage.
+    /// </summary>
+    public class CacheTests
+    {
+        [Fact]
+        public void CacheTemporizado_EntradaExpiraAposOTempo()
+        {
+            IRMSCacheService cache = CacheService.CreateTimedCache(typeof(CacheTests), "temporizado", TimeSpan.FromMilliseconds(500));
+            Assert.False(cache.Contains<string>("chave")); // cria o MemoryCache antes de medir o tempo
+            cache.Put("chave", "valor");
+            Assert.True(cache.Contains<string>("chave"));
+
+            Thread.Sleep(1000);
+
+            Assert.False(cache.Contains<string>("chave"));
+        }
+
+        [Fact]
+        public void CacheLimitado_DescartaAEntradaUsadaHaMaisTempo()
+        {
+            IRMSCacheService cache = CacheService.CreateLimitedSizeCache(typeof(CacheTests), "limitado", 2, CacheIsolation.NoIsolation, true);
+            cache.Put("a", "A");
+            cache.Put("b", "B");
+            Assert.True(cache.TryGet("a", out string _));
+
+            cache.Put("c", "C");
+
+            Assert.False(cache.Contains<string>("b"));
+            Assert.True(cache.Contains<string>("a"));
+            Assert.True(cache.Contains<string>("c"));
+        }
+
+        [Fact]
+        public void Isolamento_UmEscopoNaoVeAsEntradasDoOutro()
+        {
+            var escopo = new EscopoIsolation { Chave = "BANCO_A" };
+            IRMSCacheService cache = CacheService.CreateCache(typeof(CacheTests), "isolado", new IsolationProvider[] { escopo });
+            cache.Put("chave", 1);
+
+            escopo.Chave = "BANCO_B";
+            Assert.False(cache.Contains<int>("chave"));
+            cache.Put("chave", 2);
+
+            escopo.Chave = "BANCO_A";
+            Assert.True(cache.TryGet("chave", out int valor));
+            Assert.Equal(1, valor);
+        }
+
+        [Theory]
+        [InlineData(typeof(NSBsonSerializer))]
+        [InlineData(typeof(NSJsonSerializer))]
+        public void ValorKVS_IdaEVoltaPeloSerializador(Type tipoSerializador)
+        {
+            var serializador = (ISerializer)Activator.CreateInstance(tipoSerializador);
+            var item = new ItemCache { Codigo = 7, Nome = "Ação", Data = new DateTime(2024, 5, 1, 10, 30, 0, DateTimeKind.Utc) };
+
+            KVSValue valor = serializador.Serialize(item, typeof(ItemCache));
+            var lido = (ItemCache)serializador.Deserialize(typeof(ItemCache), (byte[])valor);
+
+            Assert.Equal(item.Codigo, lido.Codigo);
+            Assert.Equal(item.Nome, lido.Nome);
+            Assert.Equal(item.Data, lido.Data);
+        }
+
+        public class ItemCache
+        {
+            public int Codigo { get; set; }
+            public string Nome { get; set; }
+            public DateTime Data { get; set; }
+        }
+
+        private sealed class EscopoIsolation : IsolationProvider
+        {
+            public string Chave { get; set; }
+
+            public string GetIsolationKey() => Chave;
+        }
+    }
+}
