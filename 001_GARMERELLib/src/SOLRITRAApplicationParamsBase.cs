@@ -14,7 +14,7 @@ using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.Client;
 using GARMEREL.Lib.Monitoring.Tracklog;
 using GARMEREL.Lib.Properties;
-using GARMEREL.Lib.TargetLog.ApplicationParams;
+using static GARMEREL.Lib.TargetLog.ApplicationParams;
 
 namespace GARMEREL.Lib
 {

@@ -704,6 +704,21 @@ namespace GARMEREL.Lib
         }
 
         /// <summary>
+        /// Recupera o valor do parâmetro do cache. Caso o parâmetro não tenha ainda sido criado no host, será criado um novo parâmetro
+        /// visível, sem criptografia e com o valor padrão do tipo.
+        /// </summary>
+        /// <param name="parameter">Parâmetro de configuração</param>
+        /// <param name="code">Código do parâmetro</param>
+        /// <param name="source">Origem do parâmetro</param>
+        /// <param name="sourceDescription">Descrição da origem do parâmetro</param>
+        /// <param name="description">Descrição do parâmetro</param>
+        [Obsolete("Utilize o método GetParameter", false)]
+        public static SOLRITRASystemParameter<T> GetCachedParameter(SystemParameters parameter, string code, SystemSourceParameters source, string sourceDescription, string description)
+        {
+            return GetParameter(parameter, code, source, sourceDescription, description, default(T), false, false, false, true);
+        }
+
+        /// <summary>
         /// Recupera o valor do parâmetro do cache. Caso o parâmetro não tenha ainda sido criado no host, será criado um novo parâmetro com valor padrão ou vazio.
         /// </summary>
         /// <param name="parameter">Parâmetro de configuração</param>

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace GARMEREL.Lib
 {
@@ -71,6 +75,73 @@ namespace GARMEREL.Lib
                 return null;
             using (StringReader reader = new StringReader(xml))
                 return new XmlSerializer(type).Deserialize(reader);
+        }
+
+        /// <summary>
+        /// Converte para texto as propriedades marcadas com [SOLRITRASerialized(true)] (ex.: SOLRITRAContext, CorporePrincipal):
+        /// um objeto JSON com o nome e o valor de cada propriedade, em ordem de nome.
+        /// </summary>
+        /// <param name="obj">Objeto a converter.</param>
+        /// <returns>O texto, que <see cref="StringToObject"/> aplica de volta num objeto do mesmo tipo.</returns>
+        public static string ObjectToString(object obj)
+        {
+            if (obj == null)
+                return string.Empty;
+
+            JObject values = new JObject();
+            foreach (PropertyInfo prop in GetSerializedProperties(obj.GetType()))
+            {
+                object value = prop.GetValue(obj, null);
+                values[prop.Name] = value == null ? JValue.CreateNull() : JToken.FromObject(value);
+            }
+            return values.ToString(Formatting.None);
+        }
+
+        /// <summary>
+        /// Aplica no objeto os valores de um texto gerado por <see cref="ObjectToString"/>. Só as propriedades marcadas com
+        /// [SOLRITRASerialized(true)] e presentes no texto são alteradas.
+        /// </summary>
+        /// <param name="obj">Objeto que recebe os valores.</param>
+        /// <param name="value">Texto gerado por <see cref="ObjectToString"/>.</param>
+        public static void StringToObject(object obj, string value)
+        {
+            if (obj == null || string.IsNullOrEmpty(value))
+                return;
+
+            JObject values;
+            // Sem conversão de datas na leitura: um texto com cara de data continua texto
+            using (JsonTextReader reader = new JsonTextReader(new StringReader(value)) { DateParseHandling = DateParseHandling.None })
+                values = JObject.Load(reader);
+
+            foreach (PropertyInfo prop in GetSerializedProperties(obj.GetType()))
+            {
+                JToken token;
+                if (!prop.CanWrite || !values.TryGetValue(prop.Name, out token))
+                    continue;
+
+                if (token.Type == JTokenType.Null)
+                {
+                    if (!prop.PropertyType.IsValueType || Nullable.GetUnderlyingType(prop.PropertyType) != null)
+                        prop.SetValue(obj, null, null);
+                }
+                else
+                    prop.SetValue(obj, token.ToObject(prop.PropertyType), null);
+            }
+        }
+
+        /// <summary>
+        /// Propriedades do tipo marcadas com [SOLRITRASerialized(true)], em ordem de nome.
+        /// </summary>
+        private static IEnumerable<PropertyInfo> GetSerializedProperties(Type type)
+        {
+            return type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
+                .Where(p =>
+                {
+                    SOLRITRASerializedAttribute attribute = (SOLRITRASerializedAttribute)Attribute.GetCustomAttribute(p, typeof(SOLRITRASerializedAttribute), true);
+                    return attribute != null && attribute.Serialized;
+                })
+                .OrderBy(p => p.Name, StringComparer.Ordinal);
         }
         #endregion
 

@@ -149,6 +149,30 @@ namespace GARMEREL.Lib
         TReportsUrlBase = 104,
         AutoIncSubscriberSharedDbs = 105,
         AllowFilterDeletionOnReportExecute = 106,
-        EnableSensitiveDataValidation = 107
+        EnableSensitiveDataValidation = 107,
+        ConnectionPoolSize = 108,
+        ConnectionPoolMaxSize = 109,
+        USA_CRM_INTEGRATION = 110,
+
+        // Outros nomes de parâmetros já existentes (mesmo ID na GPARAMETROSSISTEMA).
+        SOLRITRAProxyServer = ServerProxy,
+        SOLRITRAProxyPort = PortProxy,
+        SOLRITRAProxyDomain = DomainUserProxy,
+        SOLRITRAProxyUsername = UserProxy,
+        SOLRITRAProxyPassword = PassUserProxy,
+        ConcatProfileFilterWithOr = ConcatFiltroPerfilAnd,
+        MessageSystem = SistemaDeMensagensHabilitado,
+        MessageSystemPullingInterval = IntervaloEmMinutosDePullingAoBancoHost,
+        USEWFINTEGRATION = UseDataServerWorkflow,
+        MdiTypeModule = TipoMDI,
+        ConcatProfileFilterWithAndOnConsSQL = ConcatFiltroPerfilAndInConsSQL,
+        /// <summary>
+        /// Monitor de banco (Devart, só Oracle): o 83 não existe no SQL Server.
+        /// </summary>
+        SPP_CORPORERM = DbMonitorEnabled,
+        SPC_LOG_ATUALIZA_DBMONITOR = DbMonitorEnabled,
+        USEWFCOLIGADA = UseWorkflowColigadaCentralizadora,
+        WFCOLIGADA = WorkflowColigadaCentralizadora,
+        RunSqlWithoutProfileFilterOnSystems = IgnoreSqlSourceModuleToApplyFilterSecurity
     }
 }

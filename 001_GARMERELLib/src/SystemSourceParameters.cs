@@ -28,5 +28,14 @@ namespace GARMEREL.Lib
         Conceito = 23,
         Mashup = 24,
         TReports = 25,
+        LIBRARY = 26,
+
+        // Outros nomes de origens já existentes.
+        Unknown = Unknow,
+        ProfileFilter = FiltroDePerfil,
+        FilterProfile = FiltroDePerfil,
+        SystemMessages = SistemaDeMensagens,
+        DataServers = DataServerWorkflow,
+        Public = ConfiguracoesPublicas,
     }
 }

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GARMEREL.Lib.Cache;
-using GARMEREL.Lib.TargetLog.ApplicationParams;
+using static GARMEREL.Lib.TargetLog.ApplicationParams;
 
 namespace GARMEREL.Lib.Server
 {

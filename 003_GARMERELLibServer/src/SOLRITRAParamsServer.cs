@@ -9,7 +9,7 @@ using GARMEREL.Lib.Utils;
 using GARMEREL.Lib.Server.Properties;
 using GARMEREL.Lib.ConfigOptions;
 using GARMEREL.Lib.Cache.KVSCache;
-using GARMEREL.Lib.TargetLog.ApplicationParams;
+using static GARMEREL.Lib.TargetLog.ApplicationParams;
 using GARMEREL.Lib.Monitoring.Tracklog;
 
 namespace GARMEREL.Lib.Server

@@ -78,7 +78,7 @@ namespace GARMEREL.Lib.Server
         /// <param name="dbs"></param>
         /// <param name="parameters"></param>
         [Obsolete("O construtor SOLRITRAServerLog(IDbServices dbs, SOLRITRAParamsProc parameters) está obsoleto, \r\npor favor usar o método estático CreateSOLRITRAServerLog(dbs, SOLRITRAParamsProc parameters) pois retorna o \r\nIRMSServerLog considerando execução em testes unitários (Mocks)")]
-        protected SOLRITRAServerLog(GARMEREL.Lib.Data.IDbServices dbs, GARMEREL.Lib.Server.SOLRITRAParamsProc parameters)
+        protected SOLRITRAServerLog(GARMEREL.Lib.Data.IDbServices dbs, SOLRITRAParamsProc parameters)
         {
             DBS = dbs;
             Parameters = parameters;

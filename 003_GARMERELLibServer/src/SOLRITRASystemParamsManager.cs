@@ -434,6 +434,14 @@ namespace GARMEREL.Lib.Server
             return systemParameterBase;
         }
 
+        /// <summary>
+        /// Lê o parâmetro do tipo <typeparamref name="T"/>. Se não existir na tabela, cria-o com o valor padrão informado, visível e sem criptografia.
+        /// </summary>
+        public virtual SOLRITRASystemParameterBase GetParameter<T>(SystemParameters parameter, string code, SystemSourceParameters source, string sourceDescription, string description, T value)
+        {
+            return GetParameter(parameter, typeof(T), code, source, sourceDescription, description, value, false, false, false);
+        }
+
         public virtual SOLRITRASystemParameterBase GetParameter(SystemParameters parameter, Type type, string code, SystemSourceParameters source, string sourceDescription, string description, object value, bool encripted, bool hidden)
         {
             return GetParameter(parameter, type, code, source, sourceDescription, description, value, encripted, hidden, false);

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.SystemParameters;
+using static GARMEREL.Lib.SystemParameters;
 using GARMEREL.Lib.Cache;
 
 namespace GARMEREL.Lib.Server
@@ -19,7 +19,7 @@ namespace GARMEREL.Lib.Server
     using GARMEREL.Lib.Data;
     using GARMEREL.Lib.Monitoring.Tracklog;
     using GARMEREL.Lib.Server.Properties;
-    using GARMEREL.Lib.SystemParameters;
+    using static GARMEREL.Lib.SystemParameters;
 
     public class SOLRITRAUserFilter
     {
