@@ -121,7 +121,28 @@ namespace GARMEREL.Lib
                 "MinValue",
                 "AllowColumnsManager",
                 "ShowRequired",
-                "AdvancedFilterVisible"
+                "AdvancedFilterVisible",
+                "HideAlways",
+                "LookupCaption",
+                "OriginName",
+                "OriginTable",
+                "OriginalColumnName",
+                "CanView",
+                "SecurityIgnoringColumn",
+                "FieldName",
+                "GeneratedByFunction",
+                "TokenForFilter",
+                "Updatable",
+                "AllowColumnSelection",
+                "AllowInFilter",
+                "AllowInSQL",
+                "cpDefaultWidth",
+                "UpdatePartName",
+                "Obrigatorio",
+                "TypeExpand",
+                "KeepColumn",
+                "TableName",
+                "FieldSourceName"
         };
 
         private static Dictionary<string, PropertyInfo> _colProps = typeof(DataColumn)

@@ -111,7 +111,28 @@ namespace GARMEREL.Lib
         MinValue,
         AllowColumnsManager,
         ShowRequired,
-        AdvancedFilterVisible
+        AdvancedFilterVisible,
+        HideAlways,
+        LookupCaption,
+        OriginName,
+        OriginTable,
+        OriginalColumnName,
+        CanView,
+        SecurityIgnoringColumn,
+        FieldName,
+        GeneratedByFunction,
+        TokenForFilter,
+        Updatable,
+        AllowColumnSelection,
+        AllowInFilter,
+        AllowInSQL,
+        cpDefaultWidth,
+        UpdatePartName,
+        Obrigatorio,
+        TypeExpand,
+        KeepColumn,
+        TableName,
+        FieldSourceName
     }
 
     public enum ColumnFixedMode

@@ -18,6 +18,10 @@ namespace GARMEREL.Lib
         ApiName,
         ApiContext,
         DateTimeMode,
-        Group
+        Group,
+        OriginTable,
+        BaseTableNames,
+        CodSistema,
+        PrimaryKeys
     }
 }

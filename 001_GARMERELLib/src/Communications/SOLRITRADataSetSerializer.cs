@@ -69,7 +69,7 @@ namespace GARMEREL.Lib.Communications
 
         #region Serialização binária do DataSet
 
-        private static byte[] Serialize(DataSet dataSet)
+        internal static byte[] Serialize(DataSet dataSet)
         {
             if (dataSet == null)
                 return null;
@@ -101,7 +101,7 @@ namespace GARMEREL.Lib.Communications
             }
         }
 
-        private static DataSet Deserialize(byte[] data)
+        internal static DataSet Deserialize(byte[] data)
         {
             if (data == null)
                 return null;
