@@ -19,8 +19,14 @@ namespace GARMEREL.Lib
         ApiContext,
         DateTimeMode,
         Group,
-        OriginTable,
+        /// <summary>
+        /// Tabelas de origem das colunas da consulta (string[]), obtidas do schema do SQL pelo DbServices.
+        /// </summary>
         BaseTableNames,
+        /// <summary>
+        /// Sinônimo de <see cref="BaseTableNames"/> (nome usado pela segurança estendida).
+        /// </summary>
+        OriginTable = BaseTableNames,
         CodSistema,
         PrimaryKeys
     }

@@ -48,7 +48,35 @@ namespace GARMEREL.Lib.Data
         /// <summary>
         /// Odbc client.
         /// </summary>
-        Odbc
+        Odbc,
+        /// <summary>
+        /// Nenhum provider informado (alias do banco sem provider): usa o OLE DB.
+        /// </summary>
+        None = OleDb,
+        /// <summary>
+        /// Provider nativo do banco via OLE DB (SQLOLEDB, MSDAORA).
+        /// </summary>
+        ProviderNative = OleDb,
+        /// <summary>
+        /// Sinônimo de <see cref="OleDb"/>.
+        /// </summary>
+        Ole = OleDb,
+        /// <summary>
+        /// Sinônimo de <see cref="SqlClient"/>.
+        /// </summary>
+        SqlServer = SqlClient,
+        /// <summary>
+        /// Sinônimo de <see cref="SqlClient"/>.
+        /// </summary>
+        MSSql = SqlClient,
+        /// <summary>
+        /// Sinônimo de <see cref="OracleClient"/>.
+        /// </summary>
+        Oracle = OracleClient,
+        /// <summary>
+        /// Sinônimo de <see cref="MysqlClient"/>.
+        /// </summary>
+        MySql = MysqlClient
     }
 
     /// <summary>
@@ -68,7 +96,19 @@ namespace GARMEREL.Lib.Data
         /// <summary>
         /// IBM DB2
         /// </summary>
-        DB2 = 3
+        DB2 = 3,
+        /// <summary>
+        /// SQLite.
+        /// </summary>
+        DbSQLite = 4,
+        /// <summary>
+        /// Sinônimos usados pelos aliases de banco.
+        /// </summary>
+        None = Unknown,
+        DbUnknown = Unknown,
+        MSSql = SqlServer,
+        DbMSSql = SqlServer,
+        DbOracle = Oracle
     }
 
     /// <summary>
@@ -102,7 +142,14 @@ namespace GARMEREL.Lib.Data
         /// Nível de Isolamento semelhante a <see cref = "System.Transactions.Isolation.Serializable"/> onde um conjunto de dados
         /// mantido em estado atualizado.
         /// </summary>
-        Snapshot = 5
+        Snapshot = 5,
+        /// <summary>
+        /// Sinônimos de <see cref="ReadUncommitted"/> e <see cref="ReadCommitted"/>.
+        /// </summary>
+        ReadUncommited = ReadUncommitted,
+        ReadCommited = ReadCommitted,
+        ISOLATION_READ_UNCOMMITTED = ReadUncommitted,
+        ISOLATION_READ_COMMITTED = ReadCommitted
     }
 
     //Internal

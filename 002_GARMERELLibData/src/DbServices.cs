@@ -1434,6 +1434,11 @@ namespace GARMEREL.Lib.Data
 			Update = 4,
 			InsertUpdate = 5,
 			All = 7,
+			// Sinônimos: o QueryUpdate aplica as alterações conforme o estado das linhas (Added/Modified/Deleted)
+			smModified = Update,
+			UpdateIfDiffer = Update,
+			InsertOrUpdate = InsertUpdate,
+			Auto = All,
 		}
 
 		private static SOLRITRAOracleLanguageEnum? _oracleLanguage = null;
