@@ -102,6 +102,10 @@ namespace GARMEREL.Lib.Data
         /// </summary>
         DbSQLite = 4,
         /// <summary>
+        /// MySQL/MariaDB (provider MySql.Data.MySqlClient).
+        /// </summary>
+        MySql = 5,
+        /// <summary>
         /// Sinônimos usados pelos aliases de banco.
         /// </summary>
         None = Unknown,

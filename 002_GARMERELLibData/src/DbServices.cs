@@ -1039,6 +1039,8 @@ namespace GARMEREL.Lib.Data
 				return "SELECT SYSDATE FROM DUAL";
 			else if (IsDB2)
 				return "SELECT CURRENT TIMESTAMP FROM sysibm.sysdummy1";
+			else if (IsMySql)
+				return "SELECT NOW()";
 			else
 				return string.Empty;
 		}
@@ -1051,6 +1053,8 @@ namespace GARMEREL.Lib.Data
 				return "SELECT SYS_EXTRACT_UTC(SYSTIMESTAMP) FROM DUAL";
 			else if (IsDB2)
 				return "SELECT CURRENT TIMESTAMP - CURRENT TIMEZONE FROM sysibm.sysdummy1";
+			else if (IsMySql)
+				return "SELECT UTC_TIMESTAMP()";
 			else
 				return string.Empty;
 		}
@@ -1061,6 +1065,8 @@ namespace GARMEREL.Lib.Data
 				return "SELECT DATEDIFF(HOUR,GETUTCDATE(),GETDATE())";
 			else if (IsOracle)
 				return "SELECT EXTRACT(TIMEZONE_HOUR FROM SYSTIMESTAMP) FROM DUAL";
+			else if (IsMySql)
+				return "SELECT TIMESTAMPDIFF(HOUR, UTC_TIMESTAMP(), NOW())";
 			else
 				return string.Empty;
 		}
@@ -1572,6 +1578,9 @@ namespace GARMEREL.Lib.Data
 				case ProviderType.OleDb:
 					_factory = CreateFactory(ProviderType.OleDb);
 					break;
+				case ProviderType.MysqlClient:
+					_factory = CreateFactory(ProviderType.MysqlClient);
+					break;
 				default:
 					throw new ApplicationException(Resources.SLibValidErroCriarDbServices);
 			}
@@ -1596,6 +1605,9 @@ namespace GARMEREL.Lib.Data
 					break;
 				case ProviderType.OleDb:
 					_factory = CreateFactory(ProviderType.OleDb);
+					break;
+				case ProviderType.MysqlClient:
+					_factory = CreateFactory(ProviderType.MysqlClient);
 					break;
 				default:
 					throw new ApplicationException(Resources.SLibValidErroCriarDbServices);
@@ -2748,6 +2760,18 @@ namespace GARMEREL.Lib.Data
 					else
 						result = new SOLRITRADbException(errorMessage, errorNumber, errorMessage, result);
 				}
+				else if (ex is MySql.Data.MySqlClient.MySqlException)
+				{
+					errorNumber = ((MySql.Data.MySqlClient.MySqlException)ex).Number;
+					errorMessage = ex.Message;
+
+					if (errorNumber == 1062)
+						result = new SOLRITRADbKeyException(errorNumber, errorMessage, result);
+					else if (errorNumber == 1451 || errorNumber == 1452)
+						result = new SOLRITRADbFkException(errorNumber, errorMessage, result);
+					else
+						result = new SOLRITRADbException(errorMessage, errorNumber, errorMessage, result);
+				}
 				else
 				{
 					errorNumber = Convert.ToInt32(ex.Message.Substring(4, 5));
@@ -3264,7 +3288,7 @@ namespace GARMEREL.Lib.Data
 			_dataServerName = processName;
 			if (IsSqlServer)
 				SetSqlServerClientInfo(processName, newLogImpl);
-			else
+			else if (!IsMySql)
 				SetOracleClientInfo(processName, newLogImpl);
 		}
 
@@ -3290,6 +3314,7 @@ namespace GARMEREL.Lib.Data
         {
             var sql = (IsSqlServer) ? 
                     @"SELECT 1 FROM SYS.TABLES (NOLOCK) WHERE UPPER(NAME) = UPPER(:TBLNAME) /*AND*/" : 
+                    (IsMySql) ? @"SELECT 1 FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_SCHEMA = DATABASE() AND UPPER(TABLE_NAME) = UPPER(:TBLNAME)" :
                     @"SELECT 1 FROM USER_TABLES WHERE UPPER(TABLE_NAME) = UPPER(:TBLNAME)";
             return QueryFind(sql, tableName);
         }
@@ -3694,6 +3719,13 @@ namespace GARMEREL.Lib.Data
                     FROM    user_tab_cols
                     WHERE   column_name = :COLUMNNAME
                     AND     table_name = :TABLENAME", columnName, tableName));
+				else if (IsMySql)
+					count = SOLRITRAConvert.ToInt32(QueryValue(0, @"
+                    SELECT  COUNT(1)
+                    FROM    INFORMATION_SCHEMA.COLUMNS
+                    WHERE   TABLE_SCHEMA = DATABASE()
+                    AND     UPPER(COLUMN_NAME) = UPPER(:COLUMNNAME)
+                    AND     UPPER(TABLE_NAME) = UPPER(:TABLENAME)", columnName, tableName));
 				else
 					count = SOLRITRAConvert.ToInt32(QueryValue(0, @"
                     SELECT  COUNT(1)
@@ -4271,6 +4303,8 @@ namespace GARMEREL.Lib.Data
 
 				if (IsSqlServer)
 					cmdText = string.Format("SET ROWCOUNT {0}; {1}; SET ROWCOUNT 0;", maxRecords, command.CommandText);
+				else if (IsMySql)
+					cmdText = string.Format("SELECT * FROM ({1}) TEMP LIMIT {0}", maxRecords, command.CommandText);
 				else
 					cmdText = string.Format("SELECT * FROM ({1}) TEMP WHERE rownum <= {0}", maxRecords, command.CommandText);
 
@@ -4915,6 +4949,8 @@ namespace GARMEREL.Lib.Data
 					_databaseType = DatabaseType.SqlServer;
 				else if (this.ProviderType == ProviderType.DB2)
 					_databaseType = DatabaseType.DB2;
+				else if (this.ProviderType == ProviderType.MysqlClient)
+					_databaseType = DatabaseType.MySql;
 				else
 					_databaseType = DatabaseType.Oracle;
 
@@ -4945,6 +4981,14 @@ namespace GARMEREL.Lib.Data
                 return (this.DatabaseType == DatabaseType.Oracle) && (this.ProviderType == ProviderType.OracleDataAccess);
             }
         }
+
+        public virtual bool IsMySql
+		{
+			get
+			{
+				return (this.DatabaseType == DatabaseType.MySql);
+			}
+		}
 
         public virtual bool IsDB2
 		{
@@ -4989,6 +5033,7 @@ namespace GARMEREL.Lib.Data
 			{
 				string sqlCommand = IsSqlServer ?
 						@"SELECT TOP 1 AUDITSCHEMANAME FROM ZAUDITCONFIG (NOLOCK) WHERE 1 = 1"
+						: IsMySql ? @"SELECT AUDITSCHEMANAME FROM ZAUDITCONFIG LIMIT 1"
 						: @"SELECT AUDITSCHEMANAME FROM ZAUDITCONFIG WHERE ROWNUM = 1";
 
 				string schemaName = (string)QueryValue("TOTVSAUDIT", sqlCommand);
@@ -5080,6 +5125,8 @@ namespace GARMEREL.Lib.Data
 
 			if (IsOracle)
 				newDate = "SYSDATE";
+			else if (IsMySql)
+				newDate = "NOW()";
 
 			command.CommandText = command.CommandText.Replace(sDate, newDate);
 

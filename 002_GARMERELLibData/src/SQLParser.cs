@@ -39,7 +39,8 @@ namespace GARMEREL.Lib.Data
         {
             if (IsMySqlOrODBCWithMySql(provider, connection))
             {
-                SQLParser.Parse(sourceSQL, out binarySQL, out paramNames, ProviderType.MysqlClient);
+                // O MySqlClient aceita parâmetros nomeados (@NOME); o ODBC, mesmo com o driver do MySQL, só posicionais (?)
+                SQLParser.Parse(sourceSQL, out binarySQL, out paramNames, provider == ProviderType.MysqlClient ? ProviderType.MysqlClient : ProviderType.Odbc);
             }
             else
             {
@@ -155,12 +156,12 @@ namespace GARMEREL.Lib.Data
                             else
                                 name = sb.ToString(pos, byteCount - pos - 1);
 
-                            if (provider == ProviderType.SqlClient || provider == ProviderType.DB2 || provider == ProviderType.Custom)
+                            if (provider == ProviderType.SqlClient || provider == ProviderType.DB2 || provider == ProviderType.Custom || provider == ProviderType.MysqlClient)
                             {
                                 sb[pos - 1] = '@';
                                 name = "@" + name;
                             }
-                            else if (provider == ProviderType.Odbc || provider == ProviderType.MysqlClient)
+                            else if (provider == ProviderType.Odbc)
                             {
                                 sb.Remove(pos - 1, (byteCount - pos));
                                 sb.Insert(pos - 1, '?');
