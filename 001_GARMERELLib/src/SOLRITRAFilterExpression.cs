@@ -36,7 +36,7 @@ namespace GARMEREL.Lib.Server
         /// <param name="culture">Cultura em que os valores foram gravados.</param>
         public static SOLRITRAFilterExpression FromConditions(DataTable conditions, DataTable schema, SOLRITRAFilterDbType dataBaseType, CultureInfo culture)
         {
-            SOLRITRAFilterExpression root = new SOLRITRAFilterExpression { DataBaseType = dataBaseType };
+            SOLRITRAFilterExpression root = new SOLRITRAFilterExpression { DataBaseType = dataBaseType, Culture = culture };
             if (conditions == null)
                 return root;
 
@@ -190,7 +190,7 @@ namespace GARMEREL.Lib.Server
         /// </summary>
         public string GetDataSetExpression()
         {
-            return Build(node => node.ConditionToDataSet(Culture ?? CultureInfo.CurrentCulture), " AND ", " OR ");
+            return Build(node => node.ConditionToDataSet(node.Culture ?? CultureInfo.CurrentCulture), " AND ", " OR ");
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ using GARMEREL.Lib.Communication.FluigIdentity;
 using GARMEREL.Lib.Configuration;
 using GARMEREL.Lib.Criptografia;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Data.DbServices;
+using static GARMEREL.Lib.Data.DbServices;
 using GARMEREL.Lib.Data.ORM;
 using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.Interfaces.ExternalApplication;
