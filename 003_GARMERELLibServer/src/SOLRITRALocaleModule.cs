@@ -75,7 +75,7 @@ namespace GARMEREL.Lib.Server
             }
             catch (Exception ex)
             {
-                string msg = string.Format(Properties.Resources.SLibErroExecGetLocale, GARMEREL.Lib.Business.SOLRITRAException.GetExceptionText(ex));
+                string msg = string.Format(Properties.Resources.SLibErroExecGetLocale, GARMEREL.Lib.SOLRITRAException.GetExceptionText(ex));
                 System.Diagnostics.Trace.WriteLine(msg);
                 throw new ApplicationException(msg, ex);
             }

@@ -14,7 +14,7 @@ using GARMEREL.Lib.Monitoring.Tracklog;
 
 namespace GARMEREL.Lib.Server
 {
-    [DoNotRegisterEntityInBrokerFileAttribute]
+    [DoNotRegisterEntityInBrokerFile]
     [SOLRITRAServerInfoAttribute("", "")]
     public class SOLRITRAParamsServer : SOLRITRAServer, IRMSParamsServer, IRMSCustomParamsServer, IRMSCustom, IRMSParamsServerWithDbs, IRMSParamsServerClearCache
     {

@@ -37,7 +37,7 @@ namespace GARMEREL.Lib.Server.ImpExp
 
     #region Execute
 
-    protected override void DoExecute(GARMEREL.Lib.ActionsInfo.SOLRITRAParamsProc Params)
+    protected override void DoExecute(SOLRITRAParamsProc Params)
     {
       string logname = "Valrelin Share";
       bool openLog = false;
