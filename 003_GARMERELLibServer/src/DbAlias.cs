@@ -97,7 +97,7 @@ namespace GARMEREL.Lib.Server
         /// </summary>
         public IDbServices OpenConnection(string dbUser, string dbPassword, ref string connectionString, SOLRITRALoginErrorCode raiseCodeOnError)
         {
-            if (DbType == DatabaseType.None) throw new Exception(Resources.SLibValidLoginTipoBancoDeDadosDesconhecido);
+            if (DbType == DatabaseType.None && DbProvider != ProviderType.MySql) throw new Exception(Resources.SLibValidLoginTipoBancoDeDadosDesconhecido);
             connectionString = string.Empty;
 
             if (DbProvider == ProviderType.None)
@@ -114,7 +114,12 @@ namespace GARMEREL.Lib.Server
 
             connectionString += MakeConnectionStringPersistSecurityInfoTrue;
 
-            if (DbType == DatabaseType.DB2)
+            if (DbProvider == ProviderType.MySql)
+            {
+                // MySql.Data: servidor, porta e banco em chaves próprias
+                connectionString = DbAliasHelper.GetMySqlConnectionString(this, dbUser, dbPassword);
+            }
+            else if (DbType == DatabaseType.DB2)
             {
                 connectionString += Helpers.FormatString(
                         MakeConnectionStringConnectionStringDb2,
@@ -160,7 +165,7 @@ namespace GARMEREL.Lib.Server
         public IDbServices GetConnection(ref string connectionString)
         {
           connectionString = MakeConnectionStringPersistSecurityInfoTrue;
-          if (DbType == DatabaseType.None)
+          if (DbType == DatabaseType.None && DbProvider != ProviderType.MySql)
             throw new Exception(Resources.SLibValidLoginTipoBancoDeDadosDesconhecido);
 
           if (DbProvider == ProviderType.None)
@@ -171,7 +176,12 @@ namespace GARMEREL.Lib.Server
               connectionString = MakeConnectionStringProviderMsdaora + connectionString;
           }
 
-          if (DbType == DatabaseType.DB2)
+          if (DbProvider == ProviderType.MySql)
+          {
+            // MySql.Data: servidor, porta e banco em chaves próprias
+            connectionString = DbAliasHelper.GetMySqlConnectionString(this, UserName, Password);
+          }
+          else if (DbType == DatabaseType.DB2)
           {
             connectionString += Helpers.FormatString(
               MakeConnectionStringConnectionStringDb2,

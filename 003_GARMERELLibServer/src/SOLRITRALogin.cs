@@ -11,7 +11,7 @@ using GARMEREL.Lib.Communication.FluigIdentity;
 using GARMEREL.Lib.Configuration;
 using GARMEREL.Lib.Criptografia;
 using GARMEREL.Lib.Data;
-using GARMEREL.Lib.Data.DbServices;
+using static GARMEREL.Lib.Data.DbServices;
 using GARMEREL.Lib.Data.ORM;
 using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.Interfaces.ExternalApplication;
@@ -679,7 +679,7 @@ namespace GARMEREL.Lib.Server
 
         private void OpenConnection(DbAlias alias, string dbUser, string dbPassword, ref string connectionString, SOLRITRALoginErrorCode raiseCodeOnError)
         {
-            if (alias.DbType == DatabaseType.DbUnknown)
+            if (alias.DbType == DatabaseType.DbUnknown && alias.DbProvider != ProviderType.MySql)
                 throw new SOLRITRAValidateException(Properties.Resources.SLibValidLoginTipoBancoDeDadosDesconhecido);
 
             // Monta a string de conexão
@@ -730,6 +730,10 @@ namespace GARMEREL.Lib.Server
 
         internal static string BuildConnectionString(DbAlias alias, string dbUser, string dbPassword)
         {
+            // MySql.Data: servidor, porta e banco em chaves próprias
+            if (alias.DbProvider == ProviderType.MySql)
+                return DbAliasHelper.GetMySqlConnectionString(alias, dbUser, dbPassword);
+
             string connectionString = "";
             if (alias.DbProvider == ProviderType.ProviderNative)
             {

@@ -5,6 +5,7 @@ using System.Text;
 using System.Data;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Utils;
 using GARMEREL.Lib.Server.Properties;
 using GARMEREL.Lib.ConfigOptions;
