@@ -97,7 +97,7 @@ namespace GARMEREL.Lib.Server
         /// </summary>
         public IDbServices OpenConnection(string dbUser, string dbPassword, ref string connectionString, SOLRITRALoginErrorCode raiseCodeOnError)
         {
-            if (DbType == DatabaseType.None && DbProvider != ProviderType.MySql) throw new Exception(Resources.SLibValidLoginTipoBancoDeDadosDesconhecido);
+            if (DbType == DatabaseType.None) throw new Exception(Resources.SLibValidLoginTipoBancoDeDadosDesconhecido);
             connectionString = string.Empty;
 
             if (DbProvider == ProviderType.None)
@@ -165,7 +165,7 @@ namespace GARMEREL.Lib.Server
         public IDbServices GetConnection(ref string connectionString)
         {
           connectionString = MakeConnectionStringPersistSecurityInfoTrue;
-          if (DbType == DatabaseType.None && DbProvider != ProviderType.MySql)
+          if (DbType == DatabaseType.None)
             throw new Exception(Resources.SLibValidLoginTipoBancoDeDadosDesconhecido);
 
           if (DbProvider == ProviderType.None)

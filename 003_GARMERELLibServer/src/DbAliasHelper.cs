@@ -249,6 +249,10 @@ namespace GARMEREL.Lib.Server
                     throw new FormatException(string.Format("Valor inválido no arquivo de aliases para {0}: \"{1}\".", field.Name.LocalName, value), e);
                 }
             }
+            // Alias MySQL/MariaDB que informa só o provider
+            if (alias.DbType == DatabaseType.Unknown && alias.DbProvider == ProviderType.MySql)
+                alias.DbType = DatabaseType.MySql;
+
             return alias;
         }
 

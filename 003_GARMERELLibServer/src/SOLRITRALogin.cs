@@ -679,7 +679,7 @@ namespace GARMEREL.Lib.Server
 
         private void OpenConnection(DbAlias alias, string dbUser, string dbPassword, ref string connectionString, SOLRITRALoginErrorCode raiseCodeOnError)
         {
-            if (alias.DbType == DatabaseType.DbUnknown && alias.DbProvider != ProviderType.MySql)
+            if (alias.DbType == DatabaseType.DbUnknown)
                 throw new SOLRITRAValidateException(Properties.Resources.SLibValidLoginTipoBancoDeDadosDesconhecido);
 
             // Monta a string de conexão
