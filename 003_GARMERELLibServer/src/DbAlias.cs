@@ -114,7 +114,12 @@ namespace GARMEREL.Lib.Server
 
             connectionString += MakeConnectionStringPersistSecurityInfoTrue;
 
-            if (DbType == DatabaseType.DB2)
+            if (DbProvider == ProviderType.MySql)
+            {
+                // MySql.Data: servidor, porta e banco em chaves próprias
+                connectionString = DbAliasHelper.GetMySqlConnectionString(this, dbUser, dbPassword);
+            }
+            else if (DbType == DatabaseType.DB2)
             {
                 connectionString += Helpers.FormatString(
                         MakeConnectionStringConnectionStringDb2,
@@ -171,7 +176,12 @@ namespace GARMEREL.Lib.Server
               connectionString = MakeConnectionStringProviderMsdaora + connectionString;
           }
 
-          if (DbType == DatabaseType.DB2)
+          if (DbProvider == ProviderType.MySql)
+          {
+            // MySql.Data: servidor, porta e banco em chaves próprias
+            connectionString = DbAliasHelper.GetMySqlConnectionString(this, UserName, Password);
+          }
+          else if (DbType == DatabaseType.DB2)
           {
             connectionString += Helpers.FormatString(
               MakeConnectionStringConnectionStringDb2,

@@ -730,6 +730,10 @@ namespace GARMEREL.Lib.Server
 
         internal static string BuildConnectionString(DbAlias alias, string dbUser, string dbPassword)
         {
+            // MySql.Data: servidor, porta e banco em chaves próprias
+            if (alias.DbProvider == ProviderType.MySql)
+                return DbAliasHelper.GetMySqlConnectionString(alias, dbUser, dbPassword);
+
             string connectionString = "";
             if (alias.DbProvider == ProviderType.ProviderNative)
             {
