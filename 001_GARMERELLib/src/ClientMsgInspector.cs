@@ -392,6 +392,21 @@ namespace GARMEREL.Lib
         {
         }
 
+        [NonSerialized]
+        private bool _deserializing;
+
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            _deserializing = true;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            _deserializing = false;
+        }
+
         /// <summary>
         /// Identidade que guarda as claims do principal: a primeira das identidades do ClaimsPrincipal
         /// (o .NET Framework copia nela a identidade recebida) ou, se não houver nenhuma (Mono), a própria identidade.
@@ -418,6 +433,10 @@ namespace GARMEREL.Lib
         /// <param name="value">Valor da claim.</param>
         public void AddOrUpdateClaim(string claimType, string value)
         {
+            // Na desserialização as claims voltam com a identidade: os setters das propriedades não têm o que gravar.
+            if (_deserializing)
+                return;
+
             ClaimsIdentity holder = ClaimsHolder;
             foreach (Claim claim in holder.FindAll(claimType).ToList())
                 holder.TryRemoveClaim(claim);
