@@ -54,7 +54,8 @@ namespace GARMEREL.Lib.Api
         number,
         @string,
         image,
-        upload
+        upload,
+        moeda
     }
 
     /// <summary>
