@@ -4,10 +4,13 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Collections.ObjectModel;
+using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using GARMEREL.Lib.ConfigOptions;
 
 namespace GARMEREL.Lib
 {
@@ -182,6 +185,74 @@ namespace GARMEREL.Lib
                 address = "http://" + address;
             Uri uri = new Uri(address);
             return onlyHost ? uri.Host : uri.GetLeftPart(UriPartial.Authority);
+        }
+        #endregion
+            #region Alias, filtros e recursos
+        /// <summary>
+        /// Detail actions (IDDETAILACTION da GBKDETAILACTION) que podem se repetir entre os detalhes de uma mesma action.
+        /// As demais são únicas: na gravação, a repetição é descartada. O código não define nenhuma action repetível.
+        /// </summary>
+        public static readonly ReadOnlyCollection<string> ALLOWED_MULTIPLE_DETAIL_ACTION = new ReadOnlyCollection<string>(new string[0]);
+
+        /// <summary>
+        /// Retorna o alias de banco que o servidor usa quando ainda não há um usuário autenticado:
+        /// o do principal do contexto, se houver; senão o alias padrão do Host (DEFAULTALIAS) e, sem ele, o banco default (DEFAULTDB).
+        /// </summary>
+        public static string GetCurrentAliasWithoutPrincipal()
+        {
+            CorporePrincipal principal = SOLRITRAContextManager.GetContextData();
+            if (principal != null && !string.IsNullOrWhiteSpace(principal.ConnectionId))
+                return principal.ConnectionId;
+
+            string alias = Settings.Default.GetValue<string>(RMSCONFIGOPTIONSENUM.DEFAULTALIAS, true);
+            if (string.IsNullOrWhiteSpace(alias))
+                alias = Settings.Default.GetValue<string>(RMSCONFIGOPTIONSENUM.DEFAULTDB, true);
+            return alias;
+        }
+
+        /// <summary>
+        /// Substitui no texto de um filtro as variáveis de contexto ($CODCOLIGADA, $CODUSUARIO, $HOJE…, com ou sem ':' antes)
+        /// pelos seus valores no contexto informado, como literais SQL. Variável sem valor vira NULL.
+        /// </summary>
+        /// <param name="sql">Texto do filtro.</param>
+        /// <param name="context">Contexto; null usa o da sessão.</param>
+        public static string ResolveFilterContextVars(string sql, SOLRITRAContext context)
+        {
+            if (string.IsNullOrEmpty(sql) || sql.IndexOf('$') < 0)
+                return sql;
+
+            // As mais longas primeiro: $CODUSUARIO não pode consumir o início de outra variável.
+            foreach (string var in SOLRITRAContextVarResolver.GetVarList().Where(v => v.StartsWith("$")).OrderByDescending(v => v.Length))
+            {
+                Regex regex = new Regex(":?" + Regex.Escape(var) + "(?![A-Za-z0-9_])", RegexOptions.IgnoreCase);
+                if (!regex.IsMatch(sql))
+                    continue;
+
+                string literal = ToSqlLiteral(SOLRITRAContextVarResolver.ResolveVar(var, context));
+                sql = regex.Replace(sql, m => literal);
+            }
+            return sql;
+        }
+
+        /// <summary>
+        /// Indica se os nomes de segmentos e módulos do menu vêm dos recursos traduzidos (DISABLESEGMENTANDMODULERESOURCE desligado).
+        /// </summary>
+        public static bool IsSegmentAndModuleFromResource()
+        {
+            return !Settings.Default.GetValue<bool>(RMSCONFIGOPTIONSENUM.DISABLESEGMENTANDMODULERESOURCE, true);
+        }
+
+        private static string ToSqlLiteral(object value)
+        {
+            if (value == null || value == DBNull.Value)
+                return "NULL";
+            if (value is DateTime)
+                return "'" + ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
+            if (value is bool)
+                return (bool)value ? "1" : "0";
+            if (value is IFormattable && !(value is Enum))
+                return ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture);
+            return "'" + value.ToString().Replace("'", "''") + "'";
         }
         #endregion
     }

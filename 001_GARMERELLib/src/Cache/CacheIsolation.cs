@@ -19,6 +19,21 @@ namespace GARMEREL.Lib.Cache
         /// Cache isolado por máquina.
         /// </summary>
         public static readonly IsolationProvider[] IsolatedByMachine = new IsolationProvider[] { new MachineIsolationProvider() };
+
+        /// <summary>
+        /// Cache isolado por banco de dados (o do usuário do contexto).
+        /// </summary>
+        public static readonly IsolationProvider[] IsolatedByDataBase = new IsolationProvider[] { new DataBaseIsolationProvider() };
+
+        /// <summary>
+        /// Cache isolado por banco de dados e coligada do usuário do contexto.
+        /// </summary>
+        public static readonly IsolationProvider[] IsolatedByDataBaseColigada = new IsolationProvider[] { new DataBaseIsolationProvider(), new ColigadaIsolationProvider() };
+
+        /// <summary>
+        /// Cache isolado por banco de dados e usuário do contexto.
+        /// </summary>
+        public static readonly IsolationProvider[] IsolatedByDataBaseUser = new IsolationProvider[] { new DataBaseIsolationProvider(), new UserIsolationProvider() };
         #endregion
 
         #region Métodos Públicos

@@ -90,6 +90,16 @@ namespace GARMEREL.Lib.Cache
 
         #region Identificação do banco de dados
         /// <summary>
+        /// Retorna o identificador (GUID) do banco de dados do usuário do contexto corrente (string de conexão do principal).
+        /// </summary>
+        /// <returns>GUID do banco de dados; vazio se não houver principal com string de conexão.</returns>
+        public static string GetDataBaseId()
+        {
+            CorporePrincipal principal = SOLRITRAContextManager.GetContextData();
+            return principal == null ? string.Empty : GetDataBaseId(principal.ConnectionString);
+        }
+
+        /// <summary>
         /// Retorna o identificador (GUID) do banco de dados da string de conexão: o mesmo para toda string
         /// que aponta para o mesmo servidor e banco, qualquer que seja o usuário ou as demais opções.
         /// Sem banco na string (ex.: Oracle), o schema (usuário) identifica o banco.

@@ -120,6 +120,22 @@ namespace GARMEREL.Lib.Criptografia
         }
 
         /// <summary>
+        /// Confere a senha digitada com o hash gravado (GUSUARIO.SENHA). O algoritmo (RM ou BCrypt) é descoberto pelo próprio hash.
+        /// </summary>
+        /// <param name="hash">Hash gravado.</param>
+        /// <param name="password">Senha em texto plano.</param>
+        /// <returns>true se a senha gera o hash.</returns>
+        public bool CheckPassword(string hash, string password)
+        {
+            if (string.IsNullOrEmpty(hash) || password == null)
+                return false;
+
+            SOLRITRAHashAlgorithmParams hashParams = SOLRITRAHashAlgorithmParamsFactory.New(hash);
+            IRMSHashAlgorithm algoritmo = SOLRITRAHashAlgorithmFactory.New(hashParams);
+            return algoritmo.VerifyHash(password, hash);
+        }
+
+        /// <summary>
         /// Hash MD5 do texto (UTF-8), em hexadecimal minúsculo.
         /// </summary>
         public static string GetMd5Hash(string text)
