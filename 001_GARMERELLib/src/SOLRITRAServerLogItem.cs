@@ -83,6 +83,9 @@ namespace GARMEREL.Lib
 
         public bool HasErrors { get; set; }
 
+        /// <summary>Ambiente (desktop, portal, FrameHTML...) do contexto da chamada.</summary>
+        public SOLRITRAEnvironment EnvironmentRM { get; set; }
+
         public bool InterceptError { get; set; }
 
         public string ErrorMessage { get; set; }
