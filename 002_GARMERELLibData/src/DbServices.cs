@@ -1654,6 +1654,10 @@ namespace GARMEREL.Lib.Data
 			{
 				_factory = CreateFactory(ProviderType.OracleDataAccess);
 			}
+			else if (String.Compare(driverName, "MySql.Data.MySqlClient", true) == 0)
+			{
+				_factory = CreateFactory(ProviderType.MysqlClient);
+			}
 			else
 			{
 				_factory = CreateFactory(ProviderType.OleDb);
