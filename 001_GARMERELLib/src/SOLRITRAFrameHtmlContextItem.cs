@@ -39,6 +39,13 @@ namespace GARMEREL.Lib
 		[DataMember(Order = 2, Name = "value")]
 		public object Value { get; set; }
 
+		/// <summary>
+		/// Título do campo, vindo das informações da propriedade do contexto
+		/// </summary>
+		[Newtonsoft.Json.JsonProperty("caption")]
+		[DataMember(Order = 3, Name = "caption")]
+		public string Caption { get; set; }
+
 		#endregion
 	}
 }

@@ -247,7 +247,7 @@ namespace GARMEREL.Lib.Server
         /// </summary>
         protected virtual void DoReadView(DataSet dataSet, object[] filter, object ownerData)
         {
-            throw new SOLRITRAApplicationException(string.Format("O servidor {0} não implementa a leitura da visão (DoReadView).", GetType().Name));
+            throw new NotSupportedException(string.Format("O servidor {0} não implementa a leitura da visão (DoReadView).", GetType().Name));
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace GARMEREL.Lib.Server
         /// </summary>
         protected virtual void DoReadRecord(DataSet dataSet, object[] primaryKey, object ownerData)
         {
-            throw new SOLRITRAApplicationException(string.Format("O servidor {0} não implementa a leitura do registro (DoReadRecord).", GetType().Name));
+            throw new NotSupportedException(string.Format("O servidor {0} não implementa a leitura do registro (DoReadRecord).", GetType().Name));
         }
 
         /// <summary>
