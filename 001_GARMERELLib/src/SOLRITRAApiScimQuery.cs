@@ -83,7 +83,7 @@ namespace GARMEREL.Lib
         /// <returns>Array de strings contendo os campos para realizar o mapeamento para consulta.</returns>
         [Obsolete($"O mapeamento através de dicionário string string[] foi alterado para utilizar a classe ClassMapper." +
             $"A geração de código SQL a apartir de um IClassMapper é realizada a partir da interface " +
-            $"{nameof(GARMEREL.Lib.Api.Mappers.ISqlBuilder)}")]
+            "ISqlBuilder")] // ISqlBuilder está na Data (ORM.SQL), fora do alcance da Lib
         public override string[] GetSQLFields(Dictionary<string, string[]> mapping)
         {
             // A lista será preenchida pela string em Attributes.
@@ -106,7 +106,7 @@ namespace GARMEREL.Lib
         /// <returns>String com o filtro de Order By</returns>
         [Obsolete($"O mapeamento através de dicionário string string[] foi alterado para utilizar a classe ClassMapper." +
             $"A geração de código SQL a apartir de um IClassMapper é realizada a partir da interface " +
-            $"{nameof(GARMEREL.Lib.Api.Mappers.ISqlBuilder)}")]
+            "ISqlBuilder")] // ISqlBuilder está na Data (ORM.SQL), fora do alcance da Lib
         public override string GetSQLOrder(Dictionary<string, string[]> mapping)
         {
             if (IsScimStandard() && !string.IsNullOrEmpty(SortBy))
