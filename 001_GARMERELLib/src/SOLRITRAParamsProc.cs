@@ -89,6 +89,12 @@ namespace GARMEREL.Lib
         public bool UseJobMonitor { get; set; }
 
         /// <summary>
+        /// Agendador que executa o processo.
+        /// </summary>
+        [DataMember]
+        public FrameHTML.SOLRITRASchedulers Scheduler { get; set; }
+
+        /// <summary>
         /// Indica se o monitor de jobs mostra o botão de reexecutar.
         /// </summary>
         [DataMember]

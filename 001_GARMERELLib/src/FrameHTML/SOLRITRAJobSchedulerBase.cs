@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using GARMEREL.Lib.Properties;
+using GARMEREL.Lib.Jobs;
 using System;
 using System.Collections.Generic;
 

@@ -1,0 +1,18 @@
+namespace GARMEREL.Lib
+{
+    /// <summary>
+    /// Situação de um executor de serviço.
+    /// </summary>
+    public enum ServiceStatus
+    {
+        /// <summary>
+        /// Iniciado e aguardando a próxima execução.
+        /// </summary>
+        Started = 0,
+
+        /// <summary>
+        /// Em erro (execução presa).
+        /// </summary>
+        Error = 1
+    }
+}
