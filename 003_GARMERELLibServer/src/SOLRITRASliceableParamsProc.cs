@@ -29,6 +29,18 @@ namespace GARMEREL.Lib.Server
         /// </summary>
         [DataMember]
         public bool EnableTracing { get; set; }
+
+        /// <summary>
+        /// Estratégia de fatiamento: como as fatias são enfileiradas e acompanhadas.
+        /// </summary>
+        [DataMember]
+        public SOLRITRASlicingStrategy SlicingStrategy { get; set; }
+
+        /// <summary>
+        /// Contexto com que as fatias são submetidas (e canceladas) no servidor de jobs.
+        /// </summary>
+        [DataMember]
+        public SOLRITRAContext Context { get; set; }
         #endregion
     }
 }

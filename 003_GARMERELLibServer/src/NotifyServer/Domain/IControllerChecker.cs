@@ -1,0 +1,10 @@
+namespace GARMEREL.Lib.Server.NotifyServer.Domain
+{
+    /// <summary>
+    /// Verifica se o servidor corrente é o controlador do serviço.
+    /// </summary>
+    public interface IControllerChecker
+    {
+        bool IsController(ExecutionContext context);
+    }
+}
