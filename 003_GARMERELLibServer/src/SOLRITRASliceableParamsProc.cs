@@ -35,12 +35,6 @@ namespace GARMEREL.Lib.Server
         /// </summary>
         [DataMember]
         public SOLRITRASlicingStrategy SlicingStrategy { get; set; }
-
-        /// <summary>
-        /// Contexto com que as fatias são submetidas (e canceladas) no servidor de jobs.
-        /// </summary>
-        [DataMember]
-        public SOLRITRAContext Context { get; set; }
         #endregion
     }
 }
