@@ -12,7 +12,8 @@ namespace GARMEREL.Lib.Interfaces.ExternalApplication
     {
         UserId,
         Email,
-        UserPrincipalName
+        UserPrincipalName,
+        UPN = UserPrincipalName
     }
     public enum OAuth2MatchFieldsRM
     {
