@@ -250,7 +250,7 @@ namespace GARMEREL.Lib.Server
             return listFuncionality;
         }
 
-        public (string ModuleName, string PermissionName) GetNameFunctionality(string tagModule, string permissionId)
+        public (string moduleName, string functionalName) GetNameFunctionality(string tagModule, string permissionId)
         {
 
             var list = GetFunctionalitiesByModule(tagModule);
