@@ -64,6 +64,13 @@ namespace GARMEREL.Lib {
         [System.Runtime.Serialization.DataMemberAttribute]
         public Dictionary<string, byte[]> dcAttachs { get; set; }
 
+        /// <summary> Contexto em que o job de e-mail é submetido (não trafega). </summary>
+        [System.NonSerialized]
+        private SOLRITRAContext _context;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public SOLRITRAContext Context { get { return _context; } set { _context = value; } }
+
         public SOLRITRAMailProcessParams() { }
     }
 }
