@@ -8,7 +8,9 @@ namespace GARMEREL.Lib.ImpExp
 	{
 		LocalDisk = 0,
 		ValrelinShare = 1,
-		All = 2
+		All = 2,
+		EXPORT_NEW = 3,
+		EXPORT_EDIT = 4
 	}
 	#endregion
 
