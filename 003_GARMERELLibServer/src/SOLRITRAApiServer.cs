@@ -555,7 +555,7 @@ namespace GARMEREL.Lib.Server
             //workflowmodule
             if (_WorkflowModule == null)
             {
-                _WorkflowModule = this.CreateModule<GARMEREL.Lib.Server.Api.Workflow.IRMSWorkflowExecModule>("GlbWorkflowExecModule");
+                _WorkflowModule = this.CreateModule<IRMSWorkflowExecModule>("GlbWorkflowExecModule");
                 _WorkflowModule.SetDbServices(DBS, null);
                 _WorkflowExecutionApiService = new GARMEREL.Lib.Server.Workflow.WorkflowExecutionApiService(_WorkflowModule);
             }
