@@ -1,0 +1,62 @@
+using System.Linq;
+using GARMEREL.Lib.Api;
+using GARMEREL.Lib.Data.ORM.Dapper.Mapper;
+using GARMEREL.Lib.Server.FieldLevelSecurity;
+using Xunit;
+
+namespace GARMEREL.Tests
+{
+    /// <summary>
+    /// Segurança por campo da API: o campo que o perfil esconde ou bloqueia some da consulta e volta ao default na inclusão.
+    /// </summary>
+    public class FieldLevelSecurityTests
+    {
+        public class Funcionario
+        {
+            public string Nome { get; set; }
+            public decimal Salario { get; set; }
+        }
+
+        public class FuncionarioDto : SOLRITRABaseDTO
+        {
+            public string Nome { get; set; }
+            public decimal Salario { get; set; }
+        }
+
+        private static IFieldLevelSecurityChecker<FuncionarioDto> CriaChecker()
+        {
+            var mapper = new ClassMapper<Funcionario>();
+            foreach (string nome in new[] { "Nome", "Salario" })
+            {
+                var map = new MVVMPropertyMap(typeof(Funcionario).GetProperty(nome), typeof(FuncionarioDto).GetProperty(nome), new[] { nome }, mapper, "PFUNC");
+                map.SecurityTable("PFUNC").SecurityColumn(nome.ToUpperInvariant());
+                mapper.MappedProperties.Add(map);
+            }
+            return new DefaultFieldLevelSecurityChecker<FuncionarioDto>(mapper);
+        }
+
+        private static FieldLevelSecurityInfo Restricao(string coluna)
+        {
+            return new FieldLevelSecurityInfo { TableName = "PFUNC", ColumnName = coluna, PodeConsultar = "F", PodeAlterar = "F" };
+        }
+
+        [Fact]
+        public void CampoQueASegurancaEscondeSaiDaConsulta()
+        {
+            var negados = CriaChecker().GetDeniedViewItems(new[] { Restricao("SALARIO") }).ToList();
+
+            Assert.Equal(new[] { "Salario" }, negados);
+        }
+
+        [Fact]
+        public void CampoBloqueadoVoltaAoDefaultNaInclusao()
+        {
+            var dto = new FuncionarioDto { Nome = "Ana", Salario = 5000m };
+
+            CriaChecker().CheckForInsert(dto, new[] { Restricao("SALARIO") });
+
+            Assert.Equal(0m, dto.Salario);
+            Assert.Equal("Ana", dto.Nome);
+        }
+    }
+}
