@@ -73,6 +73,24 @@ namespace GARMEREL.Lib
         /// </summary>
         [DataMember]
         public string HostName { get; set; }
+
+        /// <summary>
+        /// Contexto (coligada, sistema, usuário...) com que o processo foi submetido.
+        /// </summary>
+        [DataMember]
+        public SOLRITRAContext Context { get; set; }
+
+        /// <summary>
+        /// Inicializa os parâmetros com o contexto de execução: guarda o contexto e o usuário que solicita.
+        /// </summary>
+        public void Initialize(SOLRITRAContext context)
+        {
+            if (context == null)
+                throw new ArgumentNullException(nameof(context));
+            Context = context;
+            if (!string.IsNullOrEmpty(context.CodUsuario))
+                UserName = context.CodUsuario;
+        }
         #endregion
 
         #region Agendamento e acompanhamento
@@ -87,6 +105,12 @@ namespace GARMEREL.Lib
         /// </summary>
         [DataMember]
         public bool UseJobMonitor { get; set; }
+
+        /// <summary>
+        /// Agendador que executa o processo.
+        /// </summary>
+        [DataMember]
+        public FrameHTML.SOLRITRASchedulers Scheduler { get; set; }
 
         /// <summary>
         /// Indica se o monitor de jobs mostra o botão de reexecutar.

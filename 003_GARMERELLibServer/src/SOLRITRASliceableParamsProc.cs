@@ -29,6 +29,12 @@ namespace GARMEREL.Lib.Server
         /// </summary>
         [DataMember]
         public bool EnableTracing { get; set; }
+
+        /// <summary>
+        /// Estratégia de fatiamento: como as fatias são enfileiradas e acompanhadas.
+        /// </summary>
+        [DataMember]
+        public SOLRITRASlicingStrategy SlicingStrategy { get; set; }
         #endregion
     }
 }
