@@ -282,6 +282,14 @@ namespace GARMEREL.Lib
 		}
 
 		/// <summary>
+		/// Obtém o identificador do cliente licenciado (o VALRELINId).
+		/// </summary>
+		public static string GetTotvsId()
+		{
+			return GetValrelinId();
+		}
+
+		/// <summary>
 		/// Obtém o Activation Token do cliente licenciado.
 		/// </summary>
 		/// <returns>O Activation Token contido no Lic.Ini</returns>
