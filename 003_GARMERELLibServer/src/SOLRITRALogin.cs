@@ -29,6 +29,9 @@ using OracleException = System.Data.OracleClient.OracleException;
 
 namespace GARMEREL.Lib.Server
 {
+    // Login.RmExe/Login.LDAP são os alvos de log de TargetLog: o namespace GARMEREL.Lib.Login (clientes OAuth2) os esconderia
+    using Login = GARMEREL.Lib.TargetLog.Login;
+
     internal class SOLRITRALogin : IDisposable
     {
         #region Módulos Entendidos Como Services
