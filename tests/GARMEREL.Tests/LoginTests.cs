@@ -74,6 +74,19 @@ namespace GARMEREL.Tests
             Assert.Equal(string.Empty, rules.Validate("Xyz98$", "Abc12#"));
         }
 
+        [Fact]
+        public void ChangePasswordFactory_CriaOServicoPedidoERecusaOutros()
+        {
+            var p = new ChangePassParams(null, "Velha1#", "Nova12#", "mestre");
+            Assert.IsAssignableFrom<IRMSComplexityPasswordService>(SOLRITRAChangePasswordFactory.Create<IRMSComplexityPasswordService>(p));
+            Assert.IsAssignableFrom<IRMSHistoryPasswordService>(SOLRITRAChangePasswordFactory.Create<IRMSHistoryPasswordService>(p));
+            Assert.Throws<ArgumentException>(() => SOLRITRAChangePasswordFactory.Create<IDisposable>(p));
+            Assert.Throws<ArgumentNullException>(() => SOLRITRAChangePasswordFactory.Create<IRMSComplexityPasswordService>(null));
+            Assert.Equal("mestre", p.CodUsuario);
+            Assert.Equal("Nova12#", p.Password);
+            Assert.Equal("Velha1#", p.LastPassword);
+        }
+
         #endregion
 
         #region Token de "esqueci minha senha"
