@@ -592,7 +592,7 @@ namespace GARMEREL.Lib.Server
                         filesTemp.Add(item);
                     }
                     filesTemp.AddRange(Directory.GetFiles(fullPath, "valrelin.*.dll", assemblySearchOption));
-                    filesTemp.AddRange(Directory.GetFiles(fullPath, "garmerel.*.dll", assemblySearchOption));
+                    filesTemp.AddRange(Directory.GetFiles(fullPath, "GARMEREL.*.dll", assemblySearchOption));
                 }
                 else
                 {
