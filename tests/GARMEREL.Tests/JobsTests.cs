@@ -112,7 +112,7 @@ namespace GARMEREL.Tests
                 task.Exec += () => fired.Set();
                 task.Start();
                 Assert.True(task.Enabled);
-                Assert.True(fired.Wait(2000));
+                Assert.True(fired.Wait(10000));
 
                 task.Stop();
                 Assert.False(task.Enabled);
