@@ -17,7 +17,7 @@ namespace GARMEREL.Lib.Server
         private const string BrokerFileName = "_Broker.dat";
 
         private static readonly object _lock = new object();
-        private static readonly List<ServiceHost> _hosts = new List<ServiceHost>();
+        private static readonly List<ServiceHostBase> _hosts = new List<ServiceHostBase>();
         private static readonly List<IRMSServerNotifyRegister> _notifyServers = new List<IRMSServerNotifyRegister>();
 
         #region Propriedades
@@ -100,7 +100,7 @@ namespace GARMEREL.Lib.Server
                 }
                 _notifyServers.Clear();
 
-                foreach (ServiceHost host in _hosts)
+                foreach (ServiceHostBase host in _hosts)
                 {
                     if (host.State == CommunicationState.Opened)
                         host.Close();
@@ -133,18 +133,14 @@ namespace GARMEREL.Lib.Server
             if (contracts.Count == 0)
                 return;
 
-            ServiceHost host = new ServiceHost(type);
+            ServiceHostBase host = new SOLRITRAServiceHost(type, item.Id, contracts);
             try
             {
-                host.Description.Name = item.Id;
-                ServiceBehaviorAttribute behavior = host.Description.Behaviors.Find<ServiceBehaviorAttribute>();
-                behavior.InstanceContextMode = InstanceContextMode.PerCall;
-                behavior.IncludeExceptionDetailInFaults = true;
-
                 Uri address = new Uri(baseAddress, item.Id);
+                System.ServiceModel.Channels.Binding binding = SOLRITRABroker.CreateBinding(RMSCOMMUNICATIONPROTOCOL.HTTP.ToString());
                 foreach (Type contract in contracts)
                 {
-                    ServiceEndpoint endpoint = host.AddServiceEndpoint(contract, SOLRITRABroker.CreateBinding(RMSCOMMUNICATIONPROTOCOL.HTTP.ToString()), address);
+                    ServiceEndpoint endpoint = host.AddServiceEndpoint(contract.FullName, binding, address);
                     endpoint.EndpointBehaviors.Add(new HttpEndpointBehavior());
                 }
                 host.Open();
@@ -154,6 +150,35 @@ namespace GARMEREL.Lib.Server
             {
                 host.Abort();
                 Trace.WriteLine(string.Format("StartHost: o servidor {0} não foi publicado: {1}", item.Id, SOLRITRAException.GetExceptionText(e)));
+            }
+        }
+
+        /// <summary>
+        /// Host WCF de um servidor, com os contratos descritos só pelas interfaces (o ServiceHost do Mono estoura a pilha
+        /// ao descrever os contratos pela classe do servidor); uma instância do servidor por chamada.
+        /// </summary>
+        private class SOLRITRAServiceHost : ServiceHostBase
+        {
+            private readonly Type _serviceType;
+            private readonly string _name;
+            private readonly List<Type> _contracts;
+
+            public SOLRITRAServiceHost(Type serviceType, string name, List<Type> contracts)
+            {
+                _serviceType = serviceType;
+                _name = name;
+                _contracts = contracts;
+                InitializeDescription(new UriSchemeKeyedCollection());
+            }
+
+            protected override ServiceDescription CreateDescription(out IDictionary<string, ContractDescription> implementedContracts)
+            {
+                ServiceDescription description = new ServiceDescription { ServiceType = _serviceType, Name = _name, Namespace = SOLRITRAConstants.NameSpaceValrelin };
+                description.Behaviors.Add(new ServiceBehaviorAttribute { InstanceContextMode = InstanceContextMode.PerCall, IncludeExceptionDetailInFaults = true });
+                implementedContracts = new Dictionary<string, ContractDescription>();
+                foreach (Type contract in _contracts)
+                    implementedContracts[contract.FullName] = ContractDescription.GetContract(contract);
+                return description;
             }
         }
 
