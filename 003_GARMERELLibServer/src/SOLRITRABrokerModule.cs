@@ -119,7 +119,7 @@ namespace GARMEREL.Lib.Server
         }
 
         /// <summary>
-        /// Publica o servidor em "http://endereço:porta/id", um endpoint por contrato WCF que ele implementa.
+        /// Publica o servidor em "http://endereço:porta/id" com os contratos WCF que ele implementa.
         /// </summary>
         private static void PublishServer(BrokerItem item, Uri baseAddress)
         {
@@ -138,7 +138,9 @@ namespace GARMEREL.Lib.Server
             {
                 Uri address = new Uri(baseAddress, item.Id);
                 System.ServiceModel.Channels.Binding binding = SOLRITRABroker.CreateBinding(RMSCOMMUNICATIONPROTOCOL.HTTP.ToString());
-                foreach (Type contract in contracts)
+                // Um endpoint por contrato mais derivado: as operações herdadas vêm nele, e dois contratos com as mesmas
+                // operações no mesmo endereço confundiriam o despacho
+                foreach (Type contract in contracts.Where(c => !contracts.Any(o => o != c && c.IsAssignableFrom(o))))
                 {
                     ServiceEndpoint endpoint = host.AddServiceEndpoint(contract.FullName, binding, address);
                     endpoint.EndpointBehaviors.Add(new HttpEndpointBehavior());

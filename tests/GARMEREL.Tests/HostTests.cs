@@ -1,0 +1,39 @@
+using System.ServiceModel;
+using GARMEREL.Lib;
+using GARMEREL.Lib.Server;
+using Xunit;
+
+namespace GARMEREL.Tests
+{
+    /// <summary>
+    /// Início do Host como o programa o faz: SOLRITRAAzureHostService monta o broker a partir dos assemblies da pasta,
+    /// publica os servidores por WCF/HTTP em 127.0.0.1 (porta HTTPPORT do App.config) e fecha tudo ao parar.
+    /// </summary>
+    public class HostTests
+    {
+        private const string Endereco = "http://127.0.0.1:18051/SOLRITRAActionDataSetServer";
+
+        private static bool ServidorResponde()
+        {
+            ChannelFactory<IRMSActionDataSetServer> factory = new ChannelFactory<IRMSActionDataSetServer>(new BasicHttpBinding(), Endereco);
+            try
+            {
+                return factory.CreateChannel().CheckServiceActivity();
+            }
+            finally
+            {
+                factory.Abort();
+            }
+        }
+
+        [Fact]
+        public void Host_PublicaOsServidoresPorWcfEFechaAoParar()
+        {
+            using (new SOLRITRAAzureHostService("127.0.0.1"))
+                Assert.True(ServidorResponde());
+
+            // Parado o Host, o servidor não responde mais (o Mono ainda aceita a conexão e responde 400)
+            Assert.ThrowsAny<System.Exception>(() => ServidorResponde());
+        }
+    }
+}
