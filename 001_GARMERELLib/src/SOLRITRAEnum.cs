@@ -166,7 +166,9 @@ namespace GARMEREL.Lib {
 			string value = SOLRITRAEnumBase.ResourceCache.Get<String>(cacheKey);
 			if (value != null) return value;
 
-			ResourceManager mgr = new ResourceManager(
+			// A classe de recursos sabe sob que nome o .resources foi embutido (o da Lib é "RM.Lib.Properties.Resources")
+			ResourceManager mgr = att.ResourceType?.GetProperty("ResourceManager", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null, null) as ResourceManager
+				?? new ResourceManager(
 										resourceType,
 										typeof(TEnumType).Assembly
 					);

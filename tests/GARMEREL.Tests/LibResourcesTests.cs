@@ -1,3 +1,4 @@
+using GARMEREL.Lib;
 using GARMEREL.Lib.Properties;
 using Xunit;
 
@@ -20,6 +21,12 @@ namespace GARMEREL.Tests
             // Como em StatisticProvider: string.Format(Resources.SLibAColuna0NaoEUmaColunaValidaDaTabela1, name, tableName)
             Assert.Equal("A coluna 'SALARIO' não é uma coluna válida da tabela 'PFUNC'.",
                 string.Format(Resources.SLibAColuna0NaoEUmaColunaValidaDaTabela1, "SALARIO", "PFUNC"));
+        }
+
+        [Fact]
+        public void ItemDeEnumeracao_LeDescricaoDoRecursoDaLib()
+        {
+            Assert.Equal(Resources.SLibEnvironmentBDProducao, SOLRITRAEnum<SOLRITRAEnvironmentBDEnum>.Description(SOLRITRAEnvironmentBDEnum.PRODUCTION));
         }
     }
 }
