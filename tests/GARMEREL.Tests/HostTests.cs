@@ -30,10 +30,33 @@ namespace GARMEREL.Tests
         public void Host_PublicaOsServidoresPorWcfEFechaAoParar()
         {
             using (new SOLRITRAAzureHostService("127.0.0.1"))
+            {
                 Assert.True(ServidorResponde());
+
+                // No Host, o broker cria o servidor pela entrada que o arquivo do broker montou a partir do assembly
+                using (IRMSActionDataSetServer servidor = SOLRITRABroker.CreateServer<IRMSActionDataSetServer>("SOLRITRAActionDataSetServer"))
+                    Assert.IsType<SOLRITRAActionDataSetServer>(servidor);
+                Assert.Throws<SOLRITRABrokerException>(() => SOLRITRABroker.CreateServer<IRMSActionDataSetServer>("SOLRITRAServidorInexistente"));
+            }
 
             // Parado o Host, o servidor não responde mais (o Mono ainda aceita a conexão e responde 400)
             Assert.ThrowsAny<System.Exception>(() => ServidorResponde());
+        }
+
+        [Fact]
+        public void ContextoDaChamada_LidoDeVolta()
+        {
+            CorporePrincipal principal = SOLRITRAContextManager.CreateContextData("mestre", "CorporeRM", "Server=127.0.0.1", "MySql.Data.MySqlClient", "teste", false, false);
+            try
+            {
+                Assert.Same(principal, SOLRITRAContextManager.GetContextData());
+                Assert.True(SOLRITRAContextManager.IsAuthenticated());
+            }
+            finally
+            {
+                SOLRITRAContextManager.SetAuthenticated(false);
+            }
+            Assert.False(SOLRITRAContextManager.IsAuthenticated());
         }
     }
 }
