@@ -12,56 +12,24 @@ namespace GARMEREL.Lib.Communications
     /// chave primária) é gravada num formato binário compacto pelo <see cref="SerializationWriter"/>
     /// e os bytes resultantes são entregues ao serializador padrão da operação.
     /// </summary>
-    public class SOLRITRADataTableSerializer : XmlObjectSerializer
+    public class SOLRITRADataTableSerializer : SOLRITRABinaryXmlObjectSerializer
     {
-        #region Atributos
-
-        private readonly XmlObjectSerializer _defaultSerializer;
-
-        #endregion
-
         #region Construtores
 
         /// <param name="defaultSerializer">Serializador que grava/lê os bytes no XML da mensagem</param>
         public SOLRITRADataTableSerializer(XmlObjectSerializer defaultSerializer)
+            : base(defaultSerializer)
         {
-            if (defaultSerializer == null)
-                throw new ArgumentNullException("defaultSerializer");
-            _defaultSerializer = defaultSerializer;
         }
 
-        #endregion
-
-        #region XmlObjectSerializer
-
-        public override void WriteObject(XmlDictionaryWriter writer, object graph)
+        protected override byte[] SerializeGraph(object graph)
         {
-            _defaultSerializer.WriteObject(writer, Serialize((DataTable)graph));
+            return Serialize((DataTable)graph);
         }
 
-        public override void WriteStartObject(XmlDictionaryWriter writer, object graph)
+        protected override object DeserializeGraph(byte[] data)
         {
-            _defaultSerializer.WriteStartObject(writer, Serialize((DataTable)graph));
-        }
-
-        public override void WriteObjectContent(XmlDictionaryWriter writer, object graph)
-        {
-            _defaultSerializer.WriteObjectContent(writer, Serialize((DataTable)graph));
-        }
-
-        public override void WriteEndObject(XmlDictionaryWriter writer)
-        {
-            _defaultSerializer.WriteEndObject(writer);
-        }
-
-        public override object ReadObject(XmlDictionaryReader reader, bool verifyObjectName)
-        {
-            return Deserialize(_defaultSerializer.ReadObject(reader, verifyObjectName) as byte[]);
-        }
-
-        public override bool IsStartObject(XmlDictionaryReader reader)
-        {
-            return _defaultSerializer.IsStartObject(reader);
+            return Deserialize(data);
         }
 
         #endregion
