@@ -79,6 +79,12 @@ namespace GARMEREL.Lib
         [DataMember]
         public string LocalizationFormats { get; set; }
 
+        /// <summary>
+        /// Identificador da action de login do cliente (derivada de SOLRITRAActionLoginBase), registrada pela aplicação cliente.
+        /// </summary>
+        [DataMember]
+        public string ActionLogin { get; set; }
+
         #endregion
 
         #region Métodos

@@ -40,6 +40,11 @@ namespace GARMEREL.Lib.Server
     [DataContractAttribute(Namespace = "http://www.valrelin.com/")]
     public class SOLRITRAServer : IRMSServer, IDisposable
     {
+        /// <summary>
+        /// Modo de instância padrão do servidor (ver <see cref="SOLRITRAServerInfoAttribute"/>).
+        /// </summary>
+        public const int INSTANCEMODE_SINGLESTANDARD = SOLRITRAServerInfoAttribute.INSTANCEMODE_SINGLESTANDARD;
+
         //#12 Inclusão de propriedade virtual para controle do Isolation level de base
         /// <summary>
         /// Controla o nível de isolaçao da transacao
