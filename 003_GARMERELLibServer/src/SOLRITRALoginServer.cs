@@ -367,8 +367,33 @@ namespace GARMEREL.Lib.Server
             principal.CodAcesso = codAcesso;
             principal.UserMail = userMail;
             principal.UserFullName = userFullName;
+            SignPrincipal(principal);
             SOLRITRAContextManager.SetContextData(principal);
             return principal;
+        }
+
+        /// <summary>
+        /// CRC do login (usuário + conexão) que <see cref="SOLRITRAServer"/> confere a cada InitServer.
+        /// </summary>
+        internal static void SignPrincipal(CorporePrincipal principal)
+        {
+            principal.Crc = new SOLRITRACalcCRCLogin().CalcCRC(principal.Identity.Name + principal.ConnectionString.ToLower(), 7973);
+        }
+
+        /// <summary>
+        /// Nome do driver do DbServices (DriverType do principal) para o provedor do alias.
+        /// </summary>
+        internal static string GetDriverType(DbAlias alias)
+        {
+            switch (alias.DbProvider)
+            {
+                case ProviderType.SqlClient: return "GARMEREL.Lib.Data.SqlDriver";
+                case ProviderType.OracleClient: return "GARMEREL.Lib.Data.OracleDriver";
+                case ProviderType.OracleDataAccess: return "GARMEREL.Lib.Data.OracleDataAccessDriver";
+                case ProviderType.DB2: return "GARMEREL.Lib.Data.DB2Driver";
+                case ProviderType.MysqlClient: return "MySql.Data.MySqlClient";
+                default: return alias.DbProvider.ToString();
+            }
         }
 
         public CorporePrincipal CreateCorporePrincipalJob(string userName, string connectionId, string connectionString, string driverType, string hostName, bool unifiedLogon, bool runService, int? codColigada, int? codFilial, string codSistema, string ipAddress)
@@ -802,7 +827,7 @@ namespace GARMEREL.Lib.Server
                 return null;
 
             errorCode = SOLRITRALoginErrorCode.OK;
-            CorporePrincipal principal = CreateCorporePrincipal(userName, alias.Alias, connStr, alias.DbProvider.ToString(), hostName,
+            CorporePrincipal principal = CreateCorporePrincipal(userName, alias.Alias, connStr, GetDriverType(alias), hostName,
                 !string.IsNullOrEmpty(networkUser), alias.RunService, null, null, null, codAcesso, userMail, userFullName);
             principal.NetworkUser = networkUser;
             principal.Ip = string.IsNullOrEmpty(clientIp) ? hostName : clientIp;

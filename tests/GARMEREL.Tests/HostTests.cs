@@ -9,6 +9,7 @@ namespace GARMEREL.Tests
     /// Início do Host como o programa o faz: SOLRITRAAzureHostService monta o broker a partir dos assemblies da pasta,
     /// publica os servidores por WCF/HTTP em 127.0.0.1 (porta HTTPPORT do App.config) e fecha tudo ao parar.
     /// </summary>
+    [Collection("Host")]
     public class HostTests
     {
         private const string Endereco = "http://127.0.0.1:18051/SOLRITRAActionDataSetServer";

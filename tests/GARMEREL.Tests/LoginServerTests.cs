@@ -1,0 +1,158 @@
+using System;
+using System.Data;
+using GARMEREL.Lib;
+using GARMEREL.Lib.Criptografia;
+using GARMEREL.Lib.Data;
+using GARMEREL.Lib.GParams;
+using GARMEREL.Lib.Server;
+using GARMEREL.Lib.Server.CrcBase;
+using GARMEREL.Lib.Version;
+using Xunit;
+
+namespace GARMEREL.Tests
+{
+    /// <summary>
+    /// Testes que sobem o Host na porta 18051: rodam um de cada vez.
+    /// </summary>
+    [CollectionDefinition("Host")]
+    public class HostCollection
+    {
+    }
+
+    /// <summary>
+    /// Sobe o Host (o broker monta as entradas dos servidores e módulos) e grava no MariaDB os usuários de teste,
+    /// com o hash da senha e o CRC (CONTROLE) calculados pelo próprio código do produto.
+    /// </summary>
+    public class LoginServerFixture : IDisposable
+    {
+        internal const string Alias = "CorporeRM";
+        internal const string Senha = "Senha#123";
+        private const string Controle = "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON";
+        private const string Valores = "'teste', $DATE, 'teste', $DATE";
+        private readonly SOLRITRAAzureHostService _host;
+
+        public LoginServerFixture()
+        {
+            _host = new SOLRITRAAzureHostService("127.0.0.1");
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
+            {
+                var crc = new SOLRITRACrcSecurity();
+                crc.SetDbServices(dbs);
+                var hash = new SOLRITRAHashModule();
+                hash.SetDbServices(dbs);
+                var crypt = new SOLRITRACriptografia();
+
+                // Parâmetros gerais: versão da base = versão do produto; CRC pelo GParamsModule
+                if (Convert.ToInt32(dbs.QueryValue(0, "SELECT COUNT(*) FROM GPARAMS")) == 0)
+                    dbs.QueryExec("INSERT INTO GPARAMS (CONTROLE, MAXACESSOS, " + Controle + ") VALUES (0, 0, " + Valores + ")");
+                dbs.QueryExec("UPDATE GPARAMS SET VERSAOBASE = :1, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE", SOLRITRAVersion.CorporeVersion);
+                using (var gparams = new GParamsModule())
+                {
+                    gparams.SetDbServices(dbs);
+                    ((IGParamsCRCManagement)gparams).UpdateCRC();
+                }
+
+                // Sistema global (sem o slot da base de teste) e acesso ao banco com o usuário do MariaDB
+                dbs.QueryExec("INSERT IGNORE INTO GSISTEMA (CODSISTEMA, NOMESISTEMA, " + Controle + ") VALUES ('G', 'Global', " + Valores + ")");
+                Recalcular(dbs, "GSISTEMA", "SELECT * FROM GSISTEMA", crc.CalcCRCSistema);
+                dbs.QueryExec("DELETE FROM GACESSO WHERE CODACESSO = 'ZTLOGIN'");
+                dbs.QueryExec("INSERT INTO GACESSO (CODACESSO, DESCRICAO, DBUSERNAME, DBPASSWORD, " + Controle + ") VALUES ('ZTLOGIN', 'Teste', :1, :2, " + Valores + ")",
+                    crypt.EncryptCorporeLogin("garmerel"), crypt.EncryptCorporeLogin("garmerel"));
+                Recalcular(dbs, "GACESSO", "SELECT * FROM GACESSO WHERE CODACESSO = 'ZTLOGIN'", crc.CalcCRCAcesso);
+
+                string senha = hash.GeneratePasswordWithDefinedHashAlgorithm(Senha);
+                foreach (string usuario in new[] { "ztlogin_ok", "ztlogin_vencido", "ztlogin_troca" })
+                {
+                    dbs.QueryExec("DELETE FROM GUSUARIO WHERE CODUSUARIO = :1", usuario);
+                    dbs.QueryExec("DELETE FROM GPERMIS WHERE CODUSUARIO = :1", usuario);
+                    dbs.QueryExec("DELETE FROM GHISTORICOSENHA WHERE CODUSUARIO = :1", usuario);
+                    dbs.QueryExec(@"INSERT INTO GUSUARIO (CODUSUARIO, NOME, SENHA, STATUS, DATAINICIO, DATAEXPIRACAO, CODACESSO, EMAIL, NUMLOGININVALIDO, " + Controle + @")
+                                    VALUES (:1, :2, :3, 1, '2000-01-01', :4, 'ZTLOGIN', :5, 0, " + Valores + ")",
+                        usuario, "Usuário " + usuario, senha,
+                        usuario == "ztlogin_vencido" ? (object)new DateTime(2001, 1, 1) : DBNull.Value, usuario + "@exemplo.com");
+                    Recalcular(dbs, "GUSUARIO", "SELECT * FROM GUSUARIO WHERE CODUSUARIO = '" + usuario + "'", crc.CalcCRCUsuario);
+                    dbs.QueryExec("INSERT INTO GPERMIS (CODCOLIGADA, CODSISTEMA, CODUSUARIO, SUPERVISOR, " + Controle + ") VALUES (1, 'G', :1, 0, " + Valores + ")", usuario);
+                    Recalcular(dbs, "GPERMIS", "SELECT * FROM GPERMIS WHERE CODUSUARIO = '" + usuario + "'", crc.CalcCRCUsrPermis);
+                }
+            }
+        }
+
+        private static void Recalcular(IDbServices dbs, string tabela, string sql, Func<DataRow, short> calcCrc)
+        {
+            DataTable dt = dbs.QuerySelect(tabela, sql);
+            foreach (DataRow row in dt.Rows)
+            {
+                string chave = dt.Columns[0].ColumnName;
+                dbs.QueryExec("UPDATE " + tabela + " SET CONTROLE = :1, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE WHERE " + chave + " = :2" +
+                              (tabela == "GPERMIS" ? " AND CODUSUARIO = '" + row["CODUSUARIO"] + "'" : string.Empty),
+                    calcCrc(row), row[0]);
+            }
+        }
+
+        public void Dispose()
+        {
+            _host.Dispose();
+            SOLRITRAContextManager.SetAuthenticated(false);
+        }
+    }
+
+    /// <summary>
+    /// Login no MariaDB pelo servidor de login ("SOLRITRALoginServer") que o broker do Host cria, como o cliente o chama.
+    /// </summary>
+    [Collection("Host")]
+    public class LoginServerTests : IClassFixture<LoginServerFixture>
+    {
+        private static CorporePrincipal Login(string usuario, string senha, out SOLRITRALoginErrorCode codigo)
+        {
+            string mensagem;
+            using (IRMSLoginServer server = SOLRITRABroker.CreateServerLogin())
+                return server.ExecuteWeb(LoginServerFixture.Alias, usuario, senha, "127.0.0.1", out codigo, out mensagem);
+        }
+
+        [Fact]
+        public void Login_SenhaCerta_EntraERecebeOContexto()
+        {
+            SOLRITRALoginErrorCode codigo;
+            CorporePrincipal principal = Login("ztlogin_ok", LoginServerFixture.Senha, out codigo);
+
+            Assert.Equal(SOLRITRALoginErrorCode.OK, codigo);
+            Assert.Equal("ztlogin_ok", principal.Identity.Name);
+            Assert.Equal("ZTLOGIN", principal.CodAcesso);
+            Assert.Same(principal, SOLRITRAContextManager.GetContextData());
+
+            // Um servidor chamado no contexto do login lê o banco com a conexão da sessão
+            string email, nome, grupo, idFluig;
+            using (IRMSLoginServer server = SOLRITRABroker.CreateServerLogin())
+                server.GetUserInfo(out email, out nome, out grupo, out idFluig);
+            Assert.Equal("ztlogin_ok@exemplo.com", email);
+            Assert.Equal("Usuário ztlogin_ok", nome);
+        }
+
+        [Theory]
+        [InlineData("ztlogin_ok", "SenhaErrada#1")]
+        [InlineData("ztlogin_naoexiste", LoginServerFixture.Senha)]
+        [InlineData("ztlogin_vencido", LoginServerFixture.Senha)]
+        public void Login_SenhaErradaUsuarioDesconhecidoOuVencido_Recusado(string usuario, string senha)
+        {
+            SOLRITRALoginErrorCode codigo;
+            Assert.Null(Login(usuario, senha, out codigo));
+            Assert.Equal(SOLRITRALoginErrorCode.UsuarioNaoCadastrado, codigo);
+        }
+
+        [Fact]
+        public void TrocaDeSenha_ObedeceAComplexidadeEPassaAValerNoLogin()
+        {
+            string erro;
+            using (IRMSLoginServer server = SOLRITRABroker.CreateServerLogin())
+            {
+                Assert.False(server.ChangePassword(LoginServerFixture.Alias, "ztlogin_troca", LoginServerFixture.Senha, "Semnumero#", out erro));
+                Assert.Contains("número", erro);
+                Assert.True(server.ChangePassword(LoginServerFixture.Alias, "ztlogin_troca", LoginServerFixture.Senha, "Nova#4567", out erro), erro);
+            }
+
+            SOLRITRALoginErrorCode codigo;
+            Assert.NotNull(Login("ztlogin_troca", "Nova#4567", out codigo));
+            Assert.Null(Login("ztlogin_troca", LoginServerFixture.Senha, out codigo));
+        }
+    }
+}
