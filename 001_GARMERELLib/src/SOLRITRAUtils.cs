@@ -242,6 +242,17 @@ namespace GARMEREL.Lib
             return !Settings.Default.GetValue<bool>(RMSCONFIGOPTIONSENUM.DISABLESEGMENTANDMODULERESOURCE, true);
         }
 
+        /// <summary>
+        /// Remetente padrão dos e-mails (parâmetro DEFAULTSENDERMAIL), obtido do servidor de e-mail do Host.
+        /// </summary>
+        public static SOLRITRAMailSender GetMailSender()
+        {
+            using (IRMSMailServer mailServer = SOLRITRABroker.CreateServer<IRMSMailServer>("SOLRITRAMailServer"))
+            {
+                return mailServer.GetMailSender();
+            }
+        }
+
         private static string ToSqlLiteral(object value)
         {
             if (value == null || value == DBNull.Value)

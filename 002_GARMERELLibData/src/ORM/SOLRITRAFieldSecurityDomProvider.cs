@@ -43,9 +43,9 @@ namespace GARMEREL.Lib.Data.ORM
         IEnumerable<T> GetPage<T>(int page, int resultsPerPage, IDictionary<string, object> parameters = null) where T : IRMSORMDataModel;
         IEnumerable<T> GetPage<T>(string sql, int page, int resultsPerPage, IDictionary<string, object> parameters = null) where T : IRMSORMDataModel;
         IEnumerable<T> GetList<T>(string[] fieldsToShow, string[] fieldsOrder, NameValueCollection filterValues, int firstResult, int maxResults, IDictionary<string, object> parameters = null) where T : IRMSORMDataModel;
-        IEnumerable<T> GetList<T>(string sql, int firstResult, int maxResults, IDictionary<string, object> parameters = null) where T : IRMSORMDataModel;
+        IEnumerable<T> GetList<T>(string query, int firstResult, int maxResults, IDictionary<string, object> args = null) where T : IRMSORMDataModel;
         int Count<T>() where T : IRMSORMDataModel;
-        int Count<T>(string sql, IDictionary<string, object> parameters) where T : IRMSORMDataModel;
+        int Count<T>(string sql, IDictionary<string, object> args) where T : IRMSORMDataModel;
     }
 
     public enum SOLRITRAOrmAdapterType

@@ -13,7 +13,7 @@ namespace GARMEREL.Lib.Data.ORM.SQL
         string SqlSelectFieldsAndOrdered(IClassMapper mapping, string[] selectedFieldNames, string[] orderFields,
             NameValueCollection selectedFilters, IEnumerable<ContextWhereClauseDelegate> customContextWhereClauses, out IDictionary<string, object> parameters);
         string SqlSelectFieldsAndOrdered(SqlSelectFieldsAndOrderedArgs args, out IDictionary<string, object> parameters);
-        string Count(IClassMapper mapping, NameValueCollection selectedFilters, IEnumerable<ContextWhereClauseDelegate> customContextWhereClauses, out IDictionary<string, object> parameters);
+        string Count(IClassMapper mapping, NameValueCollection filterValues, IEnumerable<ContextWhereClauseDelegate> contextWhereClauses, out IDictionary<string, object> queryParameters);
     }
 
     public interface IDapperUpdateBuilder

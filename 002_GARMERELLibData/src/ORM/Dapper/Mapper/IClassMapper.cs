@@ -24,7 +24,7 @@ namespace GARMEREL.Lib.Data.ORM.Dapper.Mapper
         string GetColumnName(string fieldName, ISqlDialect sqlDialect, bool includealias = false);
         IEnumerable<string> SelectColumnNames(ISqlDialect sqlDialect, FilteredFlags filteredFlag = FilteredFlags.notIgnored);
         IEnumerable<string> SelectColumnNames(ISqlDialect sqlDialect, IEnumerable<string> selectedProperties, FilteredFlags filteredFlag);
-        IEnumerable<string> SelectPropertiesNames(IEnumerable<string> selectedPropertiesNames, FilteredFlags filteredFlag);
+        IEnumerable<string> SelectPropertiesNames(IEnumerable<string> selectedPropertiesNames = null, FilteredFlags flags = FilteredFlags.notIgnored);
         SQLSelectDelegate CustomSqlSelectBuilder { get; set; }
         IDictionary<string, WhereClauseDelegate> CustomWhereClauseDictionary { get; set; }
         IDictionary<string, IEnumerable<OrderByProperty>> CustomOrderColumnsDictionary { get; set; }

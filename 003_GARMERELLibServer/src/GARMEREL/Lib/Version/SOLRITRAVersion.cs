@@ -108,6 +108,16 @@ namespace GARMEREL.Lib.Version
             return 0;
         }
 
+        /// <summary>
+        /// Endereço base da ajuda (wiki) desta versão: o parâmetro de sistema HelpWikiUrl, sem a barra final.
+        /// Vazio quando o parâmetro não foi informado.
+        /// </summary>
+        public static string GetHelpVersionBaseUrl()
+        {
+            SOLRITRASystemParameter<string> parameter = SOLRITRASystemParameter<string>.GetParameter(SystemParameters.HelpWikiUrl);
+            return SOLRITRAConvert.ToString(parameter?.Value).Trim().TrimEnd('/');
+        }
+
         #endregion
 
         #region VALRELIN Update
