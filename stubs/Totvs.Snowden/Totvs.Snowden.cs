@@ -2,7 +2,8 @@
 // Só o que Nps/ e Snowden/ do GARMEREL chamam. O endpoint de telemetria nunca é chamado: as configurações de
 // NPS ficam no próprio cliente (RegisterConfiguration), as respostas publicadas disparam OnAnswerPublished
 // (o GARMEREL as grava em GNPSANSWERHISTORY pelo NpsAnswerHistoryRepository) e o status do usuário é calculado
-// com as respostas publicadas neste processo.
+// com as respostas publicadas neste processo. Os registros do log crítico publicados (PublishLogsAsync) ficam no
+// próprio cliente (Published), como ficariam na fila do serviço do fabricante.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -222,8 +223,26 @@ namespace Totvs.Snowden.Nps
     }
 }
 
+namespace Totvs.Snowden.Dto.Logs
+{
+    /// <summary>Registro de log crítico enviado ao fabricante.</summary>
+    public class LogEntry
+    {
+        public string Id { get; set; }
+        public DateTime Date { get; set; }
+        public string HostName { get; set; }
+        public string ApplicationName { get; set; }
+        public string UserName { get; set; }
+        public string Message { get; set; }
+        public string StackTrace { get; set; }
+        public string Data { get; set; }
+        public string LogType { get; set; }
+    }
+}
+
 namespace Totvs.Snowden.ClientApi
 {
+    using Totvs.Snowden.Dto.Logs;
     using Totvs.Snowden.Dto.Nps;
     using Totvs.Snowden.Dto.Nps.Resources;
     using Totvs.Snowden.Utils;
@@ -238,9 +257,16 @@ namespace Totvs.Snowden.ClientApi
         Task PublishAnswerAsync(NpsAnswer answer);
     }
 
+    /// <summary>Parte de log crítico do cliente.</summary>
+    public interface ILogClientApi
+    {
+        Task PublishLogsAsync(IEnumerable<LogEntry> logs);
+    }
+
     public interface ISnowdenClientApi
     {
         INpsClientApi Nps { get; }
+        ILogClientApi Logs { get; }
     }
 
     /// <summary>Cliente local: nada sai desta máquina.</summary>
@@ -249,9 +275,27 @@ namespace Totvs.Snowden.ClientApi
         public SnowdenClientApi()
         {
             Nps = new LocalNpsClientApi();
+            Logs = new LocalLogClientApi();
         }
 
         public INpsClientApi Nps { get; private set; }
+
+        public ILogClientApi Logs { get; private set; }
+    }
+
+    /// <summary>Log crítico mantido em memória: os registros publicados.</summary>
+    public class LocalLogClientApi : ILogClientApi
+    {
+        public ConcurrentQueue<LogEntry> Published { get; } = new ConcurrentQueue<LogEntry>();
+
+        public Task PublishLogsAsync(IEnumerable<LogEntry> logs)
+        {
+            if (logs == null)
+                throw new ArgumentNullException(nameof(logs));
+            foreach (LogEntry log in logs)
+                Published.Enqueue(log);
+            return Task.CompletedTask;
+        }
     }
 
     /// <summary>NPS mantido em memória: configurações registradas e respostas publicadas.</summary>

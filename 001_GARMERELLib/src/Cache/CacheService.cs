@@ -11,8 +11,8 @@ namespace GARMEREL.Lib.Cache
     /// de isolamento (<see cref="CacheIsolation"/>); sem isolamento informado o cache é do processo todo.
     /// </summary>
     /// <remarks>
-    /// Os caches são em memória. O cache centralizado (KVS) depende da configuração do broker
-    /// (KVSCacheProvider.KVSCacheEnabled) e ainda não é escolhido aqui.
+    /// Os caches são em memória; o cache centralizado (KVS) é criado por <see cref="CreateKVSService"/> e os seus usuários
+    /// o consultam quando a configuração do broker o liga (KVSCacheProvider.KVSCacheEnabled).
     /// </remarks>
     public static class CacheService
     {
@@ -85,6 +85,25 @@ namespace GARMEREL.Lib.Cache
             IsolationProvider[] isolation, bool isEviction)
         {
             return new SOLRITRALimitedSizeCached(ownerType, id, isolation ?? CacheIsolation.NoIsolation, limitedSize, timeout);
+        }
+
+        /// <summary>
+        /// Cria um cache centralizado (KVS): as entradas ficam no KVStorage e são vistas por todos os Hosts que o usam.
+        /// Se o cache centralizado não puder ser criado (ex.: fora do Host), o cache é em memória do processo.
+        /// </summary>
+        /// <param name="ownerType">Tipo dono do cache (compõe a identificação).</param>
+        /// <param name="id">Identificação do cache dentro do tipo dono.</param>
+        /// <param name="isolation">Provedores de isolamento; nulo = <see cref="CacheIsolation.NoIsolation"/>.</param>
+        public static IRMSCacheService CreateKVSService(Type ownerType, string id, IsolationProvider[] isolation)
+        {
+            try
+            {
+                return new KVSCache.KVSCacheService(ownerType, id, isolation ?? CacheIsolation.NoIsolation, 0, TimeSpan.Zero, false);
+            }
+            catch (KVSCache.ConnectionKVSException)
+            {
+                return CreateCache(ownerType, id, isolation, true);
+            }
         }
         #endregion
 

@@ -30,7 +30,7 @@ namespace GARMEREL.Lib.Server.Log
                     {
                         SOLRITRAColetaDadosRMParamsProc @params = new SOLRITRAColetaDadosRMParamsProc();
                         @params.Initialize(context);
-                        server.SubmitJob(context, processName, processName, @params, DateTime.Now);
+                        server.SubmitJob(context, processName, processName, @params, DateTime.Now, null, SOLRITRAProcessType.Normal);
                     }
                 }
             }

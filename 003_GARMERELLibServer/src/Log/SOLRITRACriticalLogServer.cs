@@ -57,7 +57,7 @@ namespace GARMEREL.Lib.Server.Log
                     {
                         SOLRITRASendCriticalLogParamsProc @params = new SOLRITRASendCriticalLogParamsProc();
                         @params.Initialize(context);
-                        server.SubmitJob(context, processName, processName, @params, DateTime.Now);
+                        server.SubmitJob(context, processName, processName, @params, DateTime.Now, null, SOLRITRAProcessType.Normal);
                     }
                 }
             }

@@ -56,7 +56,7 @@ namespace GARMEREL.Lib.Cache.KVSCache
 
             // Tratamento para Outros tipos
             else
-                switch (type.GetTypeCode())
+                switch (Type.GetTypeCode(type))
                 {
                     // Nulo
                     case TypeCode.Empty:
@@ -134,7 +134,7 @@ namespace GARMEREL.Lib.Cache.KVSCache
 
             // Tratamento para Outros tipos
             else
-                switch (type.GetTypeCode())
+                switch (Type.GetTypeCode(type))
                 {
                     // Nulo
                     case TypeCode.Empty:

@@ -2,6 +2,7 @@ using Castle.MicroKernel;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
+using GARMEREL.Lib.KVStorage.CorporeMemcachedSocket;
 using GARMEREL.Lib.KVStorage.Serialization;
 
 namespace GARMEREL.Lib.Cache.KVSCache
@@ -33,8 +34,8 @@ namespace GARMEREL.Lib.Cache.KVSCache
                                 .ImplementedBy<KVSCacheProvider>());
 
             container.Install(
-                Castle.Windsor.Installer.FromAssembly.Named("RM.Lib.KVStorage"),
-                Castle.Windsor.Installer.FromAssembly.Named("RM.Lib.Server")
+                new KVStorageInstaller(), // RM.Lib.KVStorage: stand-in em stubs/RM.Lib.KVStorage, compilado no GARMEREL.Lib
+                Castle.Windsor.Installer.FromAssembly.Named("GARMEREL.Lib.Server")
             );
         }
     }

@@ -19,7 +19,7 @@ namespace GARMEREL.Lib.Cache.KVSCache
                 if (_KVSCacheProvider == null)
                 {
                     var windsor = CreateContainer();
-                    _KVSCacheProvider = (KVSCacheProvider)windsor.Resolve<IKVSCacheProvider>(new { windsor });
+                    _KVSCacheProvider = (KVSCacheProvider)windsor.Resolve<IKVSCacheProvider>(Castle.MicroKernel.Arguments.FromProperties(new { Container = windsor }));
                     _KVSCacheProvider._kvsCache = new ConcurrentDictionary<string, IKVSCache>();
                 }
 
