@@ -1,3 +1,5 @@
+using System.Threading;
+
 namespace GARMEREL.Lib.Server.NotifyServer.Infra
 {
     /// <summary>
@@ -9,5 +11,10 @@ namespace GARMEREL.Lib.Server.NotifyServer.Infra
         /// Nome do worker, único dentro do executor.
         /// </summary>
         string WorkerName { get; }
+
+        /// <summary>
+        /// Cancelamento do processamento do worker, criado a cada execução do controlador.
+        /// </summary>
+        CancellationTokenSource CancelationToken { get; set; }
     }
 }
