@@ -62,7 +62,7 @@ namespace GARMEREL.Lib
         /// <param name="checkCompanyContext">Se for informado true será realizado a validação do contexto da empresa..</param>
         /// <param name="securityId">SecurityID a ser verificado</param>
         /// <param name="executeID">ExecuteID a ser verificado</param>
-        public SOLRITRASecurityFilterAttribute(string module, bool checkCompanyContext, int securityId, int executeID = 0)
+        public SOLRITRASecurityFilterAttribute(string module, bool checkCompanyContext, int securityId = 0, int executeID = 0)
         {
             CheckPermission = true;
             CompanyContext = checkCompanyContext;

@@ -13,6 +13,11 @@ namespace GARMEREL.Lib
         /// <summary>
         /// Em erro (execução presa).
         /// </summary>
-        Error = 1
+        Error = 1,
+
+        /// <summary>
+        /// Parado (o serviço não tem executor no alias).
+        /// </summary>
+        Stopped = 2
     }
 }

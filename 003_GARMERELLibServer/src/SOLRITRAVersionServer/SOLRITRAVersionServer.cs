@@ -47,7 +47,7 @@ namespace GARMEREL.Lib.Server.SOLRITRAVersionServer
         {
             string key = "RMVersionFromDB";
 
-            if (RMVersionFromDB.Contains(key))
+            if (RMVersionFromDB.Contains<string>(key))
                 return RMVersionFromDB.Get<string>(key);
             else
             {
