@@ -1,0 +1,146 @@
+-- GARMEREL - esquema das consultas SQL (ConsSQL) e do leitor de RSS, MariaDB.
+-- Tabelas lidas por SOLRITRAConsSQLItem, SOLRITRAConsSQLModule e StoredProcedures:
+-- GCONSSQL (consultas SQL salvas), GCONSSQLCAMPOS (títulos das colunas), GCONSSQLPARAMETROS (parâmetros :PARAM),
+-- GCONSSQLSTOREDPROCS (procedures executadas antes/depois), GDBCONNECTION (conexões externas das consultas).
+-- Tabelas do leitor de RSS (RMSRSSReaderData): GRSSCANALUSUARIO, GRSSITEMUSUARIO, GRSSCONFIGUSUARIO.
+
+-- Conexões externas usadas pelas consultas (GCONSSQL.IDDBCONNECTION); CONNECTIONSTRING criptografada
+CREATE TABLE IF NOT EXISTS GDBCONNECTION (
+    ID               INT           NOT NULL,
+    NOME             VARCHAR(100)  NULL,
+    DATAPROVIDER     VARCHAR(255)  NULL,
+    CONNECTIONSTRING TEXT          NULL,
+    SECURITYPROVIDER INT           NULL,
+    RECCREATEDBY     VARCHAR(50)   NULL,
+    RECCREATEDON     DATETIME      NULL,
+    RECMODIFIEDBY    VARCHAR(50)   NULL,
+    RECMODIFIEDON    DATETIME      NULL,
+    PRIMARY KEY (ID)
+);
+
+-- Consultas SQL salvas
+CREATE TABLE IF NOT EXISTS GCONSSQL (
+    CODCOLIGADA         SMALLINT      NOT NULL,
+    APLICACAO           CHAR(1)       NOT NULL,
+    CODSENTENCA         VARCHAR(16)   NOT NULL,
+    TITULO              VARCHAR(60)   NULL,
+    SENTENCA            TEXT          NULL,
+    TAMANHO             INT           NULL,
+    DISPONIVEL          SMALLINT      NULL,
+    IDGRUPO             INT           NULL,
+    NIVEL               INT           NULL,
+    DTULTALTERACAO      DATETIME      NULL,
+    USRULTALTERACAO     VARCHAR(20)   NULL,
+    DISPONIVELFILTRO    SMALLINT      NULL,
+    DISPONIVELRELATORIO SMALLINT      NULL,
+    DISPONIVELVISAO     SMALLINT      NULL,
+    IDDBCONNECTION      INT           NULL,
+    PODEALTERAR         SMALLINT      NULL,
+    PODEEXCLUIR         SMALLINT      NULL,
+    DISPONIVELMENU      SMALLINT      NULL,
+    GUID                VARCHAR(36)   NULL,
+    SEMSEGESTENDIDA     SMALLINT      NULL,
+    SEMSEGCOLUNAS       SMALLINT      NULL,
+    VERSAO              VARCHAR(20)   NULL,
+    CONTROLE            VARCHAR(20)   NULL,
+    RECCREATEDBY        VARCHAR(50)   NULL,
+    RECCREATEDON        DATETIME      NULL,
+    RECMODIFIEDBY       VARCHAR(50)   NULL,
+    RECMODIFIEDON       DATETIME      NULL,
+    PRIMARY KEY (CODCOLIGADA, APLICACAO, CODSENTENCA)
+);
+
+-- Títulos das colunas do resultado de uma consulta
+CREATE TABLE IF NOT EXISTS GCONSSQLCAMPOS (
+    CODCOLIGADA      SMALLINT      NOT NULL,
+    APLICACAO        CHAR(1)       NOT NULL,
+    CODSENTENCA      VARCHAR(16)   NOT NULL,
+    COLUNA           VARCHAR(100)  NOT NULL,
+    DESCRICAO        VARCHAR(100)  NULL,
+    TIPO             INT           NULL,
+    RECCREATEDBY     VARCHAR(50)   NULL,
+    RECCREATEDON     DATETIME      NULL,
+    RECMODIFIEDBY    VARCHAR(50)   NULL,
+    RECMODIFIEDON    DATETIME      NULL,
+    PRIMARY KEY (CODCOLIGADA, APLICACAO, CODSENTENCA, COLUNA)
+);
+
+-- Parâmetros (:NOME) de uma consulta; TIPO é o tipo do parâmetro
+CREATE TABLE IF NOT EXISTS GCONSSQLPARAMETROS (
+    CODCOLIGADA      SMALLINT      NOT NULL,
+    APLICACAO        CHAR(1)       NOT NULL,
+    CODSENTENCA      VARCHAR(16)   NOT NULL,
+    NOME             VARCHAR(100)  NOT NULL,
+    DESCRICAO        VARCHAR(100)  NULL,
+    TIPO             INT           NULL,
+    RECCREATEDBY     VARCHAR(50)   NULL,
+    RECCREATEDON     DATETIME      NULL,
+    RECMODIFIEDBY    VARCHAR(50)   NULL,
+    RECMODIFIEDON    DATETIME      NULL,
+    PRIMARY KEY (CODCOLIGADA, APLICACAO, CODSENTENCA, NOME)
+);
+
+-- Stored procedures de uma consulta; TIPO: 0 = antes (BeforeExecuteQuery), 1 = depois (AfterExecuteQuery)
+CREATE TABLE IF NOT EXISTS GCONSSQLSTOREDPROCS (
+    CODCOLIGADA      SMALLINT      NOT NULL,
+    APLICACAO        CHAR(1)       NOT NULL,
+    CODSENTENCA      VARCHAR(16)   NOT NULL,
+    NOME             VARCHAR(128)  NOT NULL,
+    TIPO             INT           NOT NULL,
+    ORDEM            INT           NULL,
+    RECCREATEDBY     VARCHAR(50)   NULL,
+    RECCREATEDON     DATETIME      NULL,
+    RECMODIFIEDBY    VARCHAR(50)   NULL,
+    RECMODIFIEDON    DATETIME      NULL,
+    PRIMARY KEY (CODCOLIGADA, APLICACAO, CODSENTENCA, NOME, TIPO)
+);
+
+-- Canais RSS assinados por usuário; ENVIAREMAIL/SINCRONIZARCANAL/FAVORITO: 'T'/'F'
+CREATE TABLE IF NOT EXISTS GRSSCANALUSUARIO (
+    CODUSUARIO       VARCHAR(20)   NOT NULL,
+    IDCANAL          INT           NOT NULL,
+    URLCANAL         VARCHAR(500)  NULL,
+    LOGIN            VARCHAR(50)   NULL,
+    SENHA            VARCHAR(100)  NULL,
+    ENVIAREMAIL      CHAR(1)       NULL,
+    TITULOCANAL      VARCHAR(100)  NULL,
+    SINCRONIZARCANAL CHAR(1)       NULL,
+    FAVORITO         CHAR(1)       NULL,
+    RECCREATEDBY     VARCHAR(50)   NULL,
+    RECCREATEDON     DATETIME      NULL,
+    RECMODIFIEDBY    VARCHAR(50)   NULL,
+    RECMODIFIEDON    DATETIME      NULL,
+    PRIMARY KEY (CODUSUARIO, IDCANAL)
+);
+
+-- Itens lidos dos canais; STATUS: 1 = novo, 3 = lido, 4 = excluído
+CREATE TABLE IF NOT EXISTS GRSSITEMUSUARIO (
+    IDITEM           INT           NOT NULL,
+    CODUSUARIO       VARCHAR(20)   NOT NULL,
+    STATUS           SMALLINT      NULL,
+    IDCANAL          INT           NULL,
+    URL              VARCHAR(500)  NULL,
+    TITULO           VARCHAR(100)  NULL,
+    DESCRICAO        VARCHAR(500)  NULL,
+    DATAPUBLICACAO   DATETIME      NULL,
+    RECCREATEDBY     VARCHAR(50)   NULL,
+    RECCREATEDON     DATETIME      NULL,
+    RECMODIFIEDBY    VARCHAR(50)   NULL,
+    RECMODIFIEDON    DATETIME      NULL,
+    PRIMARY KEY (IDITEM)
+);
+
+-- Configuração do leitor por usuário (minutos de atualização, segundos do aviso, proxy, iniciar ao logar 'T'/'F')
+CREATE TABLE IF NOT EXISTS GRSSCONFIGUSUARIO (
+    CODUSUARIO       VARCHAR(20)   NOT NULL,
+    TEMPOREFRESH     INT           NULL,
+    TEMPOPOPUP       INT           NULL,
+    PROXYENDERECO    VARCHAR(50)   NULL,
+    PROXYPORTA       INT           NULL,
+    INICIARAOLOGAR   CHAR(1)       NULL,
+    RECCREATEDBY     VARCHAR(50)   NULL,
+    RECCREATEDON     DATETIME      NULL,
+    RECMODIFIEDBY    VARCHAR(50)   NULL,
+    RECMODIFIEDON    DATETIME      NULL,
+    PRIMARY KEY (CODUSUARIO)
+);
