@@ -35,6 +35,26 @@ namespace GARMEREL.Lib.ImpExp
         /// </summary>
         [DataMember]
         public string ExtensionName { get; set; }
+
+        private SOLRITRAContext _currrentContext;
+        /// <summary>
+        /// Contexto passado ao provedor na exportação de cada objeto; sem um próprio, o contexto do processo.
+        /// </summary>
+        [DataMember]
+        public SOLRITRAContext CurrrentContext
+        {
+            get { return _currrentContext ?? (_currrentContext = Context ?? new SOLRITRAContext()); }
+            set { _currrentContext = value; }
+        }
+
+        private SOLRITRAImpExpData _exportData;
+        /// <summary>
+        /// Itens exportados (montados no servidor durante a exportação).
+        /// </summary>
+        public SOLRITRAImpExpData ExportData
+        {
+            get { return _exportData ?? (_exportData = new SOLRITRAImpExpData()); }
+        }
         #endregion
 
         #region Credenciais do destino
