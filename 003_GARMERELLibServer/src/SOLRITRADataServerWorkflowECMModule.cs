@@ -94,7 +94,7 @@ namespace GARMEREL.Lib.Server
                 lpk.AddRange(row.Table.PrimaryKey);
 
                 foreach (DataColumn col in row.Table.Columns)
-                    if (DataProps.GetProps(col, ColProps.TypeExpand) || lpk.Contains(col))
+                    if (SOLRITRAConvert.ToBoolean(DataProps.GetProps(col, ColProps.TypeExpand)) || lpk.Contains(col))
                         fields.Add(new string[] { col.ColumnName, Convert.ToString(row[col]) });
             }
             startParams.CardData = fields.ToArray();

@@ -7,6 +7,7 @@ using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.Criptografia;
 
 using GARMEREL.Lib.Configuration;
+using GARMEREL.Lib.Interfaces;
 using GARMEREL.Lib.Server.FluigWorkflowService;
 
 namespace GARMEREL.Lib.Server

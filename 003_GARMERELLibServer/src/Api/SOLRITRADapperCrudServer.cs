@@ -199,7 +199,7 @@ namespace GARMEREL.Lib.Server.Api
 			string[] order = query.GetOrderFields();
 			System.Collections.Specialized.NameValueCollection filter = query.Filter;
 			string sql = SqlSelect(fieldsToShow: fields, fieldsOrder: order, filterValues: filter, queryParameters: out IDictionary<string, object> args, FilteredFlags.Crud);
-			IEnumerable<TEntity> entities = DBS.GetList<TEntity>(query: sql, start, count + 1, args: args);
+			IEnumerable<TEntity> entities = DBS.GetList<TEntity>(sql, start, count + 1, args);
 			hasNext = entities.Count() > count;
 			return entities.Take(count).Select(entity => EntityToDto(entity));
 
@@ -218,7 +218,7 @@ namespace GARMEREL.Lib.Server.Api
 			string[] order = query.GetOrderFields();
 			System.Collections.Specialized.NameValueCollection filter = query.Filter;
 			string sql = SqlSelect(fieldsToShow: fields, fieldsOrder: order, filterValues: filter, queryParameters: out IDictionary<string, object> args, FilteredFlags.IsLookup);
-			IEnumerable<TEntity> entities = DBS.GetList<TEntity>(query: sql, start, count + 1, args: args);
+			IEnumerable<TEntity> entities = DBS.GetList<TEntity>(sql, start, count + 1, args);
 			hasNext = entities.Count() > count;
 			return entities.Take(count).Select(entity => EntityToDto(entity));
 		}
@@ -231,8 +231,8 @@ namespace GARMEREL.Lib.Server.Api
 		protected override int OnGetTotalRecords(SOLRITRAApiQuery query)
 		{
 			System.Collections.Specialized.NameValueCollection filter = query.Filter;
-			string count = DBS.SqlBuilder.Count(GetCachedClassMapper(), filterValues: filter, contextWhereClauses: ContextFilter, queryParameters: out IDictionary<string, object> args);
-			int total = DBS.Count<TEntity>(count, args: args);
+			string count = DBS.SqlBuilder.Count(GetCachedClassMapper(), filter, ContextFilter, out IDictionary<string, object> args);
+			int total = DBS.Count<TEntity>(count, args);
 			return total;
 		}
 		#endregion
@@ -335,8 +335,8 @@ namespace GARMEREL.Lib.Server.Api
 		/// <param name="query">API query string.</param>
 		protected sealed override void CheckFieldLevelSecurityOnFilterAndOrderLookup(SOLRITRAApiQuery query)
 		{
-			IEnumerable<string> aliasPropReal = GetCachedClassMapper().SelectPropertiesNames(flags: FilteredFlags.IsLookup);
-			IEnumerable<string> aliasPropCrud = GetCachedClassMapper().SelectPropertiesNames(flags: FilteredFlags.Crud);
+			IEnumerable<string> aliasPropReal = GetCachedClassMapper().SelectPropertiesNames(null, FilteredFlags.IsLookup);
+			IEnumerable<string> aliasPropCrud = GetCachedClassMapper().SelectPropertiesNames(null, FilteredFlags.Crud);
 			IEnumerable<string> deniedViewItemsView = GetDeniedViewItems();
 			IEnumerable<string> deniedViewItems = aliasPropCrud.Except(aliasPropReal, System.StringComparer.OrdinalIgnoreCase)
 				.Union(deniedViewItemsView, System.StringComparer.OrdinalIgnoreCase);
