@@ -1,8 +1,15 @@
 using System;
+using System.IO;
+using System.Reflection;
 using System.Threading;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.Cache.KVSCache;
+using GARMEREL.Lib.Data;
+using GARMEREL.Lib.Log;
+using GARMEREL.Lib.Monitoring.Tracklog;
+using GARMEREL.Lib.Server;
+using GARMEREL.Lib.Server.Log;
 using Xunit;
 
 namespace GARMEREL.Tests
@@ -11,13 +18,90 @@ namespace GARMEREL.Tests
     /// Cache centralizado (KVS) e log crítico: o registro gravado pelo SOLRITRASnowden chega ao GCRITICALLOG do MariaDB
     /// pelo servidor do log crítico, que o envia ao fabricante e limpa os antigos.
     /// </summary>
-    public class CriticalLogTests
+    public class CriticalLogTests : IDisposable
     {
+        private readonly string _logPath = Path.Combine(Path.GetTempPath(), "criticallog-" + Guid.NewGuid().ToString("N"));
+
         static CriticalLogTests()
         {
             // O KVSCache é do Host
             AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
         }
+
+        public CriticalLogTests()
+        {
+            SOLRITRATracklog.LogPath = _logPath;
+            MontaBroker();
+            EntraNoContexto("mestre");
+        }
+
+        /// <summary>
+        /// Contexto de um usuário do alias CorporeRM no MariaDB, com o CRC de login que o servidor confere (ValidateCRC), como o login o monta.
+        /// </summary>
+        internal static CorporePrincipal EntraNoContexto(string usuario)
+        {
+            CorporePrincipal principal = SOLRITRAContextManager.CreateContextData(usuario, "CorporeRM", MariaDbTests.ConnectionString, "MySql.Data.MySqlClient", "127.0.0.1", false, true);
+            object calc = Activator.CreateInstance(typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRACalcCRCLogin"), true);
+            principal.Crc = (short)calc.GetType().GetMethod("CalcCRC", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(calc, new object[] { usuario + MariaDbTests.ConnectionString.ToLower(), (ushort)7973 });
+            return principal;
+        }
+
+        public void Dispose()
+        {
+            SOLRITRAContextManager.SetContextData(null);
+            SOLRITRATracklog.LogPath = null;
+            if (Directory.Exists(_logPath))
+                Directory.Delete(_logPath, true);
+        }
+
+        /// <summary>
+        /// Monta as entradas do broker a partir dos assemblies da pasta, como o Host ao subir (SOLRITRABrokerModule.StartHost),
+        /// sem publicar os servidores: os servidores e módulos criados pelo broker passam a ser achados.
+        /// </summary>
+        internal static void MontaBroker()
+        {
+            lock (typeof(CriticalLogTests))
+            {
+                PropertyInfo brokerData = typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic);
+                if (brokerData.GetValue(null) != null)
+                    return;
+                SOLRITRABroker.Params.LoadConfig();
+                SOLRITRABroker.Params.ServersPath = "."; // SERVERSPATH do App.config (o Host o lê pelo adaptador do app.config)
+                Type tipo = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRABrokerFile");
+                object arquivo = Activator.CreateInstance(tipo, BindingFlags.Instance | BindingFlags.NonPublic, null,
+                    new object[] { "_Broker.dat", null, SearchOption.TopDirectoryOnly }, null);
+                tipo.GetMethod("InitializeBrokerData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(arquivo, null);
+                brokerData.SetValue(null, tipo.GetProperty("BrokerData", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(arquivo));
+            }
+        }
+
+        private static IDbServices NovoDbs()
+        {
+            return SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString);
+        }
+
+        #region Log crítico
+
+        [Fact]
+        public void LogCritico_GravadoNoArquivo_VaiParaOBancoEEEnviado()
+        {
+            string mensagem = "Erro crítico de teste " + Guid.NewGuid();
+            SOLRITRASnowden.Write(mensagem, "SQL: SELECT 1");
+
+            using (var server = new SOLRITRASnowdenServer())
+                server.SendCriticalLogToValrelin().Wait();
+
+            using (IDbServices dbs = NovoDbs())
+            {
+                object dados = dbs.QueryValue(null, "SELECT D.DADOS FROM GCRITICALLOG L JOIN GCRITICALLOGDADO D ON D.IDCRITICALLOG = L.IDCRITICALLOG " +
+                                                    "WHERE L.MENSAGEM = :MENSAGEM AND L.DATAENVIO IS NOT NULL", mensagem);
+                Assert.Equal("SQL: SELECT 1", dados);
+            }
+            Assert.Empty(Directory.GetFiles(Path.Combine(_logPath, "CriticalLog")));
+        }
+
+        #endregion
 
         #region Cache centralizado
 
