@@ -101,6 +101,33 @@ namespace GARMEREL.Tests
             Assert.Empty(Directory.GetFiles(Path.Combine(_logPath, "CriticalLog")));
         }
 
+        [Fact]
+        public void ServidorDoLogCritico_ApagaOsRegistrosDeMaisDe15DiasEMantemOsRecentes()
+        {
+            string antigo = Guid.NewGuid().ToString(), recente = Guid.NewGuid().ToString();
+            using (IDbServices dbs = NovoDbs())
+            {
+                foreach (var registro in new[] { Tuple.Create(antigo, DateTime.Now.AddDays(-20)), Tuple.Create(recente, DateTime.Now.AddDays(-1)) })
+                {
+                    dbs.QueryExec("INSERT INTO GCRITICALLOG (IDCRITICALLOG, DATA, MENSAGEM, TIPO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                                  "VALUES (:ID, :DATA, 'teste', 0, 'teste', $DATE, 'teste', $DATE)", registro.Item1, registro.Item2);
+                    dbs.QueryExec("INSERT INTO GCRITICALLOGDADO (IDCRITICALLOG, DATA, DADOS, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                                  "VALUES (:ID, :DATA, 'dados', 'teste', $DATE, 'teste', $DATE)", registro.Item1, registro.Item2);
+                }
+            }
+
+            // O que o executor do log crítico faz a cada dia
+            using (var server = new SOLRITRACriticalLogServer())
+                server.SendAndClear();
+
+            using (IDbServices dbs = NovoDbs())
+            {
+                const string sql = "SELECT COUNT(*) FROM GCRITICALLOG L JOIN GCRITICALLOGDADO D ON D.IDCRITICALLOG = L.IDCRITICALLOG WHERE L.IDCRITICALLOG = :ID";
+                Assert.Equal(0, Convert.ToInt32(dbs.QueryValue(0, sql, antigo)));
+                Assert.Equal(1, Convert.ToInt32(dbs.QueryValue(0, sql, recente)));
+            }
+        }
+
         #endregion
 
         #region Cache centralizado
