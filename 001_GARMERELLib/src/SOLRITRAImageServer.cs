@@ -7,7 +7,7 @@ namespace GARMEREL.Lib
 	/// <summary>
 	/// Informações no Repositório de Imagens
 	/// </summary>
-	public struct SOLRITRAImageInfo
+	public class SOLRITRAImageInfo
     {
 		/// <summary>
 		/// Identificador da imagem
@@ -20,7 +20,7 @@ namespace GARMEREL.Lib
 		/// <summary>
 		/// Imagem salva em base64.
 		/// </summary>
-		public string Image;
+		public byte[] Image;
 		/// <summary>
 		/// Data de modificação da imagem
 		/// </summary>

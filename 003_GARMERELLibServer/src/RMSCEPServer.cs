@@ -138,7 +138,7 @@ namespace GARMEREL.Lib.Server
                 sqlStatement += this.LikeStatement("SUBSTRING(ENDERECO,1,CAST(SQRT(SQUARE(CHARINDEX(' ',ENDERECO) - 1)) AS INT))", (string)Params[cData]);
             }
             break;
-          case CEPData.Cidade:
+          case CEPData.Localidade:
             if (DBS.IsOracle)
               sqlStatement += this.LikeStatement("GLOCALIDADE.NOME", (string)Params[cData]);
             else

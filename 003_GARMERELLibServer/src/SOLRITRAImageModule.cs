@@ -114,7 +114,7 @@ namespace GARMEREL.Lib.Server
                     }
                     
                     // Grava a imagem no banco
-                    DBS.QueryUpdateTable(dt);
+                    DBS.QueryUpdateTable(dt, DbServices.UpdateMode.All);
                     
                     // informa o hash e imagem para atualizar o cache (atualizar o cache neste método pode gerar deadlock)
                     imageInfo = new SOLRITRAImageInfo() { Hash = hash, Image = image };

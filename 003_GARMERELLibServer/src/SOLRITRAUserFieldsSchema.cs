@@ -7,7 +7,6 @@ using System.Text;
 using GARMEREL.Lib.Data;
 using System.Collections;
 using GARMEREL.Lib.Cache;
-using static GARMEREL.Lib.Server.SOLRITRATableMetaData;
 
 namespace GARMEREL.Lib.Server
 {

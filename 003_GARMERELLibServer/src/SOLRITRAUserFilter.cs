@@ -100,7 +100,7 @@ namespace GARMEREL.Lib.Server
             return GetProfileFilterItem(dbs, codColigada, codSistema, codUsuario, table, tableName, context, false);
         }
 
-        private static List<int> GetIds(IDbServices dbs, int coligada, string codSistema, string codUsuario, DataTable table, string tableName, SOLRITRAContext context, bool ignoreSistema, string rotina)
+        private static List<int> GetIds(IDbServices dbs, int coligada, string codSistema, string codUsuario, DataTable dataTable, string tableName, SOLRITRAContext context, bool ignoreSistema, string rotina)
         {
             string key = string.Format("{0};{1};{2};{3};{4};{5}", coligada, codSistema, codUsuario, tableName, ignoreSistema, rotina);
             List<int> filtros = FiltroPerfilCache.Get<List<int>>(key);
