@@ -139,7 +139,7 @@ namespace GARMEREL.Lib.Server
             if (string.IsNullOrEmpty(rootPath))
                rootPath = SOLRITRAUtils.GetAssemblyPath(System.Reflection.Assembly.GetExecutingAssembly());
 
-            var lReturn = string.Format(@"{0}\Processos\Logs\{1}\{2}\", rootPath, ProcessId, ExecutionId);
+            var lReturn = string.Format(@"{0}\Processos\Logs\{1}\{2}\", rootPath, ProcessId, ExecutionId).Replace('\\', Path.DirectorySeparatorChar);
             
             return lReturn;
         }

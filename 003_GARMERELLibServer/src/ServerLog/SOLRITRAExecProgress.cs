@@ -91,8 +91,8 @@ namespace GARMEREL.Lib.Server.ServerLog
             if (!force && progress == _lastSavedProgress)
                 return;
 
-            _dbs.QueryExec("UPDATE GJOBXEXECUCAO SET PERCPROGRESSO = :PERCPROGRESSO, MENSAGEMPROGRESSO = :MENSAGEMPROGRESSO WHERE IDJOB = :IDJOB AND IDEXECUCAO = :IDEXECUCAO",
-                progress, (object)_progressMessage ?? DBNull.Value, _idJob, _idExecucao);
+            _dbs.QueryExec("UPDATE GJOBXEXECUCAO SET PERCPROGRESSO = :PERCPROGRESSO, MENSAGEMPROGRESSO = :MENSAGEMPROGRESSO, RECMODIFIEDBY = :RECMODIFIEDBY, RECMODIFIEDON = $DATE WHERE IDJOB = :IDJOB AND IDEXECUCAO = :IDEXECUCAO",
+                progress, (object)_progressMessage ?? DBNull.Value, SOLRITRAContextManager.Principal?.Identity.Name ?? "$SYSTEM", _idJob, _idExecucao);
             _lastSavedProgress = progress;
         }
 
