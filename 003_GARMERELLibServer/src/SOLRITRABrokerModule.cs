@@ -136,13 +136,18 @@ namespace GARMEREL.Lib.Server
             ServiceHostBase host = new SOLRITRAServiceHost(type, item.Id, contracts);
             try
             {
-                Uri address = new Uri(baseAddress, item.Id);
-                System.ServiceModel.Channels.Binding binding = SOLRITRABroker.CreateBinding(RMSCOMMUNICATIONPROTOCOL.HTTP.ToString());
+                // Serviço REST: WebHttpBinding sob o prefixo da rota ("rest/", "api/v1/"), com os UriTemplate dos contratos
+                string restAddress = GetRestAddress(type);
+                Uri address = new Uri(baseAddress, (restAddress ?? string.Empty) + item.Id);
+                System.ServiceModel.Channels.Binding binding = restAddress == null
+                    ? SOLRITRABroker.CreateBinding(RMSCOMMUNICATIONPROTOCOL.HTTP.ToString()) : new WebHttpBinding();
                 // Um endpoint por contrato mais derivado: as operações herdadas vêm nele, e dois contratos com as mesmas
                 // operações no mesmo endereço confundiriam o despacho
                 foreach (Type contract in contracts.Where(c => !contracts.Any(o => o != c && c.IsAssignableFrom(o))))
                 {
                     ServiceEndpoint endpoint = host.AddServiceEndpoint(contract.FullName, binding, address);
+                    if (restAddress != null)
+                        endpoint.EndpointBehaviors.Add(new WebHttpBehavior());
                     endpoint.EndpointBehaviors.Add(new HttpEndpointBehavior());
                 }
                 host.Open();
@@ -153,6 +158,18 @@ namespace GARMEREL.Lib.Server
                 host.Abort();
                 Trace.WriteLine(string.Format("StartHost: o servidor {0} não foi publicado: {1}", item.Id, SOLRITRAException.GetExceptionText(e)));
             }
+        }
+
+        /// <summary>
+        /// Prefixo da rota de um serviço REST ([SOLRITRARestService], [SOLRITRARestRawService]…); null se não é REST.
+        /// </summary>
+        private static string GetRestAddress(Type type)
+        {
+            SOLRITRARestServiceAttribute rest = (SOLRITRARestServiceAttribute)Attribute.GetCustomAttribute(type, typeof(SOLRITRARestServiceAttribute), true);
+            if (rest != null)
+                return rest.Address ?? string.Empty;
+            GARMEREL.Lib.Communications.SOLRITRABaseService service = (GARMEREL.Lib.Communications.SOLRITRABaseService)Attribute.GetCustomAttribute(type, typeof(GARMEREL.Lib.Communications.SOLRITRABaseService), true);
+            return service == null ? null : service.BaseAddress ?? string.Empty;
         }
 
         /// <summary>
