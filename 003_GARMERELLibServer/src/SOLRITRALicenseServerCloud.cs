@@ -1259,7 +1259,7 @@ namespace GARMEREL.Lib.Server
       InitServer();
 
       var gparams = SOLRITRABroker.CreateObject<IGParamsModule>("GPARAMSModule");
-      IRMSModuleExtensionMethods.SetDbServices(gparams, DBS);
+      IRMSModuleExtensionMethods.SetDbServices(gparams, DBS, null);
       var environmentType = SOLRITRAConvert.ToInt32(gparams.CachedGParams.Environment);
 
       return environmentType;
