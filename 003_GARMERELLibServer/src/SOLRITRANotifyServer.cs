@@ -6,7 +6,7 @@ namespace GARMEREL.Lib.Server
 {
 	[Singleton]
 	[SOLRITRAServerInfo("", "")]
-	public abstract class SOLRITRANotifyServer : SOLRITRAServer, IRMSServerNotifyRegister
+	public abstract class SOLRITRANotifyServer : SOLRITRAServer, IRMSServerNotifyRegister, IRMSHotReload
 	{
 		protected abstract Type DoGetExecutorType(string aliasName);
 
