@@ -1,8 +1,6 @@
 using System;
 using System.Data;
-using System.Linq;
 using GARMEREL.Lib.GParams;
-using GARMEREL.Lib.Server.CrcBase;
 
 namespace GARMEREL.Lib.Server
 {
@@ -42,26 +40,21 @@ namespace GARMEREL.Lib.Server
 		}
 
 		/// <summary>
-		/// Grava o endereço do License Server em GPARAMS e recalcula o CRC de licença (CONTROLELIC) da linha.
+		/// Grava o endereço do License Server em GPARAMS. O CRC de licença (CONTROLELIC) tem de estar válido antes;
+		/// depois da gravação ele é recalculado, como a tela de parâmetros de licença faz.
 		/// </summary>
 		public void SaveLicenceServerAddress(string serverIp, int serverPort)
 		{
 			InitServer();
-			DataTable gparams = DBS.QuerySelect("GPARAMS", @"SELECT * FROM GPARAMS");
-			if (gparams.Rows.Count == 0)
-				throw new SOLRITRAApplicationException("GPARAMS não encontrado.");
-
-			SOLRITRACrcSecurity crc = new SOLRITRACrcSecurity();
-			foreach (DataRow row in gparams.Rows)
+			using (var crcManagement = CreateModule<IGParamsCRCManagement>("GParamsModule"))
 			{
-				row["LICENCESERVERADDRESS"] = serverIp;
-				row["LICENCESERVERPORT"] = serverPort;
-				row["CONTROLELIC"] = crc.CalcCRCParamsLicence(row);
-			}
-			DBS.QueryUpdate(gparams);
+				if (!crcManagement.CheckCRCParamsLicense())
+					SOLRITRAException.Throw(Properties.Resources.SLibValidCRCLicensaGPARAMSInvalido);
 
-			using (var gparamsCache = CreateModule<IGParamsCacheManagement>("GParamsModule"))
-				gparamsCache.ClearCache();
+				DBS.QueryExec(@"UPDATE GPARAMS SET LICENCESERVERADDRESS = :LICENCESERVERADDRESS, LICENCESERVERPORT = :LICENCESERVERPORT,
+					RECMODIFIEDBY = :RECMODIFIEDBY, RECMODIFIEDON = $DATE", serverIp, serverPort, SOLRITRAContextManager.Principal.Identity.Name);
+				crcManagement.UpdateCRCParamsLicense();
+			}
 		}
 
 		/// <summary>

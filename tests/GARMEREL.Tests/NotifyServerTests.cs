@@ -1,22 +1,26 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
+using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.LoginAsService.IService;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Server.HotReload.Domain.Interfaces;
 using GARMEREL.Lib.Server.NotifyServer.Domain;
 using GARMEREL.Lib.Server.NotifyServer.Infra;
+using VALRELIN.Licence.LSCloud;
 using Xunit;
 
 namespace GARMEREL.Tests
 {
     /// <summary>
     /// Serviços em segundo plano (notify servers): um executor por alias do alias.dat, com eleição do servidor controlador
-    /// em GNOTIFYSERVEREXECUTION no MariaDB; hot reload dos serviços pelo SOLRITRAHotReloadManager.
+    /// em GNOTIFYSERVEREXECUTION no MariaDB; hot reload dos serviços pelo SOLRITRAHotReloadManager; o consumo de licença
+    /// do health check diante do License Server (stand-in que sempre recusa).
     /// </summary>
     public class NotifyServerTests
     {
@@ -30,14 +34,21 @@ namespace GARMEREL.Tests
         {
             public CorporePrincipal ExecuteService(string aliasName, string serviceName) => ExecuteService(aliasName, serviceName, false);
 
-            public CorporePrincipal ExecuteService(string aliasName, string serviceName, bool checkDbVersion) =>
-                new CorporePrincipal(new CorporeIdentity("mestre"))
+            public CorporePrincipal ExecuteService(string aliasName, string serviceName, bool checkDbVersion)
+            {
+                var principal = new CorporePrincipal(new CorporeIdentity("mestre"))
                 {
                     ConnectionId = aliasName,
                     ConnectionString = MariaDbTests.ConnectionString,
                     DriverType = "MySql.Data.MySqlClient",
                     RunService = true
                 };
+                // CRC do login (usuário + conexão), que o InitServer de todo servidor confere (SOLRITRAServer.ValidateCRC)
+                Type calc = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRACalcCRCLogin");
+                principal.Crc = (short)calc.GetMethod("CalcCRC", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(Activator.CreateInstance(calc, true), new object[] { "mestre" + principal.ConnectionString.ToLower(), (ushort)7973 });
+                return principal;
+            }
 
             public void Dispose() { }
         }
@@ -162,6 +173,32 @@ namespace GARMEREL.Tests
 
             Assert.Throws<SOLRITRAValidateException>(() => SOLRITRAHotReloadManager.ValidateService("ServicoInexistente"));
             Assert.Throws<SOLRITRAValidateException>(() => SOLRITRAHotReloadManager.ValidateAlias("AliasInexistente"));
+        }
+    
+        [Fact]
+        public void HealthCheck_ConsumoDeLicenca_InformaARecusaDoLicenseServer()
+        {
+            AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");   // dentro do Host, como o arquivo do broker o marca
+            RegistrarNoBroker("SOLRITRAHealthCheckServer", typeof(SOLRITRAHealthCheckServer), "S");
+            RegistrarNoBroker("SOLRITRALicenseServerCloud", typeof(SOLRITRALicenseServerCloud), "S");
+            RegistrarNoBroker("RMSLSCloudClientServer", typeof(RMSLSCloudClientServer), "S");
+            RegistrarNoBroker("SOLRITRALicenceServer", typeof(SOLRITRALicenceServer), "S");
+            RegistrarNoBroker("GParamsModule", typeof(GParamsModule), "M");
+            SOLRITRAContextManager.SetContextData(new LoginComoServicoTeste().ExecuteService(Alias, "RMServices"));
+
+            // GPARAMS aponta o License Server para esta máquina (a gravação refaz o CRC de licença, CONTROLELIC)
+            using (IRMSLicenceServer licenceServer = SOLRITRABroker.CreateServer<IRMSLicenceServer>("SOLRITRALicenceServer"))
+                licenceServer.SaveLicenceServerAddress("127.0.0.1", 5555);
+
+            using (IRMSHealthCheckServer server = SOLRITRABroker.CreateServer<IRMSHealthCheckServer>("SOLRITRAHealthCheckServer"))
+            {
+                var result = server.ConsumeLicense();
+
+                Assert.Equal(HttpStatusCode.OK, result.StatusCode);
+                Assert.Equal("FW003", result.Item.Message.Code);
+                Assert.Equal(LSCloudClientSocket.NoLicenceErrorCode, result.Item.ReturnCode);
+                Assert.Contains("LS000", result.Item.Message.DetailedMessage);
+            }
         }
     }
 }
