@@ -750,7 +750,7 @@ namespace GARMEREL.Lib.Server
                 {
                     foreach (DataRow row in rows)
                     {
-                        module.GenerateRecordWorkflowFlow(context, workflow, row);
+                        SaveWorkflowInstance(module.GenerateRecordWorkflowFlow(context, workflow, row));
                     }
                     DBS.Commit();
                 }
@@ -759,6 +759,23 @@ namespace GARMEREL.Lib.Server
                     DBS.Rollback();
                     throw;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Grava a instância do fluxo gerada para o registro (GDATASERVERWORKFLOWITEM), lida depois pelos testes de segurança.
+        /// </summary>
+        private void SaveWorkflowInstance(SOLRITRADataServerWorkflowInstance workflowInstance)
+        {
+            using (DataTable table = DBS.QuerySelect("GDATASERVERWORKFLOWITEM", $"SELECT {WorkflowInstanceColumns} FROM GDATASERVERWORKFLOWITEM (NOLOCK) WHERE 0 = 1"))
+            {
+                DataRow row = table.NewRow();
+                row["IDDATASERVERWORKFLOWITEM"] = AutoInc.GetNewValue("G", 0, "IDDATASERVERWORKFLOWITEM", "GDATASERVERWORKFLOWITEM", "IDDATASERVERWORKFLOWITEM");
+                row["IDDATASERVERWORKFLOW"] = workflowInstance.IdWorkflow;
+                workflowInstance.Id = Convert.ToInt32(row["IDDATASERVERWORKFLOWITEM"]);
+                workflowInstance.SaveToRow(row);
+                table.Rows.Add(row);
+                DBS.QueryUpdate(table);
             }
         }
         #endregion
