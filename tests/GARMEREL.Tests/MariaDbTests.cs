@@ -4,6 +4,9 @@ using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
 using Xunit;
 
+// As classes de teste dividem o mesmo banco MariaDB (e o servidor de jobs do alias): rodam uma de cada vez.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace GARMEREL.Tests
 {
     /// <summary>
