@@ -5,7 +5,6 @@ using System.Linq;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Interfaces;
-using GARMEREL.Lib.Client;
 
 namespace GARMEREL.Lib.Server
 {
@@ -59,12 +58,12 @@ namespace GARMEREL.Lib.Server
         }
 
         /// <summary>
-        /// Altera o e-mail do usuário.
+        /// Altera o e-mail do usuário; a alteração fica em nome do usuário do contexto.
         /// </summary>
         public void UpdateEmailUsuario(string codUsuario, string email)
         {
             DBS.QueryExec("UPDATE GUSUARIO SET RECMODIFIEDBY = :RECMODIFIEDBY, RECMODIFIEDON = $DATE, EMAIL = :EMAIL WHERE CODUSUARIO = :CODUSUARIO",
-                SOLRITRAConvert.ToString(SOLRITRASession.Context?.CodUsuario, codUsuario), email, codUsuario);
+                SOLRITRAConvert.ToString(SOLRITRAContextManager.Principal?.Identity?.Name, codUsuario), email, codUsuario);
         }
 
         #endregion
