@@ -161,7 +161,8 @@ namespace GARMEREL.Lib.Server
         }
 
         /// <summary>
-        /// Prefixo da rota de um serviço REST ([SOLRITRARestService], [SOLRITRARestRawService]…); null se não é REST.
+        /// Prefixo da rota de um serviço REST ([SOLRITRARestService], [SOLRITRARestRawService]…; "rest/" quando o atributo
+        /// não o informa); null se não é REST.
         /// </summary>
         private static string GetRestAddress(Type type)
         {
@@ -169,7 +170,7 @@ namespace GARMEREL.Lib.Server
             if (rest != null)
                 return rest.Address ?? string.Empty;
             GARMEREL.Lib.Communications.SOLRITRABaseService service = (GARMEREL.Lib.Communications.SOLRITRABaseService)Attribute.GetCustomAttribute(type, typeof(GARMEREL.Lib.Communications.SOLRITRABaseService), true);
-            return service == null ? null : service.BaseAddress ?? string.Empty;
+            return service == null ? null : service.BaseAddress ?? "rest/";
         }
 
         /// <summary>

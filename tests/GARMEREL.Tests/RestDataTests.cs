@@ -142,7 +142,7 @@ namespace GARMEREL.Tests
     public class RestDataTests : IDisposable
     {
         private const string Servidor = "SOLRITRARestTesteServer";
-        private readonly string _url = "http://127.0.0.1:" + HostRestFixture.Porta + "/SOLRITRARestDataServer/";
+        private readonly string _url = "http://127.0.0.1:" + HostRestFixture.Porta + "/rest/SOLRITRARestDataServer/";
         private readonly BrokerItem _entrada;
 
         public RestDataTests()
