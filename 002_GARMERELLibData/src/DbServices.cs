@@ -1996,6 +1996,7 @@ namespace GARMEREL.Lib.Data
 		}
 
 		internal static readonly Regex RegexNoLock = new Regex(Regex.Escape("(NOLOCK)"), RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexGetDate = new Regex(@"GETDATE\(\)(?:\s*-\s*(\d+)(?![\d.]))?", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexWith = new Regex(@"\s+WITH\s+WITH", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
 		public string DatabaseId
@@ -2106,6 +2107,9 @@ namespace GARMEREL.Lib.Data
 			else
 			{
 				sqlText = RegexNoLock.Replace(sqlText, " ");
+				// MySQL: GETDATE() é NOW(); "GETDATE() - N" do SQL Server tira N dias
+				if (IsMySql)
+					sqlText = RegexGetDate.Replace(sqlText, m => m.Groups[1].Success ? "(NOW() - INTERVAL " + m.Groups[1].Value + " DAY)" : "NOW()");
 			}
 
 			if (IsOracle)

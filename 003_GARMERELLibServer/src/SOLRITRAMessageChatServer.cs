@@ -126,6 +126,7 @@ namespace GARMEREL.Lib.Server
             row["CODUSUARIOSENDER"] = codUsuarioSender;
             row["CODUSUARIOTO"] = codUsuarioTo;
             row["MESSAGEDATE"] = DateTime.Now;
+            row["PUSHTOCLIENT"] = 1; // como a entrada do cache (PushToClient): o executor só relê do banco as que vão ao cliente
             messagesTable.Rows.Add(row);
             DBS.QueryUpdate(messagesTable);
             SOLRITRAMessageChatEntry messageEntry = new SOLRITRAMessageChatEntry
