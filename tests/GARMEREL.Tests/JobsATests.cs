@@ -59,6 +59,9 @@ namespace GARMEREL.Tests
 
             using (var server = new SOLRITRACheckCRCWin32Server())
                 Assert.False(server.CheckCRCAutzMenu("77", "ZTJOBSA", "G"));
+
+            using (IDbServices dbs = NovoDbs())
+                dbs.QueryExec("DELETE FROM GAUTZMENU WHERE CODPERFIL = 'ZTJOBSA'");
         }
 
         #endregion
