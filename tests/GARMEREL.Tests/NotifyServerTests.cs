@@ -1,12 +1,17 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.GParams;
+using GARMEREL.Lib.Grafico;
 using GARMEREL.Lib.LoginAsService.IService;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Server.HotReload.Domain.Interfaces;
@@ -20,7 +25,7 @@ namespace GARMEREL.Tests
     /// <summary>
     /// Serviços em segundo plano (notify servers): um executor por alias do alias.dat, com eleição do servidor controlador
     /// em GNOTIFYSERVEREXECUTION no MariaDB; hot reload dos serviços pelo SOLRITRAHotReloadManager; o consumo de licença
-    /// do health check diante do License Server (stand-in que sempre recusa).
+    /// do health check diante do License Server (stand-in que sempre recusa); o alerta de gráfico quando o valor entra na faixa.
     /// </summary>
     public class NotifyServerTests
     {
@@ -80,6 +85,7 @@ namespace GARMEREL.Tests
         {
             RegistrarNoBroker("SOLRITRALoginAsServiceModule", typeof(LoginComoServicoTeste), "M");
             RegistrarNoBroker(nameof(NotifyServerTeste), typeof(NotifyServerTeste), "S");
+            RegistrarNoBroker("GParamsModule", typeof(GParamsModule), "M");
             ExecutorTeste.Processados.Clear();
             using (IDbServices dbs = Dbs())
                 dbs.QueryExec("DELETE FROM GNOTIFYSERVEREXECUTION WHERE NOTIFYSERVERNAME = :NOME", NotifyServerName);
@@ -183,7 +189,6 @@ namespace GARMEREL.Tests
             RegistrarNoBroker("SOLRITRALicenseServerCloud", typeof(SOLRITRALicenseServerCloud), "S");
             RegistrarNoBroker("RMSLSCloudClientServer", typeof(RMSLSCloudClientServer), "S");
             RegistrarNoBroker("SOLRITRALicenceServer", typeof(SOLRITRALicenceServer), "S");
-            RegistrarNoBroker("GParamsModule", typeof(GParamsModule), "M");
             SOLRITRAContextManager.SetContextData(new LoginComoServicoTeste().ExecuteService(Alias, "RMServices"));
 
             // GPARAMS aponta o License Server para esta máquina (a gravação refaz o CRC de licença, CONTROLELIC)
@@ -200,5 +205,134 @@ namespace GARMEREL.Tests
                 Assert.Contains("LS000", result.Item.Message.DetailedMessage);
             }
         }
+    
+        #region Alerta de gráfico
+
+        /// <summary> Servidor de gráficos (o GlbGraficoServer é do produto): o gauge vale <see cref="Valor"/>. </summary>
+        public class GraficoServerTeste : IRMSGraficoServer
+        {
+            public static double Valor;
+            public DataSet GetChartDataFromProvider(object[] pkProvider, object[] internalParams, object[] chartParams, SOLRITRAContext context)
+            {
+                var ds = new DataSet();
+                ds.Tables.Add("DADOS").Columns.Add("VALOR", typeof(double));
+                ds.Tables[0].Rows.Add(Valor);
+                return ds;
+            }
+            public DataTable GetProviderParameters(object[] pkProvider, object[] internalParams, SOLRITRAContext context) => new DataTable();
+            public string GetGaugeValueColumn(int codColigada, int codGrafico) => "VALOR";
+            public byte[] GetChartImage(object[] primaryKey, SOLRITRAContext context) => throw new NotSupportedException();
+            public bool Implements(Type type) => type.IsInstanceOfType(this);
+            public bool CheckServiceActivity() => true;
+            public void Dispose() { }
+        }
+
+        /// <summary> Data server do gráfico (o GlbGraficoData é do produto): lê o registro de GGRAFICO. </summary>
+        public class GraficoDataTeste : IRMSDataServer
+        {
+            public SOLRITRAContext Context { get; set; }
+            public DataSet ReadRecord(SOLRITRAContext context, object[] pk, object ownerData)
+            {
+                var ds = new DataSet();
+                using (IDbServices dbs = Dbs())
+                {
+                    dbs.QueryFill(ds, "GGRAFICO", "SELECT NOME, LAYOUT, IDFONTEDADOS, PARAMSFONTEDADOS FROM GGRAFICO WHERE CODCOLIGADA = :1 AND ID = :2", pk);
+                    dbs.QueryFill(ds, "GGRAFICOPARAMS", "SELECT NOME, NOME AS VALOR, NOME AS CODUSUARIO FROM GGRAFICO WHERE 1 = 0");
+                }
+                return ds;
+            }
+            public void ApplyExternalEnvironmentSecurity(bool value) => throw new NotSupportedException();
+            public void GetDataSet(out DataSet ds) => throw new NotSupportedException();
+            public DataSet ReadSchema(SOLRITRAContext context, object ownerData) => throw new NotSupportedException();
+            public DataSet ReadView(SOLRITRAContext context, object[] filter, object ownerData) => throw new NotSupportedException();
+            public DataSet ReadView(SOLRITRAContext context, object[] filter, int startRecord, int maxRecords, object ownerData) => throw new NotSupportedException();
+            public DataSet ReadView(ReadViewEventArgs args) => throw new NotSupportedException();
+            public DataSet ReadRecord(ReadRecordEventArgs args) => throw new NotSupportedException();
+            public int SaveRecord(SOLRITRAContext context, ref DataSet dataSet, object ownerData) => throw new NotSupportedException();
+            public DataSet ReadLookupView(SOLRITRAContext context, object[] filter, object ownerData) => throw new NotSupportedException();
+            public object[] ReadLookupValues(ReadLookupValuesEventArgs args) => throw new NotSupportedException();
+            public Hashtable GetLookupOptions(SOLRITRAContext context, object ownerData) => throw new NotSupportedException();
+            public DataSet ReadRecordSkippingSecurity(SOLRITRAContext context, object[] pk, object ownerData) => throw new NotSupportedException();
+            public int SaveRecordSkippingSecurity(SOLRITRAContext context, ref DataSet dataSet, object ownerData) => throw new NotSupportedException();
+            public int GetTotalRecords(SOLRITRAContext context, object[] filter, object ownerData) => throw new NotSupportedException();
+            public bool Implements(Type type) => type.IsInstanceOfType(this);
+            public bool CheckServiceActivity() => true;
+            public void Dispose() { }
+        }
+
+        /// <summary> Provedor de alerta (GTIPOALERTA.CLASSE): guarda os alertas enviados. </summary>
+        public class ProvedorAlertaTeste : IRMSChartAlertProvider
+        {
+            public static readonly List<SOLRITRAChartAlertContext> Enviados = new List<SOLRITRAChartAlertContext>();
+            public void SendChartAlert(SOLRITRAChartAlertContext context) => Enviados.Add(context);
+            public void GetProviderParamsInfo(out string assembly, out string classe) { assembly = null; classe = null; }
+        }
+
+        public class ChartAlertExecutorTeste : SOLRITRAChartAlertExecutor
+        {
+            public ChartAlertExecutorTeste(string aliasName) : base(aliasName, 20) { }
+            public void Executar() => InternalExecute();
+        }
+
+        private static object DataAlerta()
+        {
+            using (IDbServices dbs = Dbs())
+                return dbs.QueryValue(null, "SELECT DATAALERTA FROM GALERTAGRAFICO WHERE CODGRAFICO = 9901");
+        }
+
+        [Fact]
+        public void AlertaDeGrafico_DisparaUmaVezQuandoOValorEntraNaFaixaEVoltaADispararDepoisDeSair()
+        {
+            AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
+            RegistrarNoBroker("GlbGraficoServer", typeof(GraficoServerTeste), "S");
+            RegistrarNoBroker("GlbGraficoData", typeof(GraficoDataTeste), "S");
+            using (IDbServices dbs = Dbs())
+            {
+                foreach (string tabela in new[] { "GALERTAGRAFICO", "GTIPOALERTAGRAFICO" })
+                    dbs.QueryExec($"DELETE FROM {tabela} WHERE CODGRAFICO = 9901");
+                dbs.QueryExec("DELETE FROM GGRAFICO WHERE ID = 9901");
+                dbs.QueryExec("DELETE FROM GCATGRAFICOPERFIL WHERE IDCATEGORIA = 9901");
+                dbs.QueryExec("DELETE FROM GCATEGORIAGRAFICO WHERE ID = 9901");
+                dbs.QueryExec("DELETE FROM GUSRPERFIL WHERE CODUSUARIO = 'ztnotify'");
+                dbs.QueryExec("DELETE FROM GUSUARIO WHERE CODUSUARIO = 'ztnotify'");
+                dbs.QueryExec("DELETE FROM GTIPOALERTA WHERE CODTIPOALERTA = 'ZTTESTE'");
+
+                dbs.QueryExec("INSERT INTO GUSUARIO (CODUSUARIO, NOME, EMAIL, STATUS, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ('ztnotify', 'Notify', 'ztnotify@exemplo.com', 1, 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec("INSERT INTO GUSRPERFIL (CODCOLIGADA, CODSISTEMA, CODUSUARIO, CODPERFIL, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (1, 'G', 'ztnotify', 'ZTNOTIFY', 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec("INSERT INTO GCATEGORIAGRAFICO (ID, DESCRICAO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (9901, 'Teste', 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec("INSERT INTO GCATGRAFICOPERFIL (IDCATEGORIA, CODSISTEMAPERFIL, CODPERFIL, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (9901, 'G', 'ZTNOTIFY', 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec("INSERT INTO GGRAFICO (CODCOLIGADA, ID, IDCATEGORIA, NOME, LAYOUT, IDFONTEDADOS, PARAMSFONTEDADOS, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (1, 9901, 9901, 'Vendas', '<layout/>', 1, '', 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec("INSERT INTO GALERTAGRAFICO (CODCOLIGADA, CODGRAFICO, CODUSUARIO, TITULO, DESCRICAO, VALORINI, VALORFIM, CODUSUARIOCRIADOR, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (1, 9901, '$mestre$', 'Vendas altas', 'Vendas entre 40 e 60', 40, 60, 'mestre', 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec("INSERT INTO GTIPOALERTA (CODTIPOALERTA, DESCRICAO, ASSEMBLY, CLASSE, ORDEM, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ('ZTTESTE', 'Teste', :1, :2, 9, 'teste', $DATE, 'teste', $DATE)",
+                    Path(typeof(ProvedorAlertaTeste)), typeof(ProvedorAlertaTeste).FullName);
+                dbs.QueryExec("INSERT INTO GTIPOALERTAGRAFICO (CODCOLIGADA, CODGRAFICO, CODUSUARIO, VALORINI, VALORFIM, TIPOALERTA, PARAMS, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (1, 9901, '$mestre$', 40, 60, 'ZTTESTE', 'p=1', 'teste', $DATE, 'teste', $DATE)");
+            }
+            ProvedorAlertaTeste.Enviados.Clear();
+            var executor = new ChartAlertExecutorTeste(Alias);
+
+            GraficoServerTeste.Valor = 50;
+            executor.Executar();
+            var alerta = Assert.Single(ProvedorAlertaTeste.Enviados);
+            Assert.Equal(50, alerta.Valor);
+            Assert.Equal("Vendas", alerta.ChartTitle);
+            Assert.Equal("p=1", alerta.Params);
+            Assert.Equal("ztnotify@exemplo.com", Assert.Single(alerta.Users.Rows.Cast<DataRow>())["EMAIL"]);
+            Assert.NotEqual(DBNull.Value, DataAlerta() ?? DBNull.Value);
+
+            executor.Executar();                      // ainda na faixa: já alertado
+            Assert.Single(ProvedorAlertaTeste.Enviados);
+
+            GraficoServerTeste.Valor = 70;            // saiu da faixa: DATAALERTA volta a nulo
+            executor.Executar();
+            Assert.Equal(DBNull.Value, DataAlerta() ?? DBNull.Value);
+
+            GraficoServerTeste.Valor = 45;            // entrou de novo: novo alerta
+            executor.Executar();
+            Assert.Equal(2, ProvedorAlertaTeste.Enviados.Count);
+        }
+
+        #endregion
     }
 }
