@@ -14,6 +14,7 @@ using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.Grafico;
 using GARMEREL.Lib.LoginAsService.IService;
 using GARMEREL.Lib.Server;
+using GARMEREL.Lib.Server.Broker;
 using GARMEREL.Lib.Server.HotReload.Domain.Interfaces;
 using GARMEREL.Lib.Server.NotifyServer.Domain;
 using GARMEREL.Lib.Server.NotifyServer.Infra;
@@ -30,33 +31,11 @@ namespace GARMEREL.Tests
     public class NotifyServerTests
     {
         private const string Alias = "CorporeRM";
-        private const string NotifyServerName = "NotifyServerTests";
+        // O MariaDB é compartilhado por outras execuções dos testes: os registros desta levam o número do processo
+        private static readonly int Id = 9000 + Process.GetCurrentProcess().Id % 1000;
+        private static readonly string NotifyServerName = "NotifyServerTests" + Id;
 
         #region Classes do teste
-
-        /// <summary> Login do serviço no alias: o principal do MariaDB de teste (o módulo real é da área de login). </summary>
-        public class LoginComoServicoTeste : IRMSLoginAsServiceModule
-        {
-            public CorporePrincipal ExecuteService(string aliasName, string serviceName) => ExecuteService(aliasName, serviceName, false);
-
-            public CorporePrincipal ExecuteService(string aliasName, string serviceName, bool checkDbVersion)
-            {
-                var principal = new CorporePrincipal(new CorporeIdentity("mestre"))
-                {
-                    ConnectionId = aliasName,
-                    ConnectionString = MariaDbTests.ConnectionString,
-                    DriverType = "MySql.Data.MySqlClient",
-                    RunService = true
-                };
-                // CRC do login (usuário + conexão), que o InitServer de todo servidor confere (SOLRITRAServer.ValidateCRC)
-                Type calc = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRACalcCRCLogin");
-                principal.Crc = (short)calc.GetMethod("CalcCRC", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(Activator.CreateInstance(calc, true), new object[] { "mestre" + principal.ConnectionString.ToLower(), (ushort)7973 });
-                return principal;
-            }
-
-            public void Dispose() { }
-        }
 
         /// <summary> Executor com eleição de controlador: conta as vezes que processou, por alias. </summary>
         public class ExecutorTeste : SOLRITRANotifyServerExecutorController
@@ -71,7 +50,6 @@ namespace GARMEREL.Tests
             protected override void DoProcessController(INotifyServerWorker worker) => Processados.AddOrUpdate(AliasName, 1, (k, v) => v + 1);
         }
 
-        [SOLRITRAServerInfo("", "")]
         public class NotifyServerTeste : SOLRITRANotifyServer
         {
             protected override Type DoGetExecutorType(string aliasName) => typeof(ExecutorTeste);
@@ -83,24 +61,47 @@ namespace GARMEREL.Tests
 
         public NotifyServerTests()
         {
-            RegistrarNoBroker("SOLRITRALoginAsServiceModule", typeof(LoginComoServicoTeste), "M");
-            RegistrarNoBroker(nameof(NotifyServerTeste), typeof(NotifyServerTeste), "S");
-            RegistrarNoBroker("GParamsModule", typeof(GParamsModule), "M");
+            AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");   // dentro do Host, como o arquivo do broker o marca
+            RegistrarNoBroker(typeof(NotifyServerTeste), typeof(GraficoServerTeste), typeof(GraficoDataTeste));
             ExecutorTeste.Processados.Clear();
             using (IDbServices dbs = Dbs())
                 dbs.QueryExec("DELETE FROM GNOTIFYSERVEREXECUTION WHERE NOTIFYSERVERNAME = :NOME", NotifyServerName);
         }
 
-        /// <summary> Entrada do broker (na frente das que houver) para uma classe deste assembly. </summary>
-        private static void RegistrarNoBroker(string id, Type type, string itemType)
+        /// <summary>
+        /// Broker do Host (entradas montadas a partir dos assemblies da pasta, como no StartHost) mais as classes deste teste,
+        /// registradas pelo nome (GlbGraficoServer e GlbGraficoData, servidores do produto, pelas classes de teste).
+        /// </summary>
+        private static void RegistrarNoBroker(params Type[] types)
         {
-            PropertyInfo property = typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.NonPublic | BindingFlags.Static);
-            if (property.GetValue(null) == null)
-                property.SetValue(null, new SOLRITRABrokerData());
-            var broker = (IRMSBrokerData)property.GetValue(null);
-            if (broker.Data.Entries.Exists(i => i.Id == id && i.FullClassName == type.FullName))
-                return;
-            broker.Data.Entries.Insert(0, new BrokerItem { Id = id, FullClassName = type.FullName, Assembly = Path(type), Type = itemType });
+            const BindingFlags Interno = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+            PropertyInfo brokerData = typeof(SOLRITRABroker).GetProperty("BrokerData", Interno);
+            lock (typeof(NotifyServerTests))
+            {
+                if (brokerData.GetValue(null) == null)
+                {
+                    var configAdapter = new SOLRITRAAppConfigAdapter();
+                    configAdapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
+                    GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(configAdapter);
+                    SOLRITRABroker.Params.LoadConfig();
+                    Type brokerFile = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRABrokerFile");
+                    object file = Activator.CreateInstance(brokerFile, Interno, null, new object[] { "_Broker.dat", null, System.IO.SearchOption.TopDirectoryOnly }, null);
+                    brokerFile.GetMethod("InitializeBrokerData", Interno).Invoke(file, null);
+                    brokerData.SetValue(null, brokerFile.GetProperty("BrokerData", Interno).GetValue(file));
+                }
+                var data = (IRMSBrokerData)brokerData.GetValue(null);
+                foreach (Type type in types)
+                {
+                    string id = type.Name.Replace("GraficoServerTeste", "GlbGraficoServer").Replace("GraficoDataTeste", "GlbGraficoData");
+                    var info = new SOLRITRABrokerInfo("", "", "", "", "", "", "", "", "", "", "", "false")
+                    {
+                        LocaleId = "BRA", Id = id, Type = "S", SubType = "", Sliceable = "F", AutoRegister = "False", NotifyRegister = "False",
+                        Caption = id, HostClientEnabled = "False", Published = "N", FullClassName = type.FullName, Assembly = Path(type)
+                    };
+                    if (info.isIncludableBrokerRow(data))
+                        info.AddToBrokerDataSet(data);
+                }
+            }
         }
 
         private static string Path(Type type) => System.IO.Path.GetFileName(type.Assembly.Location);
@@ -184,12 +185,8 @@ namespace GARMEREL.Tests
         [Fact]
         public void HealthCheck_ConsumoDeLicenca_InformaARecusaDoLicenseServer()
         {
-            AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");   // dentro do Host, como o arquivo do broker o marca
-            RegistrarNoBroker("SOLRITRAHealthCheckServer", typeof(SOLRITRAHealthCheckServer), "S");
-            RegistrarNoBroker("SOLRITRALicenseServerCloud", typeof(SOLRITRALicenseServerCloud), "S");
-            RegistrarNoBroker("RMSLSCloudClientServer", typeof(RMSLSCloudClientServer), "S");
-            RegistrarNoBroker("SOLRITRALicenceServer", typeof(SOLRITRALicenceServer), "S");
-            SOLRITRAContextManager.SetContextData(new LoginComoServicoTeste().ExecuteService(Alias, "RMServices"));
+            using (var login = SOLRITRABroker.CreateObject<IRMSLoginAsServiceModule>("SOLRITRALoginAsServiceModule"))
+                SOLRITRAContextManager.SetContextData(login.ExecuteService(Alias, "RMServices"));
 
             // GPARAMS aponta o License Server para esta máquina (a gravação refaz o CRC de licença, CONTROLELIC)
             using (IRMSLicenceServer licenceServer = SOLRITRABroker.CreateServer<IRMSLicenceServer>("SOLRITRALicenceServer"))
@@ -264,7 +261,7 @@ namespace GARMEREL.Tests
         public class ProvedorAlertaTeste : IRMSChartAlertProvider
         {
             public static readonly List<SOLRITRAChartAlertContext> Enviados = new List<SOLRITRAChartAlertContext>();
-            public void SendChartAlert(SOLRITRAChartAlertContext context) => Enviados.Add(context);
+            public void SendChartAlert(SOLRITRAChartAlertContext context) { if (context.CodGrafico == Id) Enviados.Add(context); }
             public void GetProviderParamsInfo(out string assembly, out string classe) { assembly = null; classe = null; }
         }
 
@@ -277,37 +274,34 @@ namespace GARMEREL.Tests
         private static object DataAlerta()
         {
             using (IDbServices dbs = Dbs())
-                return dbs.QueryValue(null, "SELECT DATAALERTA FROM GALERTAGRAFICO WHERE CODGRAFICO = 9901");
+                return dbs.QueryValue(null, $"SELECT DATAALERTA FROM GALERTAGRAFICO WHERE CODGRAFICO = {Id}");
         }
 
         [Fact]
         public void AlertaDeGrafico_DisparaUmaVezQuandoOValorEntraNaFaixaEVoltaADispararDepoisDeSair()
         {
-            AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
-            RegistrarNoBroker("GlbGraficoServer", typeof(GraficoServerTeste), "S");
-            RegistrarNoBroker("GlbGraficoData", typeof(GraficoDataTeste), "S");
             using (IDbServices dbs = Dbs())
             {
                 foreach (string tabela in new[] { "GALERTAGRAFICO", "GTIPOALERTAGRAFICO" })
-                    dbs.QueryExec($"DELETE FROM {tabela} WHERE CODGRAFICO = 9901");
-                dbs.QueryExec("DELETE FROM GGRAFICO WHERE ID = 9901");
-                dbs.QueryExec("DELETE FROM GCATGRAFICOPERFIL WHERE IDCATEGORIA = 9901");
-                dbs.QueryExec("DELETE FROM GCATEGORIAGRAFICO WHERE ID = 9901");
-                dbs.QueryExec("DELETE FROM GUSRPERFIL WHERE CODUSUARIO = 'ztnotify'");
-                dbs.QueryExec("DELETE FROM GUSUARIO WHERE CODUSUARIO = 'ztnotify'");
-                dbs.QueryExec("DELETE FROM GTIPOALERTA WHERE CODTIPOALERTA = 'ZTTESTE'");
+                    dbs.QueryExec($"DELETE FROM {tabela} WHERE CODGRAFICO = {Id}");
+                dbs.QueryExec($"DELETE FROM GGRAFICO WHERE ID = {Id}");
+                dbs.QueryExec($"DELETE FROM GCATGRAFICOPERFIL WHERE IDCATEGORIA = {Id}");
+                dbs.QueryExec($"DELETE FROM GCATEGORIAGRAFICO WHERE ID = {Id}");
+                dbs.QueryExec($"DELETE FROM GUSRPERFIL WHERE CODUSUARIO = 'ztnotify{Id}'");
+                dbs.QueryExec($"DELETE FROM GUSUARIO WHERE CODUSUARIO = 'ztnotify{Id}'");
+                dbs.QueryExec($"DELETE FROM GTIPOALERTA WHERE CODTIPOALERTA = 'ZT{Id}'");
 
-                dbs.QueryExec("INSERT INTO GUSUARIO (CODUSUARIO, NOME, EMAIL, STATUS, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ('ztnotify', 'Notify', 'ztnotify@exemplo.com', 1, 'teste', $DATE, 'teste', $DATE)");
-                dbs.QueryExec("INSERT INTO GUSRPERFIL (CODCOLIGADA, CODSISTEMA, CODUSUARIO, CODPERFIL, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (1, 'G', 'ztnotify', 'ZTNOTIFY', 'teste', $DATE, 'teste', $DATE)");
-                dbs.QueryExec("INSERT INTO GCATEGORIAGRAFICO (ID, DESCRICAO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (9901, 'Teste', 'teste', $DATE, 'teste', $DATE)");
-                dbs.QueryExec("INSERT INTO GCATGRAFICOPERFIL (IDCATEGORIA, CODSISTEMAPERFIL, CODPERFIL, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (9901, 'G', 'ZTNOTIFY', 'teste', $DATE, 'teste', $DATE)");
-                dbs.QueryExec("INSERT INTO GGRAFICO (CODCOLIGADA, ID, IDCATEGORIA, NOME, LAYOUT, IDFONTEDADOS, PARAMSFONTEDADOS, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (1, 9901, 9901, 'Vendas', '<layout/>', 1, '', 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec($"INSERT INTO GUSUARIO (CODUSUARIO, NOME, EMAIL, STATUS, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ('ztnotify{Id}', 'Notify', 'ztnotify{Id}@exemplo.com', 1, 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec($"INSERT INTO GUSRPERFIL (CODCOLIGADA, CODSISTEMA, CODUSUARIO, CODPERFIL, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (1, 'G', 'ztnotify{Id}', 'ZTN{Id}', 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec($"INSERT INTO GCATEGORIAGRAFICO (ID, DESCRICAO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ({Id}, 'Teste', 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec($"INSERT INTO GCATGRAFICOPERFIL (IDCATEGORIA, CODSISTEMAPERFIL, CODPERFIL, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ({Id}, 'G', 'ZTN{Id}', 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec($"INSERT INTO GGRAFICO (CODCOLIGADA, ID, IDCATEGORIA, NOME, LAYOUT, IDFONTEDADOS, PARAMSFONTEDADOS, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (1, {Id}, {Id}, 'Vendas', '<layout/>', 1, '', 'teste', $DATE, 'teste', $DATE)");
                 dbs.QueryExec("INSERT INTO GALERTAGRAFICO (CODCOLIGADA, CODGRAFICO, CODUSUARIO, TITULO, DESCRICAO, VALORINI, VALORFIM, CODUSUARIOCRIADOR, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
-                              "VALUES (1, 9901, '$mestre$', 'Vendas altas', 'Vendas entre 40 e 60', 40, 60, 'mestre', 'teste', $DATE, 'teste', $DATE)");
-                dbs.QueryExec("INSERT INTO GTIPOALERTA (CODTIPOALERTA, DESCRICAO, ASSEMBLY, CLASSE, ORDEM, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ('ZTTESTE', 'Teste', :1, :2, 9, 'teste', $DATE, 'teste', $DATE)",
+                              $"VALUES (1, {Id}, '$mestre$', 'Vendas altas', 'Vendas entre 40 e 60', 40, 60, 'mestre', 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec($"INSERT INTO GTIPOALERTA (CODTIPOALERTA, DESCRICAO, ASSEMBLY, CLASSE, ORDEM, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ('ZT{Id}', 'Teste', :1, :2, 9, 'teste', $DATE, 'teste', $DATE)",
                     Path(typeof(ProvedorAlertaTeste)), typeof(ProvedorAlertaTeste).FullName);
                 dbs.QueryExec("INSERT INTO GTIPOALERTAGRAFICO (CODCOLIGADA, CODGRAFICO, CODUSUARIO, VALORINI, VALORFIM, TIPOALERTA, PARAMS, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
-                              "VALUES (1, 9901, '$mestre$', 40, 60, 'ZTTESTE', 'p=1', 'teste', $DATE, 'teste', $DATE)");
+                              $"VALUES (1, {Id}, '$mestre$', 40, 60, 'ZT{Id}', 'p=1', 'teste', $DATE, 'teste', $DATE)");
             }
             ProvedorAlertaTeste.Enviados.Clear();
             var executor = new ChartAlertExecutorTeste(Alias);
@@ -318,7 +312,7 @@ namespace GARMEREL.Tests
             Assert.Equal(50, alerta.Valor);
             Assert.Equal("Vendas", alerta.ChartTitle);
             Assert.Equal("p=1", alerta.Params);
-            Assert.Equal("ztnotify@exemplo.com", Assert.Single(alerta.Users.Rows.Cast<DataRow>())["EMAIL"]);
+            Assert.Equal($"ztnotify{Id}@exemplo.com", Assert.Single(alerta.Users.Rows.Cast<DataRow>())["EMAIL"]);
             Assert.NotEqual(DBNull.Value, DataAlerta() ?? DBNull.Value);
 
             executor.Executar();                      // ainda na faixa: já alertado
