@@ -214,12 +214,13 @@ namespace GARMEREL.Lib.Server
                     SOLRITRAContextManager.SetContextData(service);
                 }
 
+                // Os logs antes da situação final: quem espera o fim da execução já encontra os logs
                 string user = service.Identity.Name;
+                if (task != null)
+                    SaveLogs(dbs, task, jobId, execId, user);
                 dbs.QueryExec("UPDATE GJOBXEXECUCAO SET STATUS = CASE WHEN EMCANCELAMENTO = 1 THEN 3 ELSE :STATUS END, MENSAGEMSTATUS = :MENSAGEMSTATUS, DATAFIMEXEC = $DATE, " +
                               "PERCPROGRESSO = :PERCPROGRESSO, RECMODIFIEDBY = :RECMODIFIEDBY, RECMODIFIEDON = $DATE WHERE IDJOB = :IDJOB AND IDEXECUCAO = :IDEXECUCAO",
                     (int)status, string.IsNullOrEmpty(message) ? (object)DBNull.Value : message, task != null ? task.Progress : 0, user, jobId, execId);
-                if (task != null)
-                    SaveLogs(dbs, task, jobId, execId, user);
 
                 RecurrencePattern rp = job != null && Convert.ToInt32(job["ATIVO"]) == 1 ? SOLRITRAJobData.ReadRecurrence(job) : null;
                 if (rp != null)
