@@ -79,9 +79,18 @@ namespace GARMEREL.Tests
     }
 
     /// <summary>
+    /// Roda sozinha: o Host dos outros testes para todos os executores do servidor de jobs ao parar.
+    /// </summary>
+    [CollectionDefinition("Servidor de jobs", DisableParallelization = true)]
+    public class JobServerCollection
+    {
+    }
+
+    /// <summary>
     /// Um processo submetido pelo cliente de jobs fica em GJOBX/GJOBXEXECUCAO, o servidor de jobs do alias o apanha,
     /// roda com os seus parâmetros e deixa a situação, a mensagem e o log da execução.
     /// </summary>
+    [Collection("Servidor de jobs")]
     public class JobServerTests : IClassFixture<JobServerFixture>
     {
         private static SOLRITRAJobID Submeter(string serverName)
