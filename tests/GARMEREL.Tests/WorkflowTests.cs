@@ -153,25 +153,35 @@ namespace GARMEREL.Tests
         }
         #endregion
 
+        /// <summary>
+        /// Registra o módulo do CRM, o DataServer dos pedidos e o autoincremento na sessão e grava um fluxo RM CRM
+        /// com as etapas informadas pelo servidor de fluxos.
+        /// </summary>
+        private WorkflowServer NovoServidorComFluxo(IDbServices dbs, IDbServices dbsDataServer, CrmModule crm, params SOLRITRADataServerCRMWorkflowState[] etapas)
+        {
+            PrepararBanco(dbs);
+            SOLRITRABrokerContainer.RegisterModule<IRMSDataServerWorkflowModule>(crm, "SOLRITRADataServerWorkflowCRMModule");
+            SOLRITRABrokerContainer.RegisterServer<IRMSDataServer>(new PedidoDataServer(dbsDataServer), DataServerName);
+            SOLRITRABrokerContainer.RegisterObject<IRMSAutoInc>(ForaDaSessao(() => SOLRITRAAutoInc.CreateSOLRITRAAutoInc(dbs)), "SOLRITRAAutoInc");
+            var server = new WorkflowServer(dbs);
+            var fluxo = new SOLRITRADataServerCRMWorkflow { DataServerName = DataServerName, ActionName = ActionName, CreateOnNewRecord = true, CodColigadaTipoAtendimento = 1, CodTipoAtendimento = 10 };
+            fluxo.States.AddRange(etapas);
+            server.SaveWorkflows(null, new List<SOLRITRADataServerWorkflow> { fluxo });
+            return server;
+        }
+
         [Fact]
-        public void FluxoCrm_EtapaDoRegistroBloqueiaOProcessoAteOAtendimentoAvancar()
+        public void FluxoCrm_EtapaDoRegistroBloqueiaProcessoEEdicaoAteOAtendimentoAvancar()
         {
             using (IDbServices dbs = NovoDbs())
             using (IDbServices dbsDataServer = NovoDbs())
             {
-                PrepararBanco(dbs);
+                // Na tarefa 1 do atendimento o faturamento e a edição ficam bloqueados para pedidos abertos; na tarefa 2, não
                 var crm = new CrmModule(dbs);
-                SOLRITRABrokerContainer.RegisterModule<IRMSDataServerWorkflowModule>(crm, "SOLRITRADataServerWorkflowCRMModule");
-                SOLRITRABrokerContainer.RegisterServer<IRMSDataServer>(new PedidoDataServer(dbsDataServer), DataServerName);
-                SOLRITRABrokerContainer.RegisterObject<IRMSAutoInc>(ForaDaSessao(() => SOLRITRAAutoInc.CreateSOLRITRAAutoInc(dbs)), "SOLRITRAAutoInc");
-                var server = new WorkflowServer(dbs);
+                var server = NovoServidorComFluxo(dbs, dbsDataServer, crm,
+                    new SOLRITRADataServerCRMWorkflowState { CodColigadaTarefa = 1, CodTipoAtendimento = 10, CodTarefa = 1, LockProcess = true, LockRecord = true, ProcessNames = ProcessoBloqueado, ActionNames = "", Condition = "SITUACAO = 'ABERTO'" },
+                    new SOLRITRADataServerCRMWorkflowState { CodColigadaTarefa = 1, CodTipoAtendimento = 10, CodTarefa = 2 });
                 var context = new SOLRITRAContext { CodColigada = 1 };
-
-                // Configuração: na tarefa 1 do atendimento o faturamento fica bloqueado; na tarefa 2, não
-                var fluxo = new SOLRITRADataServerCRMWorkflow { DataServerName = DataServerName, ActionName = ActionName, CreateOnNewRecord = true, CodColigadaTipoAtendimento = 1, CodTipoAtendimento = 10 };
-                fluxo.States.Add(new SOLRITRADataServerCRMWorkflowState { CodColigadaTarefa = 1, CodTipoAtendimento = 10, CodTarefa = 1, LockProcess = true, ProcessNames = ProcessoBloqueado, ActionNames = "" });
-                fluxo.States.Add(new SOLRITRADataServerCRMWorkflowState { CodColigadaTarefa = 1, CodTipoAtendimento = 10, CodTarefa = 2 });
-                server.SaveWorkflows(null, new List<SOLRITRADataServerWorkflow> { fluxo });
 
                 SOLRITRADataServerWorkflow lido = Assert.Single(server.GetWorkflows(DataServerName, ActionName, 1));
                 Assert.IsType<SOLRITRADataServerCRMWorkflow>(lido);
@@ -187,9 +197,29 @@ namespace GARMEREL.Tests
 
                 Assert.False(server.AllowExecuteProcess(context, Processo(ProcessoBloqueado), DataServerName));
                 Assert.True(server.AllowExecuteProcess(context, Processo("ZWfOutroProc"), DataServerName));
+                using (DataSet registro = new PedidoDataServer(dbsDataServer).ReadView(context, new object[] { "ID = 1" }, null))
+                {
+                    server.ReadWorkflowSecurity(context, registro, new object[] { 1 }, DataServerName, ActionName);
+                    Assert.True(SOLRITRAConvert.ToBoolean(DataProps.GetProps(registro.Tables[0], TabProps.ReadOnly)));
+                }
 
                 crm.TarefaAtual["1"] = 2;
                 Assert.True(server.AllowExecuteProcess(context, Processo(ProcessoBloqueado), DataServerName));
+            }
+        }
+
+        [Fact]
+        public void FluxoCrm_RegistroSemFluxo_EtapaPadraoBloqueiaOProcesso()
+        {
+            using (IDbServices dbs = NovoDbs())
+            using (IDbServices dbsDataServer = NovoDbs())
+            {
+                // Etapa padrão (sem tarefa): vale para os registros cujo fluxo ainda não foi gerado
+                var server = NovoServidorComFluxo(dbs, dbsDataServer, new CrmModule(dbs),
+                    new SOLRITRADataServerCRMWorkflowState { LockProcess = true, ProcessNames = ProcessoBloqueado, ActionNames = "" });
+
+                Assert.False(server.AllowExecuteProcess(new SOLRITRAContext { CodColigada = 1 }, Processo(ProcessoBloqueado), DataServerName));
+                Assert.True(server.AllowExecuteProcess(new SOLRITRAContext { CodColigada = 1 }, Processo("ZWfOutroProc"), DataServerName));
             }
         }
 
