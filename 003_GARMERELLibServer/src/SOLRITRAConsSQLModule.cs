@@ -572,7 +572,7 @@ namespace GARMEREL.Lib.Server
 
         private void ApplyUserFilterSecurity(DataTable table, int codColigada, string codAplicacao, string codUsuario, string tableName, string codSentenca)
         {
-            var filtro = SOLRITRAUserFilter.GetFilterItem(DBS, codColigada, codAplicacao, codUsuario, table, tableName);
+            var filtro = SOLRITRAUserFilter.GetFilterItem(DBS, codColigada, codAplicacao, codUsuario, table, tableName, null);
 
             if (filtro != null)
             {

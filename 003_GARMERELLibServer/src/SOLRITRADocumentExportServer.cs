@@ -52,7 +52,7 @@ namespace GARMEREL.Lib.Server
                     var chartSource = (SOLRITRADocumentExportChartSource)pars.DataSource;
                     IRMSGraficoServer graph = SOLRITRABroker.CreateLocalObject("GlbGraficoServer") as IRMSGraficoServer;
                     byte[] image = graph.GetChartImage(chartSource.CharPrimaryKey, pars.Context);
-                    if(pars.FileType == ExportFileType.Png)
+                    if(pars.FileType == ExportFileType.PNG)
                         pathLocal += ".jpg";
                     else
                         pathLocal += ".png";
@@ -69,7 +69,7 @@ namespace GARMEREL.Lib.Server
                     SOLRITRACriptografia str = new SOLRITRACriptografia();
                     googleService.UploadFile(pars.User, str.DecryptStringConn(pars.Password), pathLocal, pars.FileName, pars.Replace);
                 }
-                else if (pars.ExportDestination == ExportDestination.Sharepoint)
+                else if (pars.ExportDestination == ExportDestination.ECM)
                 {
                     byte[] image = File.ReadAllBytes(pathLocal);
                     RMSECMServices ecmService = new RMSECMServices();
@@ -146,33 +146,33 @@ namespace GARMEREL.Lib.Server
 
                 switch (pars.FileType)
                 {
-                    case ExportFileType.Excel:
+                    case ExportFileType.XLS:
                         path += ".xls";
                         this.VerifyFileExists(path);
                         DevExpress.Export.ExportSettings.DefaultExportType = DevExpress.Export.ExportType.WYSIWYG;
                         view.ExportToXls(path);
                         break;
-                    case ExportFileType.Cvs:
+                    case ExportFileType.CSV:
                         path += ".csv";
                         this.VerifyFileExists(path);
                         this.ExportToCsv(DataSource, path);
                         break;
-                    case ExportFileType.Rtf:
+                    case ExportFileType.RTF:
                         path += ".rtf";
                         this.VerifyFileExists(path);
                         view.ExportToRtf(path);
                         break;
-                    case ExportFileType.Text:
+                    case ExportFileType.TXT:
                         path += ".txt";
                         this.VerifyFileExists(path);
                         view.ExportToText(path);
                         break;
-                    case ExportFileType.Pdf:
+                    case ExportFileType.PDF:
                         path += ".pdf";
                         this.VerifyFileExists(path);
                         view.ExportToPdf(path);
                         break;
-                    case ExportFileType.Xlsx:
+                    case ExportFileType.XLSX:
                         path += ".xlsx";
                         this.VerifyFileExists(path);
                         DevExpress.Export.ExportSettings.DefaultExportType = DevExpress.Export.ExportType.WYSIWYG;

@@ -1,0 +1,124 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.ServiceModel.Syndication;
+using GARMEREL.Lib;
+using GARMEREL.Lib.Data;
+using GARMEREL.Lib.RSSReader;
+using GARMEREL.Lib.Server;
+using Xunit;
+
+namespace GARMEREL.Tests
+{
+    /// <summary>
+    /// Consultas SQL (GCONSSQL) executadas pelo SOLRITRAConsSQLExecServer no MariaDB de teste, e o leitor de RSS.
+    /// </summary>
+    public class ConsSqlTests : IDisposable
+    {
+        private const string Driver = "MySql.Data.MySqlClient";
+
+        public ConsSqlTests()
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
+            {
+                dbs.QueryExec("DELETE FROM GCONSSQL WHERE CODSENTENCA LIKE 'ZTCONS%'");
+                InserirConsulta(dbs, "ZTCONS.01", "Consultas do teste",
+                    "SELECT CODSENTENCA, TITULO FROM GCONSSQL WHERE APLICACAO = :APLICACAO AND CODSENTENCA LIKE :PREFIXO ORDER BY CODSENTENCA");
+                InserirConsulta(dbs, "ZTCONS.02", "Outra consulta", "SELECT 1 AS UM FROM GCONSSQL");
+            }
+            MontarBroker();
+            CorporePrincipal principal = SOLRITRAContextManager.CreateContextData("mestre", "CorporeRM", MariaDbTests.ConnectionString, Driver, "teste", false, false);
+            principal.Crc = CrcDoLogin(principal);
+        }
+
+        /// <summary>
+        /// CRC que o login grava no principal e que SOLRITRAServer.ValidateCRC confere (usuário + string de conexão).
+        /// </summary>
+        private static short CrcDoLogin(CorporePrincipal principal)
+        {
+            Type calcType = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRACalcCRCLogin", true);
+            object calc = Activator.CreateInstance(calcType, true);
+            return (short)calcType.GetMethod("CalcCRC", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(calc, new object[] { principal.Identity.Name + principal.ConnectionString.ToLower(), (ushort)7973 });
+        }
+
+        /// <summary>
+        /// Lado servidor do broker como o Host o monta (SOLRITRABrokerModule.StartHost), sem publicar os servidores:
+        /// as entradas vêm dos assemblies dos servidores e os servidores são criados neste processo.
+        /// </summary>
+        private static void MontarBroker()
+        {
+            AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "2");
+            SOLRITRAAppConfigAdapter configAdapter = new SOLRITRAAppConfigAdapter();
+            configAdapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
+            GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(configAdapter);
+            SOLRITRABroker.Params.LoadConfig();
+            Type brokerFileType = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRABrokerFile", true);
+            object brokerFile = Activator.CreateInstance(brokerFileType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { "_Broker.dat", null, SearchOption.TopDirectoryOnly }, null);
+            brokerFileType.GetMethod("InitializeBrokerData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(brokerFile, null);
+            object brokerData = brokerFileType.GetProperty("BrokerData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(brokerFile);
+            typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, brokerData);
+        }
+
+        public void Dispose()
+        {
+            SOLRITRAContextManager.SetAuthenticated(false);
+        }
+
+        private static void InserirConsulta(IDbServices dbs, string codSentenca, string titulo, string sentenca)
+        {
+            dbs.QueryExec("INSERT INTO GCONSSQL (CODCOLIGADA, APLICACAO, CODSENTENCA, TITULO, SENTENCA, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                          "VALUES (0, 'G', :CODSENTENCA, :TITULO, :SENTENCA, 'teste', $DATE, 'teste', $DATE)", codSentenca, titulo, sentenca);
+        }
+
+        [Fact]
+        public void ConsultaSalva_ExecutaComOsParametrosEDevolveAsLinhas()
+        {
+            using (SOLRITRAConsSQLExecServer server = new SOLRITRAConsSQLExecServer())
+            {
+                DataTable resultado = server.ExecSQL(0, "G", "ZTCONS.01", "mestre", "G", "ZTCONS%");
+
+                Assert.Equal(new[] { "ZTCONS.01", "ZTCONS.02" }, resultado.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["CODSENTENCA"])).ToArray());
+                Assert.Equal("Outra consulta", Convert.ToString(resultado.Rows[1]["TITULO"]));
+            }
+        }
+
+        [Fact]
+        public void ConsultaPorNomeEValor_UsuarioSemPermissaoNemSupervisor_EhRecusado()
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
+                dbs.QueryExec("DELETE FROM GPERMIS WHERE CODUSUARIO = 'ztcons_sem'");
+            using (SOLRITRAConsSQLExecServer server = new SOLRITRAConsSQLExecServer())
+            {
+                var ex = Assert.ThrowsAny<Exception>(() => server.ExecSQLWithParamsNameValue(1, "G", "ZTCONS.01", "ztcons_sem", null, "APLICACAO=G", "PREFIXO=ZTCONS%"));
+                Assert.Equal(GARMEREL.Lib.Properties.Resources.SLibValidSemPermissaoParaExecutarAction, ex.Message);
+            }
+        }
+
+        [Fact]
+        public void LeitorRss_LeOCanalDeUmArquivoRss()
+        {
+            string arquivo = Path.Combine(Path.GetTempPath(), "ztcons_canal.xml");
+            File.WriteAllText(arquivo, @"<?xml version=""1.0"" encoding=""utf-8""?>
+<rss version=""2.0""><channel><title>Canal de teste</title><link>http://127.0.0.1/canal</link><description>Avisos</description>
+<item><title>Primeiro aviso</title><link>http://127.0.0.1/canal/1</link><description>Texto do primeiro</description><pubDate>Mon, 07 Dec 2026 10:00:00 GMT</pubDate></item>
+<item><title>Segundo aviso</title><link>http://127.0.0.1/canal/2</link><description>Texto do segundo</description></item>
+</channel></rss>");
+            try
+            {
+                RMSRSSReaderClass leitor = new RMSRSSReaderClass("mestre", 1, false);
+                SyndicationFeed canal = leitor.GetRSSData(new Uri(arquivo).AbsoluteUri, string.Empty, string.Empty);
+
+                Assert.Equal("Canal de teste", canal.Title.Text);
+                Assert.Equal(new[] { "Primeiro aviso", "Segundo aviso" }, canal.Items.Select(i => i.Title.Text).ToArray());
+                Assert.Equal("Texto do primeiro", canal.Items.First().Summary.Text);
+            }
+            finally
+            {
+                File.Delete(arquivo);
+            }
+        }
+    }
+}
