@@ -3,6 +3,8 @@
 -- GCONSSQL (consultas SQL salvas), GCONSSQLCAMPOS (títulos das colunas), GCONSSQLPARAMETROS (parâmetros :PARAM),
 -- GCONSSQLSTOREDPROCS (procedures executadas antes/depois), GDBCONNECTION (conexões externas das consultas).
 -- Tabelas do leitor de RSS (RMSRSSReaderData): GRSSCANALUSUARIO, GRSSITEMUSUARIO, GRSSCONFIGUSUARIO.
+-- Tabelas dos canais RSS publicados (RMSRSSFeederModule/RMSRSSFeederServer): GCANALRSS, GFONTERSS (fontes: consulta
+-- SQL que gera os itens), GFONTERSSPARAMS (parâmetros das fontes) e GCANALRSSPERFILPERMIS (perfis que leem o canal).
 
 -- Conexões externas usadas pelas consultas (GCONSSQL.IDDBCONNECTION); CONNECTIONSTRING criptografada
 CREATE TABLE IF NOT EXISTS GDBCONNECTION (
@@ -144,3 +146,80 @@ CREATE TABLE IF NOT EXISTS GRSSCONFIGUSUARIO (
     RECMODIFIEDON    DATETIME      NULL,
     PRIMARY KEY (CODUSUARIO)
 );
+
+-- Canais RSS publicados pelo servidor
+CREATE TABLE IF NOT EXISTS GCANALRSS (
+    CODCOLIGADA      SMALLINT      NOT NULL,
+    ID               INT           NOT NULL,
+    TITULO           VARCHAR(100)  NULL,
+    DESCRICAO        VARCHAR(500)  NULL,
+    URL              VARCHAR(500)  NULL,
+    IDIMAGEM         INT           NULL,
+    PODEALTERAR      SMALLINT      NULL,
+    PODEEXCLUIR      SMALLINT      NULL,
+    VERSAO           VARCHAR(20)   NULL,
+    GUID             VARCHAR(36)   NULL,
+    CONTROLE         VARCHAR(20)   NULL,
+    RECCREATEDBY     VARCHAR(50)   NULL,
+    RECCREATEDON     DATETIME      NULL,
+    RECMODIFIEDBY    VARCHAR(50)   NULL,
+    RECMODIFIEDON    DATETIME      NULL,
+    PRIMARY KEY (CODCOLIGADA, ID)
+);
+
+-- Fontes de um canal: a consulta SQL de alerta gera um item por linha; TITULO/DESCRICAO são formatos ({0}...);
+-- o link do item é a consulta de leitura ou URLLEITURA
+CREATE TABLE IF NOT EXISTS GFONTERSS (
+    CODCOLIGADA         SMALLINT      NOT NULL,
+    IDCANAL             INT           NOT NULL,
+    ID                  INT           NOT NULL,
+    ACTIONFONTEALERTA   VARCHAR(100)  NULL,
+    CODCOLCONSALERTA    SMALLINT      NULL,
+    CODAPLICCONSALERTA  CHAR(1)       NULL,
+    CODCONSALERTA       VARCHAR(16)   NULL,
+    CODCOLFILTROALERTA  SMALLINT      NULL,
+    IDFILTROALERTA      INT           NULL,
+    TITULO              VARCHAR(100)  NULL,
+    DESCRICAO           VARCHAR(500)  NULL,
+    CODCOLCONSLEITURA   SMALLINT      NULL,
+    CODAPLICCONSLEITURA CHAR(1)       NULL,
+    CODCONSLEITURA      VARCHAR(16)   NULL,
+    URLLEITURA          VARCHAR(500)  NULL,
+    RECCREATEDBY        VARCHAR(50)   NULL,
+    RECCREATEDON        DATETIME      NULL,
+    RECMODIFIEDBY       VARCHAR(50)   NULL,
+    RECMODIFIEDON       DATETIME      NULL,
+    PRIMARY KEY (CODCOLIGADA, ID)
+);
+
+-- Parâmetros das fontes; TIPO (SOLRITRAFeedValueType): 0 = chave/parâmetros da consulta, 1 = título, 2 = descrição,
+-- 3 = URL, 4 = data de publicação; VALOR: constante, $RSS_USER$, $RSS_USER_LAST_COL$, $RSS_READING_DATE$ ou $RSS_Field$COLUNA
+CREATE TABLE IF NOT EXISTS GFONTERSSPARAMS (
+    CODCOLIGADA      SMALLINT      NOT NULL,
+    IDFONTE          INT           NOT NULL,
+    ID               INT           NOT NULL,
+    TIPO             SMALLINT      NOT NULL,
+    NOME             VARCHAR(100)  NULL,
+    VALOR            VARCHAR(255)  NULL,
+    RECCREATEDBY     VARCHAR(50)   NULL,
+    RECCREATEDON     DATETIME      NULL,
+    RECMODIFIEDBY    VARCHAR(50)   NULL,
+    RECMODIFIEDON    DATETIME      NULL,
+    PRIMARY KEY (CODCOLIGADA, IDFONTE, ID)
+);
+
+-- Perfis que podem ler um canal (canal sem perfis: leitura anônima)
+CREATE TABLE IF NOT EXISTS GCANALRSSPERFILPERMIS (
+    CODCOLIGADA      SMALLINT      NOT NULL,
+    IDCANAL          INT           NOT NULL,
+    CODSISTEMAPERFIL CHAR(1)       NOT NULL,
+    CODPERFIL        VARCHAR(30)   NOT NULL,
+    RECCREATEDBY     VARCHAR(50)   NULL,
+    RECCREATEDON     DATETIME      NULL,
+    RECMODIFIEDBY    VARCHAR(50)   NULL,
+    RECMODIFIEDON    DATETIME      NULL,
+    PRIMARY KEY (CODCOLIGADA, IDCANAL, CODSISTEMAPERFIL, CODPERFIL)
+);
+
+-- Última coligada do usuário, lida por SOLRITRAContextServer.GetLastColigada (o canal RSS formata os itens com ela)
+ALTER TABLE GUSUARIO ADD COLUMN IF NOT EXISTS ULTIMACOLIGADA SMALLINT NULL;

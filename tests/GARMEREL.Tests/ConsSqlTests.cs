@@ -98,6 +98,38 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void CanalRss_PublicaUmItemPorLinhaDaConsultaDaFonte()
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
+            {
+                const string controle = "'teste', $DATE, 'teste', $DATE";
+                dbs.QueryExec("DELETE FROM GCANALRSS WHERE CODCOLIGADA = 0 AND ID = 901");
+                dbs.QueryExec("DELETE FROM GFONTERSS WHERE CODCOLIGADA = 0 AND ID = 901");
+                dbs.QueryExec("DELETE FROM GFONTERSSPARAMS WHERE CODCOLIGADA = 0 AND IDFONTE = 901");
+                dbs.QueryExec("INSERT INTO GCANALRSS (CODCOLIGADA, ID, TITULO, DESCRICAO, URL, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (0, 901, 'Consultas', 'Consultas do teste', 'http://127.0.0.1/rss', " + controle + ")");
+                dbs.QueryExec("INSERT INTO GFONTERSS (CODCOLIGADA, IDCANAL, ID, CODCOLCONSALERTA, CODAPLICCONSALERTA, CODCONSALERTA, TITULO, DESCRICAO, URLLEITURA, " +
+                              "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (0, 901, 901, 0, 'G', 'ZTCONS.01', 'Consulta {0}', '{0}', 'http://127.0.0.1/cons/{0}', " + controle + ")");
+                // Tipo 0: parâmetros da consulta da fonte; 1, 2 e 3: título, descrição e URL de cada item, tirados da linha
+                string[,] parametros = { { "0", "APLICACAO", "G" }, { "0", "PREFIXO", "ZTCONS%" }, { "1", "T", "$RSS_Field$CODSENTENCA" },
+                                         { "2", "D", "$RSS_Field$TITULO" }, { "3", "U", "$RSS_Field$CODSENTENCA" } };
+                for (int i = 0; i < parametros.GetLength(0); i++)
+                    dbs.QueryExec("INSERT INTO GFONTERSSPARAMS (CODCOLIGADA, IDFONTE, ID, TIPO, NOME, VALOR, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                                  "VALUES (0, 901, :ID, :TIPO, :NOME, :VALOR, " + controle + ")", i + 1, Convert.ToInt32(parametros[i, 0]), parametros[i, 1], parametros[i, 2]);
+            }
+
+            string xml;
+            using (RMSRSSFeederServer server = new RMSRSSFeederServer())
+                xml = server.GetRSSXML(0, 901, "mestre", "http://127.0.0.1/");
+
+            SyndicationFeed canal = SyndicationFeed.Load(System.Xml.XmlReader.Create(new StringReader(xml)));
+            Assert.Equal("Consultas", canal.Title.Text);
+            Assert.Equal(new[] { "Consulta ZTCONS.01", "Consulta ZTCONS.02" }, canal.Items.Select(i => i.Title.Text).ToArray());
+            Assert.Equal("Outra consulta", canal.Items.Last().Summary.Text);
+        }
+
+        [Fact]
         public void LeitorRss_LeOCanalDeUmArquivoRss()
         {
             string arquivo = Path.Combine(Path.GetTempPath(), "ztcons_canal.xml");
