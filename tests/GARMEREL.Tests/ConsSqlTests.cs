@@ -1,10 +1,12 @@
 using System;
+using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel.Syndication;
 using GARMEREL.Lib;
+using GARMEREL.Lib.ConfigOptions;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.RSSReader;
 using GARMEREL.Lib.Server;
@@ -28,7 +30,7 @@ namespace GARMEREL.Tests
                     "SELECT CODSENTENCA, TITULO FROM GCONSSQL WHERE APLICACAO = :APLICACAO AND CODSENTENCA LIKE :PREFIXO ORDER BY CODSENTENCA");
                 InserirConsulta(dbs, "ZTCONS.02", "Outra consulta", "SELECT 1 AS UM FROM GCONSSQL");
             }
-            MontarBroker();
+            Assert.True(_broker.Value);
             CorporePrincipal principal = SOLRITRAContextManager.CreateContextData("mestre", "CorporeRM", MariaDbTests.ConnectionString, Driver, "teste", false, false);
             principal.Crc = CrcDoLogin(principal);
         }
@@ -44,22 +46,43 @@ namespace GARMEREL.Tests
                 .Invoke(calc, new object[] { principal.Identity.Name + principal.ConnectionString.ToLower(), (ushort)7973 });
         }
 
+        private static readonly Lazy<bool> _broker = new Lazy<bool>(MontarBroker);
+
         /// <summary>
-        /// Lado servidor do broker como o Host o monta (SOLRITRABrokerModule.StartHost), sem publicar os servidores:
-        /// as entradas vêm dos assemblies dos servidores e os servidores são criados neste processo.
+        /// Lado servidor do broker como o Host o monta (SOLRITRABrokerModule.StartHost), uma vez, sem publicar os
+        /// servidores: as entradas vêm dos assemblies da pasta dos servidores e os servidores são criados neste processo.
         /// </summary>
-        private static void MontarBroker()
+        private static bool MontarBroker()
         {
             AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "2");
-            SOLRITRAAppConfigAdapter configAdapter = new SOLRITRAAppConfigAdapter();
-            configAdapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
-            GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(configAdapter);
+            Settings.Default.RegisterAdapter(new PastaDosServidoresAdapter());
             SOLRITRABroker.Params.LoadConfig();
             Type brokerFileType = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRABrokerFile", true);
             object brokerFile = Activator.CreateInstance(brokerFileType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { "_Broker.dat", null, SearchOption.TopDirectoryOnly }, null);
             brokerFileType.GetMethod("InitializeBrokerData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(brokerFile, null);
             object brokerData = brokerFileType.GetProperty("BrokerData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(brokerFile);
             typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, brokerData);
+            return true;
+        }
+
+        /// <summary>
+        /// Só a pasta dos servidores do App.config (as demais chaves ficam com os adapters já registrados, ex.: a porta de outro Host de teste).
+        /// </summary>
+        private class PastaDosServidoresAdapter : ISettingsAdapter
+        {
+            public void RegisterSetting(object data)
+            {
+            }
+
+            public object GetValue(string key)
+            {
+                return key == RMSCONFIGOPTIONSENUM.SERVERSPATH.ToString() ? ConfigurationManager.AppSettings[key] : null;
+            }
+
+            public string[] All
+            {
+                get { return new string[0]; }
+            }
         }
 
         public void Dispose()
