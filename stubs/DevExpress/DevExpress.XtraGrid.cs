@@ -282,14 +282,14 @@ namespace DevExpress.XtraGrid.Views.Grid
                 foreach (string line in lines.Skip(start).Take(60))
                     content.Append(" (").Append(line.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)")).Append(") '");
                 content.Append(" ET");
-                objects.Add(string.Format("<< /Length {0} >>\nstream\n{1}\nendstream", Encoding.GetEncoding(1252).GetByteCount(content.ToString()), content));
+                objects.Add(string.Format("<< /Length {0} >>\nstream\n{1}\nendstream", Encoding.GetEncoding(28591).GetByteCount(content.ToString()), content));
                 objects.Add(string.Format("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents {0} 0 R >>", objects.Count));
                 pageIds.Add(objects.Count);
             }
             objects[0] = "<< /Type /Catalog /Pages 2 0 R >>";
             objects[1] = string.Format("<< /Type /Pages /Kids [{0}] /Count {1} >>", string.Join(" ", pageIds.Select(id => id + " 0 R")), pageIds.Count);
 
-            Encoding encoding = Encoding.GetEncoding(1252);
+            Encoding encoding = Encoding.GetEncoding(28591);
             using (MemoryStream pdf = new MemoryStream())
             {
                 Action<string> write = text => { byte[] bytes = encoding.GetBytes(text); pdf.Write(bytes, 0, bytes.Length); };
