@@ -232,6 +232,7 @@ namespace GARMEREL.Lib.Server
                 foreach (SOLRITRAMenuRibbonPage page in menuCustom.Pages) menu.Pages.Add(page);
             }
 
+            if (Type.GetType("GARMEREL.Lib.Client.LibProfileController, GARMEREL.Lib.Client") == null) return; // como em MergeMenuLib: sem o assembly do cliente não há menu de perfil a juntar
             SOLRITRAMenu menuProfile = GetMenu("GARMEREL.Lib.Client.LibProfileController, GARMEREL.Lib.Client", context);
             foreach (SOLRITRAMenuRibbonPage page in menuProfile.Pages) menu.Pages.Add(page);
         }
@@ -569,7 +570,7 @@ namespace GARMEREL.Lib.Server
         /// <returns></returns>
         private static APIMenu GetAuthorizedMenuItemsOfParentMenu(SOLRITRAContext context, string parentID)
         {
-            if (IPCache.Contains<APIMenu>(parentID))
+            if (IPCache.Contains<List<KeyValuePair<string, APIMenu>>>(parentID))
             {
                 var permissoesUsuario = LoadUserPermissions(context);
 
@@ -901,7 +902,7 @@ namespace GARMEREL.Lib.Server
                      LEFT JOIN GSEGMENTO(NOLOCK) ON GMODULO.IDSEGMENTO = GSEGMENTO.IDSEGMENTO
                      WHERE (	ACTIVE = 1	AND
                           (	GMODULO.PERMISSOES IS NULL	OR GMODULO.PERMISSOES = 'S') AND
-                          ( EXISTS ({(DBS.IsSqlServer ? columnCompany : columnCompanyOracle)})) AND                           
+                          ( EXISTS ({(DBS.IsSqlServer ? columnCompany : DBS.IsOracle ? columnCompanyOracle : columnCompanyOracle.Replace(" AND ROWNUM = 1", ""))})) AND                           
                              GMENU.MENUTYPE in ({(int)SOLRITRAMenuServerTypeEnum.WIN},{(int)SOLRITRAMenuServerTypeEnum.WEB}))
                      ORDER BY GMODULO.IDSEGMENTO,GMODULO.CODSISTEMA,GMODULO.MODULECAPTION";
 
