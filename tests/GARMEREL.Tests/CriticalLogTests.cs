@@ -18,20 +18,15 @@ namespace GARMEREL.Tests
     /// Cache centralizado (KVS) e log crítico: o registro gravado pelo SOLRITRASnowden chega ao GCRITICALLOG do MariaDB
     /// pelo servidor do log crítico, que o envia ao fabricante e limpa os antigos.
     /// </summary>
+    [Collection("SOLRITRATracklog.LogPath")] // trocam a pasta de log do processo: não rodam em paralelo
     public class CriticalLogTests : IDisposable
     {
         private readonly string _logPath = Path.Combine(Path.GetTempPath(), "criticallog-" + Guid.NewGuid().ToString("N"));
 
-        static CriticalLogTests()
-        {
-            // O KVSCache é do Host
-            AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
-        }
-
         public CriticalLogTests()
         {
             SOLRITRATracklog.LogPath = _logPath;
-            MontaBroker();
+            MontaBroker(); // também põe o processo no lado do Host, de que o KVSCache depende
             EntraNoContexto("mestre");
         }
 
@@ -133,7 +128,7 @@ namespace GARMEREL.Tests
         #region Cache centralizado
 
         [Fact]
-        public void CacheKVS_OutroServicoDoMesmoCacheLeOValor()
+        public void CacheKVS_OutroServicoDoMesmoCacheLeEApagaOValor()
         {
             IRMSCacheService cache = CacheService.CreateKVSService(typeof(CriticalLogTests), "kvs", CacheIsolation.NoIsolation);
             Assert.Equal("KVSCacheService", cache.GetType().Name);
@@ -143,6 +138,10 @@ namespace GARMEREL.Tests
 
             Assert.Equal("três", outro.Get<CacheTests.ItemCache>("chave").Nome);
             Assert.False(outro.Contains<CacheTests.ItemCache>("outra"));
+
+            // Guardar nulo tira a chave do cache centralizado (SOLRITRAParamsCacheServer.ClearCacheByClassName)
+            outro.Put("chave", (CacheTests.ItemCache)null);
+            Assert.False(cache.Contains<CacheTests.ItemCache>("chave"));
         }
 
         [Fact]

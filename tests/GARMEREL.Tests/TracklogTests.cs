@@ -9,6 +9,7 @@ namespace GARMEREL.Tests
     /// <summary>
     /// Tracklog: a entrada chega ao arquivo da pasta de log; nível ou opção que não grava não escreve nada nele.
     /// </summary>
+    [Collection("SOLRITRATracklog.LogPath")] // trocam a pasta de log do processo: não rodam em paralelo
     public class TracklogTests : IDisposable
     {
         private readonly string _logPath = Path.Combine(Path.GetTempPath(), "tracklog-" + Guid.NewGuid().ToString("N"));

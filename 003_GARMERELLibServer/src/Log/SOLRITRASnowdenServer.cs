@@ -21,6 +21,8 @@ namespace GARMEREL.Lib.Server.Log
     [SOLRITRAServerInfo("")]
     public class SOLRITRASnowdenServer : SOLRITRAServer
     {
+        private const string ImportingExtension = ".importing";
+
         #region Métodos Públicos
         /// <summary>
         /// Grava no banco os registros dos arquivos locais do log crítico e envia ao fabricante os pendentes.
@@ -60,7 +62,7 @@ namespace GARMEREL.Lib.Server.Log
         #region Métodos Privados
         /// <summary>
         /// Grava no banco cada linha (um <see cref="SOLRITRASnowdenLog"/> em JSON) dos arquivos do log crítico.
-        /// O arquivo é renomeado antes da leitura (o SOLRITRASnowden passa a gravar num novo) e apagado depois dela.
+        /// O arquivo é renomeado antes da leitura (o SOLRITRASnowden passa a gravar num novo) e apagado depois de gravado.
         /// </summary>
         private void ImportLocalFiles()
         {
@@ -70,16 +72,19 @@ namespace GARMEREL.Lib.Server.Log
 
             foreach (string file in Directory.GetFiles(folder, SOLRITRASnowden.CriticalLogPrefix + "_*.log"))
             {
-                string importing = file + ".importing";
                 try
                 {
-                    File.Move(file, importing);
+                    File.Move(file, file + ImportingExtension);
                 }
                 catch (IOException)
                 {
-                    continue; // em uso: fica para a próxima execução
+                    // em uso: fica para a próxima execução
                 }
+            }
 
+            // Inclui os arquivos que uma execução anterior renomeou e não terminou de gravar
+            foreach (string importing in Directory.GetFiles(folder, SOLRITRASnowden.CriticalLogPrefix + "_*.log" + ImportingExtension))
+            {
                 foreach (string line in File.ReadAllLines(importing).Where(l => !string.IsNullOrWhiteSpace(l)))
                     InsertLog(JsonConvert.DeserializeObject<SOLRITRASnowdenLog>(line));
                 File.Delete(importing);
