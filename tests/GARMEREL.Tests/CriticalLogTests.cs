@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using GARMEREL.Lib;
@@ -26,7 +27,7 @@ namespace GARMEREL.Tests
         public CriticalLogTests()
         {
             SOLRITRATracklog.LogPath = _logPath;
-            MontaBroker(); // também põe o processo no lado do Host, de que o KVSCache depende
+            MontaBroker();
             EntraNoContexto("mestre");
         }
 
@@ -51,23 +52,34 @@ namespace GARMEREL.Tests
         }
 
         /// <summary>
-        /// Monta as entradas do broker a partir dos assemblies da pasta, como o Host ao subir (SOLRITRABrokerModule.StartHost),
-        /// sem publicar os servidores: os servidores e módulos criados pelo broker passam a ser achados.
+        /// Entradas do broker montadas a partir dos assemblies da pasta, como o Host ao subir (SOLRITRABrokerFile, em SOLRITRABrokerModule.StartHost),
+        /// sem publicar os servidores; juntadas às que outros testes já registraram. Marca o processo como Host, de que o KVSCache depende.
         /// </summary>
         internal static void MontaBroker()
         {
             lock (typeof(CriticalLogTests))
             {
-                PropertyInfo brokerData = typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic);
-                if (brokerData.GetValue(null) != null)
+                if (!SOLRITRABroker.InServerSide())
+                    AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
+                if (new[] { "GParamsModule", "SOLRITRALocaleModule", "SOLRITRALoginServer", "SOLRITRAMenuServer" }.All(id => SOLRITRABroker.GetObjectType(id) != null))
                     return;
+
+                var configAdapter = new SOLRITRAAppConfigAdapter();
+                configAdapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
+                GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(configAdapter);
                 SOLRITRABroker.Params.LoadConfig();
-                SOLRITRABroker.Params.ServersPath = "."; // SERVERSPATH do App.config (o Host o lê pelo adaptador do app.config)
                 Type tipo = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRABrokerFile");
                 object arquivo = Activator.CreateInstance(tipo, BindingFlags.Instance | BindingFlags.NonPublic, null,
-                    new object[] { "_Broker.dat", null, SearchOption.TopDirectoryOnly }, null);
+                    new object[] { "_BrokerCriticalLog.dat", null, SearchOption.TopDirectoryOnly }, null); // arquivo próprio: outros testes gravam o _Broker.dat ao mesmo tempo
                 tipo.GetMethod("InitializeBrokerData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(arquivo, null);
-                brokerData.SetValue(null, tipo.GetProperty("BrokerData", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(arquivo));
+                var montado = (IRMSBrokerData)tipo.GetProperty("BrokerData", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(arquivo);
+
+                PropertyInfo brokerData = typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic);
+                var atual = (IRMSBrokerData)brokerData.GetValue(null);
+                if (atual == null)
+                    brokerData.SetValue(null, montado);
+                else
+                    atual.Data.Entries.AddRange(montado.Data.Entries.Where(e => !atual.Data.Entries.Exists(a => a.Id == e.Id)).ToList());
             }
         }
 
