@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using GARMEREL.Lib;
@@ -18,15 +19,10 @@ namespace GARMEREL.Tests
     /// Cache centralizado (KVS) e log crítico: o registro gravado pelo SOLRITRASnowden chega ao GCRITICALLOG do MariaDB
     /// pelo servidor do log crítico, que o envia ao fabricante e limpa os antigos.
     /// </summary>
+    [Collection("SOLRITRATracklog.LogPath")] // trocam a pasta de log do processo: não rodam em paralelo
     public class CriticalLogTests : IDisposable
     {
         private readonly string _logPath = Path.Combine(Path.GetTempPath(), "criticallog-" + Guid.NewGuid().ToString("N"));
-
-        static CriticalLogTests()
-        {
-            // O KVSCache é do Host
-            AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
-        }
 
         public CriticalLogTests()
         {
@@ -56,23 +52,34 @@ namespace GARMEREL.Tests
         }
 
         /// <summary>
-        /// Monta as entradas do broker a partir dos assemblies da pasta, como o Host ao subir (SOLRITRABrokerModule.StartHost),
-        /// sem publicar os servidores: os servidores e módulos criados pelo broker passam a ser achados.
+        /// Entradas do broker montadas a partir dos assemblies da pasta, como o Host ao subir (SOLRITRABrokerFile, em SOLRITRABrokerModule.StartHost),
+        /// sem publicar os servidores; juntadas às que outros testes já registraram. Marca o processo como Host, de que o KVSCache depende.
         /// </summary>
         internal static void MontaBroker()
         {
             lock (typeof(CriticalLogTests))
             {
-                PropertyInfo brokerData = typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic);
-                if (brokerData.GetValue(null) != null)
+                if (!SOLRITRABroker.InServerSide())
+                    AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
+                if (new[] { "GParamsModule", "SOLRITRALocaleModule", "SOLRITRALoginServer", "SOLRITRAMenuServer" }.All(id => SOLRITRABroker.GetObjectType(id) != null))
                     return;
+
+                var configAdapter = new SOLRITRAAppConfigAdapter();
+                configAdapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
+                GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(configAdapter);
                 SOLRITRABroker.Params.LoadConfig();
-                SOLRITRABroker.Params.ServersPath = "."; // SERVERSPATH do App.config (o Host o lê pelo adaptador do app.config)
                 Type tipo = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRABrokerFile");
                 object arquivo = Activator.CreateInstance(tipo, BindingFlags.Instance | BindingFlags.NonPublic, null,
-                    new object[] { "_Broker.dat", null, SearchOption.TopDirectoryOnly }, null);
+                    new object[] { "_BrokerCriticalLog.dat", null, SearchOption.TopDirectoryOnly }, null); // arquivo próprio: outros testes gravam o _Broker.dat ao mesmo tempo
                 tipo.GetMethod("InitializeBrokerData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(arquivo, null);
-                brokerData.SetValue(null, tipo.GetProperty("BrokerData", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(arquivo));
+                var montado = (IRMSBrokerData)tipo.GetProperty("BrokerData", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(arquivo);
+
+                PropertyInfo brokerData = typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic);
+                var atual = (IRMSBrokerData)brokerData.GetValue(null);
+                if (atual == null)
+                    brokerData.SetValue(null, montado);
+                else
+                    atual.Data.Entries.AddRange(montado.Data.Entries.Where(e => !atual.Data.Entries.Exists(a => a.Id == e.Id)).ToList());
             }
         }
 
@@ -133,7 +140,7 @@ namespace GARMEREL.Tests
         #region Cache centralizado
 
         [Fact]
-        public void CacheKVS_OutroServicoDoMesmoCacheLeOValor()
+        public void CacheKVS_OutroServicoDoMesmoCacheLeEApagaOValor()
         {
             IRMSCacheService cache = CacheService.CreateKVSService(typeof(CriticalLogTests), "kvs", CacheIsolation.NoIsolation);
             Assert.Equal("KVSCacheService", cache.GetType().Name);
@@ -143,6 +150,10 @@ namespace GARMEREL.Tests
 
             Assert.Equal("três", outro.Get<CacheTests.ItemCache>("chave").Nome);
             Assert.False(outro.Contains<CacheTests.ItemCache>("outra"));
+
+            // Guardar nulo tira a chave do cache centralizado (SOLRITRAParamsCacheServer.ClearCacheByClassName)
+            outro.Put("chave", (CacheTests.ItemCache)null);
+            Assert.False(cache.Contains<CacheTests.ItemCache>("chave"));
         }
 
         [Fact]
