@@ -1997,6 +1997,7 @@ namespace GARMEREL.Lib.Data
 
 		internal static readonly Regex RegexNoLock = new Regex(Regex.Escape("(NOLOCK)"), RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexGetDate = new Regex(@"GETDATE\(\)(?:\s*-\s*(\d+)(?![\d.]))?", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexRowNum = new Regex(@"\s+AND\s+ROWNUM\s*<?=\s*(\d+)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexWith = new Regex(@"\s+WITH\s+WITH", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
 		public string DatabaseId
@@ -2109,7 +2110,13 @@ namespace GARMEREL.Lib.Data
 				sqlText = RegexNoLock.Replace(sqlText, " ");
 				// MySQL: GETDATE() é NOW(); "GETDATE() - N" do SQL Server tira N dias
 				if (IsMySql)
+				{
 					sqlText = RegexGetDate.Replace(sqlText, m => m.Groups[1].Success ? "(NOW() - INTERVAL " + m.Groups[1].Value + " DAY)" : "NOW()");
+					// "AND ROWNUM <= N" do ramo não SQL Server (Oracle) é o LIMIT N no fim da sentença
+					Match rowNum = RegexRowNum.Match(sqlText);
+					if (rowNum.Success)
+						sqlText = RegexRowNum.Replace(sqlText, " ") + " LIMIT " + rowNum.Groups[1].Value;
+				}
 			}
 
 			if (IsOracle)

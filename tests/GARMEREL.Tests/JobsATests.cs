@@ -82,6 +82,29 @@ namespace GARMEREL.Tests
                 Assert.Equal(layout, server.GetMDIInfo(Usuario, "Layout"));
         }
 
+        [Fact]
+        public void Mdi_UsoDaAcaoRegistradoApareceNasPreferenciasDoUsuario()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GUSRACTIONEXEC WHERE CODUSUARIO = :1", Usuario);
+                dbs.QueryExec("DELETE FROM GUSRACTIONPREF WHERE CODUSUARIO = :1", Usuario);
+            }
+
+            using (var server = new SOLRITRAUserActionPrefServer())
+            {
+                server.LogActionExecution(1, Usuario, "GlbActionJobsA?modo=1");
+                System.Threading.Thread.Sleep(1100);
+                server.LogActionExecution(1, Usuario, "GlbActionJobsA");
+
+                DataRow acao = (DataRow)Assert.Single(server.GetUserActionPref(Usuario, false).Rows);
+                Assert.Equal("GlbActionJobsA", acao["ACTIONID"]);
+                Assert.Equal(2, Convert.ToInt32(acao["NUMEROACESSOS"]));
+                Assert.NotEqual(DBNull.Value, acao["PENULTIMOACESSO"]);
+                Assert.Equal(DBNull.Value, acao["ANTEPENULTIMOACESSO"]);
+            }
+        }
+
         #endregion
 
         #region Job 11: contexto do usuário
