@@ -1,0 +1,148 @@
+// Stand-in do servidor Fluig (plataforma de ECM/BPM do fabricante, que não pode ser obtida aqui): responde, em
+// 127.0.0.1 (System.Net.HttpListener), aos serviços SOAP do webdesk que os clientes do GARMEREL chamam no caminho
+// do mapeamento de usuário → colaborador: ECMColleagueService.getColleagueByLogin (validação do administrador,
+// SOLRITRAFluigMod.GetParamsFluig) e ColleagueService.getColleague / getColleaguesMail
+// (SOLRITRAFluigIntegrationServer.GetColleagueID). Os colaboradores ficam numa lista em memória (Colaboradores);
+// usuário/senha errados voltam como SOAP Fault, como no Fluig. Usado só pelos testes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+
+namespace Fluig.Webdesk
+{
+    /// <summary>Colaborador (colleague) de uma empresa do Fluig.</summary>
+    public class Colaborador
+    {
+        public int CompanyId;
+        public string ColleagueId;
+        public string Nome;
+        public string Login;
+        public string Email;
+        public string Senha;
+    }
+
+    /// <summary>Servidor Fluig em 127.0.0.1 com os serviços ColleagueService e ECMColleagueService do webdesk.</summary>
+    public class FluigServidor : IDisposable
+    {
+        private const string NsSoap = "http://schemas.xmlsoap.org/soap/envelope/";
+        private const string NsFluig = "http://ws.foundation.ecm.technology.totvs.com/";
+
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly Thread _thread;
+
+        public readonly List<Colaborador> Colaboradores = new List<Colaborador>();
+
+        /// <summary>Endereço do servidor (o que se grava em GPARAMS.FLUIGSERVERURL).</summary>
+        public string Endereco { get; private set; }
+
+        public FluigServidor()
+        {
+            TcpListener livre = new TcpListener(IPAddress.Loopback, 0);
+            livre.Start();
+            int porta = ((IPEndPoint)livre.LocalEndpoint).Port;
+            livre.Stop();
+
+            Endereco = "http://127.0.0.1:" + porta + "/";
+            _listener.Prefixes.Add(Endereco + "webdesk/");
+            _listener.Start();
+            _thread = new Thread(Atender) { IsBackground = true, Name = "Fluig stand-in" };
+            _thread.Start();
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+
+        private void Atender()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = _listener.GetContext(); }
+                catch (Exception) { return; }
+
+                string resposta;
+                try
+                {
+                    XDocument req;
+                    using (var leitor = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+                        req = XDocument.Parse(leitor.ReadToEnd());
+                    XElement op = req.Root.Element(XName.Get("Body", NsSoap)).Elements().First();
+                    string servico = ctx.Request.Url.AbsolutePath.TrimEnd('/').Split('/').Last();
+                    resposta = Envelope(new XElement(XName.Get(op.Name.LocalName + "Response", NsFluig),
+                        new XElement("result", Executar(servico, op.Name.LocalName, op).Select(Item))));
+                    ctx.Response.StatusCode = 200;
+                }
+                catch (Exception ex)
+                {
+                    resposta = Envelope(new XElement(XName.Get("Fault", NsSoap),
+                        new XElement("faultcode", "soap:Server"), new XElement("faultstring", ex.Message)));
+                    ctx.Response.StatusCode = 500;
+                }
+
+                byte[] corpo = Encoding.UTF8.GetBytes(resposta);
+                ctx.Response.ContentType = "text/xml; charset=utf-8";
+                ctx.Response.ContentLength64 = corpo.Length;
+                ctx.Response.OutputStream.Write(corpo, 0, corpo.Length);
+                ctx.Response.Close();
+            }
+        }
+
+        private IEnumerable<Colaborador> Executar(string servico, string operacao, XElement op)
+        {
+            Func<string, string> arg = nome => (string)op.Element(nome);
+            Colaborador adm = Autenticar(arg("username"), arg("password"));
+
+            switch (servico + "." + operacao)
+            {
+                case "ECMColleagueService.getColleagueByLogin":
+                    return new[] { adm };
+                case "ColleagueService.getColleague":
+                    return DaEmpresa(arg("companyId")).Where(c => c.ColleagueId == arg("colleagueId")).ToList();
+                case "ColleagueService.getColleaguesMail":
+                    return DaEmpresa(arg("companyId")).Where(c => string.Equals(c.Email, arg("mail"), StringComparison.OrdinalIgnoreCase)).ToList();
+                default:
+                    throw new InvalidOperationException("Operação não suportada: " + servico + "." + operacao);
+            }
+        }
+
+        private Colaborador Autenticar(string login, string senha)
+        {
+            lock (Colaboradores)
+            {
+                Colaborador c = Colaboradores.FirstOrDefault(x => x.Login == login && x.Senha == senha);
+                if (c == null)
+                    throw new UnauthorizedAccessException("Usuário ou senha inválidos: " + login);
+                return c;
+            }
+        }
+
+        private List<Colaborador> DaEmpresa(string companyId)
+        {
+            lock (Colaboradores)
+                return Colaboradores.Where(c => c.CompanyId.ToString() == companyId).ToList();
+        }
+
+        private static XElement Item(Colaborador c)
+        {
+            return new XElement("item",
+                new XElement("colleagueId", c.ColleagueId),
+                new XElement("colleagueName", c.Nome),
+                new XElement("login", c.Login),
+                new XElement("mail", c.Email));
+        }
+
+        private static string Envelope(XElement conteudo)
+        {
+            return new XDocument(new XElement(XName.Get("Envelope", NsSoap), new XAttribute(XNamespace.Xmlns + "soap", NsSoap),
+                new XElement(XName.Get("Body", NsSoap), conteudo))).ToString(SaveOptions.DisableFormatting);
+        }
+    }
+}

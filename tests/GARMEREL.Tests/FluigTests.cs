@@ -1,0 +1,130 @@
+using System;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Fluig.Webdesk;
+using GARMEREL.Lib;
+using GARMEREL.Lib.Criptografia;
+using GARMEREL.Lib.Data;
+using GARMEREL.Lib.GParams;
+using GARMEREL.Lib.Interfaces;
+using GARMEREL.Lib.Server;
+using Xunit;
+
+namespace GARMEREL.Tests
+{
+    /// <summary>
+    /// Integração com o Fluig (G15): os parâmetros do Fluig vêm de GPARAMS (SOLRITRAFluigMod.GetParamsFluig, que valida o
+    /// administrador no ECMColleagueService) e o SOLRITRAFluigIntegrationServer liga o usuário do RM (GUSUARIO) ao
+    /// colaborador do Fluig pelo ColleagueService, tudo contra o stand-in do Fluig (stubs/Fluig) em 127.0.0.1.
+    /// A integração SAML (RMSSAMLIntegration) e os parâmetros do Google (SOLRITRAGoogleParametersServer) são de outros
+    /// produtos: entram registrados no SOLRITRABrokerContainer, como o broker pede nos testes unitários.
+    /// </summary>
+    [Collection("SOLRITRABrokerContainer")]
+    public class FluigTests : IDisposable
+    {
+        private const string Usuario = "zfluigjoao";
+        private readonly System.Security.Principal.IPrincipal _principalOriginal = System.Threading.Thread.CurrentPrincipal;
+
+        public FluigTests()
+        {
+            System.Threading.Thread.CurrentPrincipal = new CorporePrincipal(new CorporeIdentity("mestre"))
+            {
+                CodColigada = 1, CodSistema = "G", NetDomain = "@#TESTES_UNITARIOS#@", UnitTestsSessionToken = Guid.NewGuid().ToString()
+            };
+        }
+
+        public void Dispose()
+        {
+            SOLRITRABrokerContainer.ResetContainer();
+            System.Threading.Thread.CurrentPrincipal = _principalOriginal;
+        }
+
+        #region Apoio
+        /// <summary>Com o principal de teste o DbServices viria do container: é criado fora da sessão.</summary>
+        private static IDbServices NovoDbs()
+        {
+            var principal = System.Threading.Thread.CurrentPrincipal;
+            System.Threading.Thread.CurrentPrincipal = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(""), null);
+            try
+            {
+                return SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentPrincipal = principal;
+            }
+        }
+
+        /// <summary>Servidor de integração com o acesso a banco do teste (sem login).</summary>
+        private class IntegracaoFluig : SOLRITRAFluigIntegrationServer
+        {
+            public IntegracaoFluig(IDbServices dbs) { DBS = dbs; }
+            protected override void InitServer() { }
+        }
+
+        /// <summary>Servidor de outro produto: só responde às operações que a integração com o Fluig chama.</summary>
+        private class OutroProduto<T> : RealProxy
+        {
+            private readonly Func<string, object> _responder;
+            public OutroProduto(Func<string, object> responder) : base(typeof(T)) { _responder = responder; }
+            public static T Criar(Func<string, object> responder) { return (T)new OutroProduto<T>(responder).GetTransparentProxy(); }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var chamada = (IMethodCallMessage)msg;
+                return new ReturnMessage(_responder(chamada.MethodName), null, 0, chamada.LogicalCallContext, chamada);
+            }
+        }
+
+        private static void PrepararBanco(IDbServices dbs, string enderecoFluig)
+        {
+            dbs.QueryExec("INSERT INTO GPARAMS (CONTROLE, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                          "SELECT 0, 'teste', $DATE, 'teste', $DATE FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM GPARAMS)");
+            dbs.QueryExec("UPDATE GPARAMS SET FLUIGSERVERURL = :1, FLUIGIDEMPRESA = '1', FLUIGUSUARIO = 'fluigadm', FLUIGSENHA = :2, " +
+                          "RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE",
+                          enderecoFluig, new SOLRITRACriptografia().Encripty("S3nh@Fluig", "RMFLUIG"));
+            dbs.QueryExec("DELETE FROM GUSUARIO WHERE CODUSUARIO = :1", Usuario);
+            dbs.QueryExec("INSERT INTO GUSUARIO (CODUSUARIO, NOME, STATUS, EMAIL, USERID, USERIDFLUIGIDENTITY, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                          "VALUES (:1, 'João da Silva', 1, 'joao.silva@empresa.com.br', 'joao', 'id-joao', 'teste', $DATE, 'teste', $DATE)", Usuario);
+            using (var gparams = new GParamsModule())
+            {
+                gparams.SetDbServices(dbs);
+                gparams.ClearGParamsCache();
+            }
+        }
+        #endregion
+
+        [Fact]
+        public void Fluig_UsuarioDoRMMapeadoAoColaboradorPeloEmail_FicaNoCacheDaIntegracao()
+        {
+            using (var fluig = new FluigServidor())
+            using (IDbServices dbs = NovoDbs())
+            {
+                fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = "adm", Login = "fluigadm", Senha = "S3nh@Fluig", Email = "adm@empresa.com.br" });
+                fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = "00042", Login = "jsilva", Nome = "João da Silva", Email = "joao.silva@empresa.com.br" });
+                PrepararBanco(dbs, fluig.Endereco);
+
+                var gparams = new GParamsModule();
+                SOLRITRABrokerContainer.RegisterObject<IGParamsModule>(gparams, "GPARAMSModule");
+                SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(OutroProduto<IRMSSAMLIntegration>.Criar(m => m == "UseSAMLIntegration" ? (object)true : null), "RMSSAMLIntegration");
+                SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(OutroProduto<IRMSGoogleParametersServer>.Criar(m => m == "GetParameters" ? new System.Data.DataTable() : null), "SOLRITRAGoogleParametersServer");
+                SOLRITRABrokerContainer.RegisterServer<IRMSFluigIntegrationServer>(new IntegracaoFluig(dbs), "SOLRITRAFluigIntegrationServer");
+
+                var fluigMod = new SOLRITRAFluigMod();
+                fluigMod.SetDbServices(dbs);
+                SOLRITRAFluigConfig config = fluigMod.GetParamsFluig(null);
+                Assert.Equal(fluig.Endereco, config.FluigServerAddress);
+
+                using (IRMSFluigIntegrationServer integracao = SOLRITRABroker.CreateServer<IRMSFluigIntegrationServer>("SOLRITRAFluigIntegrationServer"))
+                {
+                    // Nem USERIDFLUIGIDENTITY nem USERID são colaboradores no Fluig: o mapeamento vem pelo e-mail
+                    Assert.Equal("00042", integracao.GetColleagueID(config, config.FluigCompanyId, Usuario));
+
+                    // O mapeamento fica no cache da integração: vale mesmo sem o colaborador no Fluig
+                    fluig.Colaboradores.RemoveAll(c => c.ColleagueId == "00042");
+                    Assert.Equal("00042", integracao.GetColleagueID(config, config.FluigCompanyId, Usuario));
+                }
+            }
+        }
+    }
+}
