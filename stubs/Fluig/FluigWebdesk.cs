@@ -1,9 +1,10 @@
 // Stand-in do servidor Fluig (plataforma de ECM/BPM do fabricante, que não pode ser obtida aqui): responde, em
 // 127.0.0.1 (System.Net.HttpListener), aos serviços SOAP do webdesk que os clientes do GARMEREL chamam no caminho
 // do mapeamento de usuário → colaborador: ECMColleagueService.getColleagueByLogin (validação do administrador,
-// SOLRITRAFluigMod.GetParamsFluig) e ColleagueService.getColleague / getColleaguesMail
-// (SOLRITRAFluigIntegrationServer.GetColleagueID). Os colaboradores ficam numa lista em memória (Colaboradores);
-// usuário/senha errados voltam como SOAP Fault, como no Fluig. Usado só pelos testes.
+// SOLRITRAFluigMod.GetParamsFluig), ColleagueService.getColleague / getColleaguesMail
+// (SOLRITRAFluigIntegrationServer.GetColleagueID) e WorkflowEngineService.getAllActiveStates
+// (SOLRITRAFluigMod.GetActiveStatesColleagueID). Colaboradores e tarefas das solicitações ficam em listas em memória
+// (Colaboradores, Tarefas); usuário/senha errados voltam como SOAP Fault, como no Fluig. Usado só pelos testes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,16 +28,26 @@ namespace Fluig.Webdesk
         public string Senha;
     }
 
-    /// <summary>Servidor Fluig em 127.0.0.1 com os serviços ColleagueService e ECMColleagueService do webdesk.</summary>
+    /// <summary>Tarefa de uma solicitação (instância de processo) do Fluig: a atividade (estado) e o responsável.</summary>
+    public class Tarefa
+    {
+        public int CompanyId;
+        public int ProcessInstanceId;
+        public int State;
+        public string ColleagueId;
+        public bool Ativa = true;
+    }
+
+    /// <summary>Servidor Fluig em 127.0.0.1 com os serviços ColleagueService, ECMColleagueService e WorkflowEngineService do webdesk.</summary>
     public class FluigServidor : IDisposable
     {
         private const string NsSoap = "http://schemas.xmlsoap.org/soap/envelope/";
-        private const string NsFluig = "http://ws.foundation.ecm.technology.totvs.com/";
 
         private readonly HttpListener _listener = new HttpListener();
         private readonly Thread _thread;
 
         public readonly List<Colaborador> Colaboradores = new List<Colaborador>();
+        public readonly List<Tarefa> Tarefas = new List<Tarefa>();
 
         /// <summary>Endereço do servidor (o que se grava em GPARAMS.FLUIGSERVERURL).</summary>
         public string Endereco { get; private set; }
@@ -76,8 +87,8 @@ namespace Fluig.Webdesk
                         req = XDocument.Parse(leitor.ReadToEnd());
                     XElement op = req.Root.Element(XName.Get("Body", NsSoap)).Elements().First();
                     string servico = ctx.Request.Url.AbsolutePath.TrimEnd('/').Split('/').Last();
-                    resposta = Envelope(new XElement(XName.Get(op.Name.LocalName + "Response", NsFluig),
-                        new XElement("result", Executar(servico, op.Name.LocalName, op).Select(Item))));
+                    resposta = Envelope(new XElement(XName.Get(op.Name.LocalName + "Response", op.Name.NamespaceName),
+                        Executar(servico, op.Name.LocalName, op)));
                     ctx.Response.StatusCode = 200;
                 }
                 catch (Exception ex)
@@ -95,7 +106,7 @@ namespace Fluig.Webdesk
             }
         }
 
-        private IEnumerable<Colaborador> Executar(string servico, string operacao, XElement op)
+        private XElement Executar(string servico, string operacao, XElement op)
         {
             Func<string, string> arg = nome => (string)op.Element(nome);
             Colaborador adm = Autenticar(arg("username"), arg("password"));
@@ -103,11 +114,16 @@ namespace Fluig.Webdesk
             switch (servico + "." + operacao)
             {
                 case "ECMColleagueService.getColleagueByLogin":
-                    return new[] { adm };
+                    return new XElement("result", Item(adm));
                 case "ColleagueService.getColleague":
-                    return DaEmpresa(arg("companyId")).Where(c => c.ColleagueId == arg("colleagueId")).ToList();
+                    return new XElement("result", DaEmpresa(arg("companyId")).Where(c => c.ColleagueId == arg("colleagueId")).Select(Item));
                 case "ColleagueService.getColleaguesMail":
-                    return DaEmpresa(arg("companyId")).Where(c => string.Equals(c.Email, arg("mail"), StringComparison.OrdinalIgnoreCase)).ToList();
+                    return new XElement("result", DaEmpresa(arg("companyId")).Where(c => string.Equals(c.Email, arg("mail"), StringComparison.OrdinalIgnoreCase)).Select(Item));
+                case "WorkflowEngineService.getAllActiveStates":
+                    lock (Tarefas)
+                        return new XElement("States", Tarefas.Where(t => t.Ativa && t.CompanyId.ToString() == arg("companyId") &&
+                                t.ProcessInstanceId.ToString() == arg("processInstanceId") && t.ColleagueId == arg("userId"))
+                            .Select(t => new XElement("item", t.State)));
                 default:
                     throw new InvalidOperationException("Operação não suportada: " + servico + "." + operacao);
             }

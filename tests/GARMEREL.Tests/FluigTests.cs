@@ -14,8 +14,9 @@ namespace GARMEREL.Tests
 {
     /// <summary>
     /// Integração com o Fluig (G15): os parâmetros do Fluig vêm de GPARAMS (SOLRITRAFluigMod.GetParamsFluig, que valida o
-    /// administrador no ECMColleagueService) e o SOLRITRAFluigIntegrationServer liga o usuário do RM (GUSUARIO) ao
-    /// colaborador do Fluig pelo ColleagueService, tudo contra o stand-in do Fluig (stubs/Fluig) em 127.0.0.1.
+    /// administrador no ECMColleagueService); as atividades do usuário numa solicitação (GetActiveStatesColleagueID) pedem ao
+    /// SOLRITRAFluigIntegrationServer o colaborador do Fluig ligado ao usuário do RM (GUSUARIO, pelo ColleagueService) e
+    /// consultam o WorkflowEngineService com ele; tudo contra o stand-in do Fluig (stubs/Fluig) em 127.0.0.1.
     /// A integração SAML (RMSSAMLIntegration) e os parâmetros do Google (SOLRITRAGoogleParametersServer) são de outros
     /// produtos: entram registrados no SOLRITRABrokerContainer, como o broker pede nos testes unitários.
     /// </summary>
@@ -95,17 +96,18 @@ namespace GARMEREL.Tests
         #endregion
 
         [Fact]
-        public void Fluig_UsuarioDoRMMapeadoAoColaboradorPeloEmail_FicaNoCacheDaIntegracao()
+        public void Fluig_AtividadesDoUsuarioPeloColaboradorMapeadoPeloEmail_MapeamentoFicaNoCache()
         {
             using (var fluig = new FluigServidor())
             using (IDbServices dbs = NovoDbs())
             {
                 fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = "adm", Login = "fluigadm", Senha = "S3nh@Fluig", Email = "adm@empresa.com.br" });
                 fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = "00042", Login = "jsilva", Nome = "João da Silva", Email = "joao.silva@empresa.com.br" });
+                fluig.Tarefas.Add(new Tarefa { CompanyId = 1, ProcessInstanceId = 7, State = 5, ColleagueId = "00042" });
+                fluig.Tarefas.Add(new Tarefa { CompanyId = 1, ProcessInstanceId = 7, State = 9, ColleagueId = "adm" });
                 PrepararBanco(dbs, fluig.Endereco);
 
-                var gparams = new GParamsModule();
-                SOLRITRABrokerContainer.RegisterObject<IGParamsModule>(gparams, "GPARAMSModule");
+                SOLRITRABrokerContainer.RegisterObject<IGParamsModule>(new GParamsModule(), "GPARAMSModule");
                 SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(OutroProduto<IRMSSAMLIntegration>.Criar(m => m == "UseSAMLIntegration" ? (object)true : null), "RMSSAMLIntegration");
                 SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(OutroProduto<IRMSGoogleParametersServer>.Criar(m => m == "GetParameters" ? new System.Data.DataTable() : null), "SOLRITRAGoogleParametersServer");
                 SOLRITRABrokerContainer.RegisterServer<IRMSFluigIntegrationServer>(new IntegracaoFluig(dbs), "SOLRITRAFluigIntegrationServer");
@@ -115,15 +117,12 @@ namespace GARMEREL.Tests
                 SOLRITRAFluigConfig config = fluigMod.GetParamsFluig(null);
                 Assert.Equal(fluig.Endereco, config.FluigServerAddress);
 
-                using (IRMSFluigIntegrationServer integracao = SOLRITRABroker.CreateServer<IRMSFluigIntegrationServer>("SOLRITRAFluigIntegrationServer"))
-                {
-                    // Nem USERIDFLUIGIDENTITY nem USERID são colaboradores no Fluig: o mapeamento vem pelo e-mail
-                    Assert.Equal("00042", integracao.GetColleagueID(config, config.FluigCompanyId, Usuario));
+                // Nem USERIDFLUIGIDENTITY nem USERID são colaboradores no Fluig: o mapeamento vem pelo e-mail
+                Assert.Equal(new[] { 5 }, fluigMod.GetActiveStatesColleagueID(0, 7, null, Usuario, config));
 
-                    // O mapeamento fica no cache da integração: vale mesmo sem o colaborador no Fluig
-                    fluig.Colaboradores.RemoveAll(c => c.ColleagueId == "00042");
-                    Assert.Equal("00042", integracao.GetColleagueID(config, config.FluigCompanyId, Usuario));
-                }
+                // O mapeamento fica no cache da integração: vale mesmo sem o colaborador no Fluig
+                fluig.Colaboradores.RemoveAll(c => c.ColleagueId == "00042");
+                Assert.Equal(new[] { 5 }, fluigMod.GetActiveStatesColleagueID(0, 7, null, Usuario, config));
             }
         }
     }
