@@ -59,7 +59,9 @@ namespace GARMEREL.Lib
                     SOLRITRAContextManager.Principal.CodFilial = SOLRITRASession.Context.CodFilial;
                 }
             }
-            MessageHeader h = MessageHeader.CreateHeader("CorporePrincipal", "http://www.valrelin.com/", SOLRITRAContextManager.Principal);
+            // Serializador do tipo declarado: antes do login o principal é null, e o WCF do Mono não cria o cabeçalho de um valor null sem ele
+            MessageHeader h = MessageHeader.CreateHeader("CorporePrincipal", "http://www.valrelin.com/", SOLRITRAContextManager.Principal,
+                new System.Runtime.Serialization.DataContractSerializer(typeof(CorporePrincipal)));
             request.Headers.Add(h);
 
             // If logging is enabled, compute the server address and length here and pass them along in the correlation state
@@ -317,9 +319,10 @@ namespace GARMEREL.Lib
         {
             clientRuntime.MessageInspectors.Add(this);
 
-            foreach (System.ServiceModel.Dispatcher.ClientOperation clientOperation in clientRuntime.ClientOperations)
+            // Operations/ParameterInspectors: os mesmos de ClientOperations/ClientParameterInspectors, que o WCF do Mono não implementa
+            foreach (System.ServiceModel.Dispatcher.ClientOperation clientOperation in clientRuntime.Operations)
             {
-                clientOperation.ClientParameterInspectors.Add(this);
+                clientOperation.ParameterInspectors.Add(this);
             }
         }
 

@@ -1,6 +1,7 @@
 using System.ServiceModel;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Server;
+using GARMEREL.Lib.Update;
 using Xunit;
 
 namespace GARMEREL.Tests
@@ -42,6 +43,35 @@ namespace GARMEREL.Tests
 
             // Parado o Host, o servidor não responde mais (o Mono ainda aceita a conexão e responde 400)
             Assert.ThrowsAny<System.Exception>(() => ServidorResponde());
+        }
+
+        [Fact]
+        public void Host_LoginPorWcfEChamadaQueLeOBanco()
+        {
+            using (new SOLRITRAAzureHostService("127.0.0.1"))
+            {
+                LoginServerFixture.Semear();
+                SOLRITRAContextManager.SetContextData(null);
+                var host = new SOLRITRAHostConnection("127.0.0.1", 18051);
+                try
+                {
+                    // Login pelo canal WCF do cliente (ClientMsgInspector), como SOLRITRABroker.CreateServer faz no cliente
+                    var login = (IRMSLoginServer)SOLRITRABroker.GetServerInstance(typeof(IRMSLoginServer), "SOLRITRALoginServer", false, host);
+                    SOLRITRALoginErrorCode codigo;
+                    string mensagem;
+                    CorporePrincipal principal = login.ExecuteWeb(LoginServerFixture.Alias, "ztlogin_ok", LoginServerFixture.Senha, "127.0.0.1", out codigo, out mensagem);
+                    Assert.True(SOLRITRALoginErrorCode.OK == codigo, mensagem);
+                    SOLRITRAContextManager.SetContextData(principal);
+
+                    // Outro servidor publicado, chamado com o principal no cabeçalho, consulta GPERMIS e GCOLIGADA no MariaDB
+                    var contexto = (IRMSContextServer)SOLRITRABroker.GetServerInstance(typeof(IRMSContextServer), "SOLRITRAContextServer", false, host);
+                    Assert.Equal(1, contexto.GetFirstAllowedCol(new SOLRITRAContext { CodUsuario = "ztlogin_ok" }));
+                }
+                finally
+                {
+                    SOLRITRAContextManager.SetContextData(null);
+                }
+            }
         }
 
         [Fact]

@@ -34,6 +34,14 @@ namespace GARMEREL.Tests
         public LoginServerFixture()
         {
             _host = new SOLRITRAAzureHostService("127.0.0.1");
+            Semear();
+        }
+
+        /// <summary>
+        /// Grava os parâmetros, o sistema, a coligada, o acesso e os usuários de teste, com o CRC do produto.
+        /// </summary>
+        internal static void Semear()
+        {
             using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
             {
                 var crc = new SOLRITRACrcSecurity();
@@ -41,6 +49,18 @@ namespace GARMEREL.Tests
                 var hash = new SOLRITRAHashModule();
                 hash.SetDbServices(dbs);
                 var crypt = new SOLRITRACriptografia();
+
+                // Coligada 1 ativa (entra no CRC dos parâmetros gerais, calculado depois)
+                dbs.QueryExec("INSERT IGNORE INTO GCOLIGADA (CODCOLIGADA, NOME, NOMEFANTASIA, CGC, ATIVO, " + Controle + ") " +
+                              "VALUES (1, 'Coligada de teste', 'Coligada de teste', '11.111.111/0001-91', 'T', " + Valores + ")");
+                DataTable coligadas = dbs.QuerySelect("GCOLIGADA", "SELECT * FROM GCOLIGADA");
+                foreach (DataRow row in coligadas.Rows)
+                {
+                    short c1 = 0, c2 = 0, c3 = 0;
+                    crc.CalcCRCColig(row, ref c1, ref c2, ref c3);
+                    dbs.QueryExec("UPDATE GCOLIGADA SET CONTROLE1 = :1, CONTROLE2 = :2, CONTROLE3 = :3, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE " +
+                                  "WHERE CODCOLIGADA = :4", c1, c2, c3, row["CODCOLIGADA"]);
+                }
 
                 // Parâmetros gerais: versão da base = versão do produto; CRC pelo GParamsModule
                 if (Convert.ToInt32(dbs.QueryValue(0, "SELECT COUNT(*) FROM GPARAMS")) == 0)
