@@ -160,6 +160,38 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void Login_LicencaDeTesteForaDaBaseDeTeste_Recusado()
+        {
+            // Slot 4007 (licença de teste) no sistema global: só a base de teste (coligada "TESTE") aceita login
+            AlterarSlotGlobal(4007);
+            try
+            {
+                SOLRITRALoginErrorCode codigo;
+                string mensagem;
+                using (IRMSLoginServer server = SOLRITRABroker.CreateServerLogin())
+                    Assert.Null(server.ExecuteWeb(LoginServerFixture.Alias, "ztlogin_ok", LoginServerFixture.Senha, "127.0.0.1", out codigo, out mensagem));
+                Assert.Equal(SOLRITRALoginErrorCode.ErroDesconhecido, codigo);
+                Assert.Contains(GARMEREL.Lib.Server.Properties.Resources.SLibErroInvalidBaseTest, mensagem);
+            }
+            finally
+            {
+                AlterarSlotGlobal(null);
+            }
+        }
+
+        private static void AlterarSlotGlobal(int? slot)
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
+            {
+                dbs.QueryExec("UPDATE GSISTEMA SET LICENCESERVERSLOT = :1, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE WHERE CODSISTEMA = 'G'",
+                    slot.HasValue ? (object)slot.Value : DBNull.Value);
+                DataTable sistema = dbs.QuerySelect("GSISTEMA", "SELECT * FROM GSISTEMA WHERE CODSISTEMA = 'G'");
+                dbs.QueryExec("UPDATE GSISTEMA SET CONTROLE = :1, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE WHERE CODSISTEMA = 'G'",
+                    new SOLRITRACrcSecurity().CalcCRCSistema(sistema.Rows[0]));
+            }
+        }
+
+        [Fact]
         public void TrocaDeSenha_ObedeceAComplexidadeEPassaAValerNoLogin()
         {
             string erro;
