@@ -12,9 +12,9 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Testes que sobem o Host na porta 18051: rodam um de cada vez.
+    /// Testes que sobem o Host na porta 18051: rodam sozinhos (o broker e os hosts publicados são estáticos).
     /// </summary>
-    [CollectionDefinition("Host")]
+    [CollectionDefinition("Host", DisableParallelization = true)]
     public class HostCollection
     {
     }
