@@ -1997,6 +1997,26 @@ namespace GARMEREL.Lib.Data
 
 		internal static readonly Regex RegexNoLock = new Regex(Regex.Escape("(NOLOCK)"), RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexWith = new Regex(@"\s+WITH\s+WITH", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexMySqlFunctions = new Regex(@"\b(ISNULL|CHARINDEX|SQUARE)\s*\(", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+		/// <summary>
+		/// Funções do SQL Server sem o mesmo nome no MySQL/MariaDB: ISNULL(a, b) → IFNULL, CHARINDEX(a, b) → LOCATE, SQUARE(x) → POWER(x, 2).
+		/// </summary>
+		private static string FormatMySqlFunctions(string sqlText)
+		{
+			Match match;
+			while ((match = RegexMySqlFunctions.Match(sqlText)).Success)
+			{
+				string name = match.Groups[1].Value.ToUpper();
+				int start = match.Index + match.Length, depth = 1, end = start;
+				for (; end < sqlText.Length && depth > 0; end++)
+					depth += sqlText[end] == '(' ? 1 : sqlText[end] == ')' ? -1 : 0;
+				string args = sqlText.Substring(start, end - start - 1);
+				string call = name == "ISNULL" ? "IFNULL(" + args + ")" : name == "CHARINDEX" ? "LOCATE(" + args + ")" : "POWER(" + args + ", 2)";
+				sqlText = sqlText.Substring(0, match.Index) + call + sqlText.Substring(end);
+			}
+			return sqlText;
+		}
 
 		public string DatabaseId
 		{
@@ -2107,6 +2127,9 @@ namespace GARMEREL.Lib.Data
 			{
 				sqlText = RegexNoLock.Replace(sqlText, " ");
 			}
+
+			if (IsMySql)
+				sqlText = FormatMySqlFunctions(sqlText);
 
 			if (IsOracle)
 			{
