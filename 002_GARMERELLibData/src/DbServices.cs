@@ -1998,12 +1998,16 @@ namespace GARMEREL.Lib.Data
 		internal static readonly Regex RegexNoLock = new Regex(Regex.Escape("(NOLOCK)"), RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexWith = new Regex(@"\s+WITH\s+WITH", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexMySqlFunctions = new Regex(@"\b(ISNULL|CHARINDEX|SQUARE)\s*\(", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexUpdLock = new Regex(@"\s*WITH\s*\(\s*UPDLOCK[^)]*\)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
 		/// <summary>
-		/// Funções do SQL Server sem o mesmo nome no MySQL/MariaDB: ISNULL(a, b) → IFNULL, CHARINDEX(a, b) → LOCATE, SQUARE(x) → POWER(x, 2).
+		/// SQL Server no MySQL/MariaDB: a dica WITH(UPDLOCK, ...) vira o bloqueio FOR UPDATE do SELECT; as funções sem o mesmo nome,
+		/// ISNULL(a, b) → IFNULL, CHARINDEX(a, b) → LOCATE, SQUARE(x) → POWER(x, 2).
 		/// </summary>
 		private static string FormatMySqlFunctions(string sqlText)
 		{
+			if (RegexUpdLock.IsMatch(sqlText))
+				sqlText = RegexUpdLock.Replace(sqlText, " ").TrimEnd() + " FOR UPDATE";
 			Match match;
 			while ((match = RegexMySqlFunctions.Match(sqlText)).Success)
 			{

@@ -77,7 +77,7 @@ namespace GARMEREL.Lib.Server
 
     private string GetSelectWithRowUpdateLock()
     {
-      if (_dbServices.IsOracle || !_dbServices.IsSqlServer)
+      if (_dbServices.IsOracle)
         return string.Format(querySelect, (object) string.Empty) + " FOR UPDATE";
       else
         return string.Format(querySelect, (object) "WITH(UPDLOCK, ROWLOCK) ");

@@ -43,10 +43,13 @@ namespace GARMEREL.Tests
         public void AutoInc_NovoContadorComecaEm1EDepoisSegueConsecutivo()
         {
             _dbs.QueryExec("DELETE FROM GAUTOINC WHERE CODCOLIGADA = 1 AND CODSISTEMA = 'G' AND CODAUTOINC = 'ZTJOBSB'");
-            var modulo = new SOLRITRAAutoIncModule { DBS = _dbs };
-
-            Assert.Equal(1, modulo.GetAutoIncValue("G", 1, "ztjobsb"));
-            Assert.Equal(2, modulo.GetAutoIncValue("G", 1, "ztjobsb"));
+            // Como os servidores numeram registros: o AutoInc do servidor, com o banco do contexto
+            using (var server = new RMSCEPServer())
+            {
+                typeof(SOLRITRAServer).GetMethod("InitServer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, null);
+                Assert.Equal(1, server.AutoInc.GetNewValue("G", 1, "ztjobsb", "ZTABELA", "ID"));
+                Assert.Equal(2, server.AutoInc.GetNewValue("G", 1, "ztjobsb", "ZTABELA", "ID"));
+            }
             Assert.Equal(2, Convert.ToInt32(_dbs.QueryValue(0, "SELECT VALAUTOINC FROM GAUTOINC WHERE CODCOLIGADA = 1 AND CODSISTEMA = 'G' AND CODAUTOINC = 'ZTJOBSB'")));
         }
 
