@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Reflection;
 using System.Threading;
 using GARMEREL.Lib;
@@ -15,8 +16,6 @@ namespace GARMEREL.Tests
     public class JobsBTests : IDisposable
     {
         private const string Alias = "CorporeRM";
-        private const string Controle = "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON";
-        private const string Valores = "'teste', $DATE, 'teste', $DATE";
         private readonly IDbServices _dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString);
         private readonly System.Security.Principal.IPrincipal _principalOriginal = Thread.CurrentPrincipal;
 
@@ -27,8 +26,18 @@ namespace GARMEREL.Tests
                 typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             CriticalLogTests.MontaBroker();
             AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
+            // Dados de apoio gravados sem as colunas de controle; o código testado grava com elas
+            _dbs.SkipControlColumns = true;
             // Contexto autenticado do alias (usuário mestre, com o CRC do login), como o servidor o recebe do cliente
             SOLRITRAContextManager.SetContextData(new NotifyServerTests.LoginComoServicoTeste().ExecuteService(Alias, "JobsBTests"));
+        }
+
+        /// <summary> Entrada do broker para uma classe deste assembly (as do produto vêm do catálogo montado). </summary>
+        private static void Registrar(Type type)
+        {
+            var broker = (IRMSBrokerData)typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            if (SOLRITRABroker.GetObjectType(type.Name) == null)
+                broker.Data.Entries.Insert(0, new BrokerItem { Id = type.Name, FullClassName = type.FullName, Assembly = System.IO.Path.GetFileName(type.Assembly.Location), Type = "S" });
         }
 
         public void Dispose()
@@ -36,6 +45,74 @@ namespace GARMEREL.Tests
             _dbs.Dispose();
             Thread.CurrentPrincipal = _principalOriginal;
         }
+
+        #region Job 19: parâmetros de aplicação
+
+        /// <summary> Classe de parâmetros de um sistema: um valor por linha de GPARAMETROSSISTEMA (CODIGO → VALOR). </summary>
+        public class ParametrosTeste : SOLRITRAApplicationParamsBase
+        {
+            [AppParamsAttr("CODIGO", "ZTJOBSB.URL", "VALOR")]
+            public string Url { get; set; }
+        }
+
+        /// <summary> Servidor de parâmetros do sistema, com o cache automático (GCACHEPARAMS). </summary>
+        [SOLRITRAServerInfo("", "")]
+        public class ParamsServerTeste : SOLRITRAParamsServer
+        {
+            public ParamsServerTeste() { UseAutomaticCache = true; }
+
+            protected override Type GetApplicationParamsType() => typeof(ParametrosTeste);
+
+            protected override void DoReadData(DataSet dataSet, params object[] parameters)
+                => DBS.QueryFill(dataSet, "GPARAMETROSSISTEMA", "SELECT * FROM GPARAMETROSSISTEMA WHERE CODIGO LIKE :1", parameters[0] + ".%");
+        }
+
+        [Fact]
+        public void Params_LidoDoCacheAteSerGravado_DepoisReleOValorGravado()
+        {
+            Registrar(typeof(ParamsServerTeste));
+            _dbs.QueryExec("DELETE FROM GPARAMETROSSISTEMA WHERE ID = 990001");
+            _dbs.QueryExec("INSERT INTO GPARAMETROSSISTEMA (ID, CODIGO, VALOR, TIPO) VALUES (990001, 'ZTJOBSB.URL', 'antes', 'S')");
+            _dbs.QueryExec("DELETE FROM GCACHEPARAMS WHERE CLASSNAME = :1", typeof(ParametrosTeste).FullName);
+
+            var lido = (ParametrosTeste)SOLRITRAApplicationParamsBase.ReadParams(nameof(ParamsServerTeste), "ZTJOBSB");
+            Assert.Equal("antes", lido.Url);
+
+            // Alterado no banco por fora: a leitura segue no cache, que GCACHEPARAMS não marcou como modificado
+            _dbs.QueryExec("UPDATE GPARAMETROSSISTEMA SET VALOR = 'por fora' WHERE ID = 990001");
+            Assert.Equal("antes", ((ParametrosTeste)SOLRITRAApplicationParamsBase.ReadParams(nameof(ParamsServerTeste), "ZTJOBSB")).Url);
+
+            // Gravado pelo servidor: a linha é atualizada, GCACHEPARAMS marca a classe e a leitura seguinte traz o valor novo
+            lido.Url = "depois";
+            lido.UpdateParams();
+            Assert.Equal("depois", Convert.ToString(_dbs.QueryValue(null, "SELECT VALOR FROM GPARAMETROSSISTEMA WHERE ID = 990001")));
+            Assert.Equal(1, Convert.ToInt32(_dbs.QueryValue(0, "SELECT COUNT(*) FROM GCACHEPARAMS WHERE CLASSNAME = :1", typeof(ParametrosTeste).FullName)));
+            Assert.Equal("depois", ((ParametrosTeste)SOLRITRAApplicationParamsBase.ReadParams(nameof(ParamsServerTeste), "ZTJOBSB")).Url);
+
+            _dbs.QueryExec("DELETE FROM GPARAMETROSSISTEMA WHERE ID = 990001");
+        }
+
+        #endregion
+
+        #region Job 20: preferências do usuário
+
+        [Fact]
+        public void GridLayout_GravadoParaOUsuarioDoContexto_VoltaPeloNome()
+        {
+            _dbs.QueryExec("DELETE FROM GUSRGRIDPREF WHERE GRIDID = 'ZTJOBSB.GRID'");
+
+            using (var server = SOLRITRABroker.CreateServer<IRMSGridPrefsServer>("SOLRITRAUserPrefsServer"))
+            {
+                server.SetGridLayout("ZTJOBSB.GRID", "Padrão", "?<layout colunas=\"3\"/>");
+                server.SetGridLayout("ZTJOBSB.GRID", "Padrão", "?<layout colunas=\"2\"/>");
+
+                Assert.Equal(new[] { "Padrão" }, server.GetGridLayoutNames("ZTJOBSB.GRID"));
+                Assert.Equal("<layout colunas=\"2\"/>", server.GetGridLayout("ZTJOBSB.GRID", "Padrão"));
+            }
+            Assert.Equal("mestre", Convert.ToString(_dbs.QueryValue(null, "SELECT CODUSUARIO FROM GUSRGRIDPREF WHERE GRIDID = 'ZTJOBSB.GRID'")));
+        }
+
+        #endregion
 
         #region Job 21: auto-incremento
 
@@ -60,7 +137,6 @@ namespace GARMEREL.Tests
         [Fact]
         public void Cep_PorCodigo_DevolveLogradouroBairroCidadeEUf()
         {
-            _dbs.SkipControlColumns = true;
             _dbs.QueryExec("DELETE FROM GLOGRADOURO WHERE CODLOGRADOURO = 990001");
             _dbs.QueryExec("DELETE FROM GLOCALIDADE WHERE CODLOCALIDADE = 990001");
             _dbs.QueryExec("DELETE FROM GBAIRRO WHERE CODBAIRRO = 990001");
