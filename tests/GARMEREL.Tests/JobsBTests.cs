@@ -1,10 +1,16 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
+using GARMEREL.Lib.DataProtection.Server;
 using GARMEREL.Lib.Server;
+using GARMEREL.Lib.Server.Nps;
+using GARMEREL.Lib.Server.Snowden;
+using Totvs.Snowden.ClientApi;
+using Totvs.Snowden.Dto.Nps;
 using Xunit;
 
 namespace GARMEREL.Tests
@@ -110,6 +116,50 @@ namespace GARMEREL.Tests
                 Assert.Equal("<layout colunas=\"2\"/>", server.GetGridLayout("ZTJOBSB.GRID", "Padrão"));
             }
             Assert.Equal("mestre", Convert.ToString(_dbs.QueryValue(null, "SELECT CODUSUARIO FROM GUSRGRIDPREF WHERE GRIDID = 'ZTJOBSB.GRID'")));
+        }
+
+        #endregion
+
+        #region Job 33: proteção de dados
+
+        [Fact]
+        public void ProtecaoDeDados_SoCamposAnonimizaveisDoGDIC()
+        {
+            _dbs.QueryExec("DELETE FROM GDIC WHERE TABELA = 'ZTJOBSB'");
+            _dbs.QueryExec("INSERT INTO GDIC (TABELA, COLUNA, DESCRICAO, ANONIMIZAVEL) VALUES ('ZTJOBSB', 'CPF', 'CPF', 1)");
+            _dbs.QueryExec("INSERT INTO GDIC (TABELA, COLUNA, DESCRICAO, ANONIMIZAVEL) VALUES ('ZTJOBSB', 'NOME', 'Nome', 0)");
+
+            using (var server = SOLRITRABroker.CreateServer<IRMSDataProtectionServer>("SOLRITRADataProtectionServer"))
+            {
+                Assert.True(server.IsPassivelAnonimizacao("ZTJOBSB", "cpf"));
+                Assert.False(server.IsPassivelAnonimizacao("ZTJOBSB", "NOME"));
+                Assert.Equal(new[] { "CPF" }, server.CamposPassiveisAnonimizacao(new[] { "ZTJOBSB" }).Select(c => c.Coluna).ToArray());
+            }
+        }
+
+        #endregion
+
+        #region Job 35: NPS
+
+        [Fact]
+        public async System.Threading.Tasks.Task Nps_RespostaPublicadaFicaNoHistoricoEAdiaAProximaPesquisa()
+        {
+            _dbs.QueryExec("DELETE FROM GNPSANSWERHISTORY WHERE USERID = 'ztjobsb'");
+            var nps = (LocalNpsClientApi)SnowdenApi.Instance.Nps;
+            nps.RegisterConfiguration(new NpsConfigurationResponse { ProductLine = "GARMEREL", ProductName = "Globais", Interval = 90 });
+            var id = new NpsService.CanSendAnswerRequest { ProductLine = "GARMEREL", ProductName = "Globais", TotvsClientId = "T00001", UserId = "ztjobsb" };
+
+            using (var status = SOLRITRABroker.CreateServer<INpsAnswerStatusService>("NpsAnswerStatusService"))
+            {
+                Assert.Null(await status.GetLastAnswerDateAsync(id));
+
+                // A resposta publicada no serviço de NPS é gravada no histórico local (SnowdenApiExtensions.ConfigureNps)
+                await nps.PublishAnswerAsync(new NpsAnswer { ProductLine = "GARMEREL", ProductName = "Globais", CustomerTotvsId = "T00001", UserId = "ztjobsb", Score = 9 });
+
+                DateTime? ultima = await status.GetLastAnswerDateAsync(id);
+                Assert.True(ultima.HasValue && (DateTime.Now - ultima.Value).TotalMinutes < 1);
+                Assert.False(await status.CanSendAnswerAsync(id, new DateTime(2020, 1, 1)));
+            }
         }
 
         #endregion
