@@ -6,6 +6,7 @@ using System.Threading;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.DataProtection.Server;
+using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Server.Nps;
 using GARMEREL.Lib.Server.Snowden;
@@ -137,6 +138,38 @@ namespace GARMEREL.Tests
             }
         }
 
+        [Fact]
+        public void ProtecaoDeDados_ComAuditoriaLigada_GravaOLogDeLeitura()
+        {
+            _dbs.QueryExec("DELETE FROM GDATAPROTECTIONREADLOG WHERE ROUTINE = 'ZTJOBSB'");
+            _dbs.QueryExec("DELETE FROM ZAUDITCONFIG");
+            _dbs.QueryExec("INSERT INTO ZAUDITCONFIG (AUDITSCHEMANAME, STATUS) VALUES ('TOTVSAUDIT', 1)");
+            LimpaCacheDaAuditoria();
+            try
+            {
+                using (var server = SOLRITRABroker.CreateServer<IRMSDataProtectionServer>("SOLRITRADataProtectionServer"))
+                    server.WriteViewLog(new DataProtectionReadLogDTO { Username = "mestre", Hostname = "estacao", MachineIp = "127.0.0.1", Routine = "ZTJOBSB" });
+
+                // O log é gravado em segundo plano
+                var relogio = System.Diagnostics.Stopwatch.StartNew();
+                while (Convert.ToInt32(_dbs.QueryValue(0, "SELECT COUNT(*) FROM GDATAPROTECTIONREADLOG WHERE ROUTINE = 'ZTJOBSB'")) == 0 && relogio.Elapsed.TotalSeconds < 10)
+                    Thread.Sleep(200);
+                Assert.Equal("mestre", Convert.ToString(_dbs.QueryValue(null, "SELECT USERNAME FROM GDATAPROTECTIONREADLOG WHERE ROUTINE = 'ZTJOBSB'")));
+            }
+            finally
+            {
+                _dbs.QueryExec("DELETE FROM ZAUDITCONFIG");
+                LimpaCacheDaAuditoria();
+            }
+        }
+
+        /// <summary> A auditoria ligada ou não fica em cache por banco (DbServices.LogAuditoriaAtivo). </summary>
+        private void LimpaCacheDaAuditoria()
+        {
+            var cache = (GARMEREL.Lib.Cache.IRMSCacheService)typeof(DbServices).GetField("_enabledAuditLogCache", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            cache.Remove("AUDITOLOGDB|" + _dbs.DatabaseId);
+        }
+
         #endregion
 
         #region Job 35: NPS
@@ -159,6 +192,28 @@ namespace GARMEREL.Tests
                 DateTime? ultima = await status.GetLastAnswerDateAsync(id);
                 Assert.True(ultima.HasValue && (DateTime.Now - ultima.Value).TotalMinutes < 1);
                 Assert.False(await status.CanSendAnswerAsync(id, new DateTime(2020, 1, 1)));
+            }
+        }
+
+        #endregion
+
+        #region Job 36: multi-tenant
+
+        [Fact]
+        public void MultiTenant_SemTenantId_OExecutorCriaUmEOCrcDoGParamsSegueValido()
+        {
+            _dbs.QueryExec("UPDATE GPARAMS SET TENANTID = NULL");
+            using (var gparams = new GParamsModule())
+            {
+                gparams.SetDbServices(_dbs);
+                ((IGParamsCRCManagement)gparams).UpdateCRC();
+
+                new SOLRITRAMultiTenantExecutor(Alias).Execute(null);
+
+                Guid tenant;
+                Assert.True(Guid.TryParse(Convert.ToString(_dbs.QueryValue(null, "SELECT TENANTID FROM GPARAMS")), out tenant));
+                gparams.ClearGParamsCache();
+                Assert.True(((IGParamsCRCManagement)gparams).CheckCRCParams());
             }
         }
 
