@@ -7,6 +7,7 @@ using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.DataProtection.Server;
 using GARMEREL.Lib.GParams;
+using GARMEREL.Lib.LoginAsService.IService;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Server.Nps;
 using GARMEREL.Lib.Server.Snowden;
@@ -35,8 +36,9 @@ namespace GARMEREL.Tests
             AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
             // Dados de apoio gravados sem as colunas de controle; o código testado grava com elas
             _dbs.SkipControlColumns = true;
-            // Contexto autenticado do alias (usuário mestre, com o CRC do login), como o servidor o recebe do cliente
-            SOLRITRAContextManager.SetContextData(new NotifyServerTests.LoginComoServicoTeste().ExecuteService(Alias, "JobsBTests"));
+            // Contexto autenticado do alias (login como serviço, com o CRC do login), como o servidor o recebe
+            using (var login = SOLRITRABroker.CreateObject<IRMSLoginAsServiceModule>("SOLRITRALoginAsServiceModule"))
+                SOLRITRAContextManager.SetContextData(login.ExecuteService(Alias, "RMServices"));
         }
 
         /// <summary> Entrada do broker para uma classe deste assembly (as do produto vêm do catálogo montado). </summary>
@@ -116,7 +118,7 @@ namespace GARMEREL.Tests
                 Assert.Equal(new[] { "Padrão" }, server.GetGridLayoutNames("ZTJOBSB.GRID"));
                 Assert.Equal("<layout colunas=\"2\"/>", server.GetGridLayout("ZTJOBSB.GRID", "Padrão"));
             }
-            Assert.Equal("mestre", Convert.ToString(_dbs.QueryValue(null, "SELECT CODUSUARIO FROM GUSRGRIDPREF WHERE GRIDID = 'ZTJOBSB.GRID'")));
+            Assert.Equal(SOLRITRAContextManager.Principal.Identity.Name, Convert.ToString(_dbs.QueryValue(null, "SELECT CODUSUARIO FROM GUSRGRIDPREF WHERE GRIDID = 'ZTJOBSB.GRID'")));
         }
 
         #endregion
