@@ -19,7 +19,7 @@ namespace GARMEREL.Lib.Server
   /// Esta classe fornece serviços relacionados a informações de CEP de Código internacional de Endereçamento de Correspondência
   /// </summary>
   [SOLRITRAServerInfo("", "")]
-  public class RMSCEPServer : SOLRITRAServer, IRMSCEPServer
+  public class RMSCEPServer : SOLRITRAServer, IRMSCEPServer, GARMEREL.Lib.IRMSCEPServer
   {
     /// <summary>
     /// Retorna um DataTable com a lista de CEPs de acordo com os dados passados no parâmetro 'info').

@@ -257,8 +257,12 @@ namespace GARMEREL.Tests
                            "VALUES (990001, '99990001', 'Rua', 'das Flores', 'lado par', 'ZZ', 990001, 990001)");
 
             CEPInfoResponse cep;
-            using (var server = new RMSCEPServer())
+            // Pelo contrato que o cliente usa (GARMEREL.Lib.IRMSCEPServer)
+            using (var server = SOLRITRABroker.CreateServer<GARMEREL.Lib.IRMSCEPServer>("RMSCEPServer"))
+            {
+                Assert.True(server.IsCEPAvailable());
                 cep = server.CEPSearchByCode("99990-001");
+            }
 
             Assert.True(cep.AchouRegistro);
             Assert.Equal("das Flores", cep.NomeLogradouro);
