@@ -30,9 +30,15 @@ namespace GARMEREL.Tests
         public JobsBTests()
         {
             // Catálogo do broker montado dos assemblies (como o Host), dentro do Host: servidores e módulos criados localmente
+            // (com o adaptador do app.config, como o Host; refeito se outro teste deixou só as suas entradas)
             if (SOLRITRABroker.GetObjectType("SOLRITRALocaleModule") == null)
+            {
+                var configAdapter = new SOLRITRAAppConfigAdapter();
+                configAdapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
+                GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(configAdapter);
                 typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            CriticalLogTests.MontaBroker();
+                CriticalLogTests.MontaBroker();
+            }
             AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
             // Dados de apoio gravados sem as colunas de controle; o código testado grava com elas
             _dbs.SkipControlColumns = true;
