@@ -2001,7 +2001,7 @@ namespace GARMEREL.Lib.Data
 		internal static readonly Regex RegexWith = new Regex(@"\s+WITH\s+WITH", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexMySqlFunctions = new Regex(@"\b(ISNULL|CHARINDEX|SQUARE)\s*\(", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexUpdLock = new Regex(@"\s*WITH\s*\(\s*UPDLOCK[^)]*\)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
-		internal static readonly Regex RegexRowNum = new Regex(@"\s+(WHERE|AND)\s+ROWNUM\s*<=\s*(\d+)\s*$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexWhereRowNum = new Regex(@"\s+(WHERE|AND)\s+ROWNUM\s*<=\s*(\d+)\s*$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
 		/// <summary>
 		/// SQL Server no MySQL/MariaDB: a dica WITH(UPDLOCK, ...) vira o bloqueio FOR UPDATE do SELECT; as funções sem o mesmo nome,
@@ -2010,7 +2010,7 @@ namespace GARMEREL.Lib.Data
 		/// </summary>
 		private static string FormatMySqlFunctions(string sqlText)
 		{
-			sqlText = RegexRowNum.Replace(sqlText, " LIMIT $2");
+			sqlText = RegexWhereRowNum.Replace(sqlText, " LIMIT $2");
 			if (RegexUpdLock.IsMatch(sqlText))
 				sqlText = RegexUpdLock.Replace(sqlText, " ").TrimEnd() + " FOR UPDATE";
 			Match match;
