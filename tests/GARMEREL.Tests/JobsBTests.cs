@@ -48,7 +48,7 @@ namespace GARMEREL.Tests
         }
 
         /// <summary> Entrada do broker para uma classe deste assembly (as do produto vêm do catálogo montado). </summary>
-        private static void Registrar(Type type)
+        internal static void Registrar(Type type)
         {
             var broker = (IRMSBrokerData)typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             if (SOLRITRABroker.GetObjectType(type.Name) == null)

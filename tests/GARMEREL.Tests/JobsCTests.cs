@@ -1,0 +1,144 @@
+using System;
+using System.Data;
+using System.Reflection;
+using System.Threading;
+using GARMEREL.Lib;
+using GARMEREL.Lib.Data;
+using GARMEREL.Lib.LoginAsService.IService;
+using GARMEREL.Lib.Server;
+using GARMEREL.Lib.Server.Version;
+using Xunit;
+
+namespace GARMEREL.Tests
+{
+    /// <summary>
+    /// Jobs 32, 37 e 38 no MariaDB, pelo código do produto: campos complementares (GDEFCOMPL/GDIC), versão do banco
+    /// (GPARAMS.VERSAOBASE) e armazenamento de arquivos do servidor.
+    /// </summary>
+    public class JobsCTests : IDisposable
+    {
+        private const string Alias = "CorporeRM";
+        private readonly IDbServices _dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString);
+        private readonly System.Security.Principal.IPrincipal _principalOriginal = Thread.CurrentPrincipal;
+        private static readonly SOLRITRAContext Contexto = new SOLRITRAContext { CodUsuario = "mestre", CodColigada = 1, CodSistema = "G" };
+
+        public JobsCTests()
+        {
+            // Catálogo do broker montado dos assemblies, como o Host (ver JobsBTests)
+            if (SOLRITRABroker.GetObjectType("SOLRITRALocaleModule") == null)
+            {
+                var configAdapter = new SOLRITRAAppConfigAdapter();
+                configAdapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
+                GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(configAdapter);
+                typeof(SOLRITRABroker).GetProperty("BrokerData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+                CriticalLogTests.MontaBroker();
+            }
+            AppDomain.CurrentDomain.SetData("$BROKER$SERVER", "1");
+            _dbs.SkipControlColumns = true;
+            // Contexto autenticado do alias (login como serviço), como o servidor o recebe
+            using (var login = SOLRITRABroker.CreateObject<IRMSLoginAsServiceModule>("SOLRITRALoginAsServiceModule"))
+                SOLRITRAContextManager.SetContextData(login.ExecuteService(Alias, "RMServices"));
+        }
+
+        public void Dispose()
+        {
+            _dbs.Dispose();
+            Thread.CurrentPrincipal = _principalOriginal;
+        }
+
+        #region Job 32: campos complementares
+
+        /// <summary> Campo complementar OBSERVACAO (varchar 40) de ZTJOBSCCOMPL, registrado em GDEFCOMPL e GDIC. </summary>
+        private DataSet LeCampo(IRMSUserFieldsDefComplServer server)
+        {
+            // Chave como a edição de um campo a lê: coligada, coluna, tabela, sistema (ownerData = tabela)
+            return server.ReadRecord(Contexto, new object[] { 0, "OBSERVACAO", "ZTJOBSCCOMPL", "G" }, "ZTJOBSCCOMPL");
+        }
+
+        private void PreparaCampo()
+        {
+            _dbs.QueryExec("DELETE FROM GDEFCOMPL WHERE TABDADOS = 'ZTJOBSCCOMPL'");
+            _dbs.QueryExec("DELETE FROM GDIC WHERE TABELA = 'ZTJOBSCCOMPL'");
+            _dbs.QueryExec("INSERT INTO GDEFCOMPL (CODCOLIGADA, APLICACAO, TABDADOS, NOMECOLUNA, DESCRICAO, ORDEM) VALUES (0, 'G', 'ZTJOBSCCOMPL', 'OBSERVACAO', 'Observação', 1)");
+            _dbs.QueryExec("INSERT INTO GDIC (TABELA, COLUNA, DESCRICAO, RELATORIO) VALUES ('ZTJOBSCCOMPL', 'OBSERVACAO', 'Observação', 1)");
+        }
+
+        [Fact]
+        public void CampoComplementar_LidoAlteradoERelido_DescricaoNoGDefComplENoGDic()
+        {
+            PreparaCampo();
+            using (var server = SOLRITRABroker.CreateServer<IRMSUserFieldsDefComplServer>("SOLRITRAUserFieldsDefComplServer"))
+            {
+                DataSet ds = LeCampo(server);
+                DataRow row = ds.Tables["GDEFCOMPL"].Rows[0];
+                Assert.Equal(40, Convert.ToInt32(row["TAMANHO"]));
+                Assert.True(Convert.ToBoolean(row["ATIVO"]));
+
+                row["DESCRICAO"] = "Observação do cliente";
+                Assert.Equal(1, server.SaveRecord(Contexto, ref ds, null));
+
+                Assert.Equal("Observação do cliente", LeCampo(server).Tables["GDEFCOMPL"].Rows[0]["DESCRICAO"]);
+            }
+            Assert.Equal("Observação do cliente", Convert.ToString(_dbs.QueryValue(null, "SELECT DESCRICAO FROM GDIC WHERE TABELA = 'ZTJOBSCCOMPL' AND COLUNA = 'OBSERVACAO'")));
+        }
+
+        [Fact]
+        public void CampoComplementar_ReduzirOTamanho_ERecusadoENadaMuda()
+        {
+            PreparaCampo();
+            using (var server = SOLRITRABroker.CreateServer<IRMSUserFieldsDefComplServer>("SOLRITRAUserFieldsDefComplServer"))
+            {
+                DataSet ds = LeCampo(server);
+                DataRow row = ds.Tables["GDEFCOMPL"].Rows[0];
+                row["DESCRICAO"] = "Outra";
+                row["TAMANHO"] = 10;
+
+                Assert.Throws<SOLRITRAValidateException>(() => server.SaveRecord(Contexto, ref ds, null));
+            }
+            Assert.Equal("Observação", Convert.ToString(_dbs.QueryValue(null, "SELECT DESCRICAO FROM GDEFCOMPL WHERE TABDADOS = 'ZTJOBSCCOMPL'")));
+        }
+
+        #endregion
+
+        #region Job 37: versão do banco
+
+        [Fact]
+        public void Versao_DoBanco_VemDeGParams()
+        {
+            using (var server = SOLRITRABroker.CreateServer<IRMSVersionServer>("SOLRITRAVersionServer"))
+                Assert.Equal(Convert.ToString(_dbs.QueryValue(null, "SELECT VERSAOBASE FROM GPARAMS")), server.GetRMVersionFromDB());
+        }
+
+        #endregion
+
+        #region Job 38: servidor de arquivos
+
+        /// <summary> Servidor de localização (produto à parte, fora deste repositório): sem caminho por tenant. </summary>
+        [SOLRITRAServerInfo("", "")]
+        public class SOLRITRALocalizationServer : SOLRITRAServer, IRMSLocalization
+        {
+            public string GetLocalizationLanguage() => "pt-BR";
+            public bool IsTenantPathenabledEnabled() => false;
+        }
+
+        [Fact]
+        public void Arquivo_GravadoEmPartes_VoltaInteiroEDepoisDeExcluidoSome()
+        {
+            JobsBTests.Registrar(typeof(SOLRITRALocalizationServer));
+            using (var files = SOLRITRABroker.CreateObject<IRMSFileServerModule>("SOLRITRAFileServerModule"))
+            {
+                Guid id = files.GetNewFile();
+                files.Write(id, new byte[] { 1, 2, 3 }, 3);
+                files.Write(id, new byte[] { 4, 5, 9 }, 2);
+
+                Assert.Equal(5, files.GetFileSize(id));
+                Assert.Equal(new byte[] { 2, 3, 4, 5 }, files.Read(id, 1L, 10));
+
+                files.DeleteFile(id);
+                Assert.False(System.IO.File.Exists(files.GetFilePath(id, false)));
+            }
+        }
+
+        #endregion
+    }
+}
