@@ -139,6 +139,41 @@ namespace GARMEREL.Tests
             }
         }
 
+
+        /// <summary> Locale do banco (GPARAMS.PAIS) e cache por banco; PAIS e SIMBOLOMOEDA ficam fora do CRC do GPARAMS. </summary>
+        private void LimpaCachesDoLocale()
+        {
+            var cache = (GARMEREL.Lib.Cache.IRMSCacheService)typeof(SOLRITRALocaleModule).GetField("LocaleCache", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            _dbs.OpenConnection();
+            cache.Remove(_dbs.Connection.Database + "@" + _dbs.Connection.DataSource);
+            _dbs.CloseConnection();
+            using (var gparams = new GARMEREL.Lib.GParams.GParamsModule())
+            {
+                gparams.SetDbServices(_dbs);
+                gparams.ClearGParamsCache();
+            }
+        }
+
+        [Fact]
+        public void Locale_PortugalSemSimboloDeMoeda_UsaEuro()
+        {
+            _dbs.QueryExec("UPDATE GPARAMS SET PAIS = 'PTG', SIMBOLOMOEDA = NULL");
+            LimpaCachesDoLocale();
+            try
+            {
+                string localeId, moeda;
+                using (var locale = SOLRITRABroker.CreateObject<IRMSLocaleModule>("SOLRITRALocaleModule"))
+                    locale.GetLocale(_dbs, out localeId, out moeda);
+                Assert.Equal("PTG", localeId);
+                Assert.Equal("EUR", moeda);
+            }
+            finally
+            {
+                _dbs.QueryExec("UPDATE GPARAMS SET PAIS = NULL");
+                LimpaCachesDoLocale();
+            }
+        }
+
         #endregion
     }
 }
