@@ -100,6 +100,47 @@ namespace GARMEREL.Tests
 
         #endregion
 
+        #region Job 34: exportação de documento
+
+        /// <summary> Fonte de dados da exportação: a tabela que o cliente mostra na grade. </summary>
+        [Serializable]
+        public class FonteTeste : SOLRITRADocumentExportDataSource
+        {
+            public override DataTable GetTable()
+            {
+                var table = new DataTable("ZTJOBSC");
+                table.Columns.Add("NOME", typeof(string));
+                table.Rows.Add("Maria");
+                return table;
+            }
+        }
+
+        [Fact]
+        public void ExportacaoDocumento_ParaAMaquinaLocal_GeraOTextoNaPastaTemporariaEORemoveNoFim()
+        {
+            // Pasta temporária como o servidor a monta (LocalApplicationData + \GoogleTempFiles\ + nome + extensão)
+            string arquivo = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\GoogleTempFiles\ztjobsc.txt";
+            string criado = null;
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(arquivo));
+            using (var watcher = new System.IO.FileSystemWatcher(System.IO.Path.GetDirectoryName(arquivo)))
+            {
+                watcher.Created += (s, e) => { if (e.FullPath == System.IO.Path.GetFullPath(arquivo)) criado = e.FullPath; };
+                watcher.EnableRaisingEvents = true;
+
+                var server = new SOLRITRADocumentExportServer();
+                SOLRITRAParamsProc p = new SOLRITRAParamsDocumentExport { DataSource = new FonteTeste(), FileName = "ztjobsc", FileType = ExportFileType.TXT, ExportDestination = ExportDestination.LocalMachine, Context = Contexto };
+                server.Execute(ref p);
+
+                var relogio = System.Diagnostics.Stopwatch.StartNew();
+                while (criado == null && relogio.Elapsed.TotalSeconds < 5)
+                    Thread.Sleep(100);
+            }
+            Assert.Equal(System.IO.Path.GetFullPath(arquivo), criado);
+            Assert.False(System.IO.File.Exists(arquivo));
+        }
+
+        #endregion
+
         #region Job 37: versão do banco
 
         [Fact]
