@@ -175,5 +175,22 @@ namespace GARMEREL.Tests
                 File.Delete(arquivo);
             }
         }
+
+        [Fact]
+        public void VerificarSintaxeSql_RecusaParenteseSemFechamentoEAceitaSqlValido()
+        {
+            // O parser só atende SQL Server, Oracle e DB2: um DbServices do driver de SQL Server, sem abrir a conexão
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("GARMEREL.Lib.Data.SqlDriver", "Data Source=127.0.0.1;Initial Catalog=CorporeRM"))
+            using (SOLRITRAConsSQLModule module = new SOLRITRAConsSQLModule())
+            {
+                module.SetDbServices(dbs);
+                string erros;
+
+                Assert.False(module.VerificarSintaxeSql("SELECT CODSENTENCA FROM GCONSSQL (NOLOCK) WHERE (APLICACAO = 'G'", out erros));
+                Assert.NotEmpty(erros);
+                Assert.True(module.VerificarSintaxeSql("SELECT CODSENTENCA FROM GCONSSQL (NOLOCK) WHERE (APLICACAO = 'G')", out erros));
+                Assert.Empty(erros);
+            }
+        }
     }
 }
