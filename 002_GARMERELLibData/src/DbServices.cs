@@ -1996,7 +1996,36 @@ namespace GARMEREL.Lib.Data
 		}
 
 		internal static readonly Regex RegexNoLock = new Regex(Regex.Escape("(NOLOCK)"), RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexGetDate = new Regex(@"GETDATE\(\)(?:\s*-\s*(\d+)(?![\d.]))?", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexRowNum = new Regex(@"\s+AND\s+ROWNUM\s*<?=\s*(\d+)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexWith = new Regex(@"\s+WITH\s+WITH", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexMySqlFunctions = new Regex(@"\b(ISNULL|CHARINDEX|SQUARE)\s*\(", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexUpdLock = new Regex(@"\s*WITH\s*\(\s*UPDLOCK[^)]*\)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexRowNum = new Regex(@"\s+(WHERE|AND)\s+ROWNUM\s*<=\s*(\d+)\s*$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+		/// <summary>
+		/// SQL Server no MySQL/MariaDB: a dica WITH(UPDLOCK, ...) vira o bloqueio FOR UPDATE do SELECT; as funções sem o mesmo nome,
+		/// ISNULL(a, b) → IFNULL, CHARINDEX(a, b) → LOCATE, SQUARE(x) → POWER(x, 2). O limite do Oracle no fim da sentença,
+		/// WHERE/AND ROWNUM &lt;= n, vira LIMIT n.
+		/// </summary>
+		private static string FormatMySqlFunctions(string sqlText)
+		{
+			sqlText = RegexRowNum.Replace(sqlText, " LIMIT $2");
+			if (RegexUpdLock.IsMatch(sqlText))
+				sqlText = RegexUpdLock.Replace(sqlText, " ").TrimEnd() + " FOR UPDATE";
+			Match match;
+			while ((match = RegexMySqlFunctions.Match(sqlText)).Success)
+			{
+				string name = match.Groups[1].Value.ToUpper();
+				int start = match.Index + match.Length, depth = 1, end = start;
+				for (; end < sqlText.Length && depth > 0; end++)
+					depth += sqlText[end] == '(' ? 1 : sqlText[end] == ')' ? -1 : 0;
+				string args = sqlText.Substring(start, end - start - 1);
+				string call = name == "ISNULL" ? "IFNULL(" + args + ")" : name == "CHARINDEX" ? "LOCATE(" + args + ")" : "POWER(" + args + ", 2)";
+				sqlText = sqlText.Substring(0, match.Index) + call + sqlText.Substring(end);
+			}
+			return sqlText;
+		}
 
 		public string DatabaseId
 		{
@@ -2106,7 +2135,19 @@ namespace GARMEREL.Lib.Data
 			else
 			{
 				sqlText = RegexNoLock.Replace(sqlText, " ");
+				// MySQL: GETDATE() é NOW(); "GETDATE() - N" do SQL Server tira N dias
+				if (IsMySql)
+				{
+					sqlText = RegexGetDate.Replace(sqlText, m => m.Groups[1].Success ? "(NOW() - INTERVAL " + m.Groups[1].Value + " DAY)" : "NOW()");
+					// "AND ROWNUM <= N" do ramo não SQL Server (Oracle) é o LIMIT N no fim da sentença
+					Match rowNum = RegexRowNum.Match(sqlText);
+					if (rowNum.Success)
+						sqlText = RegexRowNum.Replace(sqlText, " ") + " LIMIT " + rowNum.Groups[1].Value;
+				}
 			}
+
+			if (IsMySql)
+				sqlText = FormatMySqlFunctions(sqlText);
 
 			if (IsOracle)
 			{
