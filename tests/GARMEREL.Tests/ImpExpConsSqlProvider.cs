@@ -2,12 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.ImpExp;
+using GARMEREL.Lib.Server;
 
-namespace GARMEREL.Lib.Server.ImpExp
+namespace GARMEREL.Tests
 {
     /// <summary>
+    /// Provedor de teste. Os provedores de importação/exportação vêm dos produtos que se ligam ao ImpExp (o primeiro commit
+    /// só nomeia o GlbImpExpWorkflowProvider, do produto de workflow); este, dos testes, faz o papel de um deles.
     /// Provedor de importação/exportação (IRMSImpExpProvider) das consultas SQL (GCONSSQL e os seus parâmetros,
     /// GCONSSQLPARAMETROS). Chave: CODCOLIGADA, APLICACAO, CODSENTENCA. Chamado pelos processos de exportação
     /// (SOLRITRAImpExpExportProcServer.Export) e de importação (SOLRITRAImpExpImportProcServer) pelo nome no broker.
@@ -45,7 +49,7 @@ namespace GARMEREL.Lib.Server.ImpExp
             foreach (string table in Tables)
                 DBS.QueryFill(data, table, "SELECT * FROM " + table + KeyFilter, Key);
             if (data.Tables["GCONSSQL"].Rows.Count == 0)
-                throw new SOLRITRAValidateException(string.Format(Properties.Resources.SErrorConsSqlNotFound, string.Join("-", Key)));
+                throw new SOLRITRAValidateException(string.Format(GARMEREL.Lib.Server.Properties.Resources.SErrorConsSqlNotFound, string.Join("-", Key)));
 
             DataRow row = data.Tables["GCONSSQL"].Rows[0];
             return new SOLRITRAImpExpDataItem
