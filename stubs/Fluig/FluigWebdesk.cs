@@ -3,8 +3,10 @@
 // do mapeamento de usuário → colaborador: ECMColleagueService.getColleagueByLogin (validação do administrador,
 // SOLRITRAFluigMod.GetParamsFluig), ColleagueService.getColleague / getColleaguesMail
 // (SOLRITRAFluigIntegrationServer.GetColleagueID) e WorkflowEngineService.getAllActiveStates
-// (SOLRITRAFluigMod.GetActiveStatesColleagueID). Colaboradores e tarefas das solicitações ficam em listas em memória
-// (Colaboradores, Tarefas); usuário/senha errados voltam como SOAP Fault, como no Fluig. Usado só pelos testes.
+// (SOLRITRAFluigMod.GetActiveStatesColleagueID), WorkflowEngineService.getAvailableStatesDetail / startProcess
+// (SOLRITRAFluigServer.GetWorkflowStates / CreateInstance). Colaboradores, estados dos processos e tarefas das
+// solicitações ficam em listas em memória (Colaboradores, Estados, Tarefas); usuário/senha errados voltam como SOAP
+// Fault, como no Fluig. Usado só pelos testes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +40,15 @@ namespace Fluig.Webdesk
         public bool Ativa = true;
     }
 
+    /// <summary>Estado (atividade) de um processo do Fluig.</summary>
+    public class Estado
+    {
+        public int CompanyId;
+        public string ProcessId;
+        public int Sequence;
+        public string Nome;
+    }
+
     /// <summary>Servidor Fluig em 127.0.0.1 com os serviços ColleagueService, ECMColleagueService e WorkflowEngineService do webdesk.</summary>
     public class FluigServidor : IDisposable
     {
@@ -48,6 +59,8 @@ namespace Fluig.Webdesk
 
         public readonly List<Colaborador> Colaboradores = new List<Colaborador>();
         public readonly List<Tarefa> Tarefas = new List<Tarefa>();
+        public readonly List<Estado> Estados = new List<Estado>();
+        private int _ultimaSolicitacao = 1000;
 
         /// <summary>Endereço do servidor (o que se grava em GPARAMS.FLUIGSERVERURL).</summary>
         public string Endereco { get; private set; }
@@ -124,9 +137,40 @@ namespace Fluig.Webdesk
                         return new XElement("States", Tarefas.Where(t => t.Ativa && t.CompanyId.ToString() == arg("companyId") &&
                                 t.ProcessInstanceId.ToString() == arg("processInstanceId") && t.ColleagueId == arg("userId"))
                             .Select(t => new XElement("item", t.State)));
+                case "WorkflowEngineService.getAvailableStatesDetail":
+                    lock (Estados)
+                        return new XElement("result", Estados.Where(e => e.CompanyId.ToString() == arg("companyId") && e.ProcessId == arg("processId"))
+                            .Select(e => new XElement("item", new XElement("processId", e.ProcessId), new XElement("sequence", e.Sequence), new XElement("stateName", e.Nome))));
+                case "WorkflowEngineService.startProcess":
+                    return new XElement("result", Par("iProcess", IniciarSolicitacao(Inteiro(arg("companyId")), arg("processId"), Inteiro(arg("choosedState")),
+                        op.Element("colleagueIds")?.Elements("item").Select(i => i.Value).FirstOrDefault() ?? arg("userId")).ToString()));
                 default:
                     throw new InvalidOperationException("Operação não suportada: " + servico + "." + operacao);
             }
+        }
+
+        /// <summary>Nova solicitação do processo: tarefa no estado escolhido (ou no primeiro do processo) para o colaborador.</summary>
+        private int IniciarSolicitacao(int companyId, string processId, int estado, string colleagueId)
+        {
+            lock (Tarefas)
+            {
+                List<Estado> estados = Estados.Where(e => e.CompanyId == companyId && e.ProcessId == processId).ToList();
+                if (estados.Count == 0)
+                    throw new InvalidOperationException("Processo não encontrado: " + processId);
+                Tarefas.Add(new Tarefa { CompanyId = companyId, ProcessInstanceId = ++_ultimaSolicitacao, ColleagueId = colleagueId,
+                    State = estado > 0 ? estado : estados.Min(e => e.Sequence) });
+                return _ultimaSolicitacao;
+            }
+        }
+
+        private static int Inteiro(string valor)
+        {
+            return string.IsNullOrEmpty(valor) ? 0 : int.Parse(valor);
+        }
+
+        private static XElement Par(string chave, string valor)
+        {
+            return new XElement("item", new XElement("item", chave), new XElement("item", valor));
         }
 
         private Colaborador Autenticar(string login, string senha)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using Fluig.Webdesk;
@@ -41,14 +42,19 @@ namespace GARMEREL.Tests
         }
 
         #region Apoio
-        /// <summary>Com o principal de teste o DbServices viria do container: é criado fora da sessão.</summary>
+        /// <summary>Com o principal de teste o DbServices e o autoincremento viriam do container: são criados fora da sessão.</summary>
         private static IDbServices NovoDbs()
+        {
+            return ForaDaSessao(() => SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString));
+        }
+
+        private static T ForaDaSessao<T>(Func<T> criar)
         {
             var principal = System.Threading.Thread.CurrentPrincipal;
             System.Threading.Thread.CurrentPrincipal = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(""), null);
             try
             {
-                return SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString);
+                return criar();
             }
             finally
             {
@@ -75,6 +81,20 @@ namespace GARMEREL.Tests
                 var chamada = (IMethodCallMessage)msg;
                 return new ReturnMessage(_responder(chamada.MethodName), null, 0, chamada.LogicalCallContext, chamada);
             }
+        }
+
+        /// <summary>Servidor do Fluig com o acesso a banco do teste (sem login).</summary>
+        private class ServidorFluig : SOLRITRAFluigServer
+        {
+            public ServidorFluig(IDbServices dbs) { DBS = dbs; }
+            protected override void InitServer() { }
+        }
+
+        /// <summary>Servidor de fluxos de DataServer com o acesso a banco do teste (sem login).</summary>
+        private class ServidorFluxos : SOLRITRADataServerWorkflowServer
+        {
+            public ServidorFluxos(IDbServices dbs) { DBS = dbs; }
+            protected override void InitServer() { }
         }
 
         private static void PrepararBanco(IDbServices dbs, string enderecoFluig)
@@ -123,6 +143,45 @@ namespace GARMEREL.Tests
                 // O mapeamento fica no cache da integração: vale mesmo sem o colaborador no Fluig
                 fluig.Colaboradores.RemoveAll(c => c.ColleagueId == "00042");
                 Assert.Equal(new[] { 5 }, fluigMod.GetActiveStatesColleagueID(0, 7, null, Usuario, config));
+            }
+        }
+
+        [Fact]
+        public void FluxoEcm_EtapasVemDoProcessoNoFluig_SolicitacaoDoRegistroGravadaComONumeroDoFluig()
+        {
+            using (var fluig = new FluigServidor())
+            using (IDbServices dbs = NovoDbs())
+            {
+                fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = "adm", Login = "fluigadm", Senha = "S3nh@Fluig", Email = "adm@empresa.com.br" });
+                fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = "00042", Login = "jsilva", Email = "joao.silva@empresa.com.br" });
+                fluig.Estados.Add(new Estado { CompanyId = 1, ProcessId = "ZCompra", Sequence = 4, Nome = "Solicitar" });
+                fluig.Estados.Add(new Estado { CompanyId = 1, ProcessId = "ZCompra", Sequence = 7, Nome = "Aprovar" });
+                PrepararBanco(dbs, fluig.Endereco);
+                dbs.QueryExec("DELETE FROM GDATASERVERWORKFLOWITEM WHERE DATASERVER = 'ZFluigCompraData'");
+
+                SOLRITRABrokerContainer.RegisterObject<IGParamsModule>(new GParamsModule(), "GPARAMSModule");
+                SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(OutroProduto<IRMSSAMLIntegration>.Criar(m => m == "UseSAMLIntegration" ? (object)true : null), "RMSSAMLIntegration");
+                SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(OutroProduto<IRMSGoogleParametersServer>.Criar(m => m == "GetParameters" ? new System.Data.DataTable() : null), "SOLRITRAGoogleParametersServer");
+                SOLRITRABrokerContainer.RegisterServer<IRMSFluigIntegrationServer>(new IntegracaoFluig(dbs), "SOLRITRAFluigIntegrationServer");
+                SOLRITRABrokerContainer.RegisterServer<IRMSFluigServer>(new ServidorFluig(dbs), "SOLRITRAFluigServer");
+                SOLRITRABrokerContainer.RegisterObject<SOLRITRAFluigMod>(() => new SOLRITRAFluigMod());
+                SOLRITRABrokerContainer.RegisterModule<IRMSDataServerWorkflowModule>(new SOLRITRADataServerWorkflowECMModule(), "SOLRITRADataServerWorkflowECMModule");
+                SOLRITRABrokerContainer.RegisterObject<IRMSAutoInc>(ForaDaSessao(() => SOLRITRAAutoInc.CreateSOLRITRAAutoInc(dbs)), "SOLRITRAAutoInc");
+
+                var servidor = new ServidorFluxos(dbs);
+                var fluxo = new SOLRITRADataServerECMWorkflow { Id = 77, DataServerName = "ZFluigCompraData", ActionName = "ZFluigCompraAction", CompanyId = 1, ProcessId = "ZCompra" };
+                Assert.Equal(new[] { "4 Solicitar", "7 Aprovar" }, servidor.LoadWorkflowStates(fluxo).Cast<SOLRITRADataServerECMWorkflowState>().Select(e => e.StateId + " " + e.StateName));
+
+                // Inclusão do registro 5: a solicitação é aberta no Fluig pelo colaborador do usuário (mapeado pelo e-mail)
+                var registros = new System.Data.DataTable("ZFLUIGCOMPRA");
+                registros.PrimaryKey = new[] { registros.Columns.Add("ID", typeof(int)) };
+                registros.Rows.Add(5);
+                servidor.GenerateRecordWorkflowFlow(new SOLRITRAContext { CodColigada = 1, CodUsuario = Usuario }, fluxo, registros);
+
+                Tarefa tarefa = Assert.Single(fluig.Tarefas);
+                Assert.Equal(new object[] { "00042", 4 }, new object[] { tarefa.ColleagueId, tarefa.State });
+                Assert.Equal(tarefa.ProcessInstanceId, Convert.ToInt32(dbs.QueryValue(null,
+                    "SELECT FLUIGPROCESSID FROM GDATASERVERWORKFLOWITEM WHERE DATASERVER = 'ZFluigCompraData' AND PK = '5' AND IDDATASERVERWORKFLOW = 77")));
             }
         }
     }
