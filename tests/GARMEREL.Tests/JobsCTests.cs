@@ -12,8 +12,8 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Jobs 32, 37 e 38 no MariaDB, pelo código do produto: campos complementares (GDEFCOMPL/GDIC), versão do banco
-    /// (GPARAMS.VERSAOBASE) e armazenamento de arquivos do servidor.
+    /// Jobs 32, 34, 37 e 38 no MariaDB, pelo código do produto: campos complementares (GDEFCOMPL/GDIC), exportação de
+    /// documento para a máquina local, versão do banco (GPARAMS.VERSAOBASE), armazenamento de arquivos do servidor e locale.
     /// </summary>
     public class JobsCTests : IDisposable
     {
