@@ -154,18 +154,10 @@ namespace GARMEREL.Tests
 
         #region Job 38: servidor de arquivos
 
-        /// <summary> Servidor de localização (produto à parte, fora deste repositório): sem caminho por tenant. </summary>
-        [SOLRITRAServerInfo("", "")]
-        public class SOLRITRALocalizationServer : SOLRITRAServer, IRMSLocalization
-        {
-            public string GetLocalizationLanguage() => "pt-BR";
-            public bool IsTenantPathenabledEnabled() => false;
-        }
-
         [Fact]
         public void Arquivo_GravadoEmPartes_VoltaInteiroEDepoisDeExcluidoSome()
         {
-            JobsBTests.Registrar(typeof(SOLRITRALocalizationServer));
+            JobsBTests.Registrar(typeof(GARMEREL.Lib.Server.SOLRITRALocalizationServer));
             using (var files = SOLRITRABroker.CreateObject<IRMSFileServerModule>("SOLRITRAFileServerModule"))
             {
                 Guid id = files.GetNewFile();
