@@ -23,7 +23,7 @@ namespace GARMEREL.Tests
 
         public ImpExpTests()
         {
-            RegistrarNoBroker(typeof(SOLRITRAImpExpExportProcServer), typeof(SOLRITRAImpExpImportProcServer), typeof(SOLRITRAImpExpConsSqlProvider), typeof(SOLRITRALocalizationServer));
+            NotifyServerTests.RegistrarNoBroker(typeof(SOLRITRAImpExpExportProcServer), typeof(SOLRITRAImpExpImportProcServer), typeof(SOLRITRAImpExpConsSqlProvider), typeof(SOLRITRALocalizationServer));
             CorporePrincipal principal = SOLRITRAContextManager.CreateContextData("mestre", "CorporeRM", MariaDbTests.ConnectionString, Driver, "teste", false, false);
             // CRC que o login grava no principal e que SOLRITRAServer.ValidateCRC confere (usuário + string de conexão)
             Type calcType = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRACalcCRCLogin", true);
@@ -34,37 +34,6 @@ namespace GARMEREL.Tests
         public void Dispose()
         {
             SOLRITRAContextManager.SetAuthenticated(false);
-        }
-
-        /// <summary>
-        /// Broker do Host (entradas dos assemblies da pasta, como no StartHost) mais os servidores do ImpExp, pelo nome da classe.
-        /// </summary>
-        private static void RegistrarNoBroker(params Type[] types)
-        {
-            const BindingFlags Interno = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
-            PropertyInfo brokerData = typeof(SOLRITRABroker).GetProperty("BrokerData", Interno);
-            if (brokerData.GetValue(null) == null)
-            {
-                var configAdapter = new SOLRITRAAppConfigAdapter();
-                configAdapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
-                GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(configAdapter);
-                SOLRITRABroker.Params.LoadConfig();
-                Type brokerFile = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRABrokerFile");
-                object file = Activator.CreateInstance(brokerFile, Interno, null, new object[] { "_Broker.dat", null, System.IO.SearchOption.TopDirectoryOnly }, null);
-                brokerFile.GetMethod("InitializeBrokerData", Interno).Invoke(file, null);
-                brokerData.SetValue(null, brokerFile.GetProperty("BrokerData", Interno).GetValue(file));
-            }
-            var data = (IRMSBrokerData)brokerData.GetValue(null);
-            foreach (Type type in types)
-            {
-                var info = new SOLRITRABrokerInfo("", "", "", "", "", "", "", "", "", "", "", "false")
-                {
-                    LocaleId = "BRA", Id = type.Name, Type = "S", SubType = "", Sliceable = "F", AutoRegister = "False", NotifyRegister = "False",
-                    Caption = type.Name, HostClientEnabled = "False", Published = "N", FullClassName = type.FullName, Assembly = System.IO.Path.GetFileName(type.Assembly.Location)
-                };
-                if (info.isIncludableBrokerRow(data))
-                    info.AddToBrokerDataSet(data);
-            }
         }
 
         private static DataTable Consulta(IDbServices dbs)

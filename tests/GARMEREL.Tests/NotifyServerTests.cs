@@ -72,7 +72,7 @@ namespace GARMEREL.Tests
         /// Broker do Host (entradas montadas a partir dos assemblies da pasta, como no StartHost) mais as classes deste teste,
         /// registradas pelo nome (GlbGraficoServer e GlbGraficoData, servidores do produto, pelas classes de teste).
         /// </summary>
-        private static void RegistrarNoBroker(params Type[] types)
+        internal static void RegistrarNoBroker(params Type[] types)
         {
             const BindingFlags Interno = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
             PropertyInfo brokerData = typeof(SOLRITRABroker).GetProperty("BrokerData", Interno);
