@@ -119,7 +119,7 @@ CREATE TABLE IF NOT EXISTS GRSSCANALUSUARIO (
 CREATE TABLE IF NOT EXISTS GRSSITEMUSUARIO (
     IDITEM           INT           NOT NULL,
     CODUSUARIO       VARCHAR(20)   NOT NULL,
-    STATUS           SMALLINT      NULL,
+    STATUS           INT           NULL,
     IDCANAL          INT           NULL,
     URL              VARCHAR(500)  NULL,
     TITULO           VARCHAR(100)  NULL,

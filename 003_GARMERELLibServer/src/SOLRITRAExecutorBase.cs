@@ -9,6 +9,7 @@ namespace GARMEREL.Lib.Server
 		private readonly string aliasName;
 		private Timer timer;
 		private bool internalExecution;
+		private readonly CorporePrincipal principal;
 
 
 		protected abstract void ExecuteOnException(Exception exception);
@@ -17,6 +18,7 @@ namespace GARMEREL.Lib.Server
 		protected SOLRITRAExecutorBase(string aliasName, int poolingInterval)
 		{
 			LoadContext(aliasName);
+			this.principal = SOLRITRAContextManager.GetContextData(); // o login de serviço vale para cada execução do timer (o Mono não leva o contexto à thread dele)
 			this.poolingInterval = (poolingInterval * 60 * 1000);
 			this.aliasName = aliasName;
 
@@ -79,6 +81,7 @@ namespace GARMEREL.Lib.Server
 				try
 				{
 					this.internalExecution = true;
+					SOLRITRAContextManager.SetContextData(this.principal);
 					this.InternalExecute();
 				}
 				catch (Exception aException)

@@ -135,6 +135,34 @@ namespace GARMEREL.Tests
             }
         }
 
+        [Fact]
+        public void ExecutorDoLogCritico_NaThreadDoTimer_TrabalhaComOLoginDeServico()
+        {
+            string antigo = Guid.NewGuid().ToString();
+            using (IDbServices dbs = NovoDbs())
+                dbs.QueryExec("INSERT INTO GCRITICALLOG (IDCRITICALLOG, DATA, MENSAGEM, TIPO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (:ID, :DATA, 'teste', 0, 'teste', $DATE, 'teste', $DATE)", antigo, DateTime.Now.AddDays(-20));
+
+            var executor = new SOLRITRACriticalLogExecutor("CorporeRM", 1440); // faz o login de serviço nesta thread
+            SOLRITRAContextManager.SetContextData(null);                        // a thread do timer não recebe contexto algum
+            executor.Start();
+            try
+            {
+                // Só apaga o registro antigo se o servidor do log crítico aceitou o login na thread do timer
+                using (IDbServices dbs = NovoDbs())
+                {
+                    Func<int> restantes = () => Convert.ToInt32(dbs.QueryValue(0, "SELECT COUNT(*) FROM GCRITICALLOG WHERE IDCRITICALLOG = :ID", antigo));
+                    for (DateTime limite = DateTime.Now.AddSeconds(30); restantes() > 0 && DateTime.Now < limite;)
+                        Thread.Sleep(200);
+                    Assert.Equal(0, restantes());
+                }
+            }
+            finally
+            {
+                executor.Stop();
+            }
+        }
+
         #endregion
 
         #region Cache centralizado

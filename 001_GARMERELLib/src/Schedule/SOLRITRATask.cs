@@ -13,6 +13,7 @@ namespace GARMEREL.Lib.Schedule
         private Timer _timer;
         private int _interval = 60000;
         private bool _enabled;
+        private CorporePrincipal _principal;
         #endregion
 
         #region Eventos
@@ -61,6 +62,7 @@ namespace GARMEREL.Lib.Schedule
         {
             lock (_lock)
             {
+                _principal = SOLRITRAContextManager.GetContextData(); // o login de quem iniciou vale em cada disparo (o Mono não leva o contexto à thread do timer)
                 if (_timer == null)
                     _timer = new Timer(OnTimer, null, _interval, _interval);
                 _enabled = true;
@@ -84,7 +86,10 @@ namespace GARMEREL.Lib.Schedule
         {
             Action handler = Exec;
             if (_enabled && handler != null)
+            {
+                SOLRITRAContextManager.SetContextData(_principal);
                 handler();
+            }
         }
 
         public void Dispose()
