@@ -2002,15 +2002,17 @@ namespace GARMEREL.Lib.Data
 		internal static readonly Regex RegexMySqlFunctions = new Regex(@"\b(ISNULL|CHARINDEX|SQUARE)\s*\(", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexUpdLock = new Regex(@"\s*WITH\s*\(\s*UPDLOCK[^)]*\)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexWhereRowNum = new Regex(@"\s+(WHERE|AND)\s+ROWNUM\s*<=\s*(\d+)\s*$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexDeleteSemFrom = new Regex(@"^(\s*DELETE)\s+(?!FROM\s)([\w.]+)(?=\s+WHERE\b|\s*$)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
 		/// <summary>
 		/// SQL Server no MySQL/MariaDB: a dica WITH(UPDLOCK, ...) vira o bloqueio FOR UPDATE do SELECT; as funções sem o mesmo nome,
 		/// ISNULL(a, b) → IFNULL, CHARINDEX(a, b) → LOCATE, SQUARE(x) → POWER(x, 2). O limite do Oracle no fim da sentença,
-		/// WHERE/AND ROWNUM &lt;= n, vira LIMIT n.
+		/// WHERE/AND ROWNUM &lt;= n, vira LIMIT n. O DELETE sem FROM (DELETE GTABELA WHERE ...) ganha o FROM que o MySQL exige.
 		/// </summary>
 		private static string FormatMySqlFunctions(string sqlText)
 		{
 			sqlText = RegexWhereRowNum.Replace(sqlText, " LIMIT $2");
+			sqlText = RegexDeleteSemFrom.Replace(sqlText, "$1 FROM $2");
 			if (RegexUpdLock.IsMatch(sqlText))
 				sqlText = RegexUpdLock.Replace(sqlText, " ").TrimEnd() + " FOR UPDATE";
 			Match match;
@@ -2111,7 +2113,9 @@ namespace GARMEREL.Lib.Data
 			if (SkipFormat)
 				return sqlText;
 
-			var key = sqlText + this.DatabaseType.ToString(); 
+			// Chave própria: o SQLParser guarda no mesmo cache o SQL que recebe, com a chave SQL + nome do provider, e o nome
+			// do provider pode ser o do banco (MySql, DB2): o SQL ainda não formatado (com "(NOLOCK)") voltaria daqui
+			var key = "FORMATSQL:" + sqlText + this.DatabaseType.ToString();
 			SqlCacheData cache = SqlCacheData.Get(key);
 
 			if (cache != null)
@@ -2139,10 +2143,23 @@ namespace GARMEREL.Lib.Data
 				if (IsMySql)
 				{
 					sqlText = RegexGetDate.Replace(sqlText, m => m.Groups[1].Success ? "(NOW() - INTERVAL " + m.Groups[1].Value + " DAY)" : "NOW()");
-					// "AND ROWNUM <= N" do ramo não SQL Server (Oracle) é o LIMIT N no fim da sentença
-					Match rowNum = RegexRowNum.Match(sqlText);
-					if (rowNum.Success)
-						sqlText = RegexRowNum.Replace(sqlText, " ") + " LIMIT " + rowNum.Groups[1].Value;
+					// "AND ROWNUM <= N" do ramo não SQL Server (Oracle) é o LIMIT N no fim da sentença a que pertence:
+					// a externa ou, dentro de parênteses, a subconsulta (o EXISTS de GetMenuData não limita a sentença toda)
+					Match rowNum;
+					while ((rowNum = RegexRowNum.Match(sqlText)).Success)
+					{
+						int end = rowNum.Index + rowNum.Length, depth = 0;
+						bool quoted = false;
+						for (; end < sqlText.Length && depth >= 0; end++)
+						{
+							quoted ^= sqlText[end] == '\'';
+							if (!quoted)
+								depth += sqlText[end] == '(' ? 1 : sqlText[end] == ')' ? -1 : 0;
+						}
+						end -= depth < 0 ? 1 : 0;
+						sqlText = sqlText.Substring(0, rowNum.Index) + sqlText.Substring(rowNum.Index + rowNum.Length, end - rowNum.Index - rowNum.Length)
+							+ " LIMIT " + rowNum.Groups[1].Value + sqlText.Substring(end);
+					}
 				}
 			}
 

@@ -428,7 +428,7 @@ namespace GARMEREL.Lib.Server
 
         /// <summary>
         /// Permissões do usuário por funcionalidade (TAGMENU → PERMISSOES), juntando os seus perfis ativos na coligada:
-        /// em cada posição vale a permissão concedida por qualquer perfil.
+        /// em cada posição vale a permissão concedida por qualquer perfil. O supervisor tem todas nos seus sistemas.
         /// </summary>
         public Dictionary<int, string> GetSecurityInfos(int codColigada, string codUsuario)
         {
@@ -452,7 +452,28 @@ namespace GARMEREL.Lib.Server
                 string current;
                 result[tag] = result.TryGetValue(tag, out current) ? MergePermissions(current, permissions) : permissions;
             }
+
+            // Supervisor do sistema na coligada tem todas as permissões (como em SOLRITRASecurity): todas as funcionalidades
+            // do menu dos sistemas em que é supervisor, mesmo sem perfil
+            var sistemas = new HashSet<string>(DBS.QuerySelect("GPERMIS",
+                "SELECT CODSISTEMA FROM GPERMIS (NOLOCK) WHERE CODCOLIGADA = :CODCOLIGADA AND CODUSUARIO = :CODUSUARIO AND SUPERVISOR = 1",
+                codColigada, codUsuario).Rows.Cast<DataRow>().Select(r => SOLRITRAConvert.ToString(r["CODSISTEMA"]).Trim()));
+            if (sistemas.Count > 0)
+                using (IRMSMenuServer menu = SOLRITRABroker.CreateServer<IRMSMenuServer>("SOLRITRAMenuServer"))
+                    AddSupervisorPermissions(menu.GetAllFunctionalities().Where(f => sistemas.Contains(f.CodSistema)), result);
             return result;
+        }
+
+        private static void AddSupervisorPermissions(IEnumerable<SystemFunctionality> functionalities, Dictionary<int, string> result)
+        {
+            foreach (SystemFunctionality functionality in functionalities)
+            {
+                int tag;
+                string current;
+                if (int.TryParse(functionality.TagMenu, out tag))
+                    result[tag] = MergePermissions(result.TryGetValue(tag, out current) ? current : null, new string('*', 4));
+                AddSupervisorPermissions(functionality.Itens, result);
+            }
         }
 
         public void GetLocaleInfo(out string localeId, out string currencySymbol)

@@ -902,7 +902,7 @@ namespace GARMEREL.Lib.Server
                      LEFT JOIN GSEGMENTO(NOLOCK) ON GMODULO.IDSEGMENTO = GSEGMENTO.IDSEGMENTO
                      WHERE (	ACTIVE = 1	AND
                           (	GMODULO.PERMISSOES IS NULL	OR GMODULO.PERMISSOES = 'S') AND
-                          ( EXISTS ({(DBS.IsSqlServer ? columnCompany : DBS.IsOracle ? columnCompanyOracle : columnCompanyOracle.Replace(" AND ROWNUM = 1", ""))})) AND                           
+                          ( EXISTS ({(DBS.IsSqlServer ? columnCompany : columnCompanyOracle)})) AND                           
                              GMENU.MENUTYPE in ({(int)SOLRITRAMenuServerTypeEnum.WIN},{(int)SOLRITRAMenuServerTypeEnum.WEB}))
                      ORDER BY GMODULO.IDSEGMENTO,GMODULO.CODSISTEMA,GMODULO.MODULECAPTION";
 

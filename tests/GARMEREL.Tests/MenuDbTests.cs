@@ -27,7 +27,8 @@ namespace GARMEREL.Tests
     }
 
     /// <summary>
-    /// Servidor de menu (G14) no MariaDB: o menu do usuário segue GPERMIS (módulo) e GAUTZMENU do seu perfil (itens);
+    /// Servidor de menu (G14) no MariaDB: o menu do usuário segue GPERMIS (módulo) e GAUTZMENU do seu perfil (itens), o do
+    /// supervisor do sistema tem todos os itens;
     /// a árvore de funcionalidades do módulo aninha página, grupo, item e subitem.
     /// </summary>
     public class MenuDbTests : IDisposable
@@ -48,7 +49,7 @@ namespace GARMEREL.Tests
                 sql.Add("INSERT INTO GMODULO (CODSISTEMA, CLASSNAME, MODULECAPTION, LOADORDER, ACTIVE) VALUES ('Z9', 'GARMEREL.Tests.ModuloZ9', 'Módulo Z9', 1, 1)");
                 sql.Add("INSERT INTO GMENU (TAGMENU, CODSISTEMA, ASSEMBLYNAME, CLASSNAME, CLASSNAMERIBBON, MENUTYPE) " +
                         "VALUES (990100, 'Z9', 'GARMEREL.Tests', 'GARMEREL.Tests.MenuDbTestsController', 'GARMEREL.Tests.ModuloZ9', 0)");
-                sql.Add("INSERT INTO GPERMIS (CODCOLIGADA, CODSISTEMA, CODUSUARIO) VALUES (1, 'Z9', 'menuok')");
+                sql.Add("INSERT INTO GPERMIS (CODCOLIGADA, CODSISTEMA, CODUSUARIO, SUPERVISOR) VALUES (1, 'Z9', 'menuok', 0), (1, 'Z9', 'menusup', 1)");
                 sql.Add("INSERT INTO GPERFIL (CODSISTEMA, CODPERFIL, NOME, STATUS) VALUES ('Z9', 'PERFILZ9', 'Perfil Z9', 1)");
                 sql.Add("INSERT INTO GUSRPERFIL (CODCOLIGADA, CODSISTEMA, CODUSUARIO, CODPERFIL) VALUES (1, 'Z9', 'menuok', 'PERFILZ9')");
                 // O perfil autoriza a página, o grupo, o item permitido e o seu subitem; não o item negado (990104)
@@ -86,6 +87,20 @@ namespace GARMEREL.Tests
 
                 List<APIMenuItem> itens = server.GetMenuWithPermis(Contexto("menuok"), new[] { TagModulo }, grupo.Id).MenuItems;
                 Assert.Equal(new[] { "Item permitido" }, itens.Select(i => i.Name).ToArray());
+            }
+        }
+
+        [Fact]
+        public void MenuDoSupervisor_SemPerfil_TemTodosOsItensDoSistema()
+        {
+            using (var server = new SOLRITRAMenuServer())
+            {
+                APIMenuItem modulo = Assert.Single(server.GetMenuWithPermis(Contexto("menusup"), new[] { TagModulo }).MenuItems);
+                APIMenuItem pagina = Assert.Single(server.GetMenuWithPermis(Contexto("menusup"), new[] { TagModulo }, modulo.Id).MenuItems);
+                APIMenuItem grupo = Assert.Single(server.GetMenuWithPermis(Contexto("menusup"), new[] { TagModulo }, pagina.Id).MenuItems);
+
+                List<APIMenuItem> itens = server.GetMenuWithPermis(Contexto("menusup"), new[] { TagModulo }, grupo.Id).MenuItems;
+                Assert.Equal(new[] { "Item permitido", "Item negado" }, itens.Select(i => i.Name).ToArray());
             }
         }
 
