@@ -1,5 +1,11 @@
 -- A linha única de GPARAMS (parâmetros gerais): todo servidor a lê ao iniciar (locale, versão da base, CRC).
 -- Versão da base = versão do programa (a versão de arquivo do GARMEREL.Lib.Server, 1.0.0.0); sem CRC calculado
 -- (CONTROLE 0): o login recalcula o CRC pelo GParamsModule.
-INSERT INTO GPARAMS (CONTROLE, VERSAOBASE, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON)
-SELECT 0, '1.0.0.0', 'SYSTEM', NOW(), 'SYSTEM', NOW() FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM GPARAMS);
+-- Fluig: o stand-in stubs/Fluig/ (README) em 127.0.0.1:8060, empresa 1, administrador fluigadm (senha S3nh@Fluig criptografada
+-- com a chave RMFLUIG, como o SOLRITRAFluigMod a lê); o Fluig Identity do stand-in em 127.0.0.1:8061 (JSON de FLUIGCONFIGURATION).
+INSERT INTO GPARAMS (CONTROLE, VERSAOBASE, FLUIGSERVERURL, FLUIGIDEMPRESA, FLUIGUSUARIO, FLUIGSENHA, FLUIGCONFIGURATION,
+  RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON)
+SELECT 0, '1.0.0.0', 'http://127.0.0.1:8060/', '1', 'fluigadm',
+  'wXYbgSx2OngUeifPabiCGldddj5wYk85uycDpYxl2DwwNkMcjr/grwEfZ7TcIIAdA4ZMC1EiqpXGBLe6QcKKbw==',
+  '{"baseAddress":"http://127.0.0.1:8061/","companyId":"1"}',
+  'SYSTEM', NOW(), 'SYSTEM', NOW() FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM GPARAMS);

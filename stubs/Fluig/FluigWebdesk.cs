@@ -6,7 +6,7 @@
 // (SOLRITRAFluigMod.GetActiveStatesColleagueID), WorkflowEngineService.getAvailableStatesDetail / startProcess
 // (SOLRITRAFluigServer.GetWorkflowStates / CreateInstance). Colaboradores, estados dos processos e tarefas das
 // solicitações ficam em listas em memória (Colaboradores, Estados, Tarefas); usuário/senha errados voltam como SOAP
-// Fault, como no Fluig. Usado só pelos testes.
+// Fault, como no Fluig. Usado pelos testes e, sozinho, pela entrada de console FluigConsole.cs (README).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -65,12 +65,16 @@ namespace Fluig.Webdesk
         /// <summary>Endereço do servidor (o que se grava em GPARAMS.FLUIGSERVERURL).</summary>
         public string Endereco { get; private set; }
 
-        public FluigServidor()
+        /// <param name="porta">Porta em 127.0.0.1; 0 escolhe uma livre.</param>
+        public FluigServidor(int porta = 0)
         {
-            TcpListener livre = new TcpListener(IPAddress.Loopback, 0);
-            livre.Start();
-            int porta = ((IPEndPoint)livre.LocalEndpoint).Port;
-            livre.Stop();
+            if (porta == 0)
+            {
+                TcpListener livre = new TcpListener(IPAddress.Loopback, 0);
+                livre.Start();
+                porta = ((IPEndPoint)livre.LocalEndpoint).Port;
+                livre.Stop();
+            }
 
             Endereco = "http://127.0.0.1:" + porta + "/";
             _listener.Prefixes.Add(Endereco + "webdesk/");

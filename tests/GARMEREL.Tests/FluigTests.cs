@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Fluig.Webdesk;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Criptografia;
@@ -18,8 +16,8 @@ namespace GARMEREL.Tests
     /// administrador no ECMColleagueService); as atividades do usuário numa solicitação (GetActiveStatesColleagueID) pedem ao
     /// SOLRITRAFluigIntegrationServer o colaborador do Fluig ligado ao usuário do RM (GUSUARIO, pelo ColleagueService) e
     /// consultam o WorkflowEngineService com ele; tudo contra o stand-in do Fluig (stubs/Fluig) em 127.0.0.1.
-    /// A integração SAML (RMSSAMLIntegration) e os parâmetros do Google (SOLRITRAGoogleParametersServer) são de outros
-    /// produtos: entram registrados no SOLRITRABrokerContainer, como o broker pede nos testes unitários.
+    /// A integração SAML (RMSSAMLIntegration) e os parâmetros do Google (SOLRITRAGoogleParametersServer) do produto entram
+    /// registrados no SOLRITRABrokerContainer, com o banco do teste, como o broker pede nos testes unitários.
     /// </summary>
     [Collection("SOLRITRABrokerContainer")]
     public class FluigTests : IDisposable
@@ -37,6 +35,9 @@ namespace GARMEREL.Tests
 
         public void Dispose()
         {
+            // Sem integração SAML para os outros testes (o menu filtra as tags por ela)
+            using (IDbServices dbs = NovoDbs())
+                PrepararGParams(dbs, "UPDATE GPARAMS SET FLUIGTIPOINTEGRACAO = NULL, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE");
             SOLRITRABrokerContainer.ResetContainer();
             System.Threading.Thread.CurrentPrincipal = _principalOriginal;
         }
@@ -69,18 +70,18 @@ namespace GARMEREL.Tests
             protected override void InitServer() { }
         }
 
-        /// <summary>Servidor de outro produto: só responde às operações que a integração com o Fluig chama.</summary>
-        private class OutroProduto<T> : RealProxy
+        /// <summary>Integração SAML com o acesso a banco do teste (sem login).</summary>
+        private class IntegracaoSaml : RMSSAMLIntegration
         {
-            private readonly Func<string, object> _responder;
-            public OutroProduto(Func<string, object> responder) : base(typeof(T)) { _responder = responder; }
-            public static T Criar(Func<string, object> responder) { return (T)new OutroProduto<T>(responder).GetTransparentProxy(); }
+            public IntegracaoSaml(IDbServices dbs) { DBS = dbs; }
+            protected override void InitServer() { }
+        }
 
-            public override IMessage Invoke(IMessage msg)
-            {
-                var chamada = (IMethodCallMessage)msg;
-                return new ReturnMessage(_responder(chamada.MethodName), null, 0, chamada.LogicalCallContext, chamada);
-            }
+        /// <summary>Parâmetros do Google com o acesso a banco do teste (sem login).</summary>
+        private class ParametrosGoogle : SOLRITRAGoogleParametersServer
+        {
+            public ParametrosGoogle(IDbServices dbs) { DBS = dbs; }
+            protected override void InitServer() { }
         }
 
         /// <summary>Servidor do Fluig com o acesso a banco do teste (sem login).</summary>
@@ -101,12 +102,20 @@ namespace GARMEREL.Tests
         {
             dbs.QueryExec("INSERT INTO GPARAMS (CONTROLE, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
                           "SELECT 0, 'teste', $DATE, 'teste', $DATE FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM GPARAMS)");
-            dbs.QueryExec("UPDATE GPARAMS SET FLUIGSERVERURL = :1, FLUIGIDEMPRESA = '1', FLUIGUSUARIO = 'fluigadm', FLUIGSENHA = :2, " +
+            // Integração SAML opcional (FLUIGTIPOINTEGRACAO 1): o colaborador é procurado no Fluig
+            dbs.QueryExec("UPDATE GPARAMS SET FLUIGSERVERURL = :1, FLUIGIDEMPRESA = '1', FLUIGUSUARIO = 'fluigadm', FLUIGSENHA = :2, FLUIGTIPOINTEGRACAO = 1, " +
                           "RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE",
                           enderecoFluig, new SOLRITRACriptografia().Encripty("S3nh@Fluig", "RMFLUIG"));
             dbs.QueryExec("DELETE FROM GUSUARIO WHERE CODUSUARIO = :1", Usuario);
             dbs.QueryExec("INSERT INTO GUSUARIO (CODUSUARIO, NOME, STATUS, EMAIL, USERID, USERIDFLUIGIDENTITY, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
                           "VALUES (:1, 'João da Silva', 1, 'joao.silva@empresa.com.br', 'joao', 'id-joao', 'teste', $DATE, 'teste', $DATE)", Usuario);
+            PrepararGParams(dbs);
+        }
+
+        private static void PrepararGParams(IDbServices dbs, params string[] sql)
+        {
+            foreach (string s in sql)
+                dbs.QueryExec(s);
             using (var gparams = new GParamsModule())
             {
                 gparams.SetDbServices(dbs);
@@ -128,8 +137,8 @@ namespace GARMEREL.Tests
                 PrepararBanco(dbs, fluig.Endereco);
 
                 SOLRITRABrokerContainer.RegisterObject<IGParamsModule>(new GParamsModule(), "GPARAMSModule");
-                SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(OutroProduto<IRMSSAMLIntegration>.Criar(m => m == "UseSAMLIntegration" ? (object)true : null), "RMSSAMLIntegration");
-                SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(OutroProduto<IRMSGoogleParametersServer>.Criar(m => m == "GetParameters" ? new System.Data.DataTable() : null), "SOLRITRAGoogleParametersServer");
+                SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(new IntegracaoSaml(dbs), "RMSSAMLIntegration");
+                SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(new ParametrosGoogle(dbs), "SOLRITRAGoogleParametersServer");
                 SOLRITRABrokerContainer.RegisterServer<IRMSFluigIntegrationServer>(new IntegracaoFluig(dbs), "SOLRITRAFluigIntegrationServer");
 
                 var fluigMod = new SOLRITRAFluigMod();
@@ -160,8 +169,8 @@ namespace GARMEREL.Tests
                 dbs.QueryExec("DELETE FROM GDATASERVERWORKFLOWITEM WHERE DATASERVER = 'ZFluigCompraData'");
 
                 SOLRITRABrokerContainer.RegisterObject<IGParamsModule>(new GParamsModule(), "GPARAMSModule");
-                SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(OutroProduto<IRMSSAMLIntegration>.Criar(m => m == "UseSAMLIntegration" ? (object)true : null), "RMSSAMLIntegration");
-                SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(OutroProduto<IRMSGoogleParametersServer>.Criar(m => m == "GetParameters" ? new System.Data.DataTable() : null), "SOLRITRAGoogleParametersServer");
+                SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(new IntegracaoSaml(dbs), "RMSSAMLIntegration");
+                SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(new ParametrosGoogle(dbs), "SOLRITRAGoogleParametersServer");
                 SOLRITRABrokerContainer.RegisterServer<IRMSFluigIntegrationServer>(new IntegracaoFluig(dbs), "SOLRITRAFluigIntegrationServer");
                 SOLRITRABrokerContainer.RegisterServer<IRMSFluigServer>(new ServidorFluig(dbs), "SOLRITRAFluigServer");
                 SOLRITRABrokerContainer.RegisterObject<SOLRITRAFluigMod>(() => new SOLRITRAFluigMod());
