@@ -280,8 +280,8 @@ namespace GARMEREL.Lib.Server
             NoBanco(() =>
             {
                 string codUsuario = SOLRITRAContextManager.Principal.Identity.Name;
-                return DBS.QueryExec("INSERT INTO GSESSAOFLUIG (ID, USERNAME, EMAIL, DATA) VALUES (:1, :2, :3, :4)",
-                    idRequest, codUsuario, ValorUsuario("EMAIL", "CODUSUARIO", codUsuario), dataRequest);
+                return DBS.QueryExec("INSERT INTO GSESSAOFLUIG (ID, USERNAME, EMAIL, DATA, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                    "VALUES (:1, :2, :3, :4, :5, $DATE, :6, $DATE)", idRequest, codUsuario, ValorUsuario("EMAIL", "CODUSUARIO", codUsuario), dataRequest, codUsuario, codUsuario);
             });
         }
 

@@ -65,7 +65,7 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
-        public void Saml_TipoDeIntegracaoDoGparams_EscolheOUsuarioDoFluigEInformaOMenu()
+        public void Saml_TipoDeIntegracaoDoGparams_EscolheOUsuarioDoFluig_SessaoDoLoginFluigValeUmaVez()
         {
             GParams("FLUIGTIPOINTEGRACAO = 1, FLUIGCONFIGURATION = '{\"baseAddress\":\"http://127.0.0.1:9/\"}'");
             using (var mdi = SOLRITRABroker.CreateServer<IRMMdiServer>("RMMdiServer"))
@@ -78,6 +78,19 @@ namespace GARMEREL.Tests
 
                 GParams("FLUIGTIPOINTEGRACAO = NULL");
                 Assert.Equal("zt.rm", fluig.GetMatriculaByCodUsuario("ztinteg"));
+            }
+
+            // Sessão do login vindo do Fluig: vale uma vez, para o usuário que a criou
+            SOLRITRALoginErrorCode codigo;
+            string mensagem;
+            using (IRMSLoginServer login = SOLRITRABroker.CreateServerLogin())
+            {
+                SOLRITRAContextManager.SetContextData(login.ExecuteWeb(Alias, "ztlogin_ok", LoginServerFixture.Senha, "127.0.0.1", out codigo, out mensagem));
+                using (var saml = SOLRITRABroker.CreateServer<IRMSSAMLIntegration>("RMSSAMLIntegration"))
+                    saml.CreateSessionLogin("zt-req-" + Guid.NewGuid());
+                string sessao = Convert.ToString(_dbs.QueryValue(null, "SELECT ID FROM GSESSAOFLUIG WHERE USERNAME = 'ztlogin_ok' AND ID LIKE 'zt-req-%'"));
+                Assert.Equal("ztlogin_ok", login.ExecuteFluig(Alias, "ztlogin_ok", sessao, "127.0.0.1", out codigo, out mensagem)?.Identity.Name);
+                Assert.Null(login.ExecuteFluig(Alias, "ztlogin_ok", sessao, "127.0.0.1", out codigo, out mensagem));
             }
         }
 
