@@ -1029,7 +1029,7 @@ namespace GARMEREL.Lib.Server
                   WHERE USERNAME = :USERNAME AND ID = :ID",
                                                  codUser, password);
             if (returnSession == null || returnSession.Rows.Count == 0) throw new SOLRITRALoginException(SOLRITRALoginErrorCode.PermissaoUsuarioNaoEncontrada);
-            _dbs.QueryExec("DELETE FROM GSESSAOFLUIG WHERE USERNAME = :P1 AND ID = :P2 ",
+            _dbs.QueryExec("DELETE GSESSAOFLUIG WHERE USERNAME = :P1 AND ID = :P2 ",
                 returnSession.Rows[0]["USERNAME"].ToString(),
                 returnSession.Rows[0]["ID"].ToString());
 
