@@ -1,6 +1,8 @@
 // Stand-in de Totvs.Snowden (cliente de telemetria e NPS do fabricante), pacote que nenhum registro serve.
 // Só o que Nps/ e Snowden/ do GARMEREL chamam. O endpoint de telemetria nunca é chamado: as configurações de
-// NPS ficam no próprio cliente (RegisterConfiguration), as respostas publicadas disparam OnAnswerPublished
+// NPS ficam no próprio cliente: as do arquivo JSON nomeado pela chave NpsConfigurationFile do App.config (caminho relativo
+// à pasta do programa; uma lista de {"ProductLine", "ProductName", "Interval", "InbetweenInterval", "CustomContent"}),
+// lido ao criar o cliente, e as registradas por RegisterConfiguration; as respostas publicadas disparam OnAnswerPublished
 // (o GARMEREL as grava em GNPSANSWERHISTORY pelo NpsAnswerHistoryRepository) e o status do usuário é calculado
 // com as respostas publicadas neste processo. Os registros do log crítico publicados (PublishLogsAsync) ficam no
 // próprio cliente (Published), como ficariam na fila do serviço do fabricante.
@@ -306,6 +308,16 @@ namespace Totvs.Snowden.ClientApi
         private readonly ConcurrentBag<NpsAnswer> _answers = new ConcurrentBag<NpsAnswer>();
 
         public event EventHandler<NpsAnswer> OnAnswerPublished;
+
+        public LocalNpsClientApi()
+        {
+            string file = System.Configuration.ConfigurationManager.AppSettings["NpsConfigurationFile"];
+            if (string.IsNullOrWhiteSpace(file))
+                return;
+            file = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
+            foreach (NpsConfigurationResponse configuration in Newtonsoft.Json.JsonConvert.DeserializeObject<List<NpsConfigurationResponse>>(System.IO.File.ReadAllText(file)))
+                RegisterConfiguration(configuration);
+        }
 
         private static string Key(string productLine, string productName)
         {

@@ -159,11 +159,13 @@ namespace GARMEREL.Lib.Mail
             if (GParams.CachedGParams.Gravalogemail != 1)
                 return;
 
+            string codUsuario = SOLRITRAContextManager.Principal?.Identity?.Name ?? string.Empty;
             DBS.QueryExec(
-                "INSERT INTO GLOGEMAIL (CODSISTEMA, CODUSUARIO, DATAENVIO, NOMEREMETENTE, EMAILREMETENTE, PARA, CC, CCO, ASSUNTO, CORPO, ANEXOS, HTML) " +
-                "VALUES (:1, :2, :3, :4, :5, :6, :7, :8, :9, :10, :11, :12)",
+                "INSERT INTO GLOGEMAIL (CODSISTEMA, CODUSUARIO, DATAENVIO, NOMEREMETENTE, EMAILREMETENTE, PARA, CC, CCO, ASSUNTO, CORPO, ANEXOS, HTML, " +
+                "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                "VALUES (:1, :2, :3, :4, :5, :6, :7, :8, :9, :10, :11, :12, :RECCREATEDBY, $DATE, :RECMODIFIEDBY, $DATE)",
                 codSistema ?? string.Empty,
-                SOLRITRAContextManager.Principal?.Identity?.Name ?? string.Empty,
+                codUsuario,
                 DateTime.Now,
                 senderName ?? string.Empty,
                 senderAddr ?? string.Empty,
@@ -173,7 +175,9 @@ namespace GARMEREL.Lib.Mail
                 subject ?? string.Empty,
                 body ?? string.Empty,
                 string.Join(";", (attachments ?? new Dictionary<string, byte[]>()).Keys),
-                html ? "T" : "F");
+                html ? "T" : "F",
+                codUsuario,
+                codUsuario);
         }
 
         public void LogMail(string codSistema, string senderName, string senderAddr, List<string> to, List<string> cc, List<string> bcc,
