@@ -83,7 +83,8 @@ namespace GARMEREL.Lib.Server
     /// </summary>
     private void KillHost()
     {
-      Process[] processes = Process.GetProcesses();
+      // Sob o Mono o nome é lido do /proc na primeira consulta: um processo que termina antes dela fica de fora
+      Process[] processes = Array.FindAll(Process.GetProcesses(), p => { try { return p.ProcessName != null; } catch (InvalidOperationException) { return false; } });
       foreach(Process process in processes)
       {
         if (process.ProcessName.ToLower() == "rm.host" || 
