@@ -545,6 +545,8 @@ namespace GARMEREL.Lib.Server
 			InitServer();
 			if (DBS.IsOracle)
 				strSQL.AppendLine(string.Format("SELECT MPRJ.IDPRJ,MPRJ.CODPRJ || '-' || MPRJ.DESCRICAO || '-{0}:' || TO_CHAR(MPRJ.REVISAO) AS DESCRICAO, MPRJ.CODPRJ", Resources.SLibRevisao));
+			else if (DBS.DatabaseType == GARMEREL.Lib.Data.DatabaseType.MySql)
+				strSQL.AppendLine(string.Format("SELECT MPRJ.IDPRJ, CONCAT(MPRJ.CODPRJ, '-', MPRJ.DESCRICAO, '-{0}:', MPRJ.REVISAO) AS DESCRICAO, MPRJ.CODPRJ", Resources.SLibRevisao));
 			else
 				strSQL.AppendLine(string.Format("SELECT MPRJ.IDPRJ,MPRJ.CODPRJ + '-' + MPRJ.DESCRICAO + '-{0}:' + CONVERT(VARCHAR(50), MPRJ.REVISAO) AS DESCRICAO, MPRJ.CODPRJ", Resources.SLibRevisao));
 			strSQL.AppendLine("FROM MPRJ (NOLOCK), GPERMIS (NOLOCK)");

@@ -157,7 +157,7 @@ namespace GARMEREL.Tests
         #region E-mail
 
         /// <summary> Servidor SMTP mínimo em 127.0.0.1 que guarda o que recebe. </summary>
-        private sealed class SmtpListener : IDisposable
+        internal sealed class SmtpListener : IDisposable
         {
             private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
             public readonly List<string> Recipients = new List<string>();

@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using GARMEREL.Lib;
+using GARMEREL.Lib.Data;
+using GARMEREL.Lib.GParams;
+using GARMEREL.Lib.Interfaces.Server;
+using GARMEREL.Lib.Server;
+using GARMEREL.Lib.Server.Nps;
+using GARMEREL.Lib.Update;
+using Xunit;
+
+namespace GARMEREL.Tests
+{
+    /// <summary>
+    /// Jobs chamados por um cliente contra o Host (WCF pelo SOLRITRABroker.GetServerInstance), sobre as tabelas de db/:
+    /// e-mail, dados do usuário para o NPS, contexto do usuário, painéis, detail actions, ação sugerida, tabelas dinâmicas e menu de metadados.
+    /// </summary>
+    [Collection("Host")]
+    public class HostJobsTests : IClassFixture<LoginServerFixture>, IDisposable
+    {
+        private const string Usuario = "ztlogin_ok";
+        private static readonly SOLRITRAHostConnection Host = new SOLRITRAHostConnection("127.0.0.1", 18051);
+
+        public HostJobsTests()
+        {
+            SOLRITRAContextManager.SetContextData(null);
+            string mensagem;
+            SOLRITRALoginErrorCode codigo;
+            CorporePrincipal principal = Servidor<IRMSLoginServer>("SOLRITRALoginServer")
+                .ExecuteWeb(LoginServerFixture.Alias, Usuario, LoginServerFixture.Senha, "127.0.0.1", out codigo, out mensagem);
+            Assert.True(SOLRITRALoginErrorCode.OK == codigo, mensagem);
+            SOLRITRAContextManager.SetContextData(principal);
+        }
+
+        public void Dispose()
+        {
+            SOLRITRAContextManager.SetContextData(null);
+        }
+
+        private static T Servidor<T>(string id)
+        {
+            return (T)SOLRITRABroker.GetServerInstance(typeof(T), id, false, Host);
+        }
+
+        private static IDbServices NovoDbs()
+        {
+            return SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString);
+        }
+
+        private static SOLRITRAContext Contexto()
+        {
+            return new SOLRITRAContext { CodColigada = 1, CodSistema = "G", CodUsuario = Usuario, CodFilial = 1 };
+        }
+
+        private static void GravaLogDeEmail(IDbServices dbs, int valor)
+        {
+            dbs.QueryExec("UPDATE GPARAMS SET GRAVALOGEMAIL = :1, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE", valor);
+            using (var gparams = new GParamsModule())
+            {
+                gparams.SetDbServices(dbs);
+                ((IGParamsCRCManagement)gparams).UpdateCRC();
+                gparams.ClearGParamsCache();
+            }
+        }
+
+        [Fact]
+        public void Mail_EnviadoPeloHostChegaAoSmtpEFicaNoLog()
+        {
+            using (var smtp = new LicenceMailTests.SmtpListener())
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GLOGEMAIL WHERE CODUSUARIO = :1", Usuario);
+                dbs.QueryExec("DELETE FROM GSERVIDOREMAIL WHERE CODCOLIGADA IN (0, 1)");
+                dbs.QueryExec("INSERT INTO GSERVIDOREMAIL (CODCOLIGADA, SERVIDOR, PORTA, USARSSL, AUTENTICA, NOMEREMETENTE, EMAILREMETENTE, " +
+                              "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (0, '127.0.0.1', :1, 'F', 'F', 'Sistema', " +
+                              "'sistema@garmerel.local', 'teste', $DATE, 'teste', $DATE)", smtp.Port);
+                GravaLogDeEmail(dbs, 1);
+                try
+                {
+                    var mail = Servidor<IRMSMailServer>("SOLRITRAMailServer");
+                    mail.ClearCache();
+                    mail.Send(new SOLRITRAMailParams
+                    {
+                        CodColigada = 1, CodSistema = "G", CodUsuario = Usuario, Subject = "Aviso do Host", Body = "corpo",
+                        To = new List<string> { "ana@garmerel.local" }, Timeout = 10000
+                    });
+
+                    Assert.True(smtp.Session.Wait(10000));
+                    Assert.Contains("Aviso do Host", smtp.Data);
+                    Assert.Equal(new[] { "ana@garmerel.local" }, smtp.Recipients.ToArray());
+                    DataTable log = dbs.QuerySelect("GLOGEMAIL", "SELECT ASSUNTO, PARA, EMAILREMETENTE, RECCREATEDBY FROM GLOGEMAIL WHERE CODUSUARIO = :1", Usuario);
+                    Assert.Single(log.Rows);
+                    Assert.Equal("Aviso do Host", log.Rows[0]["ASSUNTO"]);
+                    Assert.Equal("sistema@garmerel.local", log.Rows[0]["EMAILREMETENTE"]);
+                    Assert.Equal(Usuario, log.Rows[0]["RECCREATEDBY"]);
+                }
+                finally
+                {
+                    GravaLogDeEmail(dbs, 0);
+                }
+            }
+        }
+
+        [Fact]
+        public void Nps_UsuarioComPessoaEnviaOsDadosDaPessoa()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM PPESSOA WHERE CODUSUARIO = :1", Usuario);
+                dbs.QueryExec("INSERT INTO PPESSOA (CODIGO, NOME, EMAIL, CODUSUARIO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (9901, 'Pessoa do login', 'pessoa@garmerel.local', :1, 'teste', $DATE, 'teste', $DATE)", Usuario);
+            }
+
+            // Nome e e-mail da pessoa têm precedência sobre os do usuário
+            NpsUserInfo usuario = Servidor<IServerNpsService>("NpsService").GetUserInfo(Usuario);
+            Assert.Equal("Pessoa do login", usuario.UserName);
+            Assert.Equal("pessoa@garmerel.local", usuario.UserEmail);
+        }
+
+        [Fact]
+        public void Contexto_ColigadaConfereEContextoAtualVemDasOpcoes()
+        {
+            using (IDbServices dbs = NovoDbs())
+                dbs.QueryExec("INSERT IGNORE INTO GFILIAL (CODCOLIGADA, CODFILIAL, NOMEFANTASIA, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (1, 1, 'Matriz', 'teste', $DATE, 'teste', $DATE)");
+            var contexto = Servidor<IRMSContextServer>("SOLRITRAContextServer");
+
+            contexto.CheckCRCNewCol(Contexto(), 1);
+            string atual = contexto.GetCurrentContextStr(Contexto(), "G");
+            Assert.StartsWith("CodColigada:1;", atual);
+            Assert.Contains("CodFilial:1;", atual);
+        }
+
+        [Fact]
+        public void DetailAction_DoUsuarioGravadaECarregadaNaAction()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GBKDETAILACTIONPREFUSR WHERE CODUSUARIO = :1", Usuario);
+                dbs.QueryExec("DELETE FROM GBKDETAILACTION WHERE IDACTION = 'ZtAcaoMestre'");
+            }
+            var config = Servidor<IRMSDetailActionConfigServer>("SOLRITRAActionInfServer");
+            DataTable anexos = config.GetUserDetailActions("ZtAcaoMestre", Usuario);
+            DataRow row = anexos.NewRow();
+            row["ID"] = 0; row["IDACTION"] = "ZtAcaoMestre"; row["IDDETAILACTION"] = "ZtAcaoDetalhe"; row["GROUPNAME"] = "Anexos";
+            row["GROUPINDEX"] = 1; row["DETAILTYPE"] = "A"; row["ACTIVE"] = "T"; row["REQUIRED"] = "F"; row["AUTOLOAD"] = "T";
+            row["MASTERFIELDS"] = "CODCOLIGADA"; row["DETAILFIELDS"] = "CODCOLIGADA"; row["SCOPE"] = "U"; row["SCOPEVALUE"] = Usuario;
+            anexos.Rows.Add(row);
+            var ds = new DataSet();
+            ds.Tables.Add(anexos);
+            config.SaveDetailActions(ds, "G");
+
+            SOLRITRAActionInf anexo = Servidor<IRMSActionInfServer>("SOLRITRAActionInfServer").LoadDetailActions(1, "G", Usuario, "ZtAcaoMestre").Single();
+            Assert.Equal("ZtAcaoDetalhe", anexo.IDDetailAction);
+            Assert.True(anexo.AutoLoad);
+            Assert.Equal(3, anexo.Nivel);
+        }
+
+        [Fact]
+        public void AcaoSugerida_DoUsuarioAntesDaDoDicionario()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GDICUSRPREF WHERE CODUSUARIO = :1", Usuario);
+                dbs.QueryExec("INSERT INTO GDICUSRPREF (CODUSUARIO, TABELA, COLUNA, ACTION, ACTIONKEYFIELD, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (:1, 'GFILIAL', 'CODFILIAL', 'GlbFilialAction', 'CODFILIAL', 'teste', $DATE, 'teste', $DATE)", Usuario);
+            }
+            DataTable acao = Servidor<IRMSFilterServer>("SOLRITRAFilterServer").GetSugestedAction("gfilial", "CODFILIAL", Usuario);
+            Assert.Equal("GlbFilialAction", acao.Rows[0]["ACTION"]);
+        }
+
+        [Fact]
+        public void Paineis_CenarioGravadoVoltaComOCrcConferido()
+        {
+            using (IDbServices dbs = NovoDbs())
+                dbs.QueryExec("DELETE FROM GPARTSUSR WHERE CODUSUARIO = :1", Usuario);
+            using (var paineis = SOLRITRABroker.CreateServer<IRMSDataServer>("SOLRITRAPartsServer"))
+            {
+                DataSet ds = paineis.ReadRecord(Contexto(), new object[0], null);
+                DataRow row = ds.Tables["GPARTSUSR"].NewRow();
+                row["CODCOLIGADA"] = 1; row["CODUSUARIO"] = Usuario; row["CODGUIA"] = 1; row["NOME"] = "Cenário"; row["PINDEX"] = 0;
+                row["CODSISTEMA"] = "G"; row["VERSAO"] = "1";
+                ds.Tables["GPARTSUSR"].Rows.Add(row);
+                paineis.SaveRecord(Contexto(), ref ds, null);
+
+                Assert.Equal("Cenário", paineis.ReadRecord(Contexto(), new object[0], null).Tables["GPARTSUSR"].Rows[0]["NOME"]);
+            }
+            Assert.Single(Servidor<IRMSPartsServer>("SOLRITRAPartsServer").GetUserParts(1, Usuario).Rows);
+        }
+
+        [Fact]
+        public void PerfilProfissional_PaginaSoVoltaDepoisDosDiasEscolhidos()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GPERFILPROFISSIONAL WHERE CODUSUARIO = :1", Usuario);
+                Assert.True(MostraPerfilProfissional(dbs));
+                dbs.QueryExec("INSERT INTO GPERFILPROFISSIONAL (CODUSUARIO, DIASPARANOTIFICACAO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (:1, 30, 'teste', $DATE, 'teste', $DATE)", Usuario);
+                Assert.False(MostraPerfilProfissional(dbs));
+            }
+        }
+
+        private static bool MostraPerfilProfissional(IDbServices dbs)
+        {
+            using (var perfil = SOLRITRABroker.CreateObject<IRMSProfessionalProfileModule>("SOLRITRAProfessionalProfileModule"))
+            {
+                perfil.SetDbServices(dbs);
+                return perfil.ShowProfessionalProfilePage();
+            }
+        }
+
+        [Fact]
+        public void TabelasDinamicas_VisaoLeGDINAM()
+        {
+            using (IDbServices dbs = NovoDbs())
+                dbs.QueryExec("INSERT IGNORE INTO GDINAM (CODCOLIGADA, APLICACAO, CODIGO, NOMETABELA, DESCRICAO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (1, 'G', 'ZTDINAM', 'GFILIAL', 'Tabela de teste', 'teste', $DATE, 'teste', $DATE)");
+            using (var server = SOLRITRABroker.CreateServer<IRMSDataServer>("SOLRITRAUserFieldsConsistServer"))
+                Assert.Contains(server.ReadView(Contexto(), null, null).Tables["GDINAM"].Rows.Cast<DataRow>(), r => (string)r["CODIGO"] == "ZTDINAM");
+        }
+
+        [Fact]
+        public void MenuDeMetadados_ProjetoAtivoDaClasseDoRibbon()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("INSERT IGNORE INTO GMDPROJETO (CODIGO, ROTULO, ATIVO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ('ZTPRJ', 'Projeto', 1, 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec("INSERT IGNORE INTO GMDPROJETOMENU (CODPROJETO, NOMECLASSE, MENUPAI, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ('ZTPRJ', 'ZtRibbon', 'Cadastros', 'teste', $DATE, 'teste', $DATE)");
+            }
+            DataTable menu = Servidor<IRMMdiServer>("RMMdiServer").GetMetadataMenu("ZtRibbon").Tables["GMDPROJETOMENU"];
+            Assert.Equal("Cadastros", menu.Rows[0]["MENUPAI"]);
+        }
+    }
+}
