@@ -15,7 +15,8 @@ namespace GARMEREL.Tests
 {
     /// <summary>
     /// Jobs chamados por um cliente contra o Host (WCF pelo SOLRITRABroker.GetServerInstance), sobre as tabelas de db/:
-    /// e-mail, dados do usuário para o NPS, contexto do usuário, painéis, detail actions, ação sugerida, tabelas dinâmicas e menu de metadados.
+    /// e-mail, dados do usuário para o NPS, contexto do usuário, lista de execuções dos jobs, painéis, detail actions,
+    /// ação sugerida, perfil profissional, tabelas dinâmicas e menu de metadados.
     /// </summary>
     [Collection("Host")]
     public class HostJobsTests : IClassFixture<LoginServerFixture>, IDisposable
@@ -220,6 +221,24 @@ namespace GARMEREL.Tests
                               "VALUES (1, 'G', 'ZTDINAM', 'GFILIAL', 'Tabela de teste', 'teste', $DATE, 'teste', $DATE)");
             using (var server = SOLRITRABroker.CreateServer<IRMSDataServer>("SOLRITRAUserFieldsConsistServer"))
                 Assert.Contains(server.ReadView(Contexto(), null, null).Tables["GDINAM"].Rows.Cast<DataRow>(), r => (string)r["CODIGO"] == "ZTDINAM");
+        }
+
+        [Fact]
+        public void Jobs_ListaDasExecucoesComSituacaoETempo()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GJOBXEXECUCAO WHERE IDJOB = 99290");
+                dbs.QueryExec("DELETE FROM GJOBX WHERE IDJOB = 99290");
+                dbs.QueryExec("INSERT INTO GJOBX (IDJOB, NOME, CLASSEPROCESSO, CODCOLIGADA, CODSISTEMA, CODUSUARIO, DATACRIACAO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (99290, 'Job de teste', 'ZtProc', 1, 'G', :1, $DATE, 'teste', $DATE, 'teste', $DATE)", Usuario);
+                dbs.QueryExec("INSERT INTO GJOBXEXECUCAO (IDJOB, IDEXECUCAO, STATUS, DATAINIEXEC, DATAFIMEXEC, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (99290, 1, 2, :1, :2, 'teste', $DATE, 'teste', $DATE)", new DateTime(2026, 1, 1, 8, 0, 0), new DateTime(2026, 1, 1, 9, 5, 0));
+            }
+            DataRow execucao = Servidor<IRMSSliceableData>("SOLRITRASliceableData").ReadViewProcessList(new object[] { 99290 }).Tables["GJOBX"].Rows[0];
+            Assert.Equal("02-FINALIZADO", execucao["STATUS"]);
+            Assert.Equal("08:00:00", execucao["HORAINIEXEC"]);
+            Assert.Equal("01-05", execucao["TEMPO"]);
         }
 
         [Fact]
