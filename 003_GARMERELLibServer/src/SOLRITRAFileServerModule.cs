@@ -31,7 +31,7 @@ namespace GARMEREL.Lib.Server
             try
             {
                 if (String.IsNullOrEmpty(path))
-                    path = SOLRITRAUtils.GetAssemblyPath(typeof(SOLRITRAFileServerModule).Assembly) + "\\Arquivos";
+                    path = Path.Combine(SOLRITRAUtils.GetAssemblyPath(typeof(SOLRITRAFileServerModule).Assembly), "Arquivos");
 
                 var isTenantPathenabled = cacheIsTenantPathenabledEnabled.Get<bool?>(TENANT_PATH_KEY);
                 if (isTenantPathenabled == null)
@@ -66,7 +66,7 @@ namespace GARMEREL.Lib.Server
         public virtual String GetFilePath(Guid fileID, Boolean checkExists)
         {
             String path = this.GetFileServerPath(checkExists);
-            path = String.Format("{0}\\{1}.tmp", path, fileID);
+            path = Path.Combine(path, fileID + ".tmp");
             return path;
         }
         public String GetFilePath(String fileName, Boolean checkExists)
