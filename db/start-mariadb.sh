@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Sobe um MariaDB local (127.0.0.1) com a pasta de dados em $GARMEREL_DB_DIR e cria o banco do GARMEREL
-# com os scripts db/*.sql, em ordem de nome. Uso: bash db/start-mariadb.sh   (para parar: bash db/start-mariadb.sh stop)
+# com os scripts db/*.sql, em ordem de nome. O "||" junta texto, como no SQL que o produto escreve (PIPES_AS_CONCAT). Uso: bash db/start-mariadb.sh   (para parar: bash db/start-mariadb.sh stop)
 set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
 dir="${GARMEREL_DB_DIR:-/tmp/garmerel-mariadb}"
@@ -18,7 +18,8 @@ if [ ! -d "$dir/data/mysql" ]; then
 fi
 if ! mariadb-admin --no-defaults --socket="$sock" -uroot ping >/dev/null 2>&1; then
   mariadbd --no-defaults --user="$(whoami)" --datadir="$dir/data" --socket="$sock" --pid-file="$dir/mysqld.pid" \
-    --bind-address=127.0.0.1 --port="$port" --lower-case-table-names=1 --log-error="$dir/mysqld.log" &
+    --bind-address=127.0.0.1 --port="$port" --lower-case-table-names=1 --log-error="$dir/mysqld.log" \
+    --sql-mode=PIPES_AS_CONCAT,STRICT_TRANS_TABLES,ERROR_FOR_DIVISION_BY_ZERO,NO_AUTO_CREATE_USER,NO_ENGINE_SUBSTITUTION &
   for _ in $(seq 1 60); do mariadb-admin --no-defaults --socket="$sock" -uroot ping >/dev/null 2>&1 && break; sleep 1; done
 fi
 

@@ -132,6 +132,8 @@ namespace GARMEREL.Tests
             string atual = contexto.GetCurrentContextStr(Contexto(), "G");
             Assert.StartsWith("CodColigada:1;", atual);
             Assert.Contains("CodFilial:1;", atual);
+            // O nome da opção junta código e nome com "||" (PIPES_AS_CONCAT no MariaDB do db/)
+            Assert.Equal("1 - Matriz", contexto.GetPropertyOptions(Contexto(), "CodFilial", "G").Tables[0].Rows[0]["NOMEFANTASIA"]);
         }
 
         [Fact]
