@@ -147,7 +147,10 @@ namespace GARMEREL.Lib.Server
                 {
                     ServiceEndpoint endpoint = host.AddServiceEndpoint(contract.FullName, binding, address);
                     if (restAddress != null)
+                    {
                         endpoint.EndpointBehaviors.Add(new WebHttpBehavior());
+                        FrameHTML.SOLRITRAFrameHtmlBehavior.Apply(endpoint, type);
+                    }
                     endpoint.EndpointBehaviors.Add(new HttpEndpointBehavior());
                 }
                 host.Open();
