@@ -109,6 +109,10 @@ namespace GARMEREL.Lib
         {
             string res = null;
 
+            // DELETE sem corpo: o WebHttp não entrega o Stream
+            if (data == null)
+                return res;
+
             if (data.CanSeek)
             {
                 data.Position = 0;

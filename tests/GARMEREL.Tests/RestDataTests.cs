@@ -147,6 +147,8 @@ namespace GARMEREL.Tests
 
         public RestDataTests()
         {
+            // Usuário do login de serviço do FrameHTML (FrameHTMLUser do App.config)
+            LoginServerFixture.Semear();
             SOLRITRAContextManager.CreateContextData("mestre", "CorporeRM", MariaDbTests.ConnectionString, "MySql.Data.MySqlClient", "teste", false, false);
 
             using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
@@ -213,18 +215,21 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
-        public void Host_PublicaARestDeDadosNoWebHttpBinding()
+        public void Host_RestDeDadosComLoginDeServico_LeCriaAlteraEApaga()
         {
             using (WebClient cliente = new WebClient())
             {
                 JObject usuario = JObject.Parse(cliente.DownloadString(_url + "app/getUserData"));
                 Assert.Equal("framework", (string)usuario["login"]);
 
-                // Sem login na chamada HTTP o data server não lê: a resposta é a mensagem de erro, com status 500
-                WebException erro = Assert.Throws<WebException>(() => cliente.DownloadString(_url + "rest/" + Servidor + "/1"));
-                Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)erro.Response).StatusCode);
-                using (System.IO.StreamReader leitor = new System.IO.StreamReader(erro.Response.GetResponseStream()))
-                    Assert.Equal("error", (string)JObject.Parse(leitor.ReadToEnd())["messages"][0]["type"]);
+                // Pelo HTTP, o login de serviço (FrameHTMLUser/FrameHTMLPassword do App.config) lê, cria, altera e apaga
+                string registro = _url + "rest/" + Servidor + "/";
+                Assert.Equal("primeiro", (string)JObject.Parse(cliente.DownloadString(registro + "1"))["data"]["NOME"]);
+                cliente.UploadString(_url + "rest/" + Servidor, "POST", "{\"ID\":2,\"NOME\":\"segundo\"}");
+                cliente.UploadString(registro + "2", "PUT", "{\"ID\":2,\"NOME\":\"alterado\"}");
+                Assert.Equal("alterado", (string)JObject.Parse(cliente.DownloadString(registro + "2"))["data"]["NOME"]);
+                cliente.UploadString(registro + "2", "DELETE", "{}");
+                Assert.Equal(0, (int)JObject.Parse(cliente.DownloadString(registro + "2"))["length"]);
             }
         }
 

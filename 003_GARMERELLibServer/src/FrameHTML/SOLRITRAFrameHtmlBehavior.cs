@@ -27,12 +27,16 @@ namespace GARMEREL.Lib.Server.FrameHTML
     /// <see cref="SOLRITRAFrameHtmlContext"/> (o último contexto salvo do usuário) que o GetCurrentContext lê;</item>
     /// <item>[EnableCORS]: as respostas levam os cabeçalhos Access-Control-Allow-*;</item>
     /// <item>todo erro (do login, da operação ou da leitura da requisição) responde com status HTTP e corpo JSON
-    /// (a entidade de resposta do FrameHTML), sem a falha SOAP que o Mono não consegue escrever num endpoint REST.</item>
+    /// (a entidade de resposta do FrameHTML), sem a falha SOAP que o Mono não consegue escrever num endpoint REST;</item>
+    /// <item>a requisição sem Content-Type é aceita (no Mono ela derrubava o Host) e, no FrameHTML, todo corpo chega cru
+    /// às operações (Stream).</item>
     /// </list>
     /// </summary>
     internal class SOLRITRAFrameHtmlBehavior : IEndpointBehavior
     {
         private const string CONTENT_TYPE_APP_JSON = "application/json; charset=utf-8";
+
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Binding, Binding> _bindings = new System.Runtime.CompilerServices.ConditionalWeakTable<Binding, Binding>();
 
         private readonly bool _cors;
 
@@ -48,7 +52,11 @@ namespace GARMEREL.Lib.Server.FrameHTML
         /// </summary>
         internal static void Apply(ServiceEndpoint endpoint, Type serviceType)
         {
-            if (Attribute.IsDefined(serviceType, typeof(EnableFrameHtmlMessageInspector), true))
+            // O corpo das operações do FrameHTML (Stream) vem cru, qualquer que seja o Content-Type
+            bool frameHtml = Attribute.IsDefined(serviceType, typeof(EnableFrameHtmlMessageInspector), true);
+            // Um binding por servidor: os endpoints dele dividem o endereço
+            endpoint.Binding = _bindings.GetValue(endpoint.Binding, b => EncodingBindingElement.CreateBinding((WebHttpBinding)b, frameHtml ? new RawContentTypeMapper() : null));
+            if (frameHtml)
             {
                 SOLRITRABaseService service = (SOLRITRABaseService)Attribute.GetCustomAttribute(serviceType, typeof(SOLRITRABaseService), true);
                 bool requireAuthentication = service == null || service.RequireAuthentication;
@@ -269,6 +277,147 @@ namespace GARMEREL.Lib.Server.FrameHTML
             public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result)
             {
                 throw new NotSupportedException();
+            }
+        }
+
+        #endregion
+
+        #region Codificação
+
+        /// <summary>
+        /// Todo Content-Type lido como corpo cru (as operações do FrameHTML recebem Stream).
+        /// </summary>
+        private class RawContentTypeMapper : WebContentTypeMapper
+        {
+            public override WebContentFormat GetMessageFormatForContentType(string contentType)
+            {
+                return WebContentFormat.Raw;
+            }
+        }
+
+        /// <summary>
+        /// Codificação do WebHttpBinding que aceita a requisição sem Content-Type (lida como application/octet-stream):
+        /// o codificador do Mono lança ArgumentNullException fora do despacho, e a exceção derruba o Host.
+        /// </summary>
+        private class EncodingBindingElement : MessageEncodingBindingElement
+        {
+            private readonly WebMessageEncodingBindingElement _inner;
+
+            private EncodingBindingElement(WebMessageEncodingBindingElement inner)
+            {
+                _inner = inner;
+            }
+
+            internal static Binding CreateBinding(WebHttpBinding binding, WebContentTypeMapper mapper)
+            {
+                BindingElementCollection elements = binding.CreateBindingElements();
+                WebMessageEncodingBindingElement encoding = elements.Find<WebMessageEncodingBindingElement>();
+                if (mapper != null)
+                    encoding.ContentTypeMapper = mapper;
+                elements[elements.IndexOf(encoding)] = new EncodingBindingElement(encoding);
+                return new CustomBinding(elements);
+            }
+
+            public override MessageVersion MessageVersion
+            {
+                get { return _inner.MessageVersion; }
+                set { _inner.MessageVersion = value; }
+            }
+
+            public override MessageEncoderFactory CreateMessageEncoderFactory()
+            {
+                return new EncoderFactory(_inner.CreateMessageEncoderFactory());
+            }
+
+            public override BindingElement Clone()
+            {
+                return new EncodingBindingElement((WebMessageEncodingBindingElement)_inner.Clone());
+            }
+
+            public override T GetProperty<T>(BindingContext context)
+            {
+                return _inner.GetProperty<T>(context);
+            }
+
+            public override bool CanBuildChannelListener<TChannel>(BindingContext context)
+            {
+                return context.CanBuildInnerChannelListener<TChannel>();
+            }
+
+            public override IChannelListener<TChannel> BuildChannelListener<TChannel>(BindingContext context)
+            {
+                context.BindingParameters.Add(this);
+                return context.BuildInnerChannelListener<TChannel>();
+            }
+
+            private class EncoderFactory : MessageEncoderFactory
+            {
+                private readonly MessageEncoder _encoder;
+
+                public EncoderFactory(MessageEncoderFactory inner)
+                {
+                    _encoder = new Encoder(inner.Encoder);
+                }
+
+                public override MessageEncoder Encoder
+                {
+                    get { return _encoder; }
+                }
+
+                public override MessageVersion MessageVersion
+                {
+                    get { return _encoder.MessageVersion; }
+                }
+            }
+
+            private class Encoder : MessageEncoder
+            {
+                private readonly MessageEncoder _inner;
+
+                public Encoder(MessageEncoder inner)
+                {
+                    _inner = inner;
+                }
+
+                public override string ContentType
+                {
+                    get { return _inner.ContentType; }
+                }
+
+                public override string MediaType
+                {
+                    get { return _inner.MediaType; }
+                }
+
+                public override MessageVersion MessageVersion
+                {
+                    get { return _inner.MessageVersion; }
+                }
+
+                public override bool IsContentTypeSupported(string contentType)
+                {
+                    return contentType == null || _inner.IsContentTypeSupported(contentType);
+                }
+
+                public override Message ReadMessage(ArraySegment<byte> buffer, BufferManager bufferManager, string contentType)
+                {
+                    return _inner.ReadMessage(buffer, bufferManager, contentType);
+                }
+
+                public override Message ReadMessage(Stream stream, int maxSizeOfHeaders, string contentType)
+                {
+                    return _inner.ReadMessage(stream, maxSizeOfHeaders, contentType);
+                }
+
+                public override void WriteMessage(Message message, Stream stream)
+                {
+                    _inner.WriteMessage(message, stream);
+                }
+
+                public override ArraySegment<byte> WriteMessage(Message message, int maxMessageSize, BufferManager bufferManager, int messageOffset)
+                {
+                    return _inner.WriteMessage(message, maxMessageSize, bufferManager, messageOffset);
+                }
             }
         }
 
