@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
+using System.Threading;
 using GARMEREL.Lib.ConfigOptions;
 
 namespace GARMEREL.Lib.Server
@@ -70,6 +74,7 @@ namespace GARMEREL.Lib.Server
                 brokerFile.InitializeBrokerData();
                 SOLRITRABroker.BrokerData = brokerFile.BrokerData;
 
+                RaiseMinThreads(AllBrokerEntries.Count(i => i.Type == "S"));
                 Uri baseAddress = GetBaseAddress();
                 foreach (BrokerItem item in AllBrokerEntries.Where(i => i.Type == "S"))
                     PublishServer(item, baseAddress);
@@ -155,6 +160,7 @@ namespace GARMEREL.Lib.Server
             }
             catch (Exception e)
             {
+                AbortListeners(host);
                 host.Abort();
                 Trace.WriteLine(string.Format("StartHost: o servidor {0} não foi publicado: {1}", item.Id, SOLRITRAException.GetExceptionText(e)));
             }
@@ -195,11 +201,77 @@ namespace GARMEREL.Lib.Server
             {
                 ServiceDescription description = new ServiceDescription { ServiceType = _serviceType, Name = _name, Namespace = SOLRITRAConstants.NameSpaceValrelin };
                 description.Behaviors.Add(new ServiceBehaviorAttribute { InstanceContextMode = InstanceContextMode.PerCall, IncludeExceptionDetailInFaults = true });
+                description.Behaviors.Add(new SOLRITRABrokerInstanceProvider(_name));
                 implementedContracts = new Dictionary<string, ContractDescription>();
                 foreach (Type contract in _contracts)
-                    implementedContracts[contract.FullName] = ContractDescription.GetContract(contract);
+                    implementedContracts[contract.FullName] = SOLRITRABroker.UseBrokerSerializer(ContractDescription.GetContract(contract));
                 return description;
             }
+        }
+
+        /// <summary>
+        /// Cria a instância de cada chamada como o broker cria os servidores (SOLRITRABroker.CreateLocalObject), também
+        /// quando o construtor do servidor não é público.
+        /// </summary>
+        private class SOLRITRABrokerInstanceProvider : IServiceBehavior, IInstanceProvider
+        {
+            private readonly string _serverId;
+
+            public SOLRITRABrokerInstanceProvider(string serverId)
+            {
+                _serverId = serverId;
+            }
+
+            public void ApplyDispatchBehavior(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+            {
+                foreach (ChannelDispatcher channelDispatcher in serviceHostBase.ChannelDispatchers.OfType<ChannelDispatcher>())
+                    foreach (EndpointDispatcher endpoint in channelDispatcher.Endpoints)
+                        endpoint.DispatchRuntime.InstanceProvider = this;
+            }
+
+            public void AddBindingParameters(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase, Collection<ServiceEndpoint> endpoints, BindingParameterCollection bindingParameters)
+            {
+            }
+
+            public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+            {
+            }
+
+            public object GetInstance(InstanceContext instanceContext)
+            {
+                return SOLRITRABroker.CreateLocalObject(_serverId);
+            }
+
+            public object GetInstance(InstanceContext instanceContext, Message message)
+            {
+                return GetInstance(instanceContext);
+            }
+
+            public void ReleaseInstance(InstanceContext instanceContext, object instance)
+            {
+                (instance as IDisposable)?.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Fecha os canais de escuta de um servidor cuja publicação falhou: sob o Mono o canal já aberto continuaria
+        /// recebendo os pedidos do endereço sem ninguém para atendê-los.
+        /// </summary>
+        private static void AbortListeners(ServiceHostBase host)
+        {
+            foreach (ChannelDispatcherBase dispatcher in host.ChannelDispatchers)
+                dispatcher.Listener?.Abort();
+        }
+
+        /// <summary>
+        /// Sob o Mono cada servidor publicado prende threads do pool esperando pedidos; sem threads mínimas para todos,
+        /// o que precisa do pool ao subir (a conexão ao MySQL do servidor de jobs) espera o pool crescer aos poucos.
+        /// </summary>
+        private static void RaiseMinThreads(int servers)
+        {
+            int workers, completionPorts;
+            ThreadPool.GetMinThreads(out workers, out completionPorts);
+            ThreadPool.SetMinThreads(Math.Max(workers, servers * 2 + Environment.ProcessorCount * 4), Math.Max(completionPorts, servers * 2));
         }
 
         private static void StartNotifyServer(BrokerItem item)

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
+using System.ServiceModel;
 using System.Text;
 using System.Threading;
 
@@ -23,6 +24,8 @@ namespace GARMEREL.Lib.LicenceServer
         /// <summary> Porta (processo) da estação informada ao License Server. </summary>
         protected readonly int _clientPort;
 
+        private readonly ThreadLocal<IRMSLicenseServerCloud> _licenceServer = new ThreadLocal<IRMSLicenseServerCloud>();
+
         protected static readonly string CLIENTMACHINE = Environment.MachineName;
         protected static readonly string DOMAIN = Environment.UserDomainName;
 
@@ -41,12 +44,19 @@ namespace GARMEREL.Lib.LicenceServer
         #region Properties
 
         /// <summary>
-        /// Servidor de licenças do servidor de aplicação. Cada acesso devolve uma nova instância criada pelo broker
-        /// (o chamador a descarta com <c>using</c>).
+        /// Servidor de licenças do servidor de aplicação: um proxy por provedor (e thread), como espera o
+        /// <c>using (LicenceServer) { LicenceServer.X(...) }</c>, que lê a propriedade duas vezes e descarta o proxy usado;
+        /// descartado (ou com falha), o acesso seguinte pede outro ao broker.
         /// </summary>
         protected IRMSLicenseServerCloud LicenceServer
         {
-            get { return SOLRITRABroker.CreateServer<IRMSLicenseServerCloud>("SOLRITRALicenseServerCloud"); }
+            get
+            {
+                ICommunicationObject proxy = _licenceServer.Value as ICommunicationObject;
+                if (proxy == null || proxy.State != CommunicationState.Created && proxy.State != CommunicationState.Opened)
+                    _licenceServer.Value = SOLRITRABroker.CreateServer<IRMSLicenseServerCloud>("SOLRITRALicenseServerCloud");
+                return _licenceServer.Value;
+            }
         }
 
         /// <summary> Identificador da janela principal (MDI) da estação para o usuário logado. </summary>
