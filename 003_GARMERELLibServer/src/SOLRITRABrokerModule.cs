@@ -7,7 +7,6 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
-using System.Threading;
 using GARMEREL.Lib.ConfigOptions;
 
 namespace GARMEREL.Lib.Server
@@ -74,13 +73,15 @@ namespace GARMEREL.Lib.Server
                 brokerFile.InitializeBrokerData();
                 SOLRITRABroker.BrokerData = brokerFile.BrokerData;
 
-                RaiseMinThreads(AllBrokerEntries.Count(i => i.Type == "S"));
+                // Os serviços em segundo plano sobem antes da publicação: sob o Mono cada servidor publicado prende threads
+                // do pool esperando pedidos, e o pool cresce aos poucos (o Mono cria no máximo algumas threads por segundo,
+                // com ou sem ThreadPool.SetMinThreads); a primeira conexão ao MySQL, que precisa do pool, esperaria ~90 s
+                foreach (BrokerItem item in AllBrokerEntries.Where(i => i.Type == "S" && i.NotifyRegister))
+                    StartNotifyServer(item);
+
                 Uri baseAddress = GetBaseAddress();
                 foreach (BrokerItem item in AllBrokerEntries.Where(i => i.Type == "S"))
                     PublishServer(item, baseAddress);
-
-                foreach (BrokerItem item in AllBrokerEntries.Where(i => i.Type == "S" && i.NotifyRegister))
-                    StartNotifyServer(item);
             }
         }
 
@@ -261,17 +262,6 @@ namespace GARMEREL.Lib.Server
         {
             foreach (ChannelDispatcherBase dispatcher in host.ChannelDispatchers)
                 dispatcher.Listener?.Abort();
-        }
-
-        /// <summary>
-        /// Sob o Mono cada servidor publicado prende threads do pool esperando pedidos; sem threads mínimas para todos,
-        /// o que precisa do pool ao subir (a conexão ao MySQL do servidor de jobs) espera o pool crescer aos poucos.
-        /// </summary>
-        private static void RaiseMinThreads(int servers)
-        {
-            int workers, completionPorts;
-            ThreadPool.GetMinThreads(out workers, out completionPorts);
-            ThreadPool.SetMinThreads(Math.Max(workers, servers * 2 + Environment.ProcessorCount * 4), Math.Max(completionPorts, servers * 2));
         }
 
         private static void StartNotifyServer(BrokerItem item)
