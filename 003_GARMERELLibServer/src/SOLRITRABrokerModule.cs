@@ -7,6 +7,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
+using System.Threading;
 using GARMEREL.Lib.ConfigOptions;
 
 namespace GARMEREL.Lib.Server
@@ -74,11 +75,12 @@ namespace GARMEREL.Lib.Server
                 SOLRITRABroker.BrokerData = brokerFile.BrokerData;
 
                 // Os serviços em segundo plano sobem antes da publicação: sob o Mono cada servidor publicado prende threads
-                // do pool esperando pedidos, e o pool cresce aos poucos (o Mono cria no máximo algumas threads por segundo,
-                // com ou sem ThreadPool.SetMinThreads); a primeira conexão ao MySQL, que precisa do pool, esperaria ~90 s
+                // do pool esperando pedidos, e o pool cresce aos poucos; a primeira conexão ao MySQL, que precisa do pool,
+                // esperaria ~90 s
                 foreach (BrokerItem item in AllBrokerEntries.Where(i => i.Type == "S" && i.NotifyRegister))
                     StartNotifyServer(item);
 
+                RaiseMinThreads(AllBrokerEntries.Count(i => i.Type == "S"));
                 Uri baseAddress = GetBaseAddress();
                 foreach (BrokerItem item in AllBrokerEntries.Where(i => i.Type == "S"))
                     PublishServer(item, baseAddress);
@@ -262,6 +264,25 @@ namespace GARMEREL.Lib.Server
         {
             foreach (ChannelDispatcherBase dispatcher in host.ChannelDispatchers)
                 dispatcher.Listener?.Abort();
+        }
+
+        /// <summary>
+        /// Threads mínimas do pool para os servidores publicados (sob o Mono, duas presas por servidor esperando pedidos).
+        /// O Mono só leva o mínimo em conta ao reajustar o pool depois de concluir algumas tarefas; sem isso o pool cresce
+        /// uma thread a cada meio segundo, e as chamadas ao Host esperam esse tempo depois da partida.
+        /// </summary>
+        private static void RaiseMinThreads(int servers)
+        {
+            int workers, completionPorts, maxWorkers, maxCompletionPorts;
+            ThreadPool.GetMinThreads(out workers, out completionPorts);
+            ThreadPool.GetMaxThreads(out maxWorkers, out maxCompletionPorts);
+            ThreadPool.SetMinThreads(Math.Min(maxWorkers, Math.Max(workers, servers * 2 + Environment.ProcessorCount * 4)), completionPorts);
+            using (CountdownEvent done = new CountdownEvent(100))
+            {
+                for (int i = 0; i < 100; i++)
+                    ThreadPool.QueueUserWorkItem(state => done.Signal());
+                done.Wait();
+            }
         }
 
         private static void StartNotifyServer(BrokerItem item)

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Xml;
 
@@ -18,10 +20,11 @@ namespace GARMEREL.Lib.Communications
         private static readonly SOLRITRABrokerTypeResolver Resolver = new SOLRITRABrokerTypeResolver();
 
         private SOLRITRABrokerSerializerBehavior(OperationDescription operation, DataContractSerializerOperationBehavior original)
-            : base(operation, original.DataContractFormatAttribute)
+            : base(operation, original?.DataContractFormatAttribute ?? new DataContractFormatAttribute())
         {
-            MaxItemsInObjectGraph = original.MaxItemsInObjectGraph;
-            IgnoreExtensionDataObject = original.IgnoreExtensionDataObject;
+            // Sem o comportamento padrão (o Mono não o põe nas operações), o limite é o do serializador que o Mono criaria
+            MaxItemsInObjectGraph = original?.MaxItemsInObjectGraph ?? int.MaxValue;
+            IgnoreExtensionDataObject = original?.IgnoreExtensionDataObject ?? false;
         }
 
         /// <summary>
@@ -32,9 +35,10 @@ namespace GARMEREL.Lib.Communications
             foreach (OperationDescription operation in contract.Operations)
             {
                 DataContractSerializerOperationBehavior original = operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
-                if (original == null || original is SOLRITRABrokerSerializerBehavior)
+                if (original is SOLRITRABrokerSerializerBehavior || operation.Behaviors.Find<XmlSerializerOperationBehavior>() != null)
                     continue;
-                operation.Behaviors.Remove(original);
+                if (original != null)
+                    operation.Behaviors.Remove(original);
                 operation.Behaviors.Add(new SOLRITRABrokerSerializerBehavior(operation, original));
             }
             return contract;
@@ -42,11 +46,20 @@ namespace GARMEREL.Lib.Communications
 
         public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
         {
-            return new DataContractSerializer(type, name, ns, knownTypes, MaxItemsInObjectGraph, IgnoreExtensionDataObject, false, DataContractSurrogate, Resolver);
+            XmlDictionary dictionary = new XmlDictionary();
+            return CreateSerializer(type, dictionary.Add(name), dictionary.Add(ns), knownTypes);
         }
 
+        /// <summary>
+        /// DataSet e DataTable declarados na operação vão pelos serializadores binários do produto (o DataSet tipado volta
+        /// como o seu tipo); o resto pelo DataContractSerializer com o resolvedor dos tipos do produto.
+        /// </summary>
         public override XmlObjectSerializer CreateSerializer(Type type, XmlDictionaryString name, XmlDictionaryString ns, IList<Type> knownTypes)
         {
+            if (type == typeof(DataSet))
+                return new SOLRITRADataSetSerializer(new DataContractSerializer(typeof(byte[]), name, ns));
+            if (type == typeof(DataTable))
+                return new SOLRITRADataTableSerializer(new DataContractSerializer(typeof(byte[]), name, ns));
             return new DataContractSerializer(type, name, ns, knownTypes, MaxItemsInObjectGraph, IgnoreExtensionDataObject, false, DataContractSurrogate, Resolver);
         }
     }
@@ -58,6 +71,9 @@ namespace GARMEREL.Lib.Communications
     internal class SOLRITRABrokerTypeResolver : DataContractResolver
     {
         private const string TypeNamespace = "http://www.valrelin.com/broker/type";
+        private const string ArraysNamespace = "http://schemas.microsoft.com/2003/10/Serialization/Arrays";
+        private const string ClrNamespace = "http://schemas.datacontract.org/2004/07/";
+        private static readonly ConcurrentDictionary<string, Type> _contractTypes = new ConcurrentDictionary<string, Type>();
         private const string DataNamespace = "http://schemas.datacontract.org/2004/07/System.Data";
         private const string XmlSchemaNamespace = "http://www.w3.org/2001/XMLSchema";
 
@@ -68,7 +84,7 @@ namespace GARMEREL.Lib.Communications
                 return true;
 
             XmlDictionary dictionary = new XmlDictionary();
-            typeName = dictionary.Add(type.AssemblyQualifiedName);
+            typeName = dictionary.Add(XmlConvert.EncodeLocalName(type.AssemblyQualifiedName));
             typeNamespace = dictionary.Add(TypeNamespace);
             return true;
         }
@@ -76,15 +92,27 @@ namespace GARMEREL.Lib.Communications
         public override Type ResolveName(string typeName, string typeNamespace, Type declaredType, DataContractResolver knownTypeResolver)
         {
             if (typeNamespace != TypeNamespace)
-            {
-                // DataTable e DataSet (IXmlSerializable) vão com o nome do contrato padrão mesmo dentro de coleções
-                Type known = knownTypeResolver.ResolveName(typeName, typeNamespace, declaredType, null);
-                if (known == null && typeNamespace == DataNamespace)
-                    known = typeName == typeof(DataTable).Name ? typeof(DataTable) : typeName == typeof(DataSet).Name ? typeof(DataSet) : null;
-                return known;
-            }
-            Type type = Type.GetType(typeName, false);
+                return knownTypeResolver.ResolveName(typeName, typeNamespace, declaredType, null)
+                    ?? _contractTypes.GetOrAdd(typeNamespace + ":" + typeName, key => FindContractType(typeName, typeNamespace));
+            Type type = Type.GetType(XmlConvert.DecodeName(typeName), false);
             return type != null && IsProductType(type) ? type : null;
+        }
+
+        /// <summary>
+        /// Tipo do produto pelo nome de contrato padrão: o serializador do Mono escreve assim um campo declarado como object
+        /// ou como classe base (e DataTable/DataSet em qualquer lugar), sem passar pelo TryResolveType.
+        /// </summary>
+        private static Type FindContractType(string typeName, string typeNamespace)
+        {
+            if (typeNamespace == ArraysNamespace)
+                return typeName == "ArrayOfanyType" ? typeof(object[]) : typeName == "ArrayOfKeyValueOfstringanyType" ? typeof(Dictionary<string, object>) : null;
+            if (typeNamespace == DataNamespace)
+                return typeName == typeof(DataTable).Name ? typeof(DataTable) : typeName == typeof(DataSet).Name ? typeof(DataSet) : null;
+            string clrName = typeNamespace.StartsWith(ClrNamespace, StringComparison.Ordinal) ? typeNamespace.Substring(ClrNamespace.Length) + "." + typeName : null;
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic && a.GetName().Name.StartsWith("GARMEREL", StringComparison.OrdinalIgnoreCase))
+                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .FirstOrDefault(t => !t.IsGenericTypeDefinition && (clrName != null ? t.FullName == clrName : t.Name == typeName));
         }
 
         private static bool IsProductType(Type type)
