@@ -1,0 +1,151 @@
+using System;
+using System.Data;
+using System.Diagnostics;
+using System.ServiceModel;
+using GARMEREL.Lib;
+using GARMEREL.Lib.Server;
+using GARMEREL.Lib.Update;
+using Xunit;
+
+namespace GARMEREL.Tests
+{
+    /// <summary>
+    /// Sobe o Host (medindo a partida), grava os usuários de teste e faz o login pelo WCF, como um cliente.
+    /// </summary>
+    public class BrokerClientFixture : IDisposable
+    {
+        internal readonly SOLRITRAHostConnection Host = new SOLRITRAHostConnection("127.0.0.1", 18051);
+        internal readonly TimeSpan Partida;
+        internal readonly CorporePrincipal Principal;
+        private readonly SOLRITRAAzureHostService _host;
+
+        public BrokerClientFixture()
+        {
+            Stopwatch relogio = Stopwatch.StartNew();
+            _host = new SOLRITRAAzureHostService("127.0.0.1");
+            Partida = relogio.Elapsed;
+            LoginServerFixture.Semear();
+            SOLRITRAContextManager.SetContextData(null);
+            Principal = ClienteDeLicenca.Login(Host);
+        }
+
+        public void Dispose()
+        {
+            SOLRITRAContextManager.SetContextData(null);
+            _host.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Cliente num AppDomain à parte (sem a marca do Host): SOLRITRABroker.CreateServer cria canais WCF para o Host.
+    /// </summary>
+    public class ClienteDeLicenca : MarshalByRefObject
+    {
+        internal static CorporePrincipal Login(SOLRITRAHostConnection host)
+        {
+            var login = (IRMSLoginServer)SOLRITRABroker.GetServerInstance(typeof(IRMSLoginServer), "SOLRITRALoginServer", false, host);
+            CorporePrincipal principal = login.ExecuteWeb(LoginServerFixture.Alias, "ztlogin_ok", LoginServerFixture.Senha, "127.0.0.1", out SOLRITRALoginErrorCode codigo, out string mensagem);
+            Assert.True(SOLRITRALoginErrorCode.OK == codigo, mensagem);
+            return principal;
+        }
+
+        /// <summary>
+        /// Três chamadas seguidas ao servidor de licenças pelo SOLRITRALicence; devolve o que cada uma recebeu.
+        /// </summary>
+        public string[] TresChamadas()
+        {
+            var adapter = new SOLRITRAAppConfigAdapter();
+            adapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
+            GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(adapter);
+            SOLRITRABroker.Params.LoadConfig();
+            SOLRITRAContextManager.SetContextData(Login(new SOLRITRAHostConnection("127.0.0.1", 18051)));
+            string[] respostas = new string[3];
+            for (int i = 0; i < 3; i++)
+            {
+                try
+                {
+                    respostas[i] = SOLRITRALicence.GetInfoVersion();
+                }
+                catch (Exception e)
+                {
+                    respostas[i] = e.GetType().Name + ": " + e.Message;
+                }
+            }
+            return respostas;
+        }
+    }
+
+    /// <summary>
+    /// Chamadas de um cliente ao Host pelo broker: servidor de construtor protegido, proxies do servidor de licenças,
+    /// tipos do produto que não são os declarados nos contratos, e a partida do Host.
+    /// </summary>
+    [Collection("Host")]
+    public class BrokerClientTests : IClassFixture<BrokerClientFixture>
+    {
+        private readonly BrokerClientFixture _fixture;
+
+        public BrokerClientTests(BrokerClientFixture fixture)
+        {
+            _fixture = fixture;
+            SOLRITRAContextManager.SetContextData(fixture.Principal);
+        }
+
+        private T Servidor<T>(string id)
+        {
+            return (T)SOLRITRABroker.GetServerInstance(typeof(T), id, false, _fixture.Host);
+        }
+
+        [Fact]
+        public void ServidorDeConstrutorProtegido_PublicadoERespondeAoCliente()
+        {
+            string execucao = Guid.NewGuid().ToString();
+            DataSet jobs = Servidor<IRMSJobServerOLD>("SOLRITRAJobServerOLD").GetJobInfo(execucao);
+            Assert.IsType<DsJobs>(jobs);
+            Servidor<IRMSJobServerOLD>("SOLRITRAJobServerOLD").Delete(execucao);
+        }
+
+        [Fact]
+        public void Licenca_TresChamadasSeguidasChegamAoServidor()
+        {
+            AppDomain cliente = AppDomain.CreateDomain("cliente", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var chamadas = (ClienteDeLicenca)cliente.CreateInstanceAndUnwrap(typeof(ClienteDeLicenca).Assembly.FullName, typeof(ClienteDeLicenca).FullName);
+                // O stand-in do License Server recusa: cada chamada chega ao servidor e volta com a recusa dele
+                Assert.All(chamadas.TresChamadas(), resposta => Assert.Contains("License Server", resposta));
+            }
+            finally
+            {
+                AppDomain.Unload(cliente);
+            }
+        }
+
+        [Fact]
+        public void ProcessoComOsSeusParametros_SubmetidoPeloClienteELidoDeVolta()
+        {
+            var contexto = new SOLRITRAContext { CodUsuario = "ztlogin_ok", CodColigada = 1, CodSistema = "G" };
+            var parametros = new SOLRITRAManageLayoutViewParamsProc { ServerName = "SOLRITRAManageLayoutViewProc" };
+            SOLRITRAJobID id = Servidor<IRMSJobData>("SOLRITRAJobData").SubmitJob(contexto, "Layout", "SOLRITRAManageLayoutViewProc", parametros, null, null, SOLRITRAProcessType.Normal);
+
+            Assert.Equal(1, Servidor<IRMSJobData>("SOLRITRAJobData").GetJobInfoResumed(id).Rows.Count);
+        }
+
+        [Fact]
+        public void ParametroDoSistema_CriadoELidoPeloCliente()
+        {
+            // O tipo do parâmetro vai como System.Type; sem a linha na tabela, o servidor a cria com o valor padrão (o do produto)
+            var criado = Servidor<IRMSSystemParametersServer>("SOLRITRASystemParametersServer").GetParameter(SystemParameters.HelpWikiUser, typeof(string), "HELPWIKIUSER",
+                SystemSourceParameters.HelpWiki, "Help", "Usuário do help", string.Empty, false, true, false);
+
+            var lido = Servidor<IRMSSystemParametersServer>("SOLRITRASystemParametersServer").GetParameter(SystemParameters.HelpWikiUser);
+            Assert.Equal(Assert.IsType<SOLRITRASystemParameter<string>>(criado).Value, Assert.IsType<SOLRITRASystemParameter<string>>(lido).Value);
+        }
+
+        [Fact]
+        public void Host_SobeSemEsperarAConexaoDoServidorDeJobs()
+        {
+            // Antes, a primeira conexão ao MySQL do servidor de jobs esperava o pool de threads preso pelos hosts WCF (~90 s)
+            Assert.True(_fixture.Partida < TimeSpan.FromSeconds(30), _fixture.Partida.ToString());
+        }
+    }
+}
