@@ -64,7 +64,7 @@ namespace GARMEREL.Tests
             {
                 try
                 {
-                    respostas[i] = SOLRITRALicence.GetInfoVersion();
+                    respostas[i] = SOLRITRALicence.GetTotal(SOLRITRALicence.SLOT_BASEDETESTE).ToString();
                 }
                 catch (Exception e)
                 {
