@@ -206,8 +206,10 @@ namespace GARMEREL.Lib.Server
                 description.Behaviors.Add(new ServiceBehaviorAttribute { InstanceContextMode = InstanceContextMode.PerCall, IncludeExceptionDetailInFaults = true });
                 description.Behaviors.Add(new SOLRITRABrokerInstanceProvider(_name));
                 implementedContracts = new Dictionary<string, ContractDescription>();
+                // Serialização do broker só nos serviços SOAP: nos REST o formatador é o do WebHttpBehavior
+                bool rest = GetRestAddress(_serviceType) != null;
                 foreach (Type contract in _contracts)
-                    implementedContracts[contract.FullName] = SOLRITRABroker.UseBrokerSerializer(ContractDescription.GetContract(contract));
+                    implementedContracts[contract.FullName] = rest ? ContractDescription.GetContract(contract) : SOLRITRABroker.UseBrokerSerializer(ContractDescription.GetContract(contract));
                 return description;
             }
         }
