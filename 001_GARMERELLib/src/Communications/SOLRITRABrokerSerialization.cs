@@ -121,7 +121,7 @@ namespace GARMEREL.Lib.Communications
                 return IsProductType(type.GetElementType());
             if (type.IsGenericType)
                 return (type.Assembly == typeof(object).Assembly || IsProductAssembly(type)) && type.GetGenericArguments().All(IsProductType);
-            return type.IsPrimitive || type.IsEnum && IsProductAssembly(type) || IsProductAssembly(type)
+            return type.IsPrimitive || IsProductAssembly(type)
                 || type == typeof(object) || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(Guid) || type == typeof(TimeSpan)
                 || type == typeof(DataTable) || type == typeof(DataSet) || typeof(Type).IsAssignableFrom(type) || type.FullName == "System.UnitySerializationHolder";
         }
