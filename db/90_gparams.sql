@@ -1,6 +1,6 @@
 -- A linha única de GPARAMS (parâmetros gerais): todo servidor a lê ao iniciar (locale, versão da base, CRC).
 -- Versão da base = versão do programa (a versão de arquivo do GARMEREL.Lib.Server, 1.0.0.0); sem CRC calculado
--- (CONTROLE 0): o login recalcula o CRC pelo GParamsModule.
+-- (CONTROLE 0): o db/91_mestre.sql grava o CRC.
 -- Fluig: o stand-in stubs/Fluig/ (README) em 127.0.0.1:8060, empresa 1, administrador fluigadm (senha S3nh@Fluig criptografada
 -- com a chave RMFLUIG, como o SOLRITRAFluigMod a lê); o Fluig Identity do stand-in em 127.0.0.1:8061 (JSON de FLUIGCONFIGURATION).
 INSERT INTO GPARAMS (CONTROLE, VERSAOBASE, FLUIGSERVERURL, FLUIGIDEMPRESA, FLUIGUSUARIO, FLUIGSENHA, FLUIGCONFIGURATION,
