@@ -156,6 +156,7 @@ namespace GARMEREL.Tests
                 dbs.QueryExec("CREATE TABLE IF NOT EXISTS ZRESTTESTE (ID INT NOT NULL PRIMARY KEY, NOME VARCHAR(40), RECCREATEDBY VARCHAR(50), " +
                               "RECCREATEDON DATETIME, RECMODIFIEDBY VARCHAR(50), RECMODIFIEDON DATETIME)");
                 dbs.QueryExec("DELETE FROM ZRESTTESTE");
+                dbs.QueryExec("DELETE FROM GPARTSUSR WHERE CODUSUARIO = 'ztlogin_ok'");
                 dbs.QueryExec("INSERT INTO ZRESTTESTE (ID, NOME, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
                               "VALUES (:ID, :NOME, 'teste', $DATE, 'teste', $DATE)", 1, "primeiro");
             }
@@ -215,21 +216,24 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
-        public void Host_RestDeDadosComLoginDeServico_LeCriaAlteraEApaga()
+        public void Host_RestDeDadosComLoginDeServico_LeCriaAlteraEApagaUmCenarioDosPaineis()
         {
             using (WebClient cliente = new WebClient())
             {
                 JObject usuario = JObject.Parse(cliente.DownloadString(_url + "app/getUserData"));
                 Assert.Equal("framework", (string)usuario["login"]);
 
-                // Pelo HTTP, o login de serviço (FrameHTMLUser/FrameHTMLPassword do App.config) lê, cria, altera e apaga
-                string registro = _url + "rest/" + Servidor + "/";
-                Assert.Equal("primeiro", (string)JObject.Parse(cliente.DownloadString(registro + "1"))["data"]["NOME"]);
-                cliente.UploadString(_url + "rest/" + Servidor, "POST", "{\"ID\":2,\"NOME\":\"segundo\"}");
-                cliente.UploadString(registro + "2", "PUT", "{\"ID\":2,\"NOME\":\"alterado\"}");
-                Assert.Equal("alterado", (string)JObject.Parse(cliente.DownloadString(registro + "2"))["data"]["NOME"]);
-                cliente.UploadString(registro + "2", "DELETE", "{}");
-                Assert.Equal(0, (int)JObject.Parse(cliente.DownloadString(registro + "2"))["length"]);
+                // Pelo HTTP, o login de serviço (FrameHTMLUser/FrameHTMLPassword do App.config) cria, lê, altera e apaga um
+                // cenário dos painéis do usuário (SOLRITRAPartsServer lê os da coligada e do usuário do contexto)
+                string servidor = _url + "rest/SOLRITRAPartsServer";
+                string registro = servidor + "/1$_$ztlogin_ok$_$7";
+                JObject criado = JObject.Parse(cliente.UploadString(servidor, "POST", "{\"CODCOLIGADA\":1,\"CODUSUARIO\":\"ztlogin_ok\",\"CODGUIA\":7,\"NOME\":\"Cenario\",\"VERSAO\":\"1\"}"));
+                Assert.Equal("1$_$ztlogin_ok$_$7", (string)criado["data"]["id"]);
+                cliente.UploadString(registro, "PUT", "{\"CODCOLIGADA\":1,\"CODUSUARIO\":\"ztlogin_ok\",\"CODGUIA\":7,\"NOME\":\"alterado\",\"VERSAO\":\"1\"}");
+                // A leitura confere o CRC (CONTROLE) que a gravação calculou
+                Assert.Equal("alterado", (string)JObject.Parse(cliente.DownloadString(registro))["data"]["NOME"]);
+                cliente.UploadString(registro, "DELETE", "{}");
+                Assert.Equal(0, (int)JObject.Parse(cliente.DownloadString(registro))["length"]);
             }
         }
 
