@@ -99,8 +99,7 @@ namespace GARMEREL.Tests
 
         private static void PrepararBanco(IDbServices dbs, string enderecoFluig)
         {
-            dbs.QueryExec("INSERT INTO GPARAMS (CONTROLE, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
-                          "SELECT 0, 'teste', $DATE, 'teste', $DATE FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM GPARAMS)");
+            LoginServerFixture.SemearParametros(dbs);   // os campos do Fluig ficam fora do CRC de GPARAMS
             dbs.QueryExec("UPDATE GPARAMS SET FLUIGSERVERURL = :1, FLUIGIDEMPRESA = '1', FLUIGUSUARIO = 'fluigadm', FLUIGSENHA = :2, " +
                           "RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE",
                           enderecoFluig, new SOLRITRACriptografia().Encripty("S3nh@Fluig", "RMFLUIG"));

@@ -62,10 +62,7 @@ namespace GARMEREL.Tests
             // Todo servidor lê os parâmetros gerais e a coligada ao iniciar: a base de testes precisa de uma linha de cada
             using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
             {
-                dbs.QueryExec("INSERT INTO GPARAMS (CONTROLE, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
-                              "SELECT 0, 'teste', $DATE, 'teste', $DATE FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM GPARAMS)");
-                dbs.SkipControlColumns = true;
-                dbs.QueryExec("INSERT INTO GCOLIGADA (CODCOLIGADA, NOME, NOMEFANTASIA) SELECT 1, 'Coligada de teste', 'Teste' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM GCOLIGADA WHERE CODCOLIGADA = 1)");
+                LoginServerFixture.SemearParametros(dbs);
             }
 
             Server = (IRMSServerNotifyRegister)SOLRITRABroker.CreateLocalObject("SOLRITRAJobServer");

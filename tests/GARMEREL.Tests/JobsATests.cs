@@ -23,6 +23,8 @@ namespace GARMEREL.Tests
         {
             CriticalLogTests.MontaBroker();
             CriticalLogTests.EntraNoContexto(Usuario);
+            using (IDbServices dbs = NovoDbs())
+                LoginServerFixture.SemearParametros(dbs);   // coligada 1 ativa (contexto do usuário)
         }
 
         public void Dispose()

@@ -49,28 +49,7 @@ namespace GARMEREL.Tests
                 var hash = new SOLRITRAHashModule();
                 hash.SetDbServices(dbs);
                 var crypt = new SOLRITRACriptografia();
-
-                // Coligada 1 ativa (entra no CRC dos parâmetros gerais, calculado depois)
-                dbs.QueryExec("INSERT IGNORE INTO GCOLIGADA (CODCOLIGADA, NOME, NOMEFANTASIA, CGC, ATIVO, " + Controle + ") " +
-                              "VALUES (1, 'Coligada de teste', 'Coligada de teste', '11.111.111/0001-91', 'T', " + Valores + ")");
-                DataTable coligadas = dbs.QuerySelect("GCOLIGADA", "SELECT * FROM GCOLIGADA");
-                foreach (DataRow row in coligadas.Rows)
-                {
-                    short c1 = 0, c2 = 0, c3 = 0;
-                    crc.CalcCRCColig(row, ref c1, ref c2, ref c3);
-                    dbs.QueryExec("UPDATE GCOLIGADA SET CONTROLE1 = :1, CONTROLE2 = :2, CONTROLE3 = :3, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE " +
-                                  "WHERE CODCOLIGADA = :4", c1, c2, c3, row["CODCOLIGADA"]);
-                }
-
-                // Parâmetros gerais: versão da base = versão do produto; CRC pelo GParamsModule
-                if (Convert.ToInt32(dbs.QueryValue(0, "SELECT COUNT(*) FROM GPARAMS")) == 0)
-                    dbs.QueryExec("INSERT INTO GPARAMS (CONTROLE, MAXACESSOS, " + Controle + ") VALUES (0, 0, " + Valores + ")");
-                dbs.QueryExec("UPDATE GPARAMS SET VERSAOBASE = :1, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE", SOLRITRAVersion.CorporeVersion);
-                using (var gparams = new GParamsModule())
-                {
-                    gparams.SetDbServices(dbs);
-                    ((IGParamsCRCManagement)gparams).UpdateCRC();
-                }
+                SemearParametros(dbs);
 
                 // Sistema global (sem o slot da base de teste) e acesso ao banco com o usuário do MariaDB
                 dbs.QueryExec("INSERT IGNORE INTO GSISTEMA (CODSISTEMA, NOMESISTEMA, " + Controle + ") VALUES ('G', 'Global', " + Valores + ")");
@@ -94,6 +73,38 @@ namespace GARMEREL.Tests
                     dbs.QueryExec("INSERT INTO GPERMIS (CODCOLIGADA, CODSISTEMA, CODUSUARIO, SUPERVISOR, " + Controle + ") VALUES (1, 'G', :1, 0, " + Valores + ")", usuario);
                     Recalcular(dbs, "GPERMIS", "SELECT * FROM GPERMIS WHERE CODUSUARIO = '" + usuario + "'", crc.CalcCRCUsrPermis);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Grava a coligada 1 ativa e a linha de GPARAMS (versão da base = versão do produto) com o CRC recalculado pelo
+        /// GParamsModule (que limpa o cache dos parâmetros): toda classe que lê a coligada ou GPARAMS chama na sua fixture.
+        /// </summary>
+        internal static void SemearParametros(IDbServices dbs)
+        {
+            var crc = new SOLRITRACrcSecurity();
+            crc.SetDbServices(dbs);
+
+            // Coligada 1 ativa (entra no CRC dos parâmetros gerais, calculado depois)
+            dbs.QueryExec("INSERT IGNORE INTO GCOLIGADA (CODCOLIGADA, NOME, NOMEFANTASIA, CGC, ATIVO, " + Controle + ") " +
+                          "VALUES (1, 'Coligada de teste', 'Coligada de teste', '11.111.111/0001-91', 'T', " + Valores + ")");
+            DataTable coligadas = dbs.QuerySelect("GCOLIGADA", "SELECT * FROM GCOLIGADA");
+            foreach (DataRow row in coligadas.Rows)
+            {
+                short c1 = 0, c2 = 0, c3 = 0;
+                crc.CalcCRCColig(row, ref c1, ref c2, ref c3);
+                dbs.QueryExec("UPDATE GCOLIGADA SET CONTROLE1 = :1, CONTROLE2 = :2, CONTROLE3 = :3, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE " +
+                              "WHERE CODCOLIGADA = :4", c1, c2, c3, row["CODCOLIGADA"]);
+            }
+
+            // Parâmetros gerais: versão da base = versão do produto; CRC pelo GParamsModule
+            if (Convert.ToInt32(dbs.QueryValue(0, "SELECT COUNT(*) FROM GPARAMS")) == 0)
+                dbs.QueryExec("INSERT INTO GPARAMS (CONTROLE, MAXACESSOS, " + Controle + ") VALUES (0, 0, " + Valores + ")");
+            dbs.QueryExec("UPDATE GPARAMS SET VERSAOBASE = :1, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE", SOLRITRAVersion.CorporeVersion);
+            using (var gparams = new GParamsModule())
+            {
+                gparams.SetDbServices(dbs);
+                ((IGParamsCRCManagement)gparams).UpdateCRC();
             }
         }
 

@@ -65,7 +65,10 @@ namespace GARMEREL.Tests
             RegistrarNoBroker(typeof(NotifyServerTeste), typeof(GraficoServerTeste), typeof(GraficoDataTeste));
             ExecutorTeste.Processados.Clear();
             using (IDbServices dbs = Dbs())
+            {
+                LoginServerFixture.SemearParametros(dbs);   // o License Server confere o CRC de licença de GPARAMS
                 dbs.QueryExec("DELETE FROM GNOTIFYSERVEREXECUTION WHERE NOTIFYSERVERNAME = :NOME", NotifyServerName);
+            }
         }
 
         /// <summary>
