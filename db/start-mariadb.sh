@@ -18,13 +18,13 @@ if [ ! -d "$dir/data/mysql" ]; then
 fi
 if ! mariadb-admin --no-defaults --socket="$sock" -uroot ping >/dev/null 2>&1; then
   mariadbd --no-defaults --user="$(whoami)" --datadir="$dir/data" --socket="$sock" --pid-file="$dir/mysqld.pid" \
-    --bind-address=127.0.0.1 --port="$port" --lower-case-table-names=1 --log-error="$dir/mysqld.log" \
-    --sql-mode=PIPES_AS_CONCAT,STRICT_TRANS_TABLES,ERROR_FOR_DIVISION_BY_ZERO,NO_AUTO_CREATE_USER,NO_ENGINE_SUBSTITUTION &
+    --bind-address=127.0.0.1 --port="$port" --lower-case-table-names=1 --log-error="$dir/mysqld.log" &
   for _ in $(seq 1 60); do mariadb-admin --no-defaults --socket="$sock" -uroot ping >/dev/null 2>&1 && break; sleep 1; done
 fi
 
 sql() { mariadb --no-defaults --socket="$sock" -uroot "$@"; }
-sql -e "DROP DATABASE IF EXISTS garmerel; CREATE DATABASE garmerel CHARACTER SET utf8mb4;
+sql -e "SET GLOBAL sql_mode = 'PIPES_AS_CONCAT,STRICT_TRANS_TABLES,ERROR_FOR_DIVISION_BY_ZERO,NO_AUTO_CREATE_USER,NO_ENGINE_SUBSTITUTION';
+        DROP DATABASE IF EXISTS garmerel; CREATE DATABASE garmerel CHARACTER SET utf8mb4;
         CREATE USER IF NOT EXISTS 'garmerel'@'127.0.0.1' IDENTIFIED BY 'garmerel';
         GRANT ALL ON garmerel.* TO 'garmerel'@'127.0.0.1';"
 for f in "$here"/*.sql; do
