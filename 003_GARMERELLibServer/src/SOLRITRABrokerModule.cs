@@ -84,6 +84,7 @@ namespace GARMEREL.Lib.Server
                 Uri baseAddress = GetBaseAddress();
                 foreach (BrokerItem item in AllBrokerEntries.Where(i => i.Type == "S"))
                     PublishServer(item, baseAddress);
+                WaitThreadPool(TimeSpan.FromMinutes(1));
             }
         }
 
@@ -269,6 +270,23 @@ namespace GARMEREL.Lib.Server
         {
             foreach (ChannelDispatcherBase dispatcher in host.ChannelDispatchers)
                 dispatcher.Listener?.Abort();
+        }
+
+        /// <summary>
+        /// Espera o pool atender um pedido novo sem demora: o Mono cria no máximo umas dez threads do pool por segundo, e até
+        /// os servidores publicados terem as suas, as chamadas ao Host e as conexões ao banco (que usam o pool) esperariam na fila.
+        /// </summary>
+        private static void WaitThreadPool(TimeSpan limit)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.Elapsed < limit)
+            {
+                // Um evento por pedido: o pedido de uma volta anterior, atendido tarde, não conta nesta
+                ManualResetEvent served = new ManualResetEvent(false);
+                ThreadPool.QueueUserWorkItem(state => ((ManualResetEvent)state).Set(), served);
+                if (served.WaitOne(200))
+                    return;
+            }
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Sobe o Host (medindo a partida), grava os usuários de teste e faz o login pelo WCF, como um cliente.
+    /// Sobe o Host (medindo a partida até o primeiro login), grava os usuários de teste e faz o login pelo WCF, como um cliente.
     /// </summary>
     public class BrokerClientFixture : IDisposable
     {
@@ -23,10 +23,10 @@ namespace GARMEREL.Tests
         {
             Stopwatch relogio = Stopwatch.StartNew();
             _host = new SOLRITRAAzureHostService("127.0.0.1");
-            Partida = relogio.Elapsed;
             LoginServerFixture.Semear();
             SOLRITRAContextManager.SetContextData(null);
             Principal = ClienteDeLicenca.Login(Host);
+            Partida = relogio.Elapsed;
         }
 
         public void Dispose()
@@ -145,8 +145,9 @@ namespace GARMEREL.Tests
         [Fact]
         public void Host_SobeSemEsperarAConexaoDoServidorDeJobs()
         {
-            // Antes, a primeira conexão ao MySQL do servidor de jobs esperava o pool de threads preso pelos hosts WCF (~90 s)
-            Assert.True(_fixture.Partida < TimeSpan.FromSeconds(30), _fixture.Partida.ToString());
+            // Antes, a primeira conexão ao MySQL do servidor de jobs esperava o pool de threads preso pelos hosts WCF (~90 s);
+            // a partida espera o pool atender (o Mono cria umas dez threads por segundo) e o primeiro login responde logo
+            Assert.True(_fixture.Partida < TimeSpan.FromSeconds(45), _fixture.Partida.ToString());
         }
     }
 }
