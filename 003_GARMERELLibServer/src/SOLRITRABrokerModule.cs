@@ -292,14 +292,17 @@ namespace GARMEREL.Lib.Server
         /// <summary>
         /// Threads mínimas do pool para os servidores publicados (sob o Mono, duas presas por servidor esperando pedidos).
         /// O Mono só leva o mínimo em conta ao reajustar o pool depois de concluir algumas tarefas; sem isso o pool cresce
-        /// uma thread a cada meio segundo, e as chamadas ao Host esperam esse tempo depois da partida.
+        /// uma thread a cada meio segundo, e as chamadas ao Host esperam esse tempo depois da partida. O máximo do Mono é de cem
+        /// threads por processador: com dois, os servidores ocupariam o pool inteiro, e nenhum pedido nem conexão seria atendido.
         /// </summary>
         private static void RaiseMinThreads(int servers)
         {
             int workers, completionPorts, maxWorkers, maxCompletionPorts;
+            int needed = servers * 2 + Environment.ProcessorCount * 4;
             ThreadPool.GetMinThreads(out workers, out completionPorts);
             ThreadPool.GetMaxThreads(out maxWorkers, out maxCompletionPorts);
-            ThreadPool.SetMinThreads(Math.Min(maxWorkers, Math.Max(workers, servers * 2 + Environment.ProcessorCount * 4)), completionPorts);
+            ThreadPool.SetMaxThreads(Math.Max(maxWorkers, needed * 2), maxCompletionPorts);
+            ThreadPool.SetMinThreads(Math.Max(workers, needed), completionPorts);
             using (CountdownEvent done = new CountdownEvent(100))
             {
                 for (int i = 0; i < 100; i++)
