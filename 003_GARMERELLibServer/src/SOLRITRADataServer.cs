@@ -199,8 +199,9 @@ namespace GARMEREL.Lib.Server
         {
             InitServer(args.Context);
 
-            DataSet dataSet = NewDataSet();
-            string resultFields = args.ResultFields == null ? null : string.Join(";", args.ResultFields);
+            // DataSet sem tipo: a primeira tabela é a que o DoReadLookupValues preencheu (a do Parts leva o nome dos campos)
+            DataSet dataSet = new DataSet();
+            string resultFields = args.ResultFields == null ? null : string.Join(",", args.ResultFields);
             DoReadLookupValues(dataSet, resultFields, args.Filter, args.OwnerData, args.IsValidating);
 
             return GetLookupValues(dataSet, args.ResultFields);
@@ -287,7 +288,7 @@ namespace GARMEREL.Lib.Server
         /// <summary>
         /// Lê o registro de lookup; por padrão lê a visão de lookup com o filtro.
         /// </summary>
-        /// <param name="resultFields">Campos pedidos, separados por ";".</param>
+        /// <param name="resultFields">Campos pedidos, separados por vírgula (SELECT {campos}).</param>
         protected virtual void DoReadLookupValues(DataSet dataSet, string resultFields, object[] filter, object ownerData)
         {
             DoReadLookupView(dataSet, filter, ownerData);

@@ -36,11 +36,9 @@ namespace GARMEREL.Lib.Server
                 return fluigMod.GetService(companyId, config);
         }
 
-        /// <summary>Colaborador do Fluig do usuário do RM; sem usuário, o administrador do Fluig.</summary>
+        /// <summary>Colaborador do Fluig do usuário do RM; sem usuário, o colaborador do administrador do Fluig (GetColleagueID).</summary>
         private string Colleague(SOLRITRAFluigConfig config, int companyId, string userId)
         {
-            if (string.IsNullOrEmpty(userId))
-                return config.FluigAdmUserName;
             using (IRMSFluigIntegrationServer fluigInt = SOLRITRABroker.CreateServer<IRMSFluigIntegrationServer>("SOLRITRAFluigIntegrationServer"))
                 return fluigInt.GetColleagueID(config, companyId, userId);
         }
@@ -93,7 +91,7 @@ namespace GARMEREL.Lib.Server
         {
             SOLRITRAFluigConfig config = Config(ref companyId);
             using (SOLRITRAFluigMod fluigMod = this.CreateModule<SOLRITRAFluigMod>())
-                return fluigMod.GetActiveStatesColleagueID(companyId, instanceId, string.IsNullOrEmpty(userId) ? config.FluigAdmUserName : null, userId, config);
+                return fluigMod.GetActiveStatesColleagueID(companyId, instanceId, null, userId, config);
         }
 
         public String GetColleagueID(Int32 companyId, Int32 instanceId, String userId)
@@ -215,7 +213,7 @@ namespace GARMEREL.Lib.Server
         {
             SOLRITRAFluigConfig config = Config(ref companyId);
             using (SOLRITRAFluigMod fluigMod = this.CreateModule<SOLRITRAFluigMod>())
-                return fluigMod.GetHistoriesColleagueID(config, companyId, processInstanceId, string.IsNullOrEmpty(userId) ? config.FluigAdmUserName : null, null, userId);
+                return fluigMod.GetHistoriesColleagueID(config, companyId, processInstanceId, null, null, userId);
         }
 
         public string[][] GetInstanceCardData(int companyId, int processInstanceId, string userId = null)

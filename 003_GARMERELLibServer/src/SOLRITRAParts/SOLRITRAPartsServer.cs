@@ -45,8 +45,8 @@ namespace GARMEREL.Lib.Server.SOLRITRAParts
 		{
 			InitServer();
 
-			DBS.QueryFill(dataSet, "GPARTUSR", @"SELECT  CODCOLIGADA, CODUSUARIO, CODGUIA, NOME, PINDEX, CODSISTEMA, VERSAO
-          FROM    GPARTUSR (NOLOCK)
+			DBS.QueryFill(dataSet, "GPARTSUSR", @"SELECT  CODCOLIGADA, CODUSUARIO, CODGUIA, NOME, PINDEX, CODSISTEMA, VERSAO
+          FROM    GPARTSUSR (NOLOCK)
           /*WHERE*/", 0, 0, filter);
 
 		}
