@@ -1,14 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using GARMEREL.Lib;
+using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Server;
+using GARMEREL.Lib.Update;
 using Xunit;
 
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Regras do SOLRITRADataServer que não dependem de banco: valores devolvidos pelo ReadLookupValues.
+    /// Regras do SOLRITRADataServer: valores devolvidos pelo ReadLookupValues e o lookup de um cliente pelo Host
+    /// (SOLRITRALookupServer sobre o SOLRITRAPartsServer).
     /// </summary>
-    public class DataServerTests
+    [Collection("Host")]
+    public class DataServerTests : IClassFixture<LoginServerFixture>
     {
         private class DataServerFake : SOLRITRADataServer
         {
@@ -52,6 +58,43 @@ namespace GARMEREL.Tests
             object[] values = DataServerFake.Values(NewLookupDataSet(true), null);
 
             Assert.Equal(new object[] { 5, "Coligada 5", null }, values);
+        }
+
+        [Fact]
+        public void Host_LookupDosCenariosPeloLookupServer_RetornaOsCamposPedidos()
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
+            {
+                dbs.QueryExec("DELETE FROM GPARTSUSR WHERE CODUSUARIO = 'ztlogin_ok'");
+                foreach (int guia in new[] { 7, 8 })
+                    dbs.QueryExec("INSERT INTO GPARTSUSR (CODCOLIGADA, CODUSUARIO, CODGUIA, NOME, PINDEX, CODSISTEMA, VERSAO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                                  "VALUES (1, 'ztlogin_ok', :1, :2, 0, 'G', '1', 'teste', $DATE, 'teste', $DATE)", guia, "Cenario " + guia);
+            }
+            var host = new SOLRITRAHostConnection("127.0.0.1", 18051);
+            SOLRITRALoginErrorCode codigo;
+            string mensagem;
+            SOLRITRAContextManager.SetContextData(((IRMSLoginServer)SOLRITRABroker.GetServerInstance(typeof(IRMSLoginServer), "SOLRITRALoginServer", false, host))
+                .ExecuteWeb(LoginServerFixture.Alias, "ztlogin_ok", LoginServerFixture.Senha, "127.0.0.1", out codigo, out mensagem));
+            try
+            {
+                var lookup = (IRMSLookupServer)SOLRITRABroker.GetServerInstance(typeof(IRMSLookupServer), "SOLRITRALookupServer", false, host);
+                Func<string[], List<object[]>> ler = campos => lookup.ReadLookupValuesAssync(new ReadLookupValuesAssyncEventArgs
+                {
+                    Context = new SOLRITRAContext { CodColigada = 1, CodSistema = "G", CodUsuario = "ztlogin_ok" },
+                    Items = new List<ReadLookupValuesAssyncItem>
+                    {
+                        new ReadLookupValuesAssyncItem("SOLRITRAPartsServer", campos, new object[] { "CODUSUARIO = :1 AND CODGUIA = :2", "ztlogin_ok", 7 }, null, false),
+                        new ReadLookupValuesAssyncItem("SOLRITRAPartsServer", campos, new object[] { "CODUSUARIO = :1 AND CODGUIA = :2", "ztlogin_ok", 8 }, null, false)
+                    }
+                });
+
+                Assert.Equal(new[] { new object[] { "Cenario 7" }, new object[] { "Cenario 8" } }, ler(new[] { "NOME" }));
+                Assert.Equal(new[] { new object[] { "Cenario 7", 7 }, new object[] { "Cenario 8", 8 } }, ler(new[] { "NOME", "CODGUIA" }));
+            }
+            finally
+            {
+                SOLRITRAContextManager.SetContextData(null);
+            }
         }
 
         [Fact]

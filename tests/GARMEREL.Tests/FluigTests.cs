@@ -98,6 +98,13 @@ namespace GARMEREL.Tests
             protected override void InitServer() { }
         }
 
+        /// <summary>Painéis do usuário (SOLRITRAPartsServer) com o acesso a banco do teste (sem login).</summary>
+        private class ServidorPaineis : GARMEREL.Lib.Server.SOLRITRAParts.SOLRITRAPartsServer
+        {
+            public ServidorPaineis(IDbServices dbs) { DBS = dbs; }
+            protected override void InitServer() { }
+        }
+
         private static void PrepararBanco(IDbServices dbs, string enderecoFluig)
         {
             LoginServerFixture.SemearParametros(dbs);   // os campos do Fluig ficam fora do CRC de GPARAMS
@@ -151,6 +158,56 @@ namespace GARMEREL.Tests
                 // O mapeamento fica no cache da integração: vale mesmo sem o colaborador no Fluig
                 fluig.Colaboradores.RemoveAll(c => c.ColleagueId == "00042");
                 Assert.Equal(new[] { 5 }, fluigMod.GetActiveStatesColleagueID(0, 7, null, Usuario, config));
+            }
+        }
+
+        [Fact]
+        public void FluxoEcm_SolicitacaoNaEtapaQueBloqueia_RecusaOProcessoDoCenarioLidoPeloPartsServer()
+        {
+            using (var fluig = new FluigServidor())
+            using (IDbServices dbs = NovoDbs())
+            {
+                // O administrador (login fluigadm) é o colaborador "adm"; as solicitações 1001 e 1002 estão nas atividades 1 e 2
+                fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = "adm", Login = "fluigadm", Senha = "S3nh@Fluig", Email = "fluigadm" });
+                fluig.Tarefas.Add(new Tarefa { CompanyId = 1, ProcessInstanceId = 1001, State = 1, ColleagueId = "adm" });
+                fluig.Tarefas.Add(new Tarefa { CompanyId = 1, ProcessInstanceId = 1002, State = 2, ColleagueId = "adm" });
+                PrepararBanco(dbs, fluig.Endereco);
+                const string Controle = ", RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (", Valores = ", 'teste', $DATE, 'teste', $DATE)";
+                dbs.QueryExec("DELETE FROM GPARTSUSR WHERE CODUSUARIO = :1", Usuario);
+                dbs.QueryExec("DELETE FROM GDATASERVERWORKFLOWITEM WHERE IDDATASERVERWORKFLOW = 78");
+                dbs.QueryExec("DELETE FROM GDATASERVERWORKFLOWSTATE WHERE IDDATASERVERWORKFLOW = 78");
+                dbs.QueryExec("DELETE FROM GDATASERVERWORKFLOW WHERE IDDATASERVERWORKFLOW = 78");
+                dbs.QueryExec("DELETE FROM GPARAMETROSSISTEMA WHERE ID = :1", (int)SystemParameters.USEWFINTEGRATION);
+                dbs.QueryExec("INSERT INTO GPARAMETROSSISTEMA (ID, CODIGO, VALOR, TIPO" + Controle + ":1, 'USEWFINTEGRATION', '1', 'C'" + Valores, (int)SystemParameters.USEWFINTEGRATION);
+                dbs.QueryExec("INSERT INTO GDATASERVERWORKFLOW (IDDATASERVERWORKFLOW, TIPO, DATASERVER, FLUIGCOMPANYID, FLUIGPROCESSID" + Controle + "78, 2, 'SOLRITRAPartsServer', 1, 'ZCompra'" + Valores);
+                // Na atividade 1 o processo ZFaturar fica bloqueado para os cenários da versão 1
+                dbs.QueryExec("INSERT INTO GDATASERVERWORKFLOWSTATE (IDDATASERVERWORKFLOWSTATE, IDDATASERVERWORKFLOW, CONDICAOBLOQUEIO, BLOQUEARPROCESSOS, ACTIONPROCESSOS, SERVERPROCESSOS, FLUIGSTATEID" +
+                              Controle + "78, 78, 'VERSAO = ''1''', 1, '', 'ZFaturar', 1" + Valores);
+                foreach (int guia in new[] { 7, 8 })
+                {
+                    dbs.QueryExec("INSERT INTO GPARTSUSR (CODCOLIGADA, CODUSUARIO, CODGUIA, NOME, VERSAO" + Controle + "1, :1, :2, 'Cenario', '1'" + Valores, Usuario, guia);
+                    dbs.QueryExec("INSERT INTO GDATASERVERWORKFLOWITEM (IDDATASERVERWORKFLOWITEM, IDDATASERVERWORKFLOW, DATASERVER, PK, ATIVO, FLUIGPROCESSID" + Controle + ":1, 78, 'SOLRITRAPartsServer', :2, 1, :3" + Valores,
+                                  70 + guia, "1;" + Usuario + ";" + guia, 994 + guia);
+                }
+
+                SOLRITRABrokerContainer.RegisterObject<IGParamsModule>(new GParamsModule(), "GPARAMSModule");
+                SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(new IntegracaoSaml(dbs), "RMSSAMLIntegration");
+                SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(new ParametrosGoogle(dbs), "SOLRITRAGoogleParametersServer");
+                SOLRITRABrokerContainer.RegisterServer<IRMSFluigIntegrationServer>(new IntegracaoFluig(dbs), "SOLRITRAFluigIntegrationServer");
+                SOLRITRABrokerContainer.RegisterServer<IRMSFluigServer>(new ServidorFluig(dbs), "SOLRITRAFluigServer");
+                SOLRITRABrokerContainer.RegisterObject<SOLRITRAFluigMod>(() => new SOLRITRAFluigMod());
+                SOLRITRABrokerContainer.RegisterModule<IRMSDataServerWorkflowModule>(new SOLRITRADataServerWorkflowECMModule(), "SOLRITRADataServerWorkflowECMModule");
+                SOLRITRABrokerContainer.RegisterServer<IRMSDataServer>(new ServidorPaineis(dbs), "SOLRITRAPartsServer");
+
+                // O cenário é lido pelo SOLRITRAPartsServer para conferir a condição da etapa
+                Func<int, bool> permite = guia =>
+                {
+                    var processo = new SOLRITRAParamsProc { ServerName = "ZFaturar", PrimaryKeyNames = new[] { "CODCOLIGADA", "CODUSUARIO", "CODGUIA" } };
+                    processo.PrimaryKeyList.Add(new object[] { 1, Usuario, guia });
+                    return new ServidorFluxos(dbs).AllowExecuteProcess(new SOLRITRAContext { CodColigada = 1, CodUsuario = Usuario }, processo, "SOLRITRAPartsServer");
+                };
+                Assert.False(permite(7));
+                Assert.True(permite(8));
             }
         }
 
