@@ -54,11 +54,7 @@ namespace GARMEREL.Tests
         /// </summary>
         public string[] TresChamadas()
         {
-            var adapter = new SOLRITRAAppConfigAdapter();
-            adapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
-            GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(adapter);
-            SOLRITRABroker.Params.LoadConfig();
-            SOLRITRAContextManager.SetContextData(Login(new SOLRITRAHostConnection("127.0.0.1", 18051)));
+            Entrar();
             string[] respostas = new string[3];
             for (int i = 0; i < 3; i++)
             {
@@ -74,6 +70,28 @@ namespace GARMEREL.Tests
                 }
             }
             return respostas;
+        }
+
+        /// <summary>
+        /// Lê duas vezes um parâmetro do sistema com o cache do cliente (a segunda leitura descarta o proxy sem chamá-lo),
+        /// grava o valor e devolve o que o servidor lê depois.
+        /// </summary>
+        public string ParametroLidoDuasVezesEGravado(string valor)
+        {
+            Entrar();
+            for (int i = 0; i < 2; i++)
+                SOLRITRASystemParameter<string>.GetParameter(SystemParameters.HelpWikiDomain, "HELPWIKIDOMAIN", SystemSourceParameters.HelpWiki, "Help", "Domínio do help", string.Empty, false, true);
+            SOLRITRASystemParameter<string>.SetParameter(SystemParameters.HelpWikiDomain, valor);
+            return SOLRITRASystemParameter<string>.GetParameter(SystemParameters.HelpWikiDomain, false).Value;
+        }
+
+        private static void Entrar()
+        {
+            var adapter = new SOLRITRAAppConfigAdapter();
+            adapter.RegisterSetting(System.Configuration.ConfigurationManager.AppSettings);
+            GARMEREL.Lib.ConfigOptions.Settings.Default.RegisterAdapter(adapter);
+            SOLRITRABroker.Params.LoadConfig();
+            SOLRITRAContextManager.SetContextData(Login(new SOLRITRAHostConnection("127.0.0.1", 18051)));
         }
     }
 
@@ -106,19 +124,32 @@ namespace GARMEREL.Tests
             Servidor<IRMSJobServerOLD>("SOLRITRAJobServerOLD").Delete(execucao);
         }
 
-        [Fact]
-        public void Licenca_TresChamadasSeguidasChegamAoServidor()
+        /// <summary> Chama o cliente num AppDomain novo: os caches estáticos do broker e dos parâmetros começam vazios. </summary>
+        private static T NoCliente<T>(Func<ClienteDeLicenca, T> chamada)
         {
             AppDomain cliente = AppDomain.CreateDomain("cliente", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                var chamadas = (ClienteDeLicenca)cliente.CreateInstanceAndUnwrap(typeof(ClienteDeLicenca).Assembly.FullName, typeof(ClienteDeLicenca).FullName);
-                Assert.All(chamadas.TresChamadas(), Assert.NotNull);
+                return chamada((ClienteDeLicenca)cliente.CreateInstanceAndUnwrap(typeof(ClienteDeLicenca).Assembly.FullName, typeof(ClienteDeLicenca).FullName));
             }
             finally
             {
                 AppDomain.Unload(cliente);
             }
+        }
+
+        [Fact]
+        public void Licenca_TresChamadasSeguidasChegamAoServidor()
+        {
+            Assert.All(NoCliente(c => c.TresChamadas()), Assert.NotNull);
+        }
+
+        [Fact]
+        public void ParametroDoSistema_LidoDuasVezesPeloCacheEGravadoPeloCliente()
+        {
+            // O proxy descartado sem chamada não pode fechar a fábrica de canais que o broker guarda (ObjectDisposedException)
+            string valor = "dominio" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Assert.Equal(valor, NoCliente(c => c.ParametroLidoDuasVezesEGravado(valor)));
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace GARMEREL.Tests
 {
     /// <summary>
     /// Serviços em segundo plano (notify servers): um executor por alias do alias.dat, com eleição do servidor controlador
-    /// em GNOTIFYSERVEREXECUTION no MariaDB; hot reload dos serviços pelo SOLRITRAHotReloadManager; o consumo de licença
+    /// em GNOTIFYSERVEREXECUTION no MariaDB; hot reload dos serviços por um cliente do Host (SOLRITRAHotReloadServer); o consumo de licença
     /// do health check diante do License Server (stand-in que sempre recusa); o alerta de gráfico quando o valor entra na faixa.
     /// </summary>
     public class NotifyServerTests
@@ -172,17 +172,33 @@ namespace GARMEREL.Tests
             Assert.Equal(ServidorDesteHost, Controlador());
         }
 
-        [Fact]
-        public async System.Threading.Tasks.Task HotReload_ParaEIniciaOServicoNoAlias_RecusaServicoDesconhecido()
+        /// <summary> Hot reload pelo Host: um cliente para e inicia um serviço pelo SOLRITRAHotReloadServer (WCF). </summary>
+        [Collection("Host")]
+        public class PeloHost : IClassFixture<BrokerClientFixture>
         {
-            await SOLRITRAHotReloadManager.StartServiceAsync(Alias, nameof(NotifyServerTeste));
-            Assert.Equal(ServiceStatus.Started, SOLRITRAHotReloadManager.CheckService(Alias, nameof(NotifyServerTeste)).Status);
+            private readonly BrokerClientFixture _fixture;
 
-            await SOLRITRAHotReloadManager.StopServiceAsync(Alias, nameof(NotifyServerTeste));
-            Assert.Equal(ServiceStatus.Stopped, SOLRITRAHotReloadManager.CheckService(Alias, nameof(NotifyServerTeste)).Status);
+            public PeloHost(BrokerClientFixture fixture)
+            {
+                _fixture = fixture;
+                SOLRITRAContextManager.SetContextData(fixture.Principal);
+            }
 
-            Assert.Throws<SOLRITRAValidateException>(() => SOLRITRAHotReloadManager.ValidateService("ServicoInexistente"));
-            Assert.Throws<SOLRITRAValidateException>(() => SOLRITRAHotReloadManager.ValidateAlias("AliasInexistente"));
+            [Fact]
+            public async System.Threading.Tasks.Task HotReload_ParaEIniciaOServicoNoAlias_RecusaServicoDesconhecido()
+            {
+                const string Servico = "SOLRITRAMultiTenantNotifyServer";
+                var server = (IRMSHotReloadServer)SOLRITRABroker.GetServerInstance(typeof(IRMSHotReloadServer), "SOLRITRAHotReloadServer", false, _fixture.Host);
+
+                await server.StopServiceAsync(Alias, Servico);
+                Assert.Equal(ServiceStatus.Stopped, server.CheckService(Alias, Servico).Status);
+
+                await server.StartServiceAsync(Alias, Servico);
+                Assert.Equal(ServiceStatus.Started, server.CheckService(Alias, Servico).Status);
+
+                Assert.Throws<SOLRITRAValidateException>(() => SOLRITRAHotReloadManager.ValidateService("ServicoInexistente"));
+                Assert.Throws<SOLRITRAValidateException>(() => SOLRITRAHotReloadManager.ValidateAlias("AliasInexistente"));
+            }
         }
     
         [Fact]
