@@ -59,11 +59,26 @@ namespace GARMEREL.Lib.Server
 
         /// <summary>
         /// Altera o e-mail do usuário; a alteração fica em nome do usuário do contexto.
+        /// O e-mail entra no CRC do usuário: o CONTROLE é recalculado na mesma transação.
         /// </summary>
         public void UpdateEmailUsuario(string codUsuario, string email)
         {
-            DBS.QueryExec("UPDATE GUSUARIO SET RECMODIFIEDBY = :RECMODIFIEDBY, RECMODIFIEDON = $DATE, EMAIL = :EMAIL WHERE CODUSUARIO = :CODUSUARIO",
-                SOLRITRAConvert.ToString(SOLRITRAContextManager.Principal?.Identity?.Name, codUsuario), email, codUsuario);
+            string modifiedBy = SOLRITRAConvert.ToString(SOLRITRAContextManager.Principal?.Identity?.Name, codUsuario);
+            DBS.BeginTransaction();
+            try
+            {
+                DBS.QueryExec("UPDATE GUSUARIO SET RECMODIFIEDBY = :RECMODIFIEDBY, RECMODIFIEDON = $DATE, EMAIL = :EMAIL WHERE CODUSUARIO = :CODUSUARIO",
+                    modifiedBy, email, codUsuario);
+                DataTable usuario = DBS.QuerySelect("GUSUARIO", "SELECT * FROM GUSUARIO WHERE CODUSUARIO = :CODUSUARIO", codUsuario);
+                DBS.QueryExec("UPDATE GUSUARIO SET RECMODIFIEDBY = :RECMODIFIEDBY, RECMODIFIEDON = $DATE, CONTROLE = :CONTROLE WHERE CODUSUARIO = :CODUSUARIO",
+                    modifiedBy, new CrcBase.SOLRITRACrcSecurity().CalcCRCUsuario(usuario.Rows[0]), codUsuario);
+                DBS.Commit();
+            }
+            catch
+            {
+                DBS.Rollback();
+                throw;
+            }
         }
 
         #endregion

@@ -1,11 +1,14 @@
 using System;
 using System.Data;
+using System.Linq;
+using System.Text;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Criptografia;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.GParams;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Server.CrcBase;
+using GARMEREL.Lib.Update;
 using GARMEREL.Lib.Version;
 using Xunit;
 
@@ -60,15 +63,18 @@ namespace GARMEREL.Tests
                 Recalcular(dbs, "GACESSO", "SELECT * FROM GACESSO WHERE CODACESSO = 'ZTLOGIN'", crc.CalcCRCAcesso);
 
                 string senha = hash.GeneratePasswordWithDefinedHashAlgorithm(Senha);
-                foreach (string usuario in new[] { "ztlogin_ok", "ztlogin_vencido", "ztlogin_troca" })
+                // ztlogin_expirada: senha com validade de 30 dias, vencida (o login responde SenhaExpirada)
+                foreach (string usuario in new[] { "ztlogin_ok", "ztlogin_vencido", "ztlogin_troca", "ztlogin_expirada", "ztlogin_esqueci", "ztlogin_email" })
                 {
                     dbs.QueryExec("DELETE FROM GUSUARIO WHERE CODUSUARIO = :1", usuario);
                     dbs.QueryExec("DELETE FROM GPERMIS WHERE CODUSUARIO = :1", usuario);
                     dbs.QueryExec("DELETE FROM GHISTORICOSENHA WHERE CODUSUARIO = :1", usuario);
-                    dbs.QueryExec(@"INSERT INTO GUSUARIO (CODUSUARIO, NOME, SENHA, STATUS, DATAINICIO, DATAEXPIRACAO, CODACESSO, EMAIL, NUMLOGININVALIDO, " + Controle + @")
-                                    VALUES (:1, :2, :3, 1, '2000-01-01', :4, 'ZTLOGIN', :5, 0, " + Valores + ")",
+                    bool expirada = usuario == "ztlogin_expirada";
+                    dbs.QueryExec(@"INSERT INTO GUSUARIO (CODUSUARIO, NOME, SENHA, STATUS, DATAINICIO, DATAEXPIRACAO, CODACESSO, EMAIL, NUMLOGININVALIDO, DIASEXPSENHA, DTAEXPSENHA, " + Controle + @")
+                                    VALUES (:1, :2, :3, 1, '2000-01-01', :4, 'ZTLOGIN', :5, 0, :6, :7, " + Valores + ")",
                         usuario, "Usuário " + usuario, senha,
-                        usuario == "ztlogin_vencido" ? (object)new DateTime(2001, 1, 1) : DBNull.Value, usuario + "@exemplo.com");
+                        usuario == "ztlogin_vencido" ? (object)new DateTime(2001, 1, 1) : DBNull.Value, usuario + "@exemplo.com",
+                        expirada ? 30 : 0, expirada ? (object)DateTime.Today.AddDays(-1) : DBNull.Value);
                     Recalcular(dbs, "GUSUARIO", "SELECT * FROM GUSUARIO WHERE CODUSUARIO = '" + usuario + "'", crc.CalcCRCUsuario);
                     dbs.QueryExec("INSERT INTO GPERMIS (CODCOLIGADA, CODSISTEMA, CODUSUARIO, SUPERVISOR, " + Controle + ") VALUES (1, 'G', :1, 0, " + Valores + ")", usuario);
                     Recalcular(dbs, "GPERMIS", "SELECT * FROM GPERMIS WHERE CODUSUARIO = '" + usuario + "'", crc.CalcCRCUsrPermis);
@@ -216,6 +222,66 @@ namespace GARMEREL.Tests
             SOLRITRALoginErrorCode codigo;
             Assert.NotNull(Login("ztlogin_troca", "Nova#4567", out codigo));
             Assert.Null(Login("ztlogin_troca", LoginServerFixture.Senha, out codigo));
+        }
+
+        private static IRMSLoginServer ClienteAnonimo()
+        {
+            // Cliente do Host pelo WCF sem usuário no contexto: a tela de login, antes de entrar
+            SOLRITRAContextManager.SetContextData(null);
+            return (IRMSLoginServer)SOLRITRABroker.GetServerInstance(typeof(IRMSLoginServer), "SOLRITRALoginServer", false,
+                new SOLRITRAHostConnection("127.0.0.1", 18051));
+        }
+
+        private static SOLRITRALoginErrorCode LoginPeloCliente(string usuario, string senha)
+        {
+            SOLRITRALoginErrorCode codigo;
+            string mensagem;
+            ClienteAnonimo().ExecuteWeb(LoginServerFixture.Alias, usuario, senha, "127.0.0.1", out codigo, out mensagem);
+            SOLRITRAContextManager.SetContextData(null);
+            return codigo;
+        }
+
+        [Fact]
+        public void SenhaExpirada_TrocadaSemLoginPeloClientePassaAValer()
+        {
+            Assert.Equal(SOLRITRALoginErrorCode.SenhaExpirada, LoginPeloCliente("ztlogin_expirada", LoginServerFixture.Senha));
+
+            string erro;
+            Assert.False(ClienteAnonimo().ChangePassword(LoginServerFixture.Alias, "ztlogin_expirada", LoginServerFixture.Senha, "a", out erro));
+            Assert.Equal("A senha deve conter no mínimo 6 caracteres.", erro);
+            Assert.True(ClienteAnonimo().ChangePassword(LoginServerFixture.Alias, "ztlogin_expirada", LoginServerFixture.Senha, "Nova#4567", out erro), erro);
+
+            Assert.Equal(SOLRITRALoginErrorCode.OK, LoginPeloCliente("ztlogin_expirada", "Nova#4567"));
+            Assert.Equal(SOLRITRALoginErrorCode.UsuarioNaoCadastrado, LoginPeloCliente("ztlogin_expirada", LoginServerFixture.Senha));
+        }
+
+        [Fact]
+        public void EsqueciMinhaSenha_TokenEnviadoPorEmailTrocaASenhaSemLogin()
+        {
+            using (var smtp = new LicenceMailTests.SmtpListener())
+            {
+                using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
+                {
+                    dbs.QueryExec("DELETE FROM GSERVIDOREMAIL WHERE CODCOLIGADA IN (0, 1)");
+                    dbs.QueryExec("INSERT INTO GSERVIDOREMAIL (CODCOLIGADA, SERVIDOR, PORTA, USARSSL, AUTENTICA, NOMEREMETENTE, EMAILREMETENTE, " +
+                                  "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (0, '127.0.0.1', :1, 'F', 'F', 'Sistema', " +
+                                  "'sistema@garmerel.local', 'teste', $DATE, 'teste', $DATE)", smtp.Port);
+                }
+                new GARMEREL.Lib.Mail.SOLRITRAMailModule().ClearCache();
+
+                string token = ClienteAnonimo().GenerateForgotPasswordToken(LoginServerFixture.Alias, "ztlogin_esqueci");
+                ClienteAnonimo().SendForgotPasswordToken(LoginServerFixture.Alias, "ztlogin_esqueci", token);
+                Assert.True(smtp.Session.Wait(10000));
+                Assert.Equal(new[] { "ztlogin_esqueci@exemplo.com" }, smtp.Recipients.ToArray());
+                // O token que o usuário lê no e-mail (corpo em base64, depois dos cabeçalhos)
+                string recebido = Encoding.UTF8.GetString(Convert.FromBase64String(smtp.Data.Substring(smtp.Data.IndexOf("\n\n", StringComparison.Ordinal))));
+                Assert.Equal(token, recebido);
+
+                string erro;
+                Assert.True(ClienteAnonimo().ChangePassword(LoginServerFixture.Alias, "ztlogin_esqueci", recebido, "Nova#4567", out erro), erro);
+            }
+            Assert.Equal(SOLRITRALoginErrorCode.OK, LoginPeloCliente("ztlogin_esqueci", "Nova#4567"));
+            Assert.Equal(SOLRITRALoginErrorCode.UsuarioNaoCadastrado, LoginPeloCliente("ztlogin_esqueci", LoginServerFixture.Senha));
         }
     }
 }

@@ -6,6 +6,7 @@ using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Server.FieldLevelSecurity;
+using GARMEREL.Lib.Update;
 using Xunit;
 
 namespace GARMEREL.Tests
@@ -151,6 +152,49 @@ namespace GARMEREL.Tests
 
             Assert.Equal(10, Assert.IsType<SOLRITRASystemParameter<int>>(lido).Value);
             Assert.Equal(10, ((SOLRITRASystemParameter<int>)manager.GetParameter(parametro)).Value);
+        }
+    }
+
+    /// <summary>
+    /// Utilidades de segurança chamadas por um cliente contra o Host (WCF).
+    /// </summary>
+    [Collection("Host")]
+    public class SecurityUtilsHostTests : IClassFixture<LoginServerFixture>, IDisposable
+    {
+        private const string Usuario = "ztlogin_email";
+        private static readonly SOLRITRAHostConnection Host = new SOLRITRAHostConnection("127.0.0.1", 18051);
+
+        public void Dispose()
+        {
+            SOLRITRAContextManager.SetContextData(null);
+        }
+
+        private static T Servidor<T>(string id)
+        {
+            return (T)SOLRITRABroker.GetServerInstance(typeof(T), id, false, Host);
+        }
+
+        private static SOLRITRALoginErrorCode Login()
+        {
+            SOLRITRAContextManager.SetContextData(null);
+            SOLRITRALoginErrorCode codigo;
+            string mensagem;
+            SOLRITRAContextManager.SetContextData(Servidor<IRMSLoginServer>("SOLRITRALoginServer")
+                .ExecuteWeb(LoginServerFixture.Alias, Usuario, LoginServerFixture.Senha, "127.0.0.1", out codigo, out mensagem));
+            return codigo;
+        }
+
+        [Fact]
+        public void EmailDoUsuario_AlteradoEOUsuarioContinuaEntrando()
+        {
+            Assert.Equal(SOLRITRALoginErrorCode.OK, Login());
+
+            Servidor<IRMSSecurityUtilsServer>("SOLRITRASecurityUtilsServer").UpdateEmailUsuario(Usuario, "novo.email@exemplo.com");
+
+            // O e-mail entra no CRC do usuário (CONTROLE): o login seguinte confere o CRC
+            Assert.Equal(SOLRITRALoginErrorCode.OK, Login());
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
+                Assert.Equal("novo.email@exemplo.com", dbs.QueryValue(string.Empty, "SELECT EMAIL FROM GUSUARIO WHERE CODUSUARIO = :1", Usuario));
         }
     }
 }

@@ -1,3 +1,5 @@
+using GARMEREL.Lib.Data;
+
 namespace GARMEREL.Lib.Server.ChangePassword
 {
     /// <summary>
@@ -17,7 +19,7 @@ namespace GARMEREL.Lib.Server.ChangePassword
 
         public string ValidatePasswordComplexity()
         {
-            return LoadRules().Validate(_params.LastPassword, _params.Password);
+            return LoadRules(_params.DBS).Validate(_params.LastPassword, _params.Password);
         }
 
         #endregion
@@ -26,24 +28,27 @@ namespace GARMEREL.Lib.Server.ChangePassword
 
         /// <summary>
         /// Lê as regras dos parâmetros do sistema; parâmetro ausente fica com o padrão da regra.
+        /// Lê pela conexão da troca de senha, não pelo servidor de parâmetros: a troca de senha vencida ou
+        /// pelo token de "esqueci minha senha" é feita antes do login, sem usuário autenticado.
         /// </summary>
-        private static SOLRITRAPasswordComplexityRules LoadRules()
+        private static SOLRITRAPasswordComplexityRules LoadRules(IDbServices dbs)
         {
             var rules = new SOLRITRAPasswordComplexityRules();
+            var parameters = new SOLRITRASystemParamsManager(dbs);
 
-            var minLength = SOLRITRASystemParameter<int>.GetParameter(SystemParameters.TamanhoMinimoSenha);
+            var minLength = parameters.GetParameter(SystemParameters.TamanhoMinimoSenha) as SOLRITRASystemParameter<int>;
             if (minLength != null) rules.MinLength = minLength.Value;
 
-            var upper = SOLRITRASystemParameter<bool>.GetParameter(SystemParameters.SenhaDeveConterMaiusculo);
+            var upper = parameters.GetParameter(SystemParameters.SenhaDeveConterMaiusculo) as SOLRITRASystemParameter<bool>;
             if (upper != null) rules.RequireUpperCase = upper.Value;
 
-            var lower = SOLRITRASystemParameter<bool>.GetParameter(SystemParameters.SenhaDeveConterMinusculo);
+            var lower = parameters.GetParameter(SystemParameters.SenhaDeveConterMinusculo) as SOLRITRASystemParameter<bool>;
             if (lower != null) rules.RequireLowerCase = lower.Value;
 
-            var digit = SOLRITRASystemParameter<bool>.GetParameter(SystemParameters.SenhaDeveConterNumeros);
+            var digit = parameters.GetParameter(SystemParameters.SenhaDeveConterNumeros) as SOLRITRASystemParameter<bool>;
             if (digit != null) rules.RequireDigit = digit.Value;
 
-            var symbol = SOLRITRASystemParameter<bool>.GetParameter(SystemParameters.SenhaDeveConterSimbolos);
+            var symbol = parameters.GetParameter(SystemParameters.SenhaDeveConterSimbolos) as SOLRITRASystemParameter<bool>;
             if (symbol != null) rules.RequireSymbol = symbol.Value;
 
             return rules;

@@ -80,9 +80,10 @@ namespace GARMEREL.Lib.Server.ChangePassword
 
         #region Métodos privados
 
-        private static int GetLimit()
+        private int GetLimit()
         {
-            var parameter = SOLRITRASystemParameter<int>.GetParameter(SystemParameters.LastPasswordHistory);
+            // Pela conexão da troca de senha: a troca antes do login não tem usuário autenticado no servidor de parâmetros
+            var parameter = new SOLRITRASystemParamsManager(_params.DBS).GetParameter(SystemParameters.LastPasswordHistory) as SOLRITRASystemParameter<int>;
             return parameter == null ? 0 : parameter.Value;
         }
 
