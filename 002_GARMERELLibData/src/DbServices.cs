@@ -2003,14 +2003,19 @@ namespace GARMEREL.Lib.Data
 		internal static readonly Regex RegexUpdLock = new Regex(@"\s*WITH\s*\(\s*UPDLOCK[^)]*\)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexWhereRowNum = new Regex(@"\s+(WHERE|AND)\s+ROWNUM\s*<=\s*(\d+)\s*$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 		internal static readonly Regex RegexDeleteSemFrom = new Regex(@"^(\s*DELETE)\s+(?!FROM\s)([\w.]+)(?=\s+WHERE\b|\s*$)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+		internal static readonly Regex RegexSqlServerTipos = new Regex(@"\bSCHEMA_NAME\(\)|\bDATETIME2\b|\bRMDVALOR(\d)\b|\bVARCHAR\(MAX\)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
 		/// <summary>
 		/// SQL Server no MySQL/MariaDB: a dica WITH(UPDLOCK, ...) vira o bloqueio FOR UPDATE do SELECT; as funções sem o mesmo nome,
 		/// ISNULL(a, b) → IFNULL, CHARINDEX(a, b) → LOCATE, SQUARE(x) → POWER(x, 2). O limite do Oracle no fim da sentença,
 		/// WHERE/AND ROWNUM &lt;= n, vira LIMIT n. O DELETE sem FROM (DELETE GTABELA WHERE ...) ganha o FROM que o MySQL exige.
+		/// SCHEMA_NAME() é o banco da conexão, DATABASE(); os tipos do SQL Server (campos complementares) têm o equivalente do
+		/// MySQL: DATETIME2 → DATETIME, RMDVALORn → DECIMAL(15,n), VARCHAR(MAX) → MEDIUMTEXT.
 		/// </summary>
 		private static string FormatMySqlFunctions(string sqlText)
 		{
+			sqlText = RegexSqlServerTipos.Replace(sqlText, m => m.Groups[1].Success ? "DECIMAL(15," + m.Groups[1].Value + ")"
+				: m.Value.ToUpper() == "SCHEMA_NAME()" ? "DATABASE()" : m.Value.ToUpper() == "DATETIME2" ? "DATETIME" : "MEDIUMTEXT");
 			sqlText = RegexWhereRowNum.Replace(sqlText, " LIMIT $2");
 			sqlText = RegexDeleteSemFrom.Replace(sqlText, "$1 FROM $2");
 			if (RegexUpdLock.IsMatch(sqlText))

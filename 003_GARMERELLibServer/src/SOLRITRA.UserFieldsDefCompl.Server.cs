@@ -192,6 +192,9 @@ namespace GARMEREL.Lib.Server
       if (DBS.IsSqlServer)
         aplicaNotNull = String.Format(@"ALTER TABLE {0} ALTER COLUMN {1} {2}
                                    NULL", tabDados, columnName, tipoCampo);
+      else if (DBS.DatabaseType == DatabaseType.MySql)
+        // No MySQL o MODIFY redefine a coluna inteira: repete o tipo e o default do ADD, sem o NOT NULL
+        aplicaNotNull = System.Text.RegularExpressions.Regex.Replace(aplicaDefault, @"^(ALTER TABLE \S+) ADD (.*) NOT NULL$", "$1 MODIFY $2 NULL", System.Text.RegularExpressions.RegexOptions.Singleline);
       else
         aplicaNotNull = String.Format(@"ALTER TABLE {0} MODIFY {1} 
                                    NULL", tabDados, columnName);

@@ -98,6 +98,37 @@ namespace GARMEREL.Tests
             Assert.Equal("Observação", Convert.ToString(_dbs.QueryValue(null, "SELECT DESCRICAO FROM GDEFCOMPL WHERE TABDADOS = 'ZTJOBSCCOMPL'")));
         }
 
+        /// <summary> Define um campo como a tela de definição: lê a chave do campo novo (ownerData = tabela), acrescenta a linha e grava. </summary>
+        private void DefineCampo(IRMSUserFieldsDefComplServer server, string coluna, int tipo, int tamanho, string valorDefault)
+        {
+            DataSet ds = server.ReadRecord(Contexto, new object[] { 0, coluna, "ZTJOBSCCOMPL", "G" }, "ZTJOBSCCOMPL");
+            DataRow row = ds.Tables["GDEFCOMPL"].Rows.Add(0, "G", "ZTJOBSCCOMPL", coluna, "Campo " + coluna, null, null, valorDefault);
+            row["ORDEM"] = 2;
+            row["TIPO"] = tipo;
+            row["TAMANHO"] = tamanho;
+            server.SaveRecord(Contexto, ref ds, "ZTJOBSCCOMPL");
+        }
+
+        [Fact]
+        public void CampoComplementar_DefinidoPelaTela_CriaAColunaComTipoETamanho_EDefinidoDeNovoERecusado()
+        {
+            PreparaCampo();
+            _dbs.QueryExec("ALTER TABLE ZTJOBSCCOMPL DROP COLUMN IF EXISTS CAMPOTXT, DROP COLUMN IF EXISTS CAMPOINT");
+            using (var server = SOLRITRABroker.CreateServer<IRMSUserFieldsDefComplServer>("SOLRITRAUserFieldsDefComplServer"))
+            {
+                DefineCampo(server, "CAMPOTXT", 0, 40, null);
+                DefineCampo(server, "CAMPOINT", 3, 0, "7");
+
+                DataRow texto = server.ReadRecord(Contexto, new object[] { 0, "CAMPOTXT", "ZTJOBSCCOMPL", "G" }, "ZTJOBSCCOMPL").Tables["GDEFCOMPL"].Rows[0];
+                DataRow inteiro = server.ReadRecord(Contexto, new object[] { 0, "CAMPOINT", "ZTJOBSCCOMPL", "G" }, "ZTJOBSCCOMPL").Tables["GDEFCOMPL"].Rows[0];
+                Assert.Equal(new object[] { 0, 40, 3, "7" }, new[] { texto["TIPO"], texto["TAMANHO"], inteiro["TIPO"], inteiro["VALORDEFAULT"] });
+
+                Exception erro = Assert.ThrowsAny<Exception>(() => DefineCampo(server, "CAMPOTXT", 0, 40, null));
+                Assert.Equal("A coluna CAMPOTXT já existe na tabela complementar.", erro.Message);
+            }
+            Assert.Equal("YES", Convert.ToString(_dbs.QueryValue(null, "SELECT IS_NULLABLE FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'ZTJOBSCCOMPL' AND COLUMN_NAME = 'CAMPOINT'")));
+        }
+
         #endregion
 
         #region Job 34: exportação de documento

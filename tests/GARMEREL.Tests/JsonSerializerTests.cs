@@ -100,6 +100,8 @@ namespace GARMEREL.Tests
             ds.Tables["PFDEPEND"].Rows[0].Delete();
             ds.Tables["PFDEPEND"].Rows.Add(1, "00042", 3, "Bia");
             ds.Tables["PFDEPEND"].Rows[1].RowError = "Nome obrigatório";
+            // O SQL da leitura vai e volta com a tabela: é com ele que o DbServices grava as alterações
+            ds.Tables["PFUNC"].ExtendedProperties["@SQL"] = "SELECT CODCOLIGADA, CHAPA, SALARIO FROM PFUNC";
 
             SOLRITRADataSetSerializer serializer = new SOLRITRADataSetSerializer(new NetDataContractSerializer());
             DataSet lido;
@@ -112,6 +114,7 @@ namespace GARMEREL.Tests
 
             Assert.Equal(Dump(ds), Dump(lido));
             Assert.Equal("Nome obrigatório", lido.Tables["PFDEPEND"].Rows[1].RowError);
+            Assert.Equal("SELECT CODCOLIGADA, CHAPA, SALARIO FROM PFUNC", lido.Tables["PFUNC"].ExtendedProperties["@SQL"]);
         }
     }
 }

@@ -8,7 +8,8 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Tradução do SQL no estilo SQL Server/Oracle pelo DbServices no MariaDB: ROWNUM de subconsulta, DELETE sem FROM e (NOLOCK).
+    /// Tradução do SQL no estilo SQL Server/Oracle pelo DbServices no MariaDB: ROWNUM de subconsulta, DELETE sem FROM, (NOLOCK),
+    /// SCHEMA_NAME() e os tipos dos campos complementares.
     /// </summary>
     public class TraducaoMySqlTests : IDisposable
     {
@@ -61,6 +62,17 @@ namespace GARMEREL.Tests
             int id = _dbs.QueryValueChangeType(0, "SELECT ID FROM ZTRADUCAO (NOLOCK) WHERE ID = :ID", new SOLRITRAParameter { Name = "@ID", Value = 3 });
 
             Assert.Equal(3, id);
+        }
+
+        [Fact]
+        public void TiposDoSqlServer_ViramOsDoMySql()
+        {
+            // Como SOLRITRAUserFieldsDefComplServer cria os campos complementares (CheckFieldType) e lê as colunas (SCHEMA_NAME())
+            _dbs.QueryExec("ALTER TABLE ZTRADUCAO ADD DATA DATETIME2 NULL, ADD VALOR RMDVALOR2 NULL, ADD MEMO VARCHAR(MAX) NULL");
+            DataTable tipos = _dbs.QuerySelect("COLUMNS", "SELECT COLUMN_TYPE FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA = SCHEMA_NAME() " +
+                "AND TABLE_NAME = 'ZTRADUCAO' AND COLUMN_NAME IN ('DATA', 'VALOR', 'MEMO') ORDER BY ORDINAL_POSITION");
+
+            Assert.Equal(new[] { "datetime", "decimal(15,2)", "mediumtext" }, tipos.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
         }
     }
 }

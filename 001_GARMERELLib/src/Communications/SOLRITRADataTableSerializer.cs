@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Data;
 using System.Globalization;
 using System.IO;
@@ -96,6 +97,17 @@ namespace GARMEREL.Lib.Communications
                 writer.Write(column.AutoIncrementStep);
                 writer.WriteObject(column.DefaultValue);
             }
+            // Propriedades estendidas serializáveis da tabela: o SQL da leitura, com que o DbServices grava as alterações
+            ArrayList props = new ArrayList();
+            foreach (DictionaryEntry prop in table.ExtendedProperties)
+                if (prop.Key is string && (prop.Value == null || prop.Value.GetType().IsSerializable))
+                    props.Add(prop);
+            writer.Write(props.Count);
+            foreach (DictionaryEntry prop in props)
+            {
+                writer.Write((string)prop.Key);
+                writer.WriteObject(prop.Value);
+            }
         }
 
         internal static DataTable ReadColumns(SerializationReader reader)
@@ -117,6 +129,8 @@ namespace GARMEREL.Lib.Communications
                 column.AutoIncrement = autoIncrement;
                 table.Columns.Add(column);
             }
+            for (int i = reader.ReadInt32(); i > 0; i--)
+                table.ExtendedProperties[reader.ReadString()] = reader.ReadObject();
             return table;
         }
 
