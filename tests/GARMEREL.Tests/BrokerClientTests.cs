@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.ServiceModel;
 using GARMEREL.Lib;
+using GARMEREL.Lib.Data;
+using GARMEREL.Lib.DataProtection.Server;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Update;
 using Xunit;
@@ -79,11 +82,14 @@ namespace GARMEREL.Tests
 
     /// <summary>
     /// Chamadas de um cliente ao Host pelo broker: servidor de construtor protegido, proxies do servidor de licenças,
-    /// tipos do produto que não são os declarados nos contratos, e a partida do Host.
+    /// tipos do produto que não são os declarados nos contratos, coleções em IEnumerable, array num dicionário, exceção
+    /// num item da resposta, e a partida do Host.
     /// </summary>
     [Collection("Host")]
     public class BrokerClientTests : IClassFixture<BrokerClientFixture>
     {
+        private const string Controle = "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON";
+        private const string Valores = "'teste', $DATE, 'teste', $DATE";
         private readonly BrokerClientFixture _fixture;
 
         public BrokerClientTests(BrokerClientFixture fixture)
@@ -140,6 +146,46 @@ namespace GARMEREL.Tests
 
             var lido = Servidor<IRMSSystemParametersServer>("SOLRITRASystemParametersServer").GetParameter(SystemParameters.HelpWikiUser);
             Assert.Equal(Assert.IsType<SOLRITRASystemParameter<string>>(criado).Value, Assert.IsType<SOLRITRASystemParameter<string>>(lido).Value);
+        }
+
+        [Fact]
+        public void ColecaoDeclaradaComoIEnumerable_VaiEVoltaPeloCliente()
+        {
+            // O cliente manda string[] no IEnumerable<string> e o servidor responde uma List no IEnumerable<SOLRITRAProtectedFieldDto>
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
+            {
+                dbs.QueryExec("DELETE FROM GDIC WHERE TABELA = 'ZTBROKER'");
+                dbs.QueryExec("INSERT INTO GDIC (TABELA, COLUNA, DESCRICAO, ANONIMIZAVEL, " + Controle + ") VALUES ('ZTBROKER', 'CPF', 'CPF', 1, " + Valores + "), ('ZTBROKER', 'NOME', 'Nome', 0, " + Valores + ")");
+            }
+
+            var campos = Servidor<IRMSDataProtectionServer>("SOLRITRADataProtectionServer").CamposPassiveisAnonimizacao(new[] { "ZTBROKER" });
+            Assert.Equal("CPF", Assert.Single(campos).Coluna);
+        }
+
+        [Fact]
+        public void DicionarioComArrayDeTipoSimples_VoltaComOArray()
+        {
+            Dictionary<string, object> info = Servidor<IRMMdiServer>("RMMdiServer").GetGeneralInfo();
+            Assert.IsType<string[]>(info["MaxStations"]);
+        }
+
+        [Fact]
+        public void LookupComUmItemQueFalha_VoltaOValorDoOutroEAExcecao()
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
+            {
+                dbs.QueryExec("DELETE FROM GDEFCOMPL WHERE TABDADOS = 'ZTBROKER'");
+                dbs.QueryExec("INSERT INTO GDEFCOMPL (CODCOLIGADA, APLICACAO, TABDADOS, NOMECOLUNA, DESCRICAO, ORDEM, " + Controle + ") VALUES (0, 'G', 'ZTBROKER', 'OBS', 'Observação', 1, " + Valores + ")");
+            }
+            var args = new ReadLookupValuesAssyncEventArgs { Context = new SOLRITRAContext { CodUsuario = "ztlogin_ok", CodColigada = 1, CodSistema = "G" } };
+            object[] filtro = { "TABDADOS = 'ZTBROKER'" };
+            args.Items.Add(new ReadLookupValuesAssyncItem("SOLRITRAUserFieldsDefComplServer", new[] { "DESCRICAO" }, filtro, null, false));
+            // Com ownerData, o servidor lê a coluna TABDADOS, que não foi pedida: ArgumentException (do System.Data)
+            args.Items.Add(new ReadLookupValuesAssyncItem("SOLRITRAUserFieldsDefComplServer", new[] { "DESCRICAO" }, filtro, "T", false));
+
+            List<object[]> valores = Servidor<IRMSLookupServer>("SOLRITRALookupServer").ReadLookupValuesAssync(args);
+            Assert.Equal("Observação", Assert.Single(valores[0]));
+            Assert.IsType<ArgumentException>(Assert.Single(valores[1]));
         }
 
         [Fact]

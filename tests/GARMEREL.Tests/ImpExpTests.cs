@@ -2,93 +2,89 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Reflection;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.ImpExp;
 using GARMEREL.Lib.Server;
-using GARMEREL.Lib.Server.Broker;
 using GARMEREL.Lib.Server.ImpExp;
 using Xunit;
 
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Importação/exportação de objetos gerenciais no MariaDB de teste: o servidor de exportação grava cada objeto
-    /// no servidor de arquivos e o processo de importação o lê de lá e o grava pelo provedor (consultas SQL).
+    /// Importação/exportação de objetos gerenciais por um cliente do Host (MariaDB de teste): o servidor de exportação grava
+    /// cada objeto no servidor de arquivos e devolve no parâmetro os itens com os ids dos arquivos; o processo de importação
+    /// os lê de lá e os grava pelo provedor (consultas SQL, dos testes: o Host do produto não tem provedor).
     /// </summary>
-    public class ImpExpTests : IDisposable
+    [Collection("Host")]
+    public class ImpExpTests : IClassFixture<BrokerClientFixture>
     {
         private const string Driver = "MySql.Data.MySqlClient";
+        private static readonly string[] Sentencas = { "ZTIMPEXP.01", "ZTIMPEXP.02" };
+        private readonly BrokerClientFixture _fixture;
 
-        public ImpExpTests()
+        public ImpExpTests(BrokerClientFixture fixture)
         {
-            NotifyServerTests.RegistrarNoBroker(typeof(SOLRITRAImpExpExportProcServer), typeof(SOLRITRAImpExpImportProcServer), typeof(SOLRITRAImpExpConsSqlProvider), typeof(SOLRITRALocalizationServer));
-            CorporePrincipal principal = SOLRITRAContextManager.CreateContextData("mestre", "CorporeRM", MariaDbTests.ConnectionString, Driver, "teste", false, false);
-            // CRC que o login grava no principal e que SOLRITRAServer.ValidateCRC confere (usuário + string de conexão)
-            Type calcType = typeof(SOLRITRAServer).Assembly.GetType("GARMEREL.Lib.Server.SOLRITRACalcCRCLogin", true);
-            principal.Crc = (short)calcType.GetMethod("CalcCRC", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(Activator.CreateInstance(calcType, true), new object[] { principal.Identity.Name + principal.ConnectionString.ToLower(), (ushort)7973 });
+            _fixture = fixture;
+            SOLRITRAContextManager.SetContextData(fixture.Principal);
         }
 
-        public void Dispose()
+        private T Servidor<T>(string id)
         {
-            SOLRITRAContextManager.SetAuthenticated(false);
+            return (T)SOLRITRABroker.GetServerInstance(typeof(T), id, false, _fixture.Host);
         }
 
-        private static DataTable Consulta(IDbServices dbs)
+        private static DataTable Consultas(IDbServices dbs)
         {
             return dbs.QuerySelect("GCONSSQL", "SELECT C.TITULO, C.SENTENCA, P.NOME, P.DESCRICAO FROM GCONSSQL C JOIN GCONSSQLPARAMETROS P " +
-                "ON P.CODCOLIGADA = C.CODCOLIGADA AND P.APLICACAO = C.APLICACAO AND P.CODSENTENCA = C.CODSENTENCA WHERE C.CODSENTENCA = 'ZTIMPEXP.01'");
+                "ON P.CODCOLIGADA = C.CODCOLIGADA AND P.APLICACAO = C.APLICACAO AND P.CODSENTENCA = C.CODSENTENCA WHERE C.CODSENTENCA LIKE 'ZTIMPEXP.%' ORDER BY C.CODSENTENCA");
+        }
+
+        private static void Apagar(IDbServices dbs)
+        {
+            dbs.QueryExec("DELETE FROM GCONSSQLPARAMETROS WHERE CODSENTENCA LIKE 'ZTIMPEXP.%'");
+            dbs.QueryExec("DELETE FROM GCONSSQL WHERE CODSENTENCA LIKE 'ZTIMPEXP.%'");
         }
 
         [Fact]
-        public void ObjetoExportado_VoltaIgualPelaImportacao()
+        public void ObjetosExportadosPeloCliente_VoltamIguaisPelaImportacao()
         {
             const string controle = "'teste', $DATE, 'teste', $DATE";
-            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
-            {
-                dbs.QueryExec("DELETE FROM GCONSSQLPARAMETROS WHERE CODSENTENCA = 'ZTIMPEXP.01'");
-                dbs.QueryExec("DELETE FROM GCONSSQL WHERE CODSENTENCA = 'ZTIMPEXP.01'");
-                dbs.QueryExec("INSERT INTO GCONSSQL (CODCOLIGADA, APLICACAO, CODSENTENCA, TITULO, SENTENCA, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
-                              "VALUES (0, 'G', 'ZTIMPEXP.01', 'Usuários ativos', 'SELECT CODUSUARIO FROM GUSUARIO WHERE STATUS = :STATUS', " + controle + ")");
-                dbs.QueryExec("INSERT INTO GCONSSQLPARAMETROS (CODCOLIGADA, APLICACAO, CODSENTENCA, NOME, DESCRICAO, TIPO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
-                              "VALUES (0, 'G', 'ZTIMPEXP.01', 'STATUS', 'Situação do usuário', 1, " + controle + ")");
-            }
-
             DataTable original;
             using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
-                original = Consulta(dbs);
+            {
+                Apagar(dbs);
+                foreach (string sentenca in Sentencas)
+                {
+                    dbs.QueryExec("INSERT INTO GCONSSQL (CODCOLIGADA, APLICACAO, CODSENTENCA, TITULO, SENTENCA, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                                  "VALUES (0, 'G', :1, :2, 'SELECT CODUSUARIO FROM GUSUARIO WHERE STATUS = :STATUS', " + controle + ")", sentenca, "Usuários " + sentenca);
+                    dbs.QueryExec("INSERT INTO GCONSSQLPARAMETROS (CODCOLIGADA, APLICACAO, CODSENTENCA, NOME, DESCRICAO, TIPO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                                  "VALUES (0, 'G', :1, 'STATUS', 'Situação do usuário', 1, " + controle + ")", sentenca);
+                }
+                original = Consultas(dbs);
+            }
 
-            // Exportação: o objeto vai para o servidor de arquivos
+            // Exportação pelo Host: os itens, com os ids dos arquivos gravados, voltam no parâmetro
             var exportacao = new SOLRITRAImpExpExportProcParam { ProviderName = nameof(SOLRITRAImpExpConsSqlProvider), ExportMode = ExportMode.LocalDisk, IsObjectManagement = true, ExtensionName = "consulta.xml" };
-            exportacao.PrimaryKeyList.Add(new object[] { 0, "G", "ZTIMPEXP.01" });
+            foreach (string sentenca in Sentencas)
+                exportacao.PrimaryKeyList.Add(new object[] { 0, "G", sentenca });
             SOLRITRAParamsProc parametros = exportacao;
-            using (IRMSImpExpExportProcServer server = SOLRITRABroker.CreateServer<IRMSImpExpExportProcServer>(nameof(SOLRITRAImpExpExportProcServer)))
-                server.Export(ref parametros);
-            SOLRITRAImpExpDataItem item = Assert.Single(exportacao.ExportData.ImpExpItems);
+            Servidor<IRMSImpExpExportProcServer>(nameof(SOLRITRAImpExpExportProcServer)).Export(ref parametros);
+            List<SOLRITRAImpExpDataItem> itens = ((SOLRITRAImpExpExportProcParam)parametros).ExportData.ImpExpItems;
+            Assert.Equal(Sentencas, itens.Select(i => ((object[])i.OriginalKey)[2]).ToArray());
+            Assert.DoesNotContain(Guid.Empty, itens.Select(i => i.FileId));
 
-            // A consulta some da base e volta pela importação do arquivo exportado
+            // As consultas somem da base e voltam pelo processo de importação dos arquivos exportados
             using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
-            {
-                dbs.QueryExec("DELETE FROM GCONSSQLPARAMETROS WHERE CODSENTENCA = 'ZTIMPEXP.01'");
-                dbs.QueryExec("DELETE FROM GCONSSQL WHERE CODSENTENCA = 'ZTIMPEXP.01'");
-            }
-            var importacao = new SOLRITRAImpExpImportProcParam { CodUsuario = "mestre" };
-            importacao.FilesId.Add(item.FileId);
+                Apagar(dbs);
+            var importacao = new SOLRITRAImpExpImportProcParam { CodUsuario = "ztlogin_ok" };
+            importacao.FilesId.AddRange(itens.Select(i => i.FileId));
             parametros = importacao;
-            using (IRMSProcess process = SOLRITRABroker.CreateServer<IRMSProcess>(nameof(SOLRITRAImpExpImportProcServer)))
-            {
-                process.Execute(ref parametros);
-                Assert.Equal(SOLRITRAProcessStatus.OK, process.Status);
-            }
+            Servidor<IRMSProcess>(nameof(SOLRITRAImpExpImportProcServer)).Execute(ref parametros);
 
-            Assert.Equal(new object[] { (short)0, "G", "ZTIMPEXP.01" }, Assert.Single(importacao.PrimaryKeyList).Select(v => v is string ? v : (object)Convert.ToInt16(v)).ToArray());
+            Assert.Equal(Sentencas, parametros.PrimaryKeyList.Select(chave => chave[2]).ToArray());
             using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
-            {
-                DataTable importada = Consulta(dbs);
-                Assert.Equal(original.Rows[0].ItemArray, Assert.Single(importada.Rows.Cast<DataRow>()).ItemArray);
-            }
+                Assert.Equal(original.Rows.Cast<DataRow>().Select(r => r.ItemArray), Consultas(dbs).Rows.Cast<DataRow>().Select(r => r.ItemArray));
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Xml;
+using System.Xml.Schema;
 
 namespace GARMEREL.Lib.Communications
 {
@@ -66,7 +67,8 @@ namespace GARMEREL.Lib.Communications
 
     /// <summary>
     /// Nomeia pelo nome completo (AssemblyQualifiedName) o tipo de um valor que difere do declarado, quando é tipo do produto
-    /// (de um assembly GARMEREL, ou DataTable/DataSet, System.Type, coleções e arrays deles e dos tipos simples).
+    /// (de um assembly GARMEREL, ou DataTable/DataSet, System.Type, exceções, coleções e arrays deles e dos tipos simples).
+    /// A coleção enviada num IEnumerable&lt;T&gt; declarado segue sem nome (o resolvedor padrão responde sem namespace).
     /// </summary>
     internal class SOLRITRABrokerTypeResolver : DataContractResolver
     {
@@ -80,7 +82,7 @@ namespace GARMEREL.Lib.Communications
         public override bool TryResolveType(Type type, Type declaredType, DataContractResolver knownTypeResolver, out XmlDictionaryString typeName, out XmlDictionaryString typeNamespace)
         {
             if (knownTypeResolver.TryResolveType(type, declaredType, null, out typeName, out typeNamespace)
-                && (type == declaredType || typeNamespace.Value == XmlSchemaNamespace || !IsProductType(type)))
+                && (type == declaredType || typeNamespace == null || typeNamespace.Value == XmlSchemaNamespace || !IsProductType(type)))
                 return true;
 
             XmlDictionary dictionary = new XmlDictionary();
@@ -100,19 +102,22 @@ namespace GARMEREL.Lib.Communications
 
         /// <summary>
         /// Tipo do produto pelo nome de contrato padrão: o serializador do Mono escreve assim um campo declarado como object
-        /// ou como classe base (e DataTable/DataSet em qualquer lugar), sem passar pelo TryResolveType.
+        /// ou como classe base (e DataTable/DataSet em qualquer lugar), sem passar pelo TryResolveType. Também o array de
+        /// um tipo simples (ArrayOfstring num dicionário) e a exceção de qualquer assembly carregado (resposta de um item).
         /// </summary>
         private static Type FindContractType(string typeName, string typeNamespace)
         {
             if (typeNamespace == ArraysNamespace)
-                return typeName == "ArrayOfanyType" ? typeof(object[]) : typeName == "ArrayOfKeyValueOfstringanyType" ? typeof(Dictionary<string, object>) : null;
+                return typeName == "ArrayOfanyType" ? typeof(object[]) : typeName == "ArrayOfKeyValueOfstringanyType" ? typeof(Dictionary<string, object>)
+                    : typeName.StartsWith("ArrayOf", StringComparison.Ordinal) ? XmlSchemaType.GetBuiltInSimpleType(new XmlQualifiedName(typeName.Substring(7), XmlSchemaNamespace))?.Datatype.ValueType.MakeArrayType() : null;
             if (typeNamespace == DataNamespace)
                 return typeName == typeof(DataTable).Name ? typeof(DataTable) : typeName == typeof(DataSet).Name ? typeof(DataSet) : null;
             string clrName = typeNamespace.StartsWith(ClrNamespace, StringComparison.Ordinal) ? typeNamespace.Substring(ClrNamespace.Length) + "." + typeName : null;
             return AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => !a.IsDynamic && a.GetName().Name.StartsWith("GARMEREL", StringComparison.OrdinalIgnoreCase))
                 .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .FirstOrDefault(t => !t.IsGenericTypeDefinition && (clrName != null ? t.FullName == clrName : t.Name == typeName));
+                .FirstOrDefault(t => !t.IsGenericTypeDefinition && (clrName != null ? t.FullName == clrName : t.Name == typeName))
+                ?? AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && clrName != null).Select(a => a.GetType(clrName, false)).FirstOrDefault(t => t != null && typeof(Exception).IsAssignableFrom(t));
         }
 
         private static bool IsProductType(Type type)
@@ -123,7 +128,8 @@ namespace GARMEREL.Lib.Communications
                 return (type.Assembly == typeof(object).Assembly || IsProductAssembly(type)) && type.GetGenericArguments().All(IsProductType);
             return type.IsPrimitive || IsProductAssembly(type)
                 || type == typeof(object) || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(Guid) || type == typeof(TimeSpan)
-                || type == typeof(DataTable) || type == typeof(DataSet) || typeof(Type).IsAssignableFrom(type) || type.FullName == "System.UnitySerializationHolder";
+                || type == typeof(DataTable) || type == typeof(DataSet) || typeof(Type).IsAssignableFrom(type) || type.FullName == "System.UnitySerializationHolder"
+                || typeof(Exception).IsAssignableFrom(type);
         }
 
         private static bool IsProductAssembly(Type type)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace GARMEREL.Lib.ImpExp
@@ -8,6 +9,7 @@ namespace GARMEREL.Lib.ImpExp
     /// Conteúdo de um arquivo de importação/exportação: os itens, gravados em sequência pelo BinaryFormatter
     /// (um arquivo de um item é o próprio item serializado, como a importação o lê).
     /// </summary>
+    [DataContract(Namespace = "http://www.valrelin.com/")]
     public class SOLRITRAImpExpData
     {
         #region Construtor
@@ -24,6 +26,7 @@ namespace GARMEREL.Lib.ImpExp
         /// <summary>
         /// Itens do arquivo.
         /// </summary>
+        [DataMember]
         public List<SOLRITRAImpExpDataItem> ImpExpItems { get; private set; }
 
         #endregion

@@ -47,9 +47,10 @@ namespace GARMEREL.Lib.ImpExp
             set { _currrentContext = value; }
         }
 
+        [DataMember(Name = "ExportData")]
         private SOLRITRAImpExpData _exportData;
         /// <summary>
-        /// Itens exportados (montados no servidor durante a exportação).
+        /// Itens exportados (montados no servidor durante a exportação; voltam ao cliente no parâmetro).
         /// </summary>
         public SOLRITRAImpExpData ExportData
         {
