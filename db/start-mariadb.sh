@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Sobe um MariaDB local (127.0.0.1) com a pasta de dados em $GARMEREL_DB_DIR e cria o banco do GARMEREL
-# com os scripts db/*.sql, em ordem de nome. O "||" junta texto, como no SQL que o produto escreve (PIPES_AS_CONCAT). Uso: bash db/start-mariadb.sh   (para parar: bash db/start-mariadb.sh stop)
+# com os scripts db/*.sql, em ordem de nome. O "||" junta texto, como no SQL que o produto escreve (PIPES_AS_CONCAT), e funções como MAX aceitam espaço antes do parêntese (IGNORE_SPACE). Uso: bash db/start-mariadb.sh   (para parar: bash db/start-mariadb.sh stop)
 set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
 dir="${GARMEREL_DB_DIR:-/tmp/garmerel-mariadb}"
@@ -23,7 +23,7 @@ if ! mariadb-admin --no-defaults --socket="$sock" -uroot ping >/dev/null 2>&1; t
 fi
 
 sql() { mariadb --no-defaults --socket="$sock" -uroot "$@"; }
-sql -e "SET GLOBAL sql_mode = 'PIPES_AS_CONCAT,STRICT_TRANS_TABLES,ERROR_FOR_DIVISION_BY_ZERO,NO_AUTO_CREATE_USER,NO_ENGINE_SUBSTITUTION';
+sql -e "SET GLOBAL sql_mode = 'PIPES_AS_CONCAT,IGNORE_SPACE,STRICT_TRANS_TABLES,ERROR_FOR_DIVISION_BY_ZERO,NO_AUTO_CREATE_USER,NO_ENGINE_SUBSTITUTION';
         DROP DATABASE IF EXISTS garmerel; CREATE DATABASE garmerel CHARACTER SET utf8mb4;
         CREATE USER IF NOT EXISTS 'garmerel'@'127.0.0.1' IDENTIFIED BY 'garmerel';
         GRANT ALL ON garmerel.* TO 'garmerel'@'127.0.0.1';"

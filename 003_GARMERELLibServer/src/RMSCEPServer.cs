@@ -121,7 +121,7 @@ namespace GARMEREL.Lib.Server
               sqlStatement += this.LikeStatement("GLOGRADOURO.NOME", (string)Params[cData]);
             else
             {
-              if (DBS.IsOracle)
+              if (DBS.IsOracle || DBS.DatabaseType == GARMEREL.Lib.Data.DatabaseType.MySql)
                 sqlStatement += this.LikeStatement("CONCAT(CONCAT(GCEPESPECIAL.NOME,' '),GCEPESPECIAL.ENDERECO)", (string)Params[cData]);
               else
                 sqlStatement += this.LikeStatement("GCEPESPECIAL.NOME + ' ' + GCEPESPECIAL.ENDERECO", (string)Params[cData]);

@@ -254,6 +254,16 @@ namespace GARMEREL.Lib.Server.FrameHTML
                         OperationContext.Current.Extensions.Add(SOLRITRAFrameHtmlContextManager.LoadLastUserContext(context));
                     }
 
+                    // Corpo que não é JSON: entrada ilegível (400), não o erro da operação (500) que o data server responderia
+                    for (int i = 0; i < inputs.Length; i++)
+                        if (inputs[i] is Stream)
+                        {
+                            string body = SOLRITRAFrameHtmlUtils.StreamToString((Stream)inputs[i]);
+                            if (body.Length > 0)
+                                Newtonsoft.Json.Linq.JToken.Parse(body);
+                            inputs[i] = SOLRITRAFrameHtmlUtils.StringToStream(body);
+                        }
+
                     return _inner != null ? _inner.Invoke(instance, inputs, out outputs) : _method.Invoke(instance, inputs);
                 }
                 catch (Exception error)
