@@ -1,6 +1,7 @@
 -- O administrador do banco, para o Host do README: usuário mestre (senha Senha#123, hash do produto), supervisor do
 -- sistema Global (G) na coligada 1, com o acesso ao MariaDB do db/ (garmerel/garmerel criptografados como o login os lê).
--- Os CRCs (CONTROLE*) e os de GPARAMS, que leva os dados da primeira coligada, foram calculados pelo código de CRC do
+-- Os CRCs (CONTROLE*) e os de GPARAMS, que levam os dados da primeira coligada e (CONTROLELIC) o endereço e a porta do
+-- License Server de db/90_gparams.sql, foram calculados pelo código de CRC do
 -- produto (SOLRITRACrcSecurity, GParamsModule) sobre estas mesmas linhas: mudar uma coluna delas pede recalculá-los.
 INSERT INTO GCOLIGADA (CODCOLIGADA, NOME, NOMEFANTASIA, CGC, ATIVO, CONTROLE1, CONTROLE2, CONTROLE3, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON)
 VALUES (1, 'Coligada 1', 'Coligada 1', '11.111.111/0001-91', 'T', -32271, 28806, 23213, 'SYSTEM', NOW(), 'SYSTEM', NOW());

@@ -66,6 +66,7 @@ namespace GARMEREL.Tests
             Assert.Equal(HttpStatusCode.BadRequest, Erro(c => c.DownloadString(Dados + "rest/SOLRITRARestTesteServer?start=abc"), out corpo));
             Assert.Equal("error", (string)corpo["messages"][0]["type"]);
             Assert.Equal(HttpStatusCode.BadRequest, Erro(c => c.UploadString(Contexto + "setContextItem?user=x&item=codFilial", "não é json"), out corpo));
+            Assert.Equal(HttpStatusCode.BadRequest, Erro(c => c.UploadString(Dados + "rest/SOLRITRAPartsServer", "não é json"), out corpo));
 
             _senha.Ativo = true;
             try

@@ -254,5 +254,80 @@ namespace GARMEREL.Tests
             DataTable menu = Servidor<IRMMdiServer>("RMMdiServer").GetMetadataMenu("ZtRibbon").Tables["GMDPROJETOMENU"];
             Assert.Equal("Cadastros", menu.Rows[0]["MENUPAI"]);
         }
+
+        [Fact]
+        public void MenuDoMdi_RelatoriosDaColigadaEDoSistemaEGraficosDoMenu()
+        {
+            const string Ctrl = ", 'teste', $DATE, 'teste', $DATE";
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM RRPTREPORT WHERE ID > 99300");
+                dbs.QueryExec("DELETE FROM GGRAFICO WHERE ID > 99300");
+                dbs.QueryExec("DELETE FROM RPERMIS WHERE CODPERFIL = 'ZTREL'");
+                dbs.QueryExec("DELETE FROM GUSRPERFIL WHERE CODUSUARIO = 'ztrelat'");
+                // No menu: os da coligada 1 ou globais (0) do sistema G com DISPONIVELMENU = 1; o perfil do usuário só emite o grupo 10
+                dbs.QueryExec("INSERT INTO RRPTREPORT (CODCOLIGADA, ID, CODIGO, CODAPLICACAO, GRUPO, DISPONIVELMENU, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES " +
+                              "(1, 99301, 'ZT1', 'G', 10, 1" + Ctrl + "), (0, 99302, 'ZT2', 'G', NULL, 1" + Ctrl + "), (1, 99303, 'ZT3', 'G', 20, 1" + Ctrl + "), " +
+                              "(1, 99304, 'ZT4', 'G', NULL, 0" + Ctrl + "), (2, 99305, 'ZT5', 'G', NULL, 1" + Ctrl + "), (1, 99306, 'ZT6', 'V', NULL, 1" + Ctrl + ")");
+                dbs.QueryExec("INSERT INTO GUSRPERFIL (CODCOLIGADA, CODSISTEMA, CODUSUARIO, CODPERFIL, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (1, 'G', 'ztrelat', 'ZTREL'" + Ctrl + ")");
+                dbs.QueryExec("INSERT INTO RPERMIS (CODSISTEMA, CODPERFIL, GRUPORELAT, NIVELEMISSAO, NIVELALTERACAO, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES ('G', 'ZTREL', 10, 1, 1" + Ctrl + ")");
+                dbs.QueryExec("INSERT INTO GGRAFICO (CODCOLIGADA, ID, NOME, DISPONIVELMENU, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES " +
+                              "(1, 99301, 'ZT no menu', 1" + Ctrl + "), (0, 99302, 'ZT global', 1" + Ctrl + "), (1, 99303, 'ZT fora', 0" + Ctrl + "), (2, 99304, 'ZT outra', 1" + Ctrl + ")");
+            }
+            IRMMdiServer mdi = Servidor<IRMMdiServer>("RMMdiServer");
+            Func<DataTable, string, string[]> zt = (t, c) => t.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[c])).Where(v => v.StartsWith("ZT")).OrderBy(v => v).ToArray();
+            Assert.Equal(new[] { "ZT1", "ZT2", "ZT3" }, zt(mdi.GetMenuReportsData(1, "G"), "CODIGO"));
+            Assert.Equal(new[] { "ZT1", "ZT2" }, zt(mdi.GetMenuReportsData(1, "G", "ztrelat"), "CODIGO"));
+            Assert.Equal(new[] { "ZT global", "ZT no menu" }, zt(mdi.GetMenuGraphData(1), "NOME"));
+        }
+
+        [Fact]
+        public void CalcCRCFull_RefazOsCrcsEOUsuarioEditadoAMaoEntraDeNovo()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GLICENCA WHERE CODCOLIGADA = 1 AND CODSISTEMA = 'G'");
+                dbs.QueryExec("INSERT INTO GLICENCA (CODCOLIGADA, CODSISTEMA, NROSERIE, NUMUSUARIOS, CONTROLE, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (1, 'G', 'ZT', 5, 0, 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec("UPDATE GUSUARIO SET DOMINIOREDE = 'ZTDOMINIO', RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE WHERE CODUSUARIO = :1", Usuario);
+            }
+            CorporePrincipal sessao = SOLRITRAContextManager.Principal;
+            string mensagem;
+            SOLRITRALoginErrorCode codigo;
+            SOLRITRAContextManager.SetContextData(null);
+            Servidor<IRMSLoginServer>("SOLRITRALoginServer").ExecuteWeb(LoginServerFixture.Alias, Usuario, LoginServerFixture.Senha, "127.0.0.1", out codigo, out mensagem);
+            Assert.NotEqual(SOLRITRALoginErrorCode.OK, codigo);
+
+            SOLRITRAContextManager.SetContextData(sessao);
+            Servidor<IRMSCalcCRCWin32Server>("SOLRITRACalcCRCWin32Server").CalcCRCFull();
+
+            SOLRITRAContextManager.SetContextData(null);
+            Servidor<IRMSLoginServer>("SOLRITRALoginServer").ExecuteWeb(LoginServerFixture.Alias, Usuario, LoginServerFixture.Senha, "127.0.0.1", out codigo, out mensagem);
+            Assert.True(SOLRITRALoginErrorCode.OK == codigo, mensagem);
+        }
+
+        [Fact]
+        public void PermissaoDeModulo_NegadaSaiDoMenuEPermitidaVolta()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GMODULO WHERE CODSISTEMA = 'ZM'");
+                dbs.QueryExec("DELETE FROM GPERMIS WHERE CODSISTEMA = 'ZM'");
+                dbs.QueryExec("INSERT INTO GMODULO (CODSISTEMA, CLASSNAME, MODULECAPTION, LOADORDER, ACTIVE, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES ('ZM', 'GARMEREL.Tests.ModuloZM', 'Módulo ZM', 1, 1, 'teste', $DATE, 'teste', $DATE)");
+                dbs.QueryExec("INSERT INTO GPERMIS (CODCOLIGADA, CODSISTEMA, CODUSUARIO, SUPERVISOR, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (1, 'ZM', 'ztmodulo', 0, 'teste', $DATE, 'teste', $DATE)");
+            }
+            // A coligada escolhida no MDI
+            SOLRITRAContextManager.Principal.CodColigada = 1;
+            IRMMdiServer mdi = Servidor<IRMMdiServer>("RMMdiServer");
+            IRMSSecurityUtilsServer seguranca = Servidor<IRMSSecurityUtilsServer>("SOLRITRASecurityUtilsServer");
+            Func<bool> noMenu = () => mdi.GetMenuData("ztmodulo").Rows.Cast<DataRow>().Any(r => (string)r["CLASSNAME"] == "GARMEREL.Tests.ModuloZM");
+            Assert.True(noMenu());
+            seguranca.DefineModulePermission("GARMEREL.Tests.ModuloZM", false);
+            Assert.False(noMenu());
+            seguranca.DefineModulePermission("GARMEREL.Tests.ModuloZM", true);
+            Assert.True(noMenu());
+        }
     }
 }

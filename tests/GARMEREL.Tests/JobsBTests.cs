@@ -277,6 +277,13 @@ namespace GARMEREL.Tests
             Assert.Equal("Cidade Teste", cep.Nome);
             Assert.Equal("ZZ", cep.UF);
             Assert.Equal("99001", cep.CodMunicipio);
+
+            // CEP especial, pela parte do nome ou pela do endereço (o servidor junta os dois)
+            _dbs.QueryExec("DELETE FROM GCEPESPECIAL WHERE CEP = '99990999'");
+            _dbs.QueryExec("INSERT INTO GCEPESPECIAL (CEP, NOME, ENDERECO, UF, CODLOCALIDADE) VALUES ('99990999', 'Shopping Teste', 'Avenida Central 1000', 'ZZ', 990001)");
+            using (var server = SOLRITRABroker.CreateServer<GARMEREL.Lib.IRMSCEPServer>("RMSCEPServer"))
+                foreach (string parte in new[] { "Shopping Te", "Central 10" })
+                    Assert.Contains(server.CEPSearch(new CEPInfoRequest { Logradouro = parte }).Rows.Cast<DataRow>(), r => (string)r["CEP"] == "99990999");
         }
 
         #endregion

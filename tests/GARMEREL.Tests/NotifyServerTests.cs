@@ -203,6 +203,11 @@ namespace GARMEREL.Tests
                 Assert.Equal("FW003", result.Item.Message.Code);
                 Assert.Equal(LSCloudClientSocket.NoLicenceErrorCode, result.Item.ReturnCode);
                 Assert.Contains("LS000", result.Item.Message.DetailedMessage);
+
+                // A verificação (api/v1/healthcheck/License/) também chega ao License Server, que recusa a versão
+                var versao = server.CheckLicense();
+                Assert.Equal("FW001", versao.Item.Message.Code);
+                Assert.Equal(LSCloudClientSocket.NoLicenceErrorCode, versao.Item.ReturnCode);
             }
         }
     
