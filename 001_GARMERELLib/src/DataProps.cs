@@ -268,6 +268,9 @@ namespace GARMEREL.Lib
                 case ColProps.IsGeneratedByFunction:
                     value = false;
                     break;
+                case ColProps.cpDefaultWidth:
+                    value = true;
+                    break;
             }
             return value;
         }

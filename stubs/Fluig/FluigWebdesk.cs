@@ -50,7 +50,7 @@ namespace Fluig.Webdesk
     }
 
     /// <summary>Servidor Fluig em 127.0.0.1 com os serviços ColleagueService, ECMColleagueService e WorkflowEngineService do webdesk.</summary>
-    public class FluigServidor : IDisposable
+    public partial class FluigServidor : IDisposable
     {
         private const string NsSoap = "http://schemas.xmlsoap.org/soap/envelope/";
 
@@ -149,7 +149,7 @@ namespace Fluig.Webdesk
                     return new XElement("result", Par("iProcess", IniciarSolicitacao(Inteiro(arg("companyId")), arg("processId"), Inteiro(arg("choosedState")),
                         op.Element("colleagueIds")?.Elements("item").Select(i => i.Value).FirstOrDefault() ?? arg("userId")).ToString()));
                 default:
-                    throw new InvalidOperationException("Operação não suportada: " + servico + "." + operacao);
+                    return ExecutarECM(servico, operacao, op);   // FolderService e DocumentService: FluigECM.cs
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Fluig.Webdesk;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.GParams;
@@ -15,7 +16,7 @@ namespace GARMEREL.Tests
 {
     /// <summary>
     /// Jobs chamados por um cliente contra o Host (WCF pelo SOLRITRABroker.GetServerInstance), sobre as tabelas de db/:
-    /// e-mail, dados do usuário para o NPS, contexto do usuário, lista de execuções dos jobs, painéis, detail actions,
+    /// e-mail, dados do usuário e ambiente do produto para o NPS, exportação de documento (CSV, ECM do stand-in do Fluig), contexto do usuário, lista de execuções dos jobs, painéis, detail actions,
     /// ação sugerida, perfil profissional, tabelas dinâmicas e menu de metadados.
     /// </summary>
     [Collection("Host")]
@@ -118,6 +119,85 @@ namespace GARMEREL.Tests
             NpsUserInfo usuario = Servidor<IServerNpsService>("NpsService").GetUserInfo(Usuario);
             Assert.Equal("Pessoa do login", usuario.UserName);
             Assert.Equal("pessoa@garmerel.local", usuario.UserEmail);
+        }
+
+        [Fact]
+        public void Nps_AmbienteDoProdutoVemDeGParams()
+        {
+            using (IDbServices dbs = NovoDbs())
+                foreach (var ambiente in new[] { Tuple.Create(1, "Produção"), Tuple.Create(2, "Homologação") })
+                {
+                    dbs.QueryExec("UPDATE GPARAMS SET ENVIRONMENT = :1, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE", ambiente.Item1);
+                    using (var gparams = new GParamsModule())
+                    {
+                        gparams.SetDbServices(dbs);
+                        gparams.ClearGParamsCache();
+                    }
+                    Assert.Equal(ambiente.Item2, Servidor<IServerNpsService>("NpsService").GetProductEnvironment());
+                }
+        }
+
+        [Fact]
+        public void Exportacao_CsvDeConsultaSalva_TemOCabecalhoEAsLinhas()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GUSUARIO WHERE CODUSUARIO LIKE 'ztcsv%'");
+                dbs.QueryExec("DELETE FROM GCONSSQL WHERE CODSENTENCA = 'ZTCSV.01'");
+                for (int i = 1; i <= 6; i++)
+                    dbs.QueryExec("INSERT INTO GUSUARIO (CODUSUARIO, NOME, STATUS, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                                  "VALUES (:1, :2, 1, 'teste', $DATE, 'teste', $DATE)", "ztcsv" + i, "Usuário " + i);
+                dbs.QueryExec("INSERT INTO GCONSSQL (CODCOLIGADA, APLICACAO, CODSENTENCA, TITULO, SENTENCA, RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) " +
+                              "VALUES (0, 'G', 'ZTCSV.01', 'Usuários', :1, 'teste', $DATE, 'teste', $DATE)",
+                              "SELECT CODUSUARIO, NOME FROM GUSUARIO WHERE CODUSUARIO LIKE 'ztcsv%' ORDER BY CODUSUARIO");
+            }
+            // O stand-in do Google Docs guarda o documento na pasta do usuário
+            string arquivo = System.IO.Path.Combine(SOLRITRAGoogleDocsServices.StorePath, Usuario, "ztcsv.csv");
+            System.IO.File.Delete(arquivo);
+
+            SOLRITRAParamsProc p = new SOLRITRAParamsDocumentExport
+            {
+                DataSource = new SOLRITRADocumentExportConsSQLSource { CodColigadaCons = 0, CodAplicCons = "G", CodConsSql = "ZTCSV.01" },
+                FileName = "ztcsv", FileType = ExportFileType.CSV, ExportDestination = ExportDestination.GoogleDocs, Replace = true,
+                User = Usuario, Password = new GARMEREL.Lib.Criptografia.SOLRITRACriptografia().EncryptCorporeLogin("google"), Context = Contexto()
+            };
+            Servidor<IRMSProcess>("SOLRITRADocumentExportServer").Execute(ref p);
+
+            Assert.Equal(new[] { "CODUSUARIO;NOME" }.Concat(Enumerable.Range(1, 6).Select(i => "ztcsv" + i + ";Usuário " + i)),
+                System.IO.File.ReadAllLines(arquivo));
+        }
+
+        [Fact]
+        public void Ecm_ArvoreDePastasEDocumentoEnviadoAUmaPasta()
+        {
+            using (var fluig = new FluigServidor())
+            {
+                fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = Usuario, Login = Usuario, Senha = "S3nh@Ecm" });
+                fluig.Pastas.Add(new Pasta { CompanyId = 1, DocumentId = 10, ParentId = 0, Descricao = "Documentos" });
+                fluig.Pastas.Add(new Pasta { CompanyId = 1, DocumentId = 11, ParentId = 10, Descricao = "Compras" });
+                var fluigUri = new Uri(fluig.Endereco);
+
+                DataTable pastas = Servidor<IRMSECMServices>("RMSECMServices").GetUrls(fluigUri.Host, fluigUri.Port.ToString(), "webdesk", Usuario, "S3nh@Ecm", "1").Tables[0];
+                Assert.Equal(new[] { "10 1 Documentos", "11 10 Compras" }, pastas.Rows.Cast<DataRow>().Select(r => r["Id"] + " " + r["ParentID"] + " " + r["ECM"]));
+
+                var tabela = new DataTable("ZTECM");
+                tabela.Columns.Add("NOME", typeof(string));
+                tabela.Rows.Add("Maria");
+                Func<string, SOLRITRAParamsProc> envio = pasta => new SOLRITRAParamsDocumentExport
+                {
+                    DataSource = new SOLRITRADocumentExportDataTableSource { Table = tabela }, FileName = "ztecm", FileType = ExportFileType.TXT,
+                    ExportDestination = ExportDestination.ECM, SPServer = fluigUri.Host, SPPort = fluigUri.Port.ToString(), SPSite = "webdesk",
+                    SPUser = Usuario, SPPassword = "S3nh@Ecm", ECMEmpresa = "1", SPUrl = pasta, Context = Contexto()
+                };
+                SOLRITRAParamsProc p = envio("11");
+                Servidor<IRMSProcess>("SOLRITRADocumentExportServer").Execute(ref p);
+                Assert.Equal("11 ztecm " + Usuario, string.Join(";", fluig.Documentos.Select(d => d.ParentId + " " + d.Descricao + " " + d.Publicador)));
+
+                // Pasta que não existe no Fluig: o envio é recusado
+                SOLRITRAParamsProc recusado = envio("99");
+                Assert.Contains("Pasta 99", Assert.ThrowsAny<Exception>(() => Servidor<IRMSProcess>("SOLRITRADocumentExportServer").Execute(ref recusado)).Message);
+                Assert.Single(fluig.Documentos);
+            }
         }
 
         [Fact]

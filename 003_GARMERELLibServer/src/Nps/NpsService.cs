@@ -136,6 +136,8 @@ namespace GARMEREL.Lib.Server.Nps
 
         public string GetProductEnvironment()
         {
+            InitServer();
+
             using (var service = SOLRITRABroker.CreateObject<IGParamsModule>("GPARAMSModule"))
             {
                 service.SetDbServices(DBS);
