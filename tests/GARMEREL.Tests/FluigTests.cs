@@ -15,7 +15,8 @@ namespace GARMEREL.Tests
     /// Integração com o Fluig (G15): os parâmetros do Fluig vêm de GPARAMS (SOLRITRAFluigMod.GetParamsFluig, que valida o
     /// administrador no ECMColleagueService); as atividades do usuário numa solicitação (GetActiveStatesColleagueID) pedem ao
     /// SOLRITRAFluigIntegrationServer o colaborador do Fluig ligado ao usuário do RM (GUSUARIO, pelo ColleagueService) e
-    /// consultam o WorkflowEngineService com ele; tudo contra o stand-in do Fluig (stubs/Fluig) em 127.0.0.1.
+    /// consultam o WorkflowEngineService com ele; o RMSECMServices lê as pastas e envia documentos ao ECM; tudo contra o
+    /// stand-in do Fluig (stubs/Fluig) em 127.0.0.1.
     /// A integração SAML (RMSSAMLIntegration) e os parâmetros do Google (SOLRITRAGoogleParametersServer) do produto entram
     /// registrados no SOLRITRABrokerContainer, com o banco do teste, como o broker pede nos testes unitários.
     /// </summary>
@@ -151,6 +152,33 @@ namespace GARMEREL.Tests
                 // O mapeamento fica no cache da integração: vale mesmo sem o colaborador no Fluig
                 fluig.Colaboradores.RemoveAll(c => c.ColleagueId == "00042");
                 Assert.Equal(new[] { 5 }, fluigMod.GetActiveStatesColleagueID(0, 7, null, Usuario, config));
+            }
+        }
+
+        [Fact]
+        public void Ecm_ArvoreDePastasEDocumentoEnviadoAUmaPastaQueExiste()
+        {
+            NovoDbs().Dispose();   // o provider do MySQL é lido da configuração antes do cliente SOAP (o Dispose da classe usa o banco)
+            using (var fluig = new FluigServidor())
+            using (var ecm = new RMSECMServices())
+            {
+                fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = "mestre", Login = "mestre", Senha = "S3nh@Ecm" });
+                fluig.Pastas.Add(new Pasta { CompanyId = 1, DocumentId = 10, ParentId = 0, Descricao = "Documentos" });
+                fluig.Pastas.Add(new Pasta { CompanyId = 1, DocumentId = 11, ParentId = 10, Descricao = "Compras" });
+                var endereco = new Uri(fluig.Endereco);
+                string porta = endereco.Port.ToString();
+
+                var pastas = ecm.GetUrls(endereco.Host, porta, "webdesk", "mestre", "S3nh@Ecm", "1").Tables["FOLDER"];
+                Assert.Equal(new[] { "10 1 Documentos", "11 10 Compras" }, pastas.Rows.Cast<System.Data.DataRow>().Select(r => r["Id"] + " " + r["ParentID"] + " " + r["ECM"]));
+
+                // O documento é enviado pelo usuário do contexto (mestre) para a pasta escolhida
+                ecm.SendSimpleDocument(endereco.Host, porta, "webdesk", "mestre", "S3nh@Ecm", "1", new byte[] { 65, 66 }, "ztecm.txt", "Relatório", 11);
+                Documento documento = Assert.Single(fluig.Documentos);
+                Assert.Equal(new object[] { 11, "Relatório", "mestre", "ztecm.txt" }, new object[] { documento.ParentId, documento.Descricao, documento.Publicador, documento.Arquivos.Single() });
+
+                Assert.Contains("Pasta 99", Assert.ThrowsAny<Exception>(() =>
+                    ecm.SendSimpleDocument(endereco.Host, porta, "webdesk", "mestre", "S3nh@Ecm", "1", new byte[] { 65 }, "ztecm.txt", "Outro", 99)).Message);
+                Assert.Single(fluig.Documentos);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Fluig.Webdesk;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.GParams;
@@ -16,7 +15,7 @@ namespace GARMEREL.Tests
 {
     /// <summary>
     /// Jobs chamados por um cliente contra o Host (WCF pelo SOLRITRABroker.GetServerInstance), sobre as tabelas de db/:
-    /// e-mail, dados do usuário e ambiente do produto para o NPS, exportação de documento (CSV, ECM do stand-in do Fluig), contexto do usuário, lista de execuções dos jobs, painéis, detail actions,
+    /// e-mail, dados do usuário e ambiente do produto para o NPS, exportação de documento em CSV, contexto do usuário, lista de execuções dos jobs, painéis, detail actions,
     /// ação sugerida, perfil profissional, tabelas dinâmicas e menu de metadados.
     /// </summary>
     [Collection("Host")]
@@ -165,39 +164,6 @@ namespace GARMEREL.Tests
 
             Assert.Equal(new[] { "CODUSUARIO;NOME" }.Concat(Enumerable.Range(1, 6).Select(i => "ztcsv" + i + ";Usuário " + i)),
                 System.IO.File.ReadAllLines(arquivo));
-        }
-
-        [Fact]
-        public void Ecm_ArvoreDePastasEDocumentoEnviadoAUmaPasta()
-        {
-            using (var fluig = new FluigServidor())
-            {
-                fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = Usuario, Login = Usuario, Senha = "S3nh@Ecm" });
-                fluig.Pastas.Add(new Pasta { CompanyId = 1, DocumentId = 10, ParentId = 0, Descricao = "Documentos" });
-                fluig.Pastas.Add(new Pasta { CompanyId = 1, DocumentId = 11, ParentId = 10, Descricao = "Compras" });
-                var fluigUri = new Uri(fluig.Endereco);
-
-                DataTable pastas = Servidor<IRMSECMServices>("RMSECMServices").GetUrls(fluigUri.Host, fluigUri.Port.ToString(), "webdesk", Usuario, "S3nh@Ecm", "1").Tables[0];
-                Assert.Equal(new[] { "10 1 Documentos", "11 10 Compras" }, pastas.Rows.Cast<DataRow>().Select(r => r["Id"] + " " + r["ParentID"] + " " + r["ECM"]));
-
-                var tabela = new DataTable("ZTECM");
-                tabela.Columns.Add("NOME", typeof(string));
-                tabela.Rows.Add("Maria");
-                Func<string, SOLRITRAParamsProc> envio = pasta => new SOLRITRAParamsDocumentExport
-                {
-                    DataSource = new SOLRITRADocumentExportDataTableSource { Table = tabela }, FileName = "ztecm", FileType = ExportFileType.TXT,
-                    ExportDestination = ExportDestination.ECM, SPServer = fluigUri.Host, SPPort = fluigUri.Port.ToString(), SPSite = "webdesk",
-                    SPUser = Usuario, SPPassword = "S3nh@Ecm", ECMEmpresa = "1", SPUrl = pasta, Context = Contexto()
-                };
-                SOLRITRAParamsProc p = envio("11");
-                Servidor<IRMSProcess>("SOLRITRADocumentExportServer").Execute(ref p);
-                Assert.Equal("11 ztecm " + Usuario, string.Join(";", fluig.Documentos.Select(d => d.ParentId + " " + d.Descricao + " " + d.Publicador)));
-
-                // Pasta que não existe no Fluig: o envio é recusado
-                SOLRITRAParamsProc recusado = envio("99");
-                Assert.Contains("Pasta 99", Assert.ThrowsAny<Exception>(() => Servidor<IRMSProcess>("SOLRITRADocumentExportServer").Execute(ref recusado)).Message);
-                Assert.Single(fluig.Documentos);
-            }
         }
 
         [Fact]
