@@ -70,6 +70,10 @@ namespace GARMEREL.Lib.Server
         {
             lock (_lock)
             {
+                // Os controles do WinForms que um servidor cria numa thread do pool (exportação de documentos) não deixam nela o
+                // contexto de sincronização do WinForms: as chamadas seguintes atendidas por essa thread esperariam uma fila de
+                // mensagens que não roda (no Mono, até o tempo limite do WCF)
+                System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
                 SOLRITRABrokerFile brokerFile = new SOLRITRABrokerFile(BrokerFileName);
                 brokerFile.InitializeBrokerData();
                 SOLRITRABroker.BrokerData = brokerFile.BrokerData;
