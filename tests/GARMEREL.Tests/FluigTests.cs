@@ -50,6 +50,18 @@ namespace GARMEREL.Tests
             return ForaDaSessao(() => SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString));
         }
 
+        /// <summary>Servidores e módulos do fluxo ECM, com o banco do teste, no SOLRITRABrokerContainer.</summary>
+        private static void RegistrarFluxoEcm(IDbServices dbs)
+        {
+            SOLRITRABrokerContainer.RegisterObject<IGParamsModule>(new GParamsModule(), "GPARAMSModule");
+            SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(new IntegracaoSaml(dbs), "RMSSAMLIntegration");
+            SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(new ParametrosGoogle(dbs), "SOLRITRAGoogleParametersServer");
+            SOLRITRABrokerContainer.RegisterServer<IRMSFluigIntegrationServer>(new IntegracaoFluig(dbs), "SOLRITRAFluigIntegrationServer");
+            SOLRITRABrokerContainer.RegisterServer<IRMSFluigServer>(new ServidorFluig(dbs), "SOLRITRAFluigServer");
+            SOLRITRABrokerContainer.RegisterObject<SOLRITRAFluigMod>(() => new SOLRITRAFluigMod());
+            SOLRITRABrokerContainer.RegisterModule<IRMSDataServerWorkflowModule>(new SOLRITRADataServerWorkflowECMModule(), "SOLRITRADataServerWorkflowECMModule");
+        }
+
         private static T ForaDaSessao<T>(Func<T> criar)
         {
             var principal = System.Threading.Thread.CurrentPrincipal;
@@ -191,13 +203,7 @@ namespace GARMEREL.Tests
                                   70 + guia, "1;" + Usuario + ";" + guia, 994 + guia);
                 }
 
-                SOLRITRABrokerContainer.RegisterObject<IGParamsModule>(new GParamsModule(), "GPARAMSModule");
-                SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(new IntegracaoSaml(dbs), "RMSSAMLIntegration");
-                SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(new ParametrosGoogle(dbs), "SOLRITRAGoogleParametersServer");
-                SOLRITRABrokerContainer.RegisterServer<IRMSFluigIntegrationServer>(new IntegracaoFluig(dbs), "SOLRITRAFluigIntegrationServer");
-                SOLRITRABrokerContainer.RegisterServer<IRMSFluigServer>(new ServidorFluig(dbs), "SOLRITRAFluigServer");
-                SOLRITRABrokerContainer.RegisterObject<SOLRITRAFluigMod>(() => new SOLRITRAFluigMod());
-                SOLRITRABrokerContainer.RegisterModule<IRMSDataServerWorkflowModule>(new SOLRITRADataServerWorkflowECMModule(), "SOLRITRADataServerWorkflowECMModule");
+                RegistrarFluxoEcm(dbs);
                 SOLRITRABrokerContainer.RegisterServer<IRMSDataServer>(new ServidorPaineis(dbs), "SOLRITRAPartsServer");
 
                 // O cenário é lido pelo SOLRITRAPartsServer para conferir a condição da etapa
@@ -252,13 +258,7 @@ namespace GARMEREL.Tests
                 PrepararBanco(dbs, fluig.Endereco);
                 dbs.QueryExec("DELETE FROM GDATASERVERWORKFLOWITEM WHERE DATASERVER = 'ZFluigCompraData'");
 
-                SOLRITRABrokerContainer.RegisterObject<IGParamsModule>(new GParamsModule(), "GPARAMSModule");
-                SOLRITRABrokerContainer.RegisterServer<IRMSSAMLIntegration>(new IntegracaoSaml(dbs), "RMSSAMLIntegration");
-                SOLRITRABrokerContainer.RegisterServer<IRMSGoogleParametersServer>(new ParametrosGoogle(dbs), "SOLRITRAGoogleParametersServer");
-                SOLRITRABrokerContainer.RegisterServer<IRMSFluigIntegrationServer>(new IntegracaoFluig(dbs), "SOLRITRAFluigIntegrationServer");
-                SOLRITRABrokerContainer.RegisterServer<IRMSFluigServer>(new ServidorFluig(dbs), "SOLRITRAFluigServer");
-                SOLRITRABrokerContainer.RegisterObject<SOLRITRAFluigMod>(() => new SOLRITRAFluigMod());
-                SOLRITRABrokerContainer.RegisterModule<IRMSDataServerWorkflowModule>(new SOLRITRADataServerWorkflowECMModule(), "SOLRITRADataServerWorkflowECMModule");
+                RegistrarFluxoEcm(dbs);
                 SOLRITRABrokerContainer.RegisterObject<IRMSAutoInc>(ForaDaSessao(() => SOLRITRAAutoInc.CreateSOLRITRAAutoInc(dbs)), "SOLRITRAAutoInc");
 
                 var servidor = new ServidorFluxos(dbs);
