@@ -180,6 +180,10 @@ namespace GARMEREL.Lib.Server
         if (DBS.IsSqlServer)
           aplicaDefault = String.Format(aplicaDefault, tabDados, columnName, tipoCampo,
             "Convert(datetime2, '" + Convert.ToDateTime(valor).ToString("yyyy-MM-dd 00:00:00") + "')");
+        else if (DBS.DatabaseType == DatabaseType.MySql)
+          // O MySQL não aceita função no DEFAULT: a data vai como literal
+          aplicaDefault = String.Format(aplicaDefault, tabDados, columnName, tipoCampo,
+            "'" + Convert.ToDateTime(valor).ToString("yyyy-MM-dd 00:00:00") + "'");
         else
           aplicaDefault = String.Format(aplicaDefault, tabDados, columnName, tipoCampo,
             "to_date('" + Convert.ToDateTime(valor).ToString("yyyy-MM-dd") + "', 'yyyy-mm-dd')");
@@ -367,6 +371,12 @@ namespace GARMEREL.Lib.Server
             if (DBS.IsOracle)
             {
               DBS.QueryExec(string.Format("ALTER TABLE {0} MODIFY {1} VARCHAR({2})", tabelaCampo, colunaCampo, tamValNew));
+            }
+            else if (DBS.DatabaseType == DatabaseType.MySql)
+            {
+              // No MySQL o MODIFY redefine a coluna inteira: repete o default do campo
+              string valorDefault = string.IsNullOrWhiteSpace(Convert.ToString(row["VALORDEFAULT"])) ? "" : " DEFAULT '" + Convert.ToString(row["VALORDEFAULT"]).Replace("'", "''") + "'";
+              DBS.QueryExec(string.Format("ALTER TABLE {0} MODIFY {1} VARCHAR({2}){3}", tabelaCampo, colunaCampo, tamValNew, valorDefault));
             }
             else
             {

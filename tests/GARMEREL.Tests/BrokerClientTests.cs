@@ -88,6 +88,26 @@ namespace GARMEREL.Tests
             return SOLRITRASystemParameter<string>.GetParameter(SystemParameters.HelpWikiDomain, false).Value;
         }
 
+        /// <summary>
+        /// Lookup de três itens de GDEFCOMPL: a descrição, um item que falha no servidor e um que pede uma coluna que o banco
+        /// não tem. Devolve o valor do primeiro, o tipo da exceção do segundo, a mensagem da do terceiro e se o cliente carregou o MySql.Data.
+        /// </summary>
+        public string[] LookupComItensQueFalham()
+        {
+            Entrar();
+            var args = new ReadLookupValuesAssyncEventArgs { Context = new SOLRITRAContext { CodUsuario = "ztlogin_ok", CodColigada = 1, CodSistema = "G" } };
+            object[] filtro = { "TABDADOS = 'ZTBROKER'" };
+            args.Items.Add(new ReadLookupValuesAssyncItem("SOLRITRAUserFieldsDefComplServer", new[] { "DESCRICAO" }, filtro, null, false));
+            // Com ownerData, o servidor lê a coluna TABDADOS, que não foi pedida: ArgumentException (do System.Data)
+            args.Items.Add(new ReadLookupValuesAssyncItem("SOLRITRAUserFieldsDefComplServer", new[] { "DESCRICAO" }, filtro, "T", false));
+            args.Items.Add(new ReadLookupValuesAssyncItem("SOLRITRAUserFieldsDefComplServer", new[] { "NOPE" }, filtro, null, false));
+
+            var lookup = (IRMSLookupServer)SOLRITRABroker.GetServerInstance(typeof(IRMSLookupServer), "SOLRITRALookupServer", false, new SOLRITRAHostConnection("127.0.0.1", 18051));
+            List<object[]> valores = lookup.ReadLookupValuesAssync(args);
+            return new[] { Convert.ToString(valores[0][0]), valores[1][0].GetType().FullName, ((Exception)valores[2][0]).Message,
+                Array.Exists(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == "MySql.Data").ToString() };
+        }
+
         private static void Entrar()
         {
             var adapter = new SOLRITRAAppConfigAdapter();
@@ -208,15 +228,11 @@ namespace GARMEREL.Tests
                 dbs.QueryExec("DELETE FROM GDEFCOMPL WHERE TABDADOS = 'ZTBROKER'");
                 dbs.QueryExec("INSERT INTO GDEFCOMPL (CODCOLIGADA, APLICACAO, TABDADOS, NOMECOLUNA, DESCRICAO, ORDEM, " + Controle + ") VALUES (0, 'G', 'ZTBROKER', 'OBS', 'Observação', 1, " + Valores + ")");
             }
-            var args = new ReadLookupValuesAssyncEventArgs { Context = new SOLRITRAContext { CodUsuario = "ztlogin_ok", CodColigada = 1, CodSistema = "G" } };
-            object[] filtro = { "TABDADOS = 'ZTBROKER'" };
-            args.Items.Add(new ReadLookupValuesAssyncItem("SOLRITRAUserFieldsDefComplServer", new[] { "DESCRICAO" }, filtro, null, false));
-            // Com ownerData, o servidor lê a coluna TABDADOS, que não foi pedida: ArgumentException (do System.Data)
-            args.Items.Add(new ReadLookupValuesAssyncItem("SOLRITRAUserFieldsDefComplServer", new[] { "DESCRICAO" }, filtro, "T", false));
-
-            List<object[]> valores = Servidor<IRMSLookupServer>("SOLRITRALookupServer").ReadLookupValuesAssync(args);
-            Assert.Equal("Observação", Assert.Single(valores[0]));
-            Assert.IsType<ArgumentException>(Assert.Single(valores[1]));
+            // O erro do banco (MySqlException, com o dicionário Data) chega a um cliente sem o provedor com a mensagem do banco
+            string[] respostas = NoCliente(c => c.LookupComItensQueFalham());
+            Assert.Equal(new[] { "Observação", typeof(ArgumentException).FullName }, new[] { respostas[0], respostas[1] });
+            Assert.StartsWith("Unknown column 'NOPE'", respostas[2]);
+            Assert.Equal("False", respostas[3]);
         }
 
         [Fact]

@@ -113,20 +113,34 @@ namespace GARMEREL.Tests
         public void CampoComplementar_DefinidoPelaTela_CriaAColunaComTipoETamanho_EDefinidoDeNovoERecusado()
         {
             PreparaCampo();
-            _dbs.QueryExec("ALTER TABLE ZTJOBSCCOMPL DROP COLUMN IF EXISTS CAMPOTXT, DROP COLUMN IF EXISTS CAMPOINT");
+            _dbs.QueryExec("ALTER TABLE ZTJOBSCCOMPL DROP COLUMN IF EXISTS CAMPOTXT, DROP COLUMN IF EXISTS CAMPOINT, DROP COLUMN IF EXISTS CAMPODATA");
+            _dbs.QueryExec("DELETE FROM ZTJOBSCCOMPL");
+            _dbs.QueryExec("INSERT INTO ZTJOBSCCOMPL (CODCOLIGADA, ID) VALUES (1, 1)");
             using (var server = SOLRITRABroker.CreateServer<IRMSUserFieldsDefComplServer>("SOLRITRAUserFieldsDefComplServer"))
             {
-                DefineCampo(server, "CAMPOTXT", 0, 40, null);
+                DefineCampo(server, "CAMPOTXT", 0, 20, null);
                 DefineCampo(server, "CAMPOINT", 3, 0, "7");
+                DefineCampo(server, "CAMPODATA", 1, 0, "2026-01-15");
+
+                // O campo de texto aumentado de 20 para 50 com outra descrição
+                DataSet ds = server.ReadRecord(Contexto, new object[] { 0, "CAMPOTXT", "ZTJOBSCCOMPL", "G" }, "ZTJOBSCCOMPL");
+                ds.Tables["GDEFCOMPL"].Rows[0]["TAMANHO"] = 50;
+                ds.Tables["GDEFCOMPL"].Rows[0]["DESCRICAO"] = "Texto maior";
+                server.SaveRecord(Contexto, ref ds, "ZTJOBSCCOMPL");
 
                 DataRow texto = server.ReadRecord(Contexto, new object[] { 0, "CAMPOTXT", "ZTJOBSCCOMPL", "G" }, "ZTJOBSCCOMPL").Tables["GDEFCOMPL"].Rows[0];
                 DataRow inteiro = server.ReadRecord(Contexto, new object[] { 0, "CAMPOINT", "ZTJOBSCCOMPL", "G" }, "ZTJOBSCCOMPL").Tables["GDEFCOMPL"].Rows[0];
-                Assert.Equal(new object[] { 0, 40, 3, "7" }, new[] { texto["TIPO"], texto["TAMANHO"], inteiro["TIPO"], inteiro["VALORDEFAULT"] });
+                DataRow data = server.ReadRecord(Contexto, new object[] { 0, "CAMPODATA", "ZTJOBSCCOMPL", "G" }, "ZTJOBSCCOMPL").Tables["GDEFCOMPL"].Rows[0];
+                Assert.Equal(new object[] { 0, 50, "Texto maior", 3, "7", 1, "2026-01-15" },
+                    new[] { texto["TIPO"], texto["TAMANHO"], texto["DESCRICAO"], inteiro["TIPO"], inteiro["VALORDEFAULT"], data["TIPO"], data["VALORDEFAULT"] });
 
-                Exception erro = Assert.ThrowsAny<Exception>(() => DefineCampo(server, "CAMPOTXT", 0, 40, null));
+                Exception erro = Assert.ThrowsAny<Exception>(() => DefineCampo(server, "CAMPOTXT", 0, 50, null));
                 Assert.Equal("A coluna CAMPOTXT já existe na tabela complementar.", erro.Message);
             }
             Assert.Equal("YES", Convert.ToString(_dbs.QueryValue(null, "SELECT IS_NULLABLE FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'ZTJOBSCCOMPL' AND COLUMN_NAME = 'CAMPOINT'")));
+            Assert.Equal("varchar(50) datetime", Convert.ToString(_dbs.QueryValue(null, "SELECT GROUP_CONCAT(COLUMN_TYPE ORDER BY COLUMN_NAME DESC SEPARATOR ' ') FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'ZTJOBSCCOMPL' AND COLUMN_NAME IN ('CAMPOTXT', 'CAMPODATA')")));
+            // A linha que já existia recebe o default da data
+            Assert.Equal(new DateTime(2026, 1, 15), Convert.ToDateTime(_dbs.QueryValue(null, "SELECT CAMPODATA FROM ZTJOBSCCOMPL")));
         }
 
         #endregion

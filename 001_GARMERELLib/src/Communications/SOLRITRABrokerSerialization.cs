@@ -67,7 +67,7 @@ namespace GARMEREL.Lib.Communications
 
     /// <summary>
     /// Nomeia pelo nome completo (AssemblyQualifiedName) o tipo de um valor que difere do declarado, quando é tipo do produto
-    /// (de um assembly GARMEREL, ou DataTable/DataSet, System.Type, exceções, coleções e arrays deles e dos tipos simples).
+    /// (de um assembly GARMEREL, ou DataTable/DataSet, System.Type, exceções e o dicionário Data delas, coleções e arrays deles e dos tipos simples).
     /// A coleção enviada num IEnumerable&lt;T&gt; declarado segue sem nome (o resolvedor padrão responde sem namespace).
     /// </summary>
     internal class SOLRITRABrokerTypeResolver : DataContractResolver
@@ -103,7 +103,8 @@ namespace GARMEREL.Lib.Communications
         /// <summary>
         /// Tipo do produto pelo nome de contrato padrão: o serializador do Mono escreve assim um campo declarado como object
         /// ou como classe base (e DataTable/DataSet em qualquer lugar), sem passar pelo TryResolveType. Também o array de
-        /// um tipo simples (ArrayOfstring num dicionário) e a exceção de qualquer assembly carregado (resposta de um item).
+        /// um tipo simples (ArrayOfstring num dicionário) e a exceção de qualquer assembly carregado (resposta de um item); a de
+        /// um assembly que o cliente não carregou (a do provedor do banco) volta como Exception, com a mensagem.
         /// </summary>
         private static Type FindContractType(string typeName, string typeNamespace)
         {
@@ -117,7 +118,8 @@ namespace GARMEREL.Lib.Communications
                 .Where(a => !a.IsDynamic && a.GetName().Name.StartsWith("GARMEREL", StringComparison.OrdinalIgnoreCase))
                 .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
                 .FirstOrDefault(t => !t.IsGenericTypeDefinition && (clrName != null ? t.FullName == clrName : t.Name == typeName))
-                ?? AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && clrName != null).Select(a => a.GetType(clrName, false)).FirstOrDefault(t => t != null && typeof(Exception).IsAssignableFrom(t));
+                ?? AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && clrName != null).Select(a => a.GetType(clrName, false)).FirstOrDefault(t => t != null && typeof(Exception).IsAssignableFrom(t))
+                ?? (clrName != null && typeName.EndsWith("Exception", StringComparison.Ordinal) ? typeof(Exception) : null);
         }
 
         private static bool IsProductType(Type type)
@@ -129,7 +131,7 @@ namespace GARMEREL.Lib.Communications
             return type.IsPrimitive || IsProductAssembly(type)
                 || type == typeof(object) || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(Guid) || type == typeof(TimeSpan)
                 || type == typeof(DataTable) || type == typeof(DataSet) || typeof(Type).IsAssignableFrom(type) || type.FullName == "System.UnitySerializationHolder"
-                || typeof(Exception).IsAssignableFrom(type);
+                || typeof(Exception).IsAssignableFrom(type) || type.FullName == "System.Collections.ListDictionaryInternal";
         }
 
         private static bool IsProductAssembly(Type type)
