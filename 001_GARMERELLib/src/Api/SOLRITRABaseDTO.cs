@@ -87,8 +87,11 @@ namespace GARMEREL.Lib.Api
             {
                 if (pair.Value is JObject)
                 {
-                    string inner = string.Join(".", pair.Key, this.GetPropsName(pair.Value as JObject));
-                    lst.Add(inner.TrimEnd('.'));
+                    List<string> inner = this.GetRequestDtoPropertiesPaths(pair.Value as JObject).ToList();
+                    if (inner.Count == 0)
+                        lst.Add(pair.Key);
+                    else
+                        lst.AddRange(inner.Select(p => pair.Key + "." + p));
                 }
                 else
                     lst.Add(pair.Key);
