@@ -127,6 +127,8 @@ namespace GARMEREL.Lib
                 object convertedValue = CustomConvertQueryValue(left, right);
                 if ((tokenIn.Left.Kind == QueryTokenKind.EndPath)|| (tokenIn.Left.Kind == QueryTokenKind.DottedIdentifier))
                     left = GetColumnName(left);
+                else if (tokenIn.Left.Kind == QueryTokenKind.Literal && ((LiteralToken)tokenIn.Left).Value != null)
+                    left = AddParameterValue(((LiteralToken)tokenIn.Left).Value);
 
                 // Caso o parametro recebido seja uma collection, realiza um OR para cada valor da collection.
                 var values = convertedValue as IEnumerable<object>;
@@ -203,7 +205,7 @@ namespace GARMEREL.Lib
                 {
                     foreach (var value in values)
                     {
-                        if (sbValues.Length > 0)
+                        if (sbValues.Length > 0 && value != null)
                             sbValues.Append(",");
 
                         if (value != null)
@@ -313,7 +315,8 @@ namespace GARMEREL.Lib
             if (tokenIn.OperatorKind == UnaryOperatorKind.Not)
                 operatorKind = "not";
 
-            return String.Format("{0} ({1})", operatorKind, TranslateToken(tokenIn.Operand));
+            var literalOperand = tokenIn.Operand as LiteralToken;
+            return String.Format("{0} ({1})", operatorKind, (literalOperand != null && literalOperand.Value != null) ? AddParameterValue(literalOperand.Value) : TranslateToken(tokenIn.Operand));
         }
 
         // Não utilizado nem Implmentado       
