@@ -91,7 +91,7 @@ namespace GARMEREL.Lib
                     switch (binaryOperator)
                     {
                         case Operator.Exp:
-                            return (decimal)Math.Exp((double)binaryOperand2.ToDecimal().Value * Math.Log((double)binaryOperand1.ToDecimal().Value));
+                            return (decimal)Math.Pow((double)binaryOperand1.ToDecimal().Value, (double)binaryOperand2.ToDecimal().Value);
 
                         case Operator.Plus:
                             return binaryOperand1.ToDecimal() + binaryOperand2.ToDecimal();
