@@ -164,6 +164,11 @@ namespace GARMEREL.Lib.KVStorage
         {
             return SerializationHelper.DeserializeTable((string)value);
         }
+
+        public static explicit operator DataSet(KVSValue value)
+        {
+            return SerializationHelper.DeserializeDataSet((string)value);
+        }
         #endregion
     }
 }

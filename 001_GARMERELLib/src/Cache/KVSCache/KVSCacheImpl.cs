@@ -86,13 +86,13 @@ namespace GARMEREL.Lib.Cache.KVSCache
                     case TypeCode.UInt32:
                     case TypeCode.Int64:
                     case TypeCode.UInt64:
-                    case TypeCode.Single:
                         result = Convert.ToInt64(tvalue);
                         break;
 
                     // Números fracionários
                     case TypeCode.Double:
                     case TypeCode.Decimal:
+                    case TypeCode.Single:
                         result = Convert.ToDouble(tvalue);
                         break;
 
@@ -130,7 +130,7 @@ namespace GARMEREL.Lib.Cache.KVSCache
 
             // Tratamento para DataSet
             else if (type == typeof(DataSet))
-                result = value;
+                result = (DataSet)value;
 
             // Tratamento para Outros tipos
             else
@@ -154,7 +154,7 @@ namespace GARMEREL.Lib.Cache.KVSCache
 
                     // Números inteiros
                     case TypeCode.Char:
-                        result = (int)value;
+                        result = (char)(int)value;
                         break;
                     case TypeCode.SByte:
                         result = (sbyte)(int)value;
@@ -181,7 +181,7 @@ namespace GARMEREL.Lib.Cache.KVSCache
                         result = (ulong)(double)(double)value;
                         break;
                     case TypeCode.Single:
-                        result = (float)(long)value;
+                        result = (float)(double)value;
                         break;
 
                     // Números fracionários
@@ -189,7 +189,7 @@ namespace GARMEREL.Lib.Cache.KVSCache
                         result = (double)(double)value;
                         break;
                     case TypeCode.Decimal:
-                        result = (decimal)(long)value;
+                        result = (decimal)(double)value;
                         break;
 
                     // Data
