@@ -9,7 +9,8 @@ namespace GARMEREL.Lib.Cache.KVSCache
     public class KVSCacheProvider : IKVSCacheProvider
     {
         private IKVStorageProvider _kvsProvider;
-        private static KVSCacheProvider _KVSCacheProvider;
+        private static volatile KVSCacheProvider _KVSCacheProvider;
+        private static readonly object _instanceLock = new object();
         private ConcurrentDictionary<string, IKVSCache> _kvsCache = null;
 
         public static KVSCacheProvider Instance
@@ -18,9 +19,16 @@ namespace GARMEREL.Lib.Cache.KVSCache
             {
                 if (_KVSCacheProvider == null)
                 {
-                    var windsor = CreateContainer();
-                    _KVSCacheProvider = (KVSCacheProvider)windsor.Resolve<IKVSCacheProvider>(Castle.MicroKernel.Arguments.FromProperties(new { Container = windsor }));
-                    _KVSCacheProvider._kvsCache = new ConcurrentDictionary<string, IKVSCache>();
+                    lock (_instanceLock)
+                    {
+                        if (_KVSCacheProvider == null)
+                        {
+                            var windsor = CreateContainer();
+                            var provider = (KVSCacheProvider)windsor.Resolve<IKVSCacheProvider>(Castle.MicroKernel.Arguments.FromProperties(new { Container = windsor }));
+                            provider._kvsCache = new ConcurrentDictionary<string, IKVSCache>();
+                            _KVSCacheProvider = provider;
+                        }
+                    }
                 }
 
                 return _KVSCacheProvider;
