@@ -188,6 +188,7 @@ namespace GARMEREL.Lib.Cache.KVSCache
             {
                 T item = Get<T>(key);
                 action.Invoke(item);
+                Put<T>(key, item);
             }
             catch(Exception e)
             {
