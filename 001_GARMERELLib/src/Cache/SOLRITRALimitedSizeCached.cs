@@ -120,7 +120,8 @@ namespace GARMEREL.Lib.Cache
 
         private void RemoveMostOlderRegistry<T>(LinkedList<string> mostRecentlyUsed)
         {
-            string dequeueElementKey = mostRecentlyUsed.First();
+            string typeSuffix = $"{marker}{typeof(T).FullName}";
+            string dequeueElementKey = mostRecentlyUsed.First(k => k.EndsWith(typeSuffix, StringComparison.Ordinal));
             string pureKey = GetTextBeforeFlag(dequeueElementKey);
 
             provider.Clear<T>(pureKey);
@@ -149,7 +150,10 @@ namespace GARMEREL.Lib.Cache
         [Obsolete("O Correto é utilizar o método Clear<T>(string key), pois o T precisa ser tratado na chave")]
         public void Remove(string key)
         {
-            Mru.Remove(key);
+            lock (safe)
+            {
+                Mru.Remove(key);
+            }
             provider.Remove(key);
         }
 
@@ -160,7 +164,13 @@ namespace GARMEREL.Lib.Cache
         {
             string keyWithExtraInfo = $"{key}{marker}{typeof(T).FullName}";
 
-            Mru.Remove(keyWithExtraInfo);
+            lock (safe)
+            {
+                if (Mru.Remove(keyWithExtraInfo) && _limitSize != 0)
+                {
+                    SetSize<T>(GetSize<T>() - 1);
+                }
+            }
 
             string pureKey = GetTextBeforeFlag(key);
             provider.Clear<T>(pureKey);
