@@ -62,7 +62,8 @@ namespace GARMEREL.Lib.Cache
         public void Clear<T>()
         {
             var cache = GetCache();
-            Caches.TryRemove(cache.Name, out _);
+            if (Caches.TryRemove(cache.Name, out MemoryCache removed))
+                removed.Dispose();
         }
 
         public void Clear<T>(Func<string, T, bool> predicate)
@@ -70,7 +71,7 @@ namespace GARMEREL.Lib.Cache
             var memoryCache = GetCache();
             if (memoryCache != null)
             {
-                IDictionary<string, object> keyValuePairs = memoryCache.GetValues((IEnumerable<string>)null, null);
+                IDictionary<string, object> keyValuePairs = memoryCache.ToDictionary(kv => kv.Key, kv => kv.Value);
                 foreach (KeyValuePair<string, object> item in keyValuePairs)
                 {
                     if (predicate(item.Key, (T)item.Value))
@@ -84,7 +85,7 @@ namespace GARMEREL.Lib.Cache
             var memoryCache = GetCache();
             if (memoryCache != null)
             {
-                IDictionary<string, object> keyValuePairs = memoryCache.GetValues((IEnumerable<string>)null, null);
+                IDictionary<string, object> keyValuePairs = memoryCache.ToDictionary(kv => kv.Key, kv => kv.Value);
                 foreach (KeyValuePair<string, object> item in keyValuePairs)
                 {
                     if (predicate((K)(object)item.Key))
