@@ -59,7 +59,7 @@ namespace GARMEREL.Lib.Communications
                 as DataContractSerializerOperationBehavior;
 
             if (null == g_Resolver) { g_Resolver = new SOLRITRADataContractResolver(); }
-            dataContractBehavior.DataContractResolver = g_Resolver;
+            if (dataContractBehavior != null) dataContractBehavior.DataContractResolver = g_Resolver;
         }
 
         #region IEndpointBehavior Members
@@ -197,7 +197,9 @@ namespace GARMEREL.Lib.Communications
                     string namespc = asms[asms.Length - 2];
                     string myclass = asms[asms.Length - 1];
 
-                    Assembly assembly = AppDomain.CurrentDomain.Load(asm);
+                    Assembly assembly = null;
+                    try { assembly = AppDomain.CurrentDomain.Load(asm); }
+                    catch { }
                     if (assembly != null)
                     {
                         try
