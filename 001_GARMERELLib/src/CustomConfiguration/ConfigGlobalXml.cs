@@ -54,6 +54,7 @@ namespace GARMEREL.Lib.CustomConfiguration
                         //em caso de erro, aponta para o arquivo de configuração da aplicação.
                         DownloadedFileName = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
                         SOLRITRAMessage.ShowError("Ocorreu um erro baixando o arquivo de configuração " + configFile + Environment.NewLine + "Erro: " + e.Message);
+                        configFile = DownloadedFileName;
                     }
 
                 }
@@ -240,10 +241,10 @@ namespace GARMEREL.Lib.CustomConfiguration
 
             string SectionStrongName = FormateFullName(appName, domainName, machineName);
 
-            currentSettingsGroup =
+            var existingGroup =
                 config.GetSectionGroup(SectionStrongName) as CustomConfigurationSectionGroup;
 
-            if (currentSettingsGroup != null)
+            if (existingGroup != null)
                 config.SectionGroups.Remove(SectionStrongName);
 
 
@@ -273,10 +274,10 @@ namespace GARMEREL.Lib.CustomConfiguration
 
             foreach (string item in pks)
             {
-                currentSettingsGroup =
+                var itemGroup =
                     config.GetSectionGroup(item) as CustomConfigurationSectionGroup;
 
-                if (currentSettingsGroup != null)
+                if (itemGroup != null)
                 {
                     config.SectionGroups.Remove(item);
                 }
