@@ -39,7 +39,7 @@ namespace GARMEREL.Lib
                 if (String.Compare(tableName, ((DataTable)pair.Value).TableName, true) == 0)
                 {
                     if (result == null)
-                        result = (DataTable)pair.Value;
+                        result = ((DataTable)pair.Value).Copy();
                     else
                         result.Merge(((DataTable)pair.Value));
                 }
