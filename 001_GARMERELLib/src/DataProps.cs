@@ -407,7 +407,7 @@ namespace GARMEREL.Lib
                         column.ExtendedProperties["$" + xProp] = value;
                     else if (column.ExtendedProperties.Contains("$" + xProp))
                         column.ExtendedProperties.Remove("$" + xProp);
-                    if ((ColProps)v == ColProps.MasterViewMemoColumn)
+                    if ((ColProps)v == ColProps.MasterViewMemoColumn && SOLRITRAConvert.ToBoolean(value))
                         SetProps(column, ColProps.Visible, false);
                 }
             }
