@@ -79,7 +79,7 @@ namespace GARMEREL.Lib
 				case DateOperator.Millisecond:
 					return Params[0].ToDateTime().Value.Millisecond;
 				case DateOperator.DayOfWeek:
-					return (int)Params[0].ToDateTime().Value.DayOfWeek;
+					return (int)Params[0].ToDateTime().Value.DayOfWeek + 1;
 				case DateOperator.DayOfYear:
 					return Params[0].ToDateTime().Value.DayOfYear;
 				case DateOperator.DaysBetween:
