@@ -69,7 +69,7 @@ namespace GARMEREL.Lib
 						futureValueNumberOfPeriods,
 						futureValuePayment,
 						futureValuePresentValue,
-						(enumDueDate==(int)DueDate.EndOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);
+						(enumDueDate==(int)DueDate.BegOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);
 				case FinancialOperator.IPmt:
 					double ipmtPeriod = (double)Params[0].ToDecimal().Value;
 					double ipmtRatePerPeriod = (double)Params[1].ToDecimal().Value;
@@ -82,7 +82,7 @@ namespace GARMEREL.Lib
 						ipmtNumberOfPeriods,
 						ipmtPresentValue,
 						ipmtFutureValue,
-						(enumDueDate == (int)DueDate.EndOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);
+						(enumDueDate == (int)DueDate.BegOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);
 				case FinancialOperator.NPer:
 					double nperRatePerPeriod = (double)Params[0].ToDecimal().Value;
 					double nperPayment = (double)Params[1].ToDecimal().Value;
@@ -93,7 +93,7 @@ namespace GARMEREL.Lib
 						nperPayment,
 						nperPresentValue,
 						nperFutureValue,
-						(enumDueDate == (int)DueDate.EndOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);
+						(enumDueDate == (int)DueDate.BegOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);
 				case FinancialOperator.Pmt:
 					double pmtRatePerPeriod = (double)Params[0].ToDecimal().Value;
 					double pmtNumberOfPeriods = (double)Params[1].ToDecimal().Value;
@@ -104,7 +104,7 @@ namespace GARMEREL.Lib
 						pmtNumberOfPeriods,
 						pmtPresentValue,
 						pmtFutureValue,
-						(enumDueDate == (int)DueDate.EndOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);
+						(enumDueDate == (int)DueDate.BegOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);
 				case FinancialOperator.PPmt:
 					double ppmtPeriod = (double)Params[0].ToDecimal().Value;
 					double ppmtRatePerPeriod = (double)Params[1].ToDecimal().Value;
@@ -117,7 +117,7 @@ namespace GARMEREL.Lib
 						ppmtNumberOfPeriods,
 						ppmtPresentValue,
 						ppmtFutureValue,
-						(enumDueDate == (int)DueDate.EndOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);
+						(enumDueDate == (int)DueDate.BegOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);
 				case FinancialOperator.PV:
 					double pvRatePerPeriod = (double)Params[0].ToDecimal().Value;
 					double pvNumberOfPeriods = (double)Params[1].ToDecimal().Value;
@@ -127,7 +127,7 @@ namespace GARMEREL.Lib
                 	return (decimal)Financial.PV(pvRatePerPeriod,						pvNumberOfPeriods,
 						pvPayment,
 						pvFutureValue,
-						(enumDueDate == (int)DueDate.EndOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);			
+						(enumDueDate == (int)DueDate.BegOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod);			
 				case FinancialOperator.Rate:
 					double rateNumberOfPeriods = (double)Params[0].ToDecimal().Value;
 					double ratePayment = (double)Params[1].ToDecimal().Value;
@@ -138,7 +138,7 @@ namespace GARMEREL.Lib
 						ratePayment,
 						ratePresentValue,
 						rateFutureValue,
-						(enumDueDate == (int)DueDate.EndOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod,
+						(enumDueDate == (int)DueDate.BegOfPeriod) ? DueDate.BegOfPeriod : DueDate.EndOfPeriod,
 						0.1);
 				case FinancialOperator.ConvertRate:
 					rate = Params[0].ToDecimal().Value;
