@@ -45,6 +45,7 @@ namespace GARMEREL.Lib.KVStorage.Serialization
                 {
                     using (BsonReader writer = new BsonReader(stream))
                     {
+                        writer.ReadRootValueAsArray = serializer.ContractResolver.ResolveContract(type) is JsonArrayContract;
                         objectDeserialized = serializer.Deserialize(writer, type);
                     }
                 }
@@ -64,6 +65,7 @@ namespace GARMEREL.Lib.KVStorage.Serialization
                 using (BsonReader writer = new BsonReader(stream))
                 {
                     JsonSerializer serializer = this.GetJsonSerializer();
+                    writer.ReadRootValueAsArray = serializer.ContractResolver.ResolveContract(typeof(T)) is JsonArrayContract;
                     objectDeserialized = serializer.Deserialize<T>(writer);
                 }
             }
