@@ -127,7 +127,7 @@ namespace GARMEREL.Lib
 			{
 				case SOLRITRAExprType.Enum:
 				case SOLRITRAExprType.Integer:
-					return Convert.ToInt16(propPropInfo.GetValue(propObject, null));
+					return Convert.ToInt32(propPropInfo.GetValue(propObject, null));
 			}
 			return base.ToInteger();
 		}
