@@ -253,7 +253,8 @@ namespace GARMEREL.Lib.RSSReader
                         dr["TITULO"] = tituloCanal;
                     else
                         dr["TITULO"] = rssData.Title.Text;
-                    dr["URLCANAL"] = rssData.Links[0].Uri.OriginalString;
+                    if (rssData.Links.Count > 0)
+                        dr["URLCANAL"] = rssData.Links[0].Uri.OriginalString;
 
                     if (rssData.Description != null)
                         dr["DESCRICAO"] = rssData.Description.Text;
@@ -325,6 +326,8 @@ namespace GARMEREL.Lib.RSSReader
                         link = sl.Uri.OriginalString;
                         break;
                     }
+                if (string.IsNullOrEmpty(link) && item.Links.Count == 0)
+                    continue;
                 if (string.IsNullOrEmpty(link))
                     link = item.Links[item.Links.Count - 1].Uri.OriginalString;
                 DateTime dt = item.PublishDate.LocalDateTime;
