@@ -77,7 +77,7 @@ namespace GARMEREL.Lib
         public string[] GetSQLFields(DataTable table)
         {
             var selectedFields = this.Fields?.Trim().Split(new char[] { ',' });
-            var idSelected = selectedFields.Contains("id");
+            var idSelected = selectedFields?.Contains("id") ?? false;
             var fieldFound = true;
 
             List<string> fields = new List<string>();
@@ -620,10 +620,27 @@ namespace GARMEREL.Lib
                     break;
                 }
                 var value = tuple.Item1.GetValue(item);
-                var fieldValue = tuple.Item2;
-                item = InternalValidateByFilter(value, fieldValue, tuple.Item1.GetType(), item);
+                var fieldValue = ConvertFilterValue(tuple.Item2, tuple.Item1.PropertyType);
+                item = InternalValidateByFilter(value, fieldValue, tuple.Item1.PropertyType, item);
             }
             return item;
+        }
+
+        private static object ConvertFilterValue(string filterValue, Type type)
+        {
+            if (filterValue == null || type == typeof(string))
+                return filterValue;
+            var converter = TypeDescriptor.GetConverter(type);
+            if (!converter.CanConvertFrom(typeof(string)))
+                return filterValue;
+            try
+            {
+                return converter.ConvertFromInvariantString(filterValue);
+            }
+            catch (Exception)
+            {
+                return filterValue;
+            }
         }
 
 
@@ -643,7 +660,7 @@ namespace GARMEREL.Lib
         private T InternalValidateStringByFilter<T>(object listItemValue, object filterValue, Type type, T DefaultValue) where T : class
         {
 
-            if (filterValue != null && !string.IsNullOrEmpty(filterValue.ToString().Trim()) && string.Compare(filterValue.ToString().Trim(), listItemValue.ToString().Trim(), StringComparison.InvariantCultureIgnoreCase) != 0)
+            if (filterValue != null && !string.IsNullOrEmpty(filterValue.ToString().Trim()) && string.Compare(filterValue.ToString().Trim(), Convert.ToString(listItemValue).Trim(), StringComparison.InvariantCultureIgnoreCase) != 0)
                 return default(T);
             return DefaultValue;
         }
