@@ -111,7 +111,7 @@ namespace GARMEREL.Lib
         }
 
         public SOLRITRAApplicationException(SerializationInfo info, StreamingContext context)
-            : this(info, context, null, null, true)
+            : this(info, context, info.GetString("System"), info.GetString("Solution"), info.GetBoolean("Snowden"))
         { }
 
         public SOLRITRAApplicationException(SerializationInfo info, StreamingContext context, bool snowden)
@@ -126,6 +126,8 @@ namespace GARMEREL.Lib
             : base(info, context)
         {
             _ownerData = info.GetValue("OwnerData", typeof(object));
+            this.ErrorCode = info.GetString("ErrorCode");
+            _exceptionLevel = (SOLRITRAExceptionLevel)info.GetValue("ExceptionLevel", typeof(SOLRITRAExceptionLevel));
             this.System = System;
             this.Solution = Solution;
             this.Application = CurrentApplication();
@@ -147,6 +149,11 @@ namespace GARMEREL.Lib
         {
             base.GetObjectData(info, context);
             info.AddValue("OwnerData", _ownerData);
+            info.AddValue("ErrorCode", this.ErrorCode);
+            info.AddValue("ExceptionLevel", _exceptionLevel);
+            info.AddValue("System", _system);
+            info.AddValue("Solution", _solution);
+            info.AddValue("Snowden", _snowden);
         }
         #endregion
 
