@@ -250,7 +250,7 @@ namespace GARMEREL.Lib
             {
                 using (var serverParams = SOLRITRABroker.CreateServer<IRMSParamsServerWithDbs>(serverId))
                 {
-                    SOLRITRAApplicationParamsBase result = serverParams.ReadParams(SOLRITRASession.Context.CodColigada, SOLRITRASession.Context.CodUsuario, false, dbs, parameters);
+                    SOLRITRAApplicationParamsBase result = serverParams.ReadParams(SOLRITRASession.Context.CodColigada, SOLRITRASession.Context.CodUsuario, throwOnLoadError, dbs, parameters);
                     result.ServerId = serverId;
                     result.Aplicacao = GetCodSistemaFromParamsServer(serverParams);
                     return result;
@@ -543,9 +543,9 @@ namespace GARMEREL.Lib
                     {
                         if (attribute.KeyColumnName != String.Empty)
                             v = GetValueForDateTime((DateTime)Convert.ChangeType(v, typeof(DateTime)));
-                        else if (dataType == typeof(decimal))
-                            v = GetValueForDecimal(objPropertyInfo.Name, (decimal)Convert.ChangeType(v, typeof(decimal)));
                     }
+                    else if (dataType == typeof(decimal) && v != null)
+                        v = GetValueForDecimal(objPropertyInfo.Name, (decimal)Convert.ChangeType(v, typeof(decimal)));
 
                     if (v == null)
                         v = DBNull.Value;
