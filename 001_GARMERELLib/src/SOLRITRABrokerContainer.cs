@@ -331,7 +331,8 @@ namespace GARMEREL.Lib
             AddRegistrationsToContainer(Component.For(typeof(T))
                 .UsingFactoryMethod<T>(factoryMethod)
                 .LifestyleTransient());
-            AddRegisteredItems<T>(Activator.CreateInstance<T>());
+            // a fábrica só é chamada na resolução (transiente): registra o próprio método, sem criar instância aqui
+            AddRegisteredItems<T>(factoryMethod);
         }
 
         /// <summary>
