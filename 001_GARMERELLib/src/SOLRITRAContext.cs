@@ -830,6 +830,9 @@ namespace GARMEREL.Lib
     {
       string checkedPropertyCacheName = property.Name + "|" + Module + "|" + this.ToString();
 
+      if (CheckedProperties == null)
+        CheckedProperties = new Dictionary<string, bool>();
+
       if (CheckedProperties.ContainsKey(checkedPropertyCacheName))
         return CheckedProperties[checkedPropertyCacheName];
 
@@ -885,7 +888,7 @@ namespace GARMEREL.Lib
     /// <remarks>Technology : 13.02.05.00</remarks>
     public void ClearCache()
     {
-      CheckedProperties.Clear();
+      CheckedProperties?.Clear();
     }
 
     /// <summary>
