@@ -44,7 +44,7 @@ namespace GARMEREL.Lib
                 else if (string.Compare(pais, SOLRITRALocalization.LocaleIdEngland, true) == 0)
                 {
                     culture = new System.Globalization.CultureInfo("en-GB");
-                    culture.DateTimeFormat.ShortDatePattern = "MM/dd/yyyy";
+                    culture.DateTimeFormat.ShortDatePattern = "dd/MM/yyyy";
                     culture.DateTimeFormat.DateSeparator = "/";
                 }
                 else if (string.Compare(pais, SOLRITRALocalization.LocaleIdMexico, true) == 0)
