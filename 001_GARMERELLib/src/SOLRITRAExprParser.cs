@@ -636,7 +636,7 @@ namespace GARMEREL.Lib
 
                 if (buffer.Length == 2 || buffer.Length == 3)
                 {
-                    Operator[] lst = new Operator[]{Operator.Div, Operator.Mod, Operator.And, 
+                    Operator[] lst = new Operator[]{Operator.Not, Operator.Div, Operator.Mod, Operator.And, 
                                                     Operator.Shl, Operator.Shr, Operator.Or, Operator.Xor};
                     foreach(Operator testop in lst)
                         if (this.GetOperatorTest(testop, out op, buffer))

@@ -13,7 +13,7 @@ namespace GARMEREL.Lib
             unaryOperator = oper;
             unaryOperand = operand;
             unaryOperandType = unaryOperand.ExprType;
-            if (unaryOperator != Operator.None && unaryOperator != Operator.Plus && unaryOperator != Operator.Minus)
+            if (unaryOperator != Operator.None && unaryOperator != Operator.Plus && unaryOperator != Operator.Minus && unaryOperator != Operator.Not)
                 throw new SOLRITRAExprParserException("{0} não é um operador unário simples.", new string[] { unaryOperator.ToString() });
         }
 
