@@ -290,7 +290,9 @@ namespace GARMEREL.Lib.Server
 
         private static IEnumerable<string> SplitList(string value)
         {
-            return (value ?? string.Empty).Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(v => v.Trim());
+            string text = value ?? string.Empty;
+            char[] separators = text.IndexOf(';') >= 0 ? new[] { ';' } : new[] { ';', ',' };
+            return text.Split(separators, StringSplitOptions.RemoveEmptyEntries).Select(v => v.Trim());
         }
 
         #endregion
