@@ -395,7 +395,7 @@ namespace GARMEREL.Lib
         /// <returns>Indica se é um objeto igual a este.</returns>
         public override bool Equals(object obj)
         {
-            return base.Equals(obj);
+            return obj is SOLRITRAFormulaDateTime && _internalDateTime.Equals(((SOLRITRAFormulaDateTime)obj)._internalDateTime);
         }        
         #endregion
     }
