@@ -50,7 +50,12 @@ namespace GARMEREL.Lib
 
         public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state)
         {
-            var invokeTask = Task<object>.Factory.StartNew(o => Invoke(instance, inputs, out _outputs), state);
+            var invokeTask = Task<object>.Factory.StartNew(o =>
+            {
+                object[] invokeOutputs;
+                var invokeResult = Invoke(instance, inputs, out invokeOutputs);
+                return Tuple.Create(invokeResult, invokeOutputs);
+            }, state);
             
             if (callback != null)
                 invokeTask.ContinueWith(res => callback(invokeTask));
@@ -60,8 +65,9 @@ namespace GARMEREL.Lib
 
         public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result)
         {
-            outputs = _outputs;
-            return ((Task<object>)result).Result;
+            var invokeResult = (Tuple<object, object[]>)((Task<object>)result).Result;
+            outputs = invokeResult.Item2;
+            return invokeResult.Item1;
         }
 
         public bool IsSynchronous
