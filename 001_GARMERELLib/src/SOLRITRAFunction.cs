@@ -383,6 +383,10 @@ namespace GARMEREL.Lib
                     return Params[0].ToString().Replace(Params[1].ToString(), Params[2].ToString());
                 case StringOperator.ReplaceAll:
                     v = Params[0].ToString();
+                    if (string.IsNullOrEmpty(Params[1].ToString()))
+                        return v;
+                    if (Params[2].ToString().Contains(Params[1].ToString()))
+                        return v.Replace(Params[1].ToString(), Params[2].ToString());
                     while (v.Contains(Params[1].ToString()))
                         v = v.Replace(Params[1].ToString(), Params[2].ToString());
                     return v;
