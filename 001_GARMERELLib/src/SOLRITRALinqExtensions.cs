@@ -29,12 +29,12 @@ namespace GARMEREL.Lib {
             }
 
             if (remainder != 0) {
-                if (partitions.Count == totalPartitions - 1) {
+                if (currentPartition == null || partitions.Count == totalPartitions - 1) {
                     currentPartition = new List<T>();
                     partitions.Add(currentPartition);
                 }
 
-                for (var j = index + 1; j < list.Count; j++)
+                for (var j = inverseRemainder; j < list.Count; j++)
                     currentPartition.Add(list[j]);
             }
 
