@@ -50,15 +50,20 @@ namespace GARMEREL.Lib {
             Params.To = new List<string>() { to };
             if (!string.IsNullOrEmpty(cc)) {
                 Params.Cc = new List<string>() { cc };
+            } else {
+                Params.Cc = new List<string>();
             }
             if (!string.IsNullOrEmpty(bcc)) {
                 Params.Bcc = new List<string>() { bcc };
+            } else {
+                Params.Bcc = new List<string>();
             }
             Params.Subject = subject;
             Params.Body = body;
             Params.html = html;
             Params.dcAttachs = new Dictionary<string, byte[]>();
-            Params.dcAttachs.Add(attachName, fileBytes);
+            if (attachName != null)
+                Params.dcAttachs.Add(attachName, fileBytes);
 
             Params.Context = contexto;
             Contexto = contexto;
@@ -73,6 +78,8 @@ namespace GARMEREL.Lib {
             Params.CodColigada = codColigada;
             Params.CodUsuario = codUsuario;
             Params.To = new List<string>() { to };
+            Params.Cc = new List<string>();
+            Params.Bcc = new List<string>();
             Params.Subject = subject;
             Params.Body = body;
             Params.html = html;
@@ -125,6 +132,8 @@ namespace GARMEREL.Lib {
             Params.SenderName = senderName;
             Params.SenderMail = senderAddr;
             Params.To = new List<string>() { to };
+            Params.Cc = new List<string>();
+            Params.Bcc = new List<string>();
             Params.Subject = subject;
             Params.Body = body;
             Params.html = html;
@@ -207,7 +216,8 @@ namespace GARMEREL.Lib {
             Params.html = html;
 
             Params.dcAttachs = new Dictionary<string, byte[]>();
-            Params.dcAttachs.Add(attachName, fileBytes);
+            if (attachName != null)
+                Params.dcAttachs.Add(attachName, fileBytes);
 
             return this.Submit();
         }
@@ -238,7 +248,8 @@ namespace GARMEREL.Lib {
             Params.html = html;
 
             Params.dcAttachs = new Dictionary<string, byte[]>();
-            Params.dcAttachs.Add(attachName, fileBytes);
+            if (attachName != null)
+                Params.dcAttachs.Add(attachName, fileBytes);
 
             return this.Submit();
         }
