@@ -169,11 +169,11 @@ namespace GARMEREL.Lib
                 // uma posição no dicionario diferente de zero, ira se comportar nesse caso como se possuisse 2 itens, assim quebrando a aplicação
                 if (menu.Pages.Count < item.Value)
                 {
-                    menu.Pages.Insert(item.Value - 1, item.Key);
+                    menu.Pages.Insert(menu.Pages.Count, item.Key);
                 }
                 else
                 {
-                    menu.Pages.Insert(item.Value, item.Key);
+                    menu.Pages.Insert(Math.Max(0, (int)item.Value), item.Key);
                 }
             }
         }
@@ -214,11 +214,11 @@ namespace GARMEREL.Lib
                 // uma posição no dicionario diferente de zero, ira se comportar nesse caso como se possuisse 2 itens, assim quebrando a aplicação
                 if (page.Groups.Count < item.Value)
                 {
-                    page.Groups.Insert(item.Value - 1, item.Key);
+                    page.Groups.Insert(page.Groups.Count, item.Key);
                 }
                 else
                 {
-                    page.Groups.Insert(item.Value, item.Key);
+                    page.Groups.Insert(Math.Max(0, (int)item.Value), item.Key);
                 }
             }
         }
@@ -259,11 +259,11 @@ namespace GARMEREL.Lib
                 // uma posição no dicionario diferente de zero, ira se comportar nesse caso como se possuisse 2 itens, assim quebrando a aplicação
                 if (group.Items.Count < item.Value)
                 {
-                    group.Items.Insert(item.Value - 1, item.Key);
+                    group.Items.Insert(group.Items.Count, item.Key);
                 }
                 else
                 {
-                    group.Items.Insert(item.Value, item.Key);
+                    group.Items.Insert(Math.Max(0, (int)item.Value), item.Key);
                 }
             }
         }
@@ -311,11 +311,11 @@ namespace GARMEREL.Lib
                 // uma posição no dicionario diferente de zero, ira se comportar nesse caso como se possuisse 2 itens, assim quebrando a aplicação
                 if (item.Items.Count < itemMenu.Value)
                 {
-                    item.Items.Insert(itemMenu.Value - 1, itemMenu.Key);
+                    item.Items.Insert(item.Items.Count, itemMenu.Key);
                 }
                 else
                 {
-                    item.Items.Insert(itemMenu.Value, itemMenu.Key);
+                    item.Items.Insert(Math.Max(0, (int)itemMenu.Value), itemMenu.Key);
                 }
             }
         }
