@@ -91,7 +91,7 @@ namespace GARMEREL.Lib
         public static bool ValidaCPF(string cpf)
         {
             //varifica se a string está em um dos dois padrões aceitos
-            if (!Regex.IsMatch(cpf, CPF_REGEX_PATTERN))
+            if (string.IsNullOrWhiteSpace(cpf) || !Regex.IsMatch(cpf, CPF_REGEX_PATTERN))
                 return false;
 
             cpf = SomenteNumeros(cpf);
