@@ -41,7 +41,7 @@ namespace GARMEREL.Lib
                 {
                     if (block.BlockType.GetType() == type)
                     {
-                        command = command.Remove(block.StartIndex.Value, block.EndIndex.Value - block.StartIndex.Value + 1);
+                        command = command.Remove(block.StartIndex.Value, (block.EndIndex ?? command.Length - 1) - block.StartIndex.Value + 1);
                         break;
                     }
                 }
@@ -71,7 +71,7 @@ namespace GARMEREL.Lib
                         {
                             commandBlocks.Add(block);
                         }
-                        else if (blockType is CommentSQLBlockType)
+                        else if (blockType is CommentSQLBlockType && lastBlock != null && lastBlock.BlockType is CommentSQLBlockType && !lastBlock.EndIndex.HasValue)
                         {
                             countCommentSubBlocks++;
                         }
@@ -118,6 +118,10 @@ namespace GARMEREL.Lib
                 {
                     joinedTokens.Add(token.EndToken);
                 }
+            }
+            if (joinedTokens.Count == 0)
+            {
+                return "(?!)";
             }
             string exp = "(";
             foreach (string token in joinedTokens)
