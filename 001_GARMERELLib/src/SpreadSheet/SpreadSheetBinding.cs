@@ -180,7 +180,7 @@ namespace GARMEREL.Lib.SpreadSheet
         rw = table.Rows[rowIndex];
       }
 
-      return rw[binding.Name];
+      return rw == null ? null : rw[binding.Name];
     }
 
     protected override IList OnGetList(SpreadSheetBindingInfo binding, object masterRow)
