@@ -31,6 +31,16 @@ namespace GARMEREL.Lib.SpreadSheet
         if (c == '[')
         {
           int end = format.IndexOf(']', i);
+          string inner = end < 0 ? string.Empty : format.Substring(i + 1, end - i - 1).ToLowerInvariant();
+          char unit = inner.Length > 0 ? inner[0] : ' ';
+          if ((unit == 'h' || unit == 'm' || unit == 's') && inner.Trim(unit).Length == 0)
+          {
+            // tempo decorrido ([h], [mm], [ss]): mantém a parte de hora/minuto/segundo
+            result.Append(unit == 'h' ? (ampm ? 'h' : 'H') : unit, inner.Length);
+            lastDatePart = unit;
+            i = end + 1;
+            continue;
+          }
           i = end < 0 ? format.Length : end + 1;
           continue;
         }
