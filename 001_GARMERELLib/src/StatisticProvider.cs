@@ -74,6 +74,8 @@ namespace GARMEREL.Lib
                     return SOLRITRAExprType.Integer;
                 else if (col != null && col.DataType == typeof(decimal) || col.DataType == typeof(Double) || col.DataType == typeof(float))
                     return SOLRITRAExprType.Decimal;
+                else if (col != null && col.DataType == typeof(DateTime))
+                    return SOLRITRAExprType.DateTime;
                 else
                     return SOLRITRAExprType.Object;
             }
