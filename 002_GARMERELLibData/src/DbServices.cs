@@ -1570,16 +1570,16 @@ namespace GARMEREL.Lib.Data
 			switch (dbs.ProviderType)
 			{
 				case ProviderType.SqlClient:
-					_factory = CreateFactory(ProviderType.SqlClient);
+					result._factory = result.CreateFactory(ProviderType.SqlClient);
 					break;
 				case ProviderType.OracleClient:
-					_factory = CreateFactory(ProviderType.OracleClient);
+					result._factory = result.CreateFactory(ProviderType.OracleClient);
 					break;
 				case ProviderType.OleDb:
-					_factory = CreateFactory(ProviderType.OleDb);
+					result._factory = result.CreateFactory(ProviderType.OleDb);
 					break;
 				case ProviderType.MysqlClient:
-					_factory = CreateFactory(ProviderType.MysqlClient);
+					result._factory = result.CreateFactory(ProviderType.MysqlClient);
 					break;
 				default:
 					throw new ApplicationException(Resources.SLibValidErroCriarDbServices);
@@ -1916,7 +1916,7 @@ namespace GARMEREL.Lib.Data
 				case RMSDBIsolationLevel.ReadUncommitted:
 					return "SET TRANSACTION ISOLATION LEVEL READ UNCOMMITTED";
 				case RMSDBIsolationLevel.Snapshot:
-					return "SET TRANSACTION ISOLATION LEVEL READ SNAPSHOT";
+					return "SET TRANSACTION ISOLATION LEVEL SNAPSHOT";
 				default:
 					return "SET TRANSACTION ISOLATION LEVEL READ COMMITTED";
 			}
@@ -4109,8 +4109,10 @@ namespace GARMEREL.Lib.Data
 			CloseConnection();
 			if (command == null)
 			{
+				string connectionString = _connection.ConnectionString;
 				_connection.Dispose();
 				_connection = _factory.CreateConnection();
+				_connection.ConnectionString = connectionString;
 				ConfigNumberMappingForOracle();
 			}
 			else
@@ -5467,7 +5469,7 @@ namespace GARMEREL.Lib.Data
 		{
 			try
 			{
-				locker.AcquireReaderLock(Int32.MaxValue);
+				locker.AcquireWriterLock(Int32.MaxValue);
 
 				IncreaseVotesSummary(voteContent);
 
@@ -5478,7 +5480,7 @@ namespace GARMEREL.Lib.Data
 			}
 			finally
 			{
-				locker.ReleaseReaderLock();
+				locker.ReleaseWriterLock();
 			}
 		}
 
