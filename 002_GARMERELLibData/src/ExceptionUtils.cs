@@ -8,7 +8,8 @@ namespace GARMEREL.Lib.Data
     {
         public static String GetExceptionText(System.Exception e)
         {        
-            return GetInnerMessages(e);
+            String inner = GetInnerMessages(e);
+            return inner == String.Empty ? e.Message : e.Message + "\r\n" + inner;
         }
 
         public static String GetInnerMessages(System.Exception e)
