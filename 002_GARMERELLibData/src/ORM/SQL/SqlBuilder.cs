@@ -320,8 +320,7 @@ namespace GARMEREL.Lib.Data.ORM.SQL
                 string criteria = whereClause.Replace("WHERE", string.Empty).Trim();
 
                 StringBuilder sb = new StringBuilder();
-                sb.Append(query.Replace(marker, conditionOperator));
-                sb.Append(" ").Append(criteria);
+                sb.Append(query.Replace(marker, conditionOperator + criteria + " "));
 
                 return sb.ToString();
             }
@@ -351,7 +350,7 @@ namespace GARMEREL.Lib.Data.ORM.SQL
                         foreach (OrderByProperty orderProp in orderByList)
                         {
                             string sqlFldName = this.GetColumnName(orderProp.PropertyOrder, false);
-                            bool orderDesc = isDesc ? orderProp.Desc : !orderProp.Desc;
+                            bool orderDesc = isDesc ? !orderProp.Desc : orderProp.Desc;
                             this.AppendFieldNameToSQLString(ref sbord, sqlFldName, orderDesc);
                         }
                     }
