@@ -588,6 +588,8 @@ namespace GARMEREL.Lib.Data {
             aliasStarted = true; tableAlias += chr;
           }
         }
+        if(ret.Count == i)
+          ret.Add(aliasStarted && !IsReservedWord(tableAlias) && string.Compare(tableAlias, "AS", true) != 0 ? tableAlias : originTableName);
       }
       return ret;
     }
