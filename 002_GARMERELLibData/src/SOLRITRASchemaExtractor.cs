@@ -58,7 +58,8 @@ namespace GARMEREL.Lib.Data
                 string name = null;
 
                 Match aliasMatch = TrailingAlias.Match(expr);
-                if (aliasMatch.Success && !NotAnAlias.Contains(aliasMatch.Groups["alias"].Value) && !aliasMatch.Groups["expr"].Value.EndsWith("."))
+                if (aliasMatch.Success && !NotAnAlias.Contains(aliasMatch.Groups["alias"].Value) && !aliasMatch.Groups["expr"].Value.EndsWith(".")
+                    && "+-*/%|&^=<>~".IndexOf(aliasMatch.Groups["expr"].Value[aliasMatch.Groups["expr"].Value.Length - 1]) < 0)
                 {
                     expr = aliasMatch.Groups["expr"].Value.Trim();
                     name = Unquote(aliasMatch.Groups["alias"].Value);
