@@ -175,7 +175,7 @@ namespace GARMEREL.Lib.Data
                                 lstParamNames.Add(name);
                             }
                         }
-                        else if (ShouldHandleParser(!inSingleQuotes, curChar, literal, byteCount, len - 1) && byteCount + 1 < len && sb[byteCount + 1] == ':')
+                        else if (ShouldHandleParser(inSingleQuotes, curChar, literal, byteCount, len - 1) && sb[byteCount] == ':')
                         {
                             sb.Remove(byteCount - 1, 1);
                             len -= 1;
