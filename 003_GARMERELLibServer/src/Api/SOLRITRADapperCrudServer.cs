@@ -38,6 +38,12 @@ namespace GARMEREL.Lib.Server.Api
 		private static readonly IRMSCacheService CacheDeniedViewPropertyMap = CacheService.CreateCache(typeof(IList<MVVMPropertyMap>), nameof(CacheDeniedViewPropertyMap));
 		/// <summary> Cache para mapeamento da entidade. </summary>
 		private static readonly IRMSCacheService CacheDeniedViewLookupPropertyMap = CacheService.CreateCache(typeof(IList<MVVMPropertyMap>), nameof(CacheDeniedViewLookupPropertyMap));
+		/// <summary> Mapeamento com os campos de view negado da requisição corrente. </summary>
+		[ThreadStatic]
+		private static List<MVVMPropertyMap> deniedViewPropertyMap;
+		/// <summary> Mapeamento de lookup com os campos de view negado da requisição corrente. </summary>
+		[ThreadStatic]
+		private static List<MVVMPropertyMap> deniedViewLookupPropertyMap;
 
 		#endregion
 
@@ -108,12 +114,14 @@ namespace GARMEREL.Lib.Server.Api
 
 			if (filteredFlags == FilteredFlags.IsLookup)
 			{
-				classMapper.MappedProperties = CacheDeniedViewLookupPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey());
+				classMapper.MappedProperties = deniedViewLookupPropertyMap ?? CacheDeniedViewLookupPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey());
 			}
 			else
 			{
-				classMapper.MappedProperties = CacheDeniedViewPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey());
+				classMapper.MappedProperties = deniedViewPropertyMap ?? CacheDeniedViewPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey());
 			}
+			// Os campos negados valem só para esta requisição: a próxima da thread não os herda.
+			deniedViewPropertyMap = deniedViewLookupPropertyMap = null;
 
 			//Executa o parse para SQL.
 			SqlSelectFieldsAndOrderedArgs sqlArgs = new SqlSelectFieldsAndOrderedArgs
@@ -360,6 +368,7 @@ namespace GARMEREL.Lib.Server.Api
 		public IEnumerable<string> GetDeniedViewItems()
 		{
 			IEnumerable<FieldLevelSecurityInfo> fieldSecurityItems = GetFieldLevelSecurity(fls => fls.DenyView);
+			deniedViewPropertyMap = deniedViewLookupPropertyMap = null;
 			if (!fieldSecurityItems.Any())
 				return Enumerable.Empty<string>();
 			else
@@ -374,7 +383,7 @@ namespace GARMEREL.Lib.Server.Api
 		/// </summary>
 		private void ApplyFieldLevelSecurity(IEnumerable<FieldLevelSecurityInfo> deniedViewItems)
 		{
-			List<MVVMPropertyMap> props = CacheDeniedViewPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey());
+			List<MVVMPropertyMap> props = deniedViewPropertyMap = CacheDeniedViewPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey())?.ToList();
 			if (props != null)
 			{
 				foreach (FieldLevelSecurityInfo item in deniedViewItems)
@@ -386,7 +395,7 @@ namespace GARMEREL.Lib.Server.Api
 		}
 		private void ApplyFieldLevelSecurity(IEnumerable<string> deniedViewItems)
 		{
-			List<MVVMPropertyMap> props = CacheDeniedViewLookupPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey());
+			List<MVVMPropertyMap> props = deniedViewLookupPropertyMap = CacheDeniedViewLookupPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey())?.ToList();
 			if (props != null)
 			{
 				foreach (string item in deniedViewItems)
