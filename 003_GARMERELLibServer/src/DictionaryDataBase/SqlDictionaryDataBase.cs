@@ -66,7 +66,10 @@ namespace GARMEREL.Lib.Server.DictionaryDataBase
 		public virtual System.Data.DataSet GetTableDictionary(System.Data.DataSet dsTableDic, string tableNameFilter)
 		{
 			if (dsTableDic == null)
+			{
 				dsTableDic = new System.Data.DataSet();
+				dsTableDic.Tables.Add("Dictionary");
+			}
 
 			DBS.QueryFill(
 								dsTableDic,
