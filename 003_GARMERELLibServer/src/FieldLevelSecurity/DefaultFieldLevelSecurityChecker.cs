@@ -30,7 +30,7 @@ namespace GARMEREL.Lib.Server.FieldLevelSecurity
                 if (!(p is MVVMPropertyMap mvvm))
                 {
                     // Não valida os outros tipos.
-                    break;
+                    continue;
                 }
 
                 if (denyViewItems.Any(x => string.Compare(x.ColumnName, secName, true) == 0 && string.Compare(x.TableName, secTableName, true) == 0))
@@ -109,7 +109,7 @@ namespace GARMEREL.Lib.Server.FieldLevelSecurity
                     if (!(p is MVVMPropertyMap mvvm))
                     {
                         // Não valida os outros tipos.
-                        break;
+                        continue;
                     }
 
                     if (checkFieldSecurity != null && !mvvm.PropertyMapInfos.Any() && checkFieldSecurity(secName))
