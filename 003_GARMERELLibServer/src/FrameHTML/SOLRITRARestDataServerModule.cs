@@ -83,7 +83,7 @@ namespace GARMEREL.Lib.Server.FrameHTML
             var services = LoadServicesList();
             services = string.IsNullOrEmpty(name) ? services : services.FindAll(s => s.Name == name);
 
-            limit = limit == 0 ? services.Count : services.Count - start;
+            limit = limit == 0 ? services.Count - start : Math.Min(limit, services.Count - start);
             services = services.GetRange(start, limit).ToList();
 
             var svcExtension = useSVCExtension ? ".svc" : "";
@@ -294,7 +294,7 @@ namespace GARMEREL.Lib.Server.FrameHTML
             if (ass != null)
             {
                 var type = ass.GetType(className, false);
-                if (type.IsClass && type.IsPublic && type.IsAbstract == false && type.GetInterface(typeof(IRMSDataServer).Name, true) != null)
+                if (type != null && type.IsClass && type.IsPublic && type.IsAbstract == false && type.GetInterface(typeof(IRMSDataServer).Name, true) != null)
                 {
                     IRMSDataServer server = null;
                     DataSet ds = null;
@@ -834,14 +834,14 @@ namespace GARMEREL.Lib.Server.FrameHTML
 
         private void MergeForUpdatePartial(DataSet target, ExpandoObject source)
         {
-            var seed = source.Where(kvp => kvp.Value.GetType().IsAssignableFrom(typeof(List<object>)) == false);
+            var seed = source.Where(kvp => kvp.Value == null || kvp.Value.GetType().IsAssignableFrom(typeof(List<object>)) == false);
 
             string key = DataProps.GetMasterTable(target).TableName;
 
             foreach (var column in seed)
             {
                 if (target.Tables[key].Columns.Contains(column.Key))
-                    target.Tables[key].Rows[0][column.Key] = column.Value;
+                    target.Tables[key].Rows[0][column.Key] = column.Value ?? DBNull.Value;
             }
         }
         #endregion
@@ -1088,7 +1088,7 @@ namespace GARMEREL.Lib.Server.FrameHTML
 
         private void ParseComplementaryTableFieldsPartial(DataTable table, ExpandoObject source)
         {
-            var complementaryTable = source.Where(kvp => kvp.Value.GetType().IsAssignableFrom(typeof(List<object>)) && kvp.Key.Equals(table.TableName, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+            var complementaryTable = source.Where(kvp => kvp.Value != null && kvp.Value.GetType().IsAssignableFrom(typeof(List<object>)) && kvp.Key.Equals(table.TableName, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
 
             if (complementaryTable.Value == null)
                 return;
