@@ -157,11 +157,21 @@ namespace GARMEREL.Lib.Server.FrameHTML
 
         public static void RemoveColumnID(DataTable table, bool recursive)
         {
-            RemoveColumnID(table, recursive, false);
+            try
+            {
+                RemoveColumnID(table, recursive, false);
+            }
+            finally
+            {
+                MarkAllAsUnprocessed(table);
+            }
         }
 
         private static void RemoveColumnID(DataTable table, bool recursive, bool isChild)
         {
+            if (IsProcessed(table)) return;
+            MarkAsProcessed(table);
+
             if (isChild)
             {
                 // Caso seja Child, remove as colunas "id" e "parent_id" adicionadas no GetRuntimeData
