@@ -23,6 +23,8 @@ namespace GARMEREL.Lib.Server.NotifyServer.Domain
 
         private SOLRITRANotifyServerExecutorControllerParameters _parms;
 
+        private static readonly object _semaphoreLock = new object();
+
         #endregion
 
         #region Constructors
@@ -197,11 +199,20 @@ namespace GARMEREL.Lib.Server.NotifyServer.Domain
             if (worker == null)
                 return;
 
-            if (NotifySemaphore.IsGreen(context.DatabaseId, context.NotifyServerName, context.ExecutorName, worker.WorkerName))
+            bool isGreen;
+            bool isRed = false;
+            lock (_semaphoreLock)
+            {
+                isGreen = NotifySemaphore.IsGreen(context.DatabaseId, context.NotifyServerName, context.ExecutorName, worker.WorkerName);
+                if (isGreen)
+                    isRed = NotifySemaphore.Red(context.DatabaseId, context.NotifyServerName, context.ExecutorName, worker.WorkerName);
+            }
+
+            if (isGreen)
             {
                 SOLRITRATracklog.Debug(LogOption.File, TargetLog.RmLib.NotifyServer.NotifyServerAffinityController,
                     $"Semáfaro verde - NotifyServerName: {context.NotifyServerName}, executor: {context.ExecutorName}, worker {worker.WorkerName}, serverName:{context.ServerName}!");
-                if (NotifySemaphore.Red(context.DatabaseId, context.NotifyServerName, context.ExecutorName, worker.WorkerName))
+                if (isRed)
                 {
                     SOLRITRATracklog.Debug(LogOption.File, TargetLog.RmLib.NotifyServer.NotifyServerAffinityController,
                         $"Semáfaro alterado para vermelho - NotifyServerName {context.NotifyServerName}, executor: {context.ExecutorName} , worker {worker.WorkerName}, serverName:{context.ServerName}!");
@@ -233,11 +244,20 @@ namespace GARMEREL.Lib.Server.NotifyServer.Domain
 
         private void ProcessControllerAsync(ExecutionContext context, INotifyServerWorker worker)
         {
-            if (NotifySemaphore.IsGreen(context.DatabaseId, context.NotifyServerName, context.ExecutorName))
+            bool isGreen;
+            bool isRed = false;
+            lock (_semaphoreLock)
+            {
+                isGreen = NotifySemaphore.IsGreen(context.DatabaseId, context.NotifyServerName, context.ExecutorName);
+                if (isGreen)
+                    isRed = NotifySemaphore.Red(context.DatabaseId, context.NotifyServerName, context.ExecutorName, worker?.WorkerName);
+            }
+
+            if (isGreen)
             {
                 SOLRITRATracklog.Debug(LogOption.File, TargetLog.RmLib.NotifyServer.NotifyServerAffinityController,
                     $"Semáfaro verde - NotifyServerName: {context.NotifyServerName}, executor: {context.ExecutorName}, , worker: {worker?.WorkerName}, serverName:{context.ServerName}!");
-                if (NotifySemaphore.Red(context.DatabaseId, context.NotifyServerName, context.ExecutorName, worker?.WorkerName))
+                if (isRed)
                 {
                     SOLRITRATracklog.Debug(LogOption.File, TargetLog.RmLib.NotifyServer.NotifyServerAffinityController,
                         $"Semáfaro alterado para vermelho - NotifyServerName {context.NotifyServerName}, executor: {context.ExecutorName}, worker: {worker?.WorkerName},  serverName:{context.ServerName}!");
