@@ -57,7 +57,7 @@ namespace GARMEREL.Lib.Server.Nps
                 using var configRepository = SOLRITRABroker.CreateServer<INpsConfigurationRepository>("NpsConfigurationRepository");
 
                 var excludeProductNames = (await configRepository.GetAllAsync(query.ProductNameNotIn).ConfigureAwait(false))
-                                                                    .Select(x => $"\'{x.ProductName}\'")
+                                                                    .Select(x => x.ProductName)
                                                                     .ToArray();
                 if (excludeProductNames.Any())
                 {
