@@ -11,7 +11,7 @@ namespace GARMEREL.Lib.Server.Nps
     [SOLRITRAServerInfo("", "")]
     public class NpsAnswerStatusService : SOLRITRAServer, global::GARMEREL.Lib.Server.Nps.INpsAnswerStatusService
     {
-        private Task<T> BaseAsync<T>(Func<global::Totvs.Snowden.Nps.NpsAnswerStatusService, Task<T>> func)
+        private async Task<T> BaseAsync<T>(Func<global::Totvs.Snowden.Nps.NpsAnswerStatusService, Task<T>> func)
         {
             using var repository = SOLRITRABroker.CreateServer<INpsAnswerHistoryRepository>("NpsAnswerHistoryRepository");
 
@@ -20,7 +20,7 @@ namespace GARMEREL.Lib.Server.Nps
             var serviceConfig = new NpsConfigurationService(configRepository);
             var service = new global::Totvs.Snowden.Nps.NpsAnswerStatusService(repository, serviceConfig);
 
-            return func.Invoke(service);
+            return await func.Invoke(service);
         }
 
         private static async Task<bool> CanSendAnswerDoubleCheckAsync<T>(T id, DateTime userCreateDate) where T : INpsId, INpsUserId
