@@ -679,7 +679,7 @@ namespace GARMEREL.Lib.Server
 			foreach (string ActionId in compare)
 				if (ActionId != "GlbActionStartup" && !string.IsNullOrEmpty(ActionId))
 				{
-					if (!HasAnyRegisterInGBKAction(ActionId))
+					if (!HasAnyRegisterInGBKAction(ExtractActionName(ActionId)))
 					{
 						InsertAction(ActionId, sqlParams[0].ToString());
 					}
