@@ -54,7 +54,7 @@ namespace GARMEREL.Lib.Server
         {
             GARMEREL.Lib.Server.FolderService.documentDto[] subfolders = new GARMEREL.Lib.Server.FolderService.documentDto[0];
 
-            subfolders = pastaService.getSubFolders(usuarioIntegracao, password, 1, pastaPai, usuarioIntegracao);
+            subfolders = pastaService.getSubFolders(usuarioIntegracao, password, codigoEmpresa, pastaPai, usuarioIntegracao);
 
             if (subfolders != null)
             {
