@@ -26,7 +26,7 @@ namespace GARMEREL.Lib.Server {
         public int GetIDItemUsuario(object codUsuario, object url) {
             InitServer();
             return Convert.ToInt32(DBS.QueryValue(0,
-                @"SELECT IDCANAL FROM GRSSITEMUSUARIO (NOLOCK) 
+                @"SELECT IDITEM FROM GRSSITEMUSUARIO (NOLOCK) 
             WHERE CODUSUARIO = :CODUSUARIO AND URL = :URL", codUsuario, url));
         }
 
