@@ -113,6 +113,8 @@ namespace GARMEREL.Lib.Server
     {
       string columnName = SOLRITRAConvert.ToString(row["NOMECOLUNA"]).ToUpper();
       string tabDados = SOLRITRAConvert.ToString(row["TABDADOS"]);
+      if (!IsPlainIdentifier(tabDados))
+        throw new SOLRITRAApplicationException("Nome de tabela inválido.");
 
       SOLRITRAUserFieldsUtils userFieldsUtils = this.CreateModule<SOLRITRAUserFieldsUtils>();
       userFieldsUtils.DBS = DBS;
@@ -208,6 +210,16 @@ namespace GARMEREL.Lib.Server
       SOLRITRAUserFieldsSchema schema3 = new SOLRITRAUserFieldsSchema(DBS);
       schema3.ClearCache(tabDados);
       DBS.QueryExec(aplicaNotNull);
+    }
+
+    private static bool IsPlainIdentifier(string name)
+    {
+      if (string.IsNullOrEmpty(name))
+        return false;
+      foreach (char c in name)
+        if (!char.IsLetterOrDigit(c) && c != '_')
+          return false;
+      return true;
     }
 
     internal static (string, object) CheckFieldType(int tipo, object value, object tamanho, bool isOracle)

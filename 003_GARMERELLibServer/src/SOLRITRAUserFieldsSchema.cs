@@ -149,6 +149,8 @@ namespace GARMEREL.Lib.Server
                 singleColumnName = pNames[1];
             }
             else tableNames = Names;
+            if (!tableNames.All(c => char.IsLetterOrDigit(c) || c == '_'))
+                throw new SOLRITRAApplicationException("Nome de tabela inválido.");
             string sqlStatement = string.Format("Select * From {0} (NOLOCK) Where 1 = 2 /*NOCACHE*/", tableNames);
 
             // Obtém informações do schema da tabela com o do metadado do produto
