@@ -46,6 +46,7 @@ namespace GARMEREL.Lib.Server {
 						   "                        AND GUSRPERFIL.CODCOLIGADA = :CODCOLIGADA\r\n" +
 						   "                        AND GUSRPERFIL.CODUSUARIO = :CODUSUARIO\r\n" +
 						   "                        AND GBKDETAILACTIONPREFPERF.ACTIVE = :ACTIVE\r\n" +
+						   "                        AND GBKDETAILACTIONPREFPERF.CODSISTEMA = :CODSISTEMA\r\n" +
 						   "                      UNION ALL\r\n" +
 						   "                      SELECT GBKDETAILACTION.ID, GBKDETAILACTION.IDACTION, GBKDETAILACTION.IDDETAILACTION, GBKDETAILACTION.ENTRYPARAMETERS,\r\n" +
 						   "                             GBKDETAILACTIONPREFUSR.MASTERFIELDS, GBKDETAILACTIONPREFUSR.DETAILFIELDS, GBKDETAILACTION.GROUPNAME,\r\n" +
@@ -58,7 +59,7 @@ namespace GARMEREL.Lib.Server {
 						   "                        AND GBKDETAILACTIONPREFUSR.CODUSUARIO = :CODUSUARIO\r\n" +
 						   "                        AND GBKDETAILACTIONPREFUSR.ACTIVE = :ACTIVE";
 
-			using (DataTable dtDetailActions = DBS.QuerySelect("GBKDETAILACTION", query, new object[] { idAction, "T", codColigada, codUsuario })) {
+			using (DataTable dtDetailActions = DBS.QuerySelect("GBKDETAILACTION", query, new object[] { idAction, "T", codColigada, codUsuario, codSistema })) {
 				DataRow[] drsDetailActions = dtDetailActions.Select("", "ID, NIVEL DESC");//ordena de forma a ficar o mais adequado no inicio do array pra fazer o delete dos demais
 
 				for (int i = drsDetailActions.Length - 2; i >= 0; i--) {
