@@ -295,7 +295,10 @@ namespace GARMEREL.Lib.Server
         void IncrementBrokerCreationProgressWindow(BrokerCreationProgress percentageToIncrement)
         {
             if (ErrorsLog != null && !string.IsNullOrEmpty(percentageToIncrement.ErrorMessage))
-                ErrorsLog.AppendLine(percentageToIncrement.ErrorMessage);
+            {
+                lock (ErrorsLog)
+                    ErrorsLog.AppendLine(percentageToIncrement.ErrorMessage);
+            }
             else if (BrokerCreationProgressForm != null)
                 BrokerCreationProgressForm.IncrementProgress(percentageToIncrement);
         }
