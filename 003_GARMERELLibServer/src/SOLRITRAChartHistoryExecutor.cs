@@ -110,7 +110,7 @@ namespace GARMEREL.Lib.Server
             }
 
             double num;
-            if (string.IsNullOrEmpty(period[1])) {
+            if (period.Length < 2 || string.IsNullOrEmpty(period[1])) {
                 num = 1.0;
             } else {
                 num = double.Parse(period[1].Replace('.', ','));
