@@ -168,7 +168,18 @@ namespace GARMEREL.Lib.Server
         public DataTable ExecSQL(string SQL, int codColigada, string codAplicacao, string codUsuario, bool skipSecurity, params object[] parameters)
         {
             InitServer();
-            return ConsSQLMod.ExecSQL(SQL, codColigada, codAplicacao, codUsuario, parameters);
+
+            bool oldValue = DBS.SkipSecurity;
+
+            try
+            {
+                DBS.SkipSecurity = skipSecurity;
+                return ConsSQLMod.ExecSQL(SQL, codColigada, codAplicacao, codUsuario, skipSecurity, typeof(SOLRITRASecurityUtilsMod), parameters);
+            }
+            finally
+            {
+                DBS.SkipSecurity = oldValue;
+            }
         }
 
         public DataTable ExecSQL(int codColigada, string codAplicacao, string codSentenca, string codUsuario, params object[] parameters)
