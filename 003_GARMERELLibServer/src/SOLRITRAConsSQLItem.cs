@@ -413,7 +413,8 @@ namespace GARMEREL.Lib.Server
       string clause = $@"SELECT C.RECMODIFIEDON 
                      FROM GCONSSQL C (NOLOCK) 
                      WHERE {GetAffiliateFilter(searchColigadaGlobal)} AND C.APLICACAO = :APLICACAO
-                       AND C.CODSENTENCA = :SENTENCA";
+                       AND C.CODSENTENCA = :SENTENCA
+                     ORDER BY C.CODCOLIGADA DESC";
       DateTime codModifiedDate = (DateTime)dbs.QueryValue(DateTime.Now, clause, consSQLItem.CodColigada, consSQLItem.CodSistema, consSQLItem.CodSentenca);
       return codModifiedDate > consSQLItem.LastModification;
     }
