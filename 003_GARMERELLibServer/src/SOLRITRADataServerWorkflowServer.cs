@@ -256,7 +256,7 @@ namespace GARMEREL.Lib.Server
               ON (GDATASERVERWORKFLOWSTATE.IDDATASERVERWORKFLOW = GDATASERVERWORKFLOW.IDDATASERVERWORKFLOW)
             WHERE GDATASERVERWORKFLOW.DATASERVER = :DATASERVER 
             {wheActionName} 
-            AND GDATASERVERWORKFLOW.CODCOLIGADATIPOATENDIMENTO = :CODCOLIGADA
+            AND (GDATASERVERWORKFLOW.CODCOLIGADATIPOATENDIMENTO = :CODCOLIGADA OR GDATASERVERWORKFLOW.CODCOLIGADATIPOATENDIMENTO IS NULL)
             AND (GDATASERVERWORKFLOWSTATE.CODCOLIGADATAREFA = :CODCOLIGADA OR GDATASERVERWORKFLOWSTATE.CODCOLIGADATAREFA IS NULL) ",
                     parameters);
                 DBS.QueryRelation(dataSet, "WORFKLOW_STATES", "GDATASERVERWORKFLOW", "IDDATASERVERWORKFLOW", 
@@ -589,7 +589,8 @@ namespace GARMEREL.Lib.Server
                                         }
                                     }
                                 }
-                                return allow;
+                                if (!allow)
+                                    return false;
                             }
                         }
                     }
