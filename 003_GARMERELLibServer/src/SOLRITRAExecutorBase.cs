@@ -113,7 +113,7 @@ namespace GARMEREL.Lib.Server
 			CheckResult lRetorno = new CheckResult();
 			lRetorno.Status = ServiceStatus.Started;
 
-			if( InExecution())
+			if( !InExecution())
 				lRetorno.Status = ServiceStatus.Error;
 			return lRetorno;
 		}
