@@ -237,6 +237,9 @@ namespace GARMEREL.Lib.Server
 
         private void SetOriginalValue(DataRow row, DataColumn column, object value)
         {
+            if (row.RowState == DataRowState.Added)
+                return;
+
             var record = (int)GetRecordFromVersionMethod.Invoke(row, new object[] { DataRowVersion.Original });
 
             IndexerProperty.SetValue(column, value, new object[] { record });
