@@ -261,7 +261,7 @@ namespace GARMEREL.Lib.Server
                 if (result.Count == 0)
                 {
                     List<SOLRITRAFluigWorkHistory> ListaHistorico = GetHistoriesColleagueID(fluigConfig, 
-                        fluigConfig.FluigCompanyId, processInstanceId, colleagueID, svcWorkflowEngine, userId);
+                        companyId, processInstanceId, colleagueID, svcWorkflowEngine, userId);
                     
                     if (ListaHistorico.Count > 0)
                     {
