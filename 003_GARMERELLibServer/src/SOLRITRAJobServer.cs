@@ -383,9 +383,17 @@ namespace GARMEREL.Lib.Server
                 if (!_threads.Wait(0))
                     return false;
                 int reserved;
-                using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(_driverType, _connectionString))
-                    reserved = dbs.QueryExec("UPDATE GJOBXEXECUCAO SET STATUS = 1, SERVIDOR = :SERVIDOR, DATAINIEXEC = $DATE, RECMODIFIEDBY = :RECMODIFIEDBY, RECMODIFIEDON = $DATE " +
-                                             "WHERE IDJOB = :IDJOB AND IDEXECUCAO = :IDEXECUCAO AND STATUS = 0", Environment.MachineName, ServiceUser, jobId, execId);
+                try
+                {
+                    using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(_driverType, _connectionString))
+                        reserved = dbs.QueryExec("UPDATE GJOBXEXECUCAO SET STATUS = 1, SERVIDOR = :SERVIDOR, DATAINIEXEC = $DATE, RECMODIFIEDBY = :RECMODIFIEDBY, RECMODIFIEDON = $DATE " +
+                                                 "WHERE IDJOB = :IDJOB AND IDEXECUCAO = :IDEXECUCAO AND STATUS = 0", Environment.MachineName, ServiceUser, jobId, execId);
+                }
+                catch
+                {
+                    _threads.Release();
+                    throw;
+                }
                 if (reserved != 1)
                 {
                     _threads.Release();
