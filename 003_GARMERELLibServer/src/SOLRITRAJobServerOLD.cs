@@ -98,11 +98,6 @@ namespace GARMEREL.Lib.Server
 		            dsJobs = new DsJobs();
 		            cacheJobBuffer.Put(jobTask.ParamsProc.ExecutionId, dsJobs);
 		        }
-		    }
-		    finally
-		    {
-		        serverLock.ReleaseWriterLock();
-            }
 
             if (dsJobs == null)
                 throw new ApplicationException(Properties.Resources.SLibErrorJobServerErroInterno);
@@ -195,6 +190,11 @@ namespace GARMEREL.Lib.Server
 			}
 
 			dsJobs.AcceptChanges();
+		    }
+		    finally
+		    {
+		        serverLock.ReleaseWriterLock();
+		    }
 
 		}
         		
