@@ -941,8 +941,7 @@ namespace GARMEREL.Lib.Server
 
             try
             {
-                var flags = (int)entry.Properties["userAccountControl"].Value;
-                entry.Properties["userAccountControl"].Value = flags | 0x1;
+                entry.Properties["lockoutTime"].Value = 0;
                 entry.CommitChanges();
             }
             catch (Exception e)
