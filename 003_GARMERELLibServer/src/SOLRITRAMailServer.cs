@@ -217,6 +217,7 @@ namespace GARMEREL.Lib.Server
                                             break;
                                         }
                                     }
+                                    i++;
                                 }
                                 else
                                 {
