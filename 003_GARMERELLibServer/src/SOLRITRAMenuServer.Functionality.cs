@@ -254,7 +254,9 @@ namespace GARMEREL.Lib.Server
         {
 
             var list = GetFunctionalitiesByModule(tagModule);
-            var permission = list[0];
+            var permission = list.FirstOrDefault();
+            if (permission == null)
+                return (null, null);
             var subPermissions = FindSubItems(permission.SubItens);
 
             var subPermission = subPermissions?.FirstOrDefault(i => i.Id == permissionId);
