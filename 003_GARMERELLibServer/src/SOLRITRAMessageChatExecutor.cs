@@ -144,7 +144,7 @@ namespace GARMEREL.Lib.Server
 
                     attempts = 3;
 
-                    Thread.Sleep(10000);
+                    Thread.Sleep(pullingInterval > 0 ? pullingInterval : 10000);
                 }
                 catch (Exception ex)
                 {
@@ -160,6 +160,8 @@ namespace GARMEREL.Lib.Server
                     SOLRITRATracklog.Verbose(LogOption.OperationTargetNoConsole, Chat.ChatExecutor, string.Format("Tentativa de recuperação: {0}", attempts));
 
                     attempts--;
+
+                    Thread.Sleep(pullingInterval > 0 ? pullingInterval : 10000);
                 }
             }
         }
