@@ -70,7 +70,7 @@ namespace GARMEREL.Lib.Server
                 @"UPDATE GMESSAGECHAT SET DATEREAD = $DATE, RECMODIFIEDBY = :1, RECMODIFIEDON = $DATE 
                         WHERE CodMessage = :2", user, codMessage);
             SOLRITRAMessageChatEntry message =
-                messageCache.Get<List<SOLRITRAMessageChatEntry>>(user).FirstOrDefault(m => m.CodMessage == codMessage);
+                (messageCache.Get<List<SOLRITRAMessageChatEntry>>(user) ?? new List<SOLRITRAMessageChatEntry>()).FirstOrDefault(m => m.CodMessage == codMessage);
             if (message != null)
                 message.DateRead = DateTime.Now;
         }
@@ -82,7 +82,7 @@ namespace GARMEREL.Lib.Server
                 @"UPDATE GMESSAGECHAT SET DATEREAD = $DATE, RECMODIFIEDBY = :1, PUSHTOCLIENT = 0, RECMODIFIEDON = $DATE 
                         WHERE CodMessage = :2", user, codMessage);
             SOLRITRAMessageChatEntry message =
-                messageCache.Get<List<SOLRITRAMessageChatEntry>>(user).FirstOrDefault(m => m.CodMessage == codMessage);
+                (messageCache.Get<List<SOLRITRAMessageChatEntry>>(user) ?? new List<SOLRITRAMessageChatEntry>()).FirstOrDefault(m => m.CodMessage == codMessage);
             if (message != null)
                 messageCache.ManipulaCache<List<SOLRITRAMessageChatEntry>>(user, valueCache => valueCache.Remove(message));
         }
@@ -199,6 +199,8 @@ namespace GARMEREL.Lib.Server
             });
             if (profiles.Count > 0)
                 sql = sql.Remove(sql.Length - 4, 4);
+            else
+                return 0;
             string selectUsersSql = @" SELECT COUNT(DISTINCT GUSUARIO.CODUSUARIO) FROM	GUSRPERFIL (NOLOCK) JOIN GUSUARIO (NOLOCK) ON GUSUARIO.CODUSUARIO = GUSRPERFIL.CODUSUARIO WHERE" + sql.ToString();
             
             return Convert.ToInt32(DBS.QueryValue(0, selectUsersSql, parameters.ToArray()));
