@@ -162,6 +162,7 @@ namespace GARMEREL.Lib.Server
 		#region - Dependency Injection
 
 		private SOLRITRAServiceFactory _serviceFactory = null;
+		private readonly object _serviceFactoryLock = new object();
 
 		protected bool RegisterServices()
 		{
@@ -174,13 +175,16 @@ namespace GARMEREL.Lib.Server
 
 				try
 				{
-					_serviceFactory = new SOLRITRAServiceFactory();
-					Monitor.TryEnter(_serviceFactory, 500, ref lockTaken);
+					Monitor.TryEnter(_serviceFactoryLock, 500, ref lockTaken);
 					if (lockTaken)
 					{
+						if (_serviceFactory != null)
+							return true;
+						var serviceFactory = new SOLRITRAServiceFactory();
 						var svcBuilder = new SOLRITRAServicesBuilder();
 						DoAddServices(svcBuilder);
-						_serviceFactory.BuildServiceProvider(svcBuilder);
+						serviceFactory.BuildServiceProvider(svcBuilder);
+						_serviceFactory = serviceFactory;
 						DoLoadServices();
 						return true;
 					}
@@ -189,7 +193,7 @@ namespace GARMEREL.Lib.Server
 				finally
 				{
 					if (lockTaken)
-						Monitor.Exit(_serviceFactory);
+						Monitor.Exit(_serviceFactoryLock);
 				}
 			}
 			catch (Exception ex)
