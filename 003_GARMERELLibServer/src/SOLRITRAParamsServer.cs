@@ -516,7 +516,7 @@ namespace GARMEREL.Lib.Server
         /// <param name="cacheId"></param>
         protected void SetCacheModified(String cacheId)
         {
-            this.SetCacheModified(this.GetApplicationParamsType().Name, cacheId);
+            this.SetCacheModified(this.GetApplicationParamsType().FullName, cacheId);
         }
 
         /// <summary>
@@ -527,7 +527,8 @@ namespace GARMEREL.Lib.Server
         protected void SetCacheModified(String className, String cacheId)
         {
             SOLRITRAParamsCacheServer.ClearCacheByClassName(className, cacheId);
-            this.UpdateGCacheParams(className, cacheId);
+            // GCACHEPARAMS guarda a chave do cache ("classe-id"), a que o HasModified procura
+            this.UpdateGCacheParams(className, SOLRITRAParamsCacheServer.GetCacheKey(className, new object[] { cacheId }));
         }
 
         /// <summary>
