@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using GARMEREL.Lib.Configuration;
 using GARMEREL.Lib.Criptografia;
 using GARMEREL.Lib.LoginAsService.IService;
@@ -86,8 +87,8 @@ namespace GARMEREL.Lib.Server
         protected virtual string GetMailBody(SOLRITRARecoverPassArgs RecoverPassArgs, string IP, string MacName, string urlMailComplete)
         {
             string p = isLoginLdap ? 
-                String.Format(Properties.Resources.MailSendLogonLdapIntegration.ToString(), RecoverPassArgs.User, DateTime.Now.ToString()) : 
-                String.Format(Properties.Resources.MailRecoverPassKeyBody.ToString(), RecoverPassArgs.User, DateTime.Now.ToString(), "<a href='" + urlMailComplete + "'>" + Properties.Resources.SLibInfoCliqueAqui + "</a>", urlMailComplete);
+                String.Format(Properties.Resources.MailSendLogonLdapIntegration.ToString(), WebUtility.HtmlEncode(RecoverPassArgs.User), DateTime.Now.ToString()) : 
+                String.Format(Properties.Resources.MailRecoverPassKeyBody.ToString(), WebUtility.HtmlEncode(RecoverPassArgs.User), DateTime.Now.ToString(), "<a href='" + WebUtility.HtmlEncode(urlMailComplete) + "'>" + Properties.Resources.SLibInfoCliqueAqui + "</a>", WebUtility.HtmlEncode(urlMailComplete));
             return p;
         }
 
