@@ -235,7 +235,7 @@ namespace GARMEREL.Lib.Server
             {
                 try
                 {
-                    using(FileStream lFileStream = new FileStream(lFileInfo.FullName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                    using(FileStream lFileStream = new FileStream(lFileInfo.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         using(StreamReader lStreamReader = new StreamReader(lFileStream))
                         {
