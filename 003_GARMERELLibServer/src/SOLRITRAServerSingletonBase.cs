@@ -74,16 +74,20 @@ namespace GARMEREL.Lib.Server
                     var dbAlias = dbAliasHelper.GetDbAlias(aliasName);
 
                     if (dbAlias != null && dbAlias.Length > 0)
+                    {
                         AddAlias(dbAlias[0]);
+                        aliasName = dbAlias[0].Alias;
+                    }
                 }
 
-                if (GetExecutorInfoByServer(ExecutorsInfo[aliasName], serverClassName) == null)
+                List<ServerExecutorInfo> aliasExecutors;
+                if (ExecutorsInfo.TryGetValue(aliasName, out aliasExecutors) && GetExecutorInfoByServer(aliasExecutors, serverClassName) == null)
                 {
                     var execInfo = new ServerExecutorInfo();
                     execInfo.ServerClassName = serverClassName;
                     execInfo.ExecutorInstance = executor;
 
-                    ExecutorsInfo[aliasName].Add(execInfo);
+                    aliasExecutors.Add(execInfo);
 
                     return true;
                 }
@@ -109,10 +113,16 @@ namespace GARMEREL.Lib.Server
             {
                 ServerExecutorInfo execInfo = GetExecutorInfoByServer(kvp.Value, serverClassName);
 
-                DoStopExecutor(execInfo);
+                // Só o executor deste servidor sai; o alias fica para o StartAllAlias da volta
+                if (execInfo != null)
+                {
+                    kvp.Value.Remove(execInfo);
+                    DoStopExecutor(execInfo);
+                }
             }
 
-            ExecutorsInfo.Clear();
+            if (ExecutorsInfo.Values.All(l => l.Count == 0))
+                ExecutorsInfo.Clear();
         }
 
         public void StopByAlias(string aliasName, string serverClassName)
