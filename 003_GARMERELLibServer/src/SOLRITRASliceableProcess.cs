@@ -139,6 +139,7 @@ namespace GARMEREL.Lib.Server
 		{
 			InitServer();
 			SetupWorker(force: false);
+			Orchestrator = CreateOrchestrator(fullParams.SlicingStrategy, Worker);
 			var ret = Orchestrator.DoSlice(fullParams);
 			fullParams.SlicesCount = ret.Count();
 			return ret;
