@@ -218,12 +218,13 @@ namespace GARMEREL.Lib.Server
 
                 if (whereIndex > 0)
                 {
-                    sql = string.Format("{0} WHERE ({1}) {2} ", sql.Substring(0, whereIndex), sqlUserFilter, "/*AND*/");
+                    sql = string.Format("{0} WHERE ({1}) {2} {3}", sql.Substring(0, whereIndex), sqlUserFilter, "/*AND*/", sql.Substring(whereIndex + "/*WHERE*/".Length));
                 }
                 else
                 {
                     List<int> insertPos = new List<int>();
-                    insertPos.Add(andIndex);
+                    if (andIndex >= 0)
+                        insertPos.Add(andIndex);
                     int currentIndex = andIndex;
                     while (currentIndex > 0 && sqlUpper.Length > currentIndex + 2)
                     {
