@@ -20,8 +20,8 @@ namespace GARMEREL.Host
             using (SOLRITRAAzureHostService host = new SOLRITRAAzureHostService(address))
             {
                 Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
-                AppDomain.CurrentDomain.ProcessExit += (sender, e) => stop.Set();
-                new Thread(() => { Console.In.ReadLine(); stop.Set(); }) { IsBackground = true }.Start();
+                AppDomain.CurrentDomain.ProcessExit += (sender, e) => { try { stop.Set(); } catch (ObjectDisposedException) { } };
+                new Thread(() => { if (Console.In.ReadLine() != null) stop.Set(); }) { IsBackground = true }.Start();
 
                 Console.WriteLine("GARMEREL.Host em http://{0}:{1}/ — Enter ou Ctrl+C para parar.", address, ConfigurationManager.AppSettings["HTTPPORT"]);
                 stop.WaitOne();

@@ -24,7 +24,8 @@ namespace Fluig
                 fluig.Pastas.Add(new Pasta { CompanyId = 1, DocumentId = 12, ParentId = 10, Descricao = "Financeiro" });
                 identity.Usuarios.Add(new UsuarioIdentity { CompanyId = "1", Login = "mestre", Senha = "S3nh@Identity" });
                 Console.WriteLine("Fluig em {0} e Fluig Identity em {1}; Enter para parar.", fluig.Endereco, identity.Endereco);
-                Console.ReadLine();
+                if (Console.ReadLine() == null)     // entrada fechada (sem console): roda até Ctrl+C
+                    System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             }
         }
     }
