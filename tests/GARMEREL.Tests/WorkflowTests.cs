@@ -197,6 +197,10 @@ namespace GARMEREL.Tests
 
                 Assert.False(server.AllowExecuteProcess(context, Processo(ProcessoBloqueado), DataServerName));
                 Assert.True(server.AllowExecuteProcess(context, Processo("ZWfOutroProc"), DataServerName));
+                // Com o pedido 2 (ainda sem fluxo) selecionado antes do 1, o bloqueio do pedido 1 continua valendo
+                SOLRITRAParamsProc doisPedidos = Processo(ProcessoBloqueado);
+                doisPedidos.PrimaryKeyList.Insert(0, new object[] { 2 });
+                Assert.False(server.AllowExecuteProcess(context, doisPedidos, DataServerName));
                 using (DataSet registro = new PedidoDataServer(dbsDataServer).ReadView(context, new object[] { "ID = 1" }, null))
                 {
                     server.ReadWorkflowSecurity(context, registro, new object[] { 1 }, DataServerName, ActionName);
