@@ -228,11 +228,17 @@ namespace GARMEREL.Tests
                 fluig.Colaboradores.Add(new Colaborador { CompanyId = 1, ColleagueId = "mestre", Login = "mestre", Senha = "S3nh@Ecm" });
                 fluig.Pastas.Add(new Pasta { CompanyId = 1, DocumentId = 10, ParentId = 0, Descricao = "Documentos" });
                 fluig.Pastas.Add(new Pasta { CompanyId = 1, DocumentId = 11, ParentId = 10, Descricao = "Compras" });
+                fluig.Pastas.Add(new Pasta { CompanyId = 2, DocumentId = 20, ParentId = 0, Descricao = "Arquivo" });
+                fluig.Pastas.Add(new Pasta { CompanyId = 2, DocumentId = 21, ParentId = 20, Descricao = "Contratos" });
                 var endereco = new Uri(fluig.Endereco);
                 string porta = endereco.Port.ToString();
 
                 var pastas = ecm.GetUrls(endereco.Host, porta, "webdesk", "mestre", "S3nh@Ecm", "1").Tables["FOLDER"];
                 Assert.Equal(new[] { "10 1 Documentos", "11 10 Compras" }, pastas.Rows.Cast<System.Data.DataRow>().Select(r => r["Id"] + " " + r["ParentID"] + " " + r["ECM"]));
+
+                // A árvore é a da empresa pedida, em todos os níveis
+                pastas = ecm.GetUrls(endereco.Host, porta, "webdesk", "mestre", "S3nh@Ecm", "2").Tables["FOLDER"];
+                Assert.Equal(new[] { "20 1 Arquivo", "21 20 Contratos" }, pastas.Rows.Cast<System.Data.DataRow>().Select(r => r["Id"] + " " + r["ParentID"] + " " + r["ECM"]));
 
                 // O documento é enviado pelo usuário do contexto (mestre) para a pasta escolhida
                 ecm.SendSimpleDocument(endereco.Host, porta, "webdesk", "mestre", "S3nh@Ecm", "1", new byte[] { 65, 66 }, "ztecm.txt", "Relatório", 11);
