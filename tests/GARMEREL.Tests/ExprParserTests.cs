@@ -49,6 +49,39 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void Potencia_DeBaseNegativa()
+        {
+            Assert.Equal(4m, new SOLRITRAExprParser().Execute("(0 - 2) ^ 2").ToDecimal());
+        }
+
+        [Fact]
+        public void DiaDaSemana_DomingoEhUm()
+        {
+            // 03/03/2024 foi um domingo
+            Assert.Equal(1, new SOLRITRAExprParser().Execute("DAYOFWEEK('2024-03-03 08:00')").ToInteger());
+        }
+
+        [Fact]
+        public void Prestacao_TipoZeroEhNoFimDoPeriodo()
+        {
+            // Como no Excel: PMT(10%; 2; 1000; 0; 0) = -576,19 (pagamento no fim do período)
+            Assert.Equal(-576.19m, decimal.Round(new SOLRITRAExprParser().Execute("PMT(0.1, 2, 1000, 0, 0)").ToDecimal().Value, 2));
+        }
+
+        [Fact]
+        public void VariavelDeContexto_InteiroAcimaDe16Bits()
+        {
+            SOLRITRAExprParser parser = new SOLRITRAExprParser();
+            parser.CustomFunction += (sender, e) =>
+            {
+                if (e.Identifier == "CONTEXTO")
+                    e.Result = SOLRITRAExprParser.ToParserValue((object)new { Dias = 40000 });
+            };
+
+            Assert.Equal(40001, parser.Execute("CONTEXTO.Dias + 1").ToInteger());
+        }
+
+        [Fact]
         public void OperadorIncompativelComOTipo_LancaExcecaoDoParser()
         {
             SOLRITRABaseExpression expr = new SOLRITRAExprParser().Execute("'abc' - 1");
