@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using GARMEREL.Lib.Cache;
+using GARMEREL.Lib.Cache.KVSCache;
 using GARMEREL.Lib.KVStorage;
 using GARMEREL.Lib.KVStorage.Serialization;
 using Xunit;
@@ -41,6 +43,31 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void CacheLimitado_EntradaLimpaLiberaOLugar()
+        {
+            IRMSCacheService cache = CacheService.CreateLimitedSizeCache(typeof(CacheTests), "limitadoLimpo", 1, CacheIsolation.NoIsolation, true);
+            cache.Put("a", "A");
+            cache.Clear<string>("a");
+
+            cache.Put("b", "B");
+
+            Assert.True(cache.Contains<string>("b"));
+        }
+
+        [Fact]
+        public void CacheTemporizado_LimpaAsChavesDoPredicado()
+        {
+            IRMSCacheService cache = CacheService.CreateTimedCache(typeof(CacheTests), "temporizadoChaves", TimeSpan.FromMinutes(1));
+            cache.Put("a", "A");
+            cache.Put("b", "B");
+
+            cache.ClearKey<string, string>(chave => chave == "a");
+
+            Assert.False(cache.Contains<string>("a"));
+            Assert.True(cache.Contains<string>("b"));
+        }
+
+        [Fact]
         public void Isolamento_UmEscopoNaoVeAsEntradasDoOutro()
         {
             var escopo = new EscopoIsolation { Chave = "BANCO_A" };
@@ -70,6 +97,26 @@ namespace GARMEREL.Tests
             Assert.Equal(item.Codigo, lido.Codigo);
             Assert.Equal(item.Nome, lido.Nome);
             Assert.Equal(item.Data, lido.Data);
+        }
+
+        [Fact]
+        public void ValorKVS_ListaPeloSerializadorBson()
+        {
+            var serializador = new NSBsonSerializer();
+            var lista = new List<ItemCache> { new ItemCache { Codigo = 1, Nome = "A" }, new ItemCache { Codigo = 2, Nome = "B" } };
+
+            KVSValue valor = serializador.Serialize(lista, typeof(List<ItemCache>));
+            var lida = (List<ItemCache>)serializador.Deserialize(typeof(List<ItemCache>), (byte[])valor);
+
+            Assert.Equal(new[] { 1, 2 }, lida.ConvertAll(i => i.Codigo));
+        }
+
+        [Fact]
+        public void ValorKVS_DecimalMantemAFracao()
+        {
+            var cache = new KVSCacheImpl(null, null);
+
+            Assert.Equal(1.25m, cache.FromKVSValue<decimal>(cache.ToKVSValue(1.25m)));
         }
 
         public class ItemCache
