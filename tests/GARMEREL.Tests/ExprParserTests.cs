@@ -82,6 +82,13 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void OperadorNot_NegaAExpressaoLogica()
+        {
+            Assert.False(new SOLRITRAExprParser().Execute("NOT (1 < 2)").ToBool());
+            Assert.True(new SOLRITRAExprParser().Execute("NOT FALSE").ToBool());
+        }
+
+        [Fact]
         public void OperadorIncompativelComOTipo_LancaExcecaoDoParser()
         {
             SOLRITRABaseExpression expr = new SOLRITRAExprParser().Execute("'abc' - 1");
