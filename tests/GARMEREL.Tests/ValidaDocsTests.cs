@@ -12,6 +12,7 @@ namespace GARMEREL.Tests
         [InlineData("529.982.247-25", true)]
         [InlineData("529.982.247-24", false)]
         [InlineData("111.444.777-3", false)]
+        [InlineData(null, false)]
         public void CPF_ConfereDigitosVerificadores(string cpf, bool valido)
         {
             Assert.Equal(valido, SOLRITRAValidaDocs.ValidaCPF(cpf));
