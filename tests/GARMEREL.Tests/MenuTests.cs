@@ -136,6 +136,20 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void Customizacao_PosicaoAlemDoFim_EntraNoFimDaColecao()
+        {
+            var menu = NovoMenu();
+            var custom = NovaCustomizacao();
+            AddLinha(custom, "paginaNova", "menu", "Página nova", "11", "", visible: 1, position: 5, menuType: 1);
+            AddLinha(custom, "itemNovo", "grupo", "Item novo", "99", "ActNova", visible: 1, position: 5, menuType: 1);
+
+            SOLRITRAMenuBaseController.RegisterCustomMenus(menu, custom.AsEnumerable());
+
+            Assert.Equal(new[] { "pagina", "paginaNova" }, menu.Pages.OfType<SOLRITRAMenuRibbonPage>().Select(p => p.Name).ToArray());
+            Assert.Equal(new[] { "itemA", "itemB", "itemNovo" }, menu.Pages[0].Groups[0].Items.OfType<SOLRITRAMenuItem>().Select(i => i.Name).ToArray());
+        }
+
+        [Fact]
         public void Customizacao_SemLinhaParaOItem_MantemOValorPadrao()
         {
             var custom = NovaCustomizacao();
