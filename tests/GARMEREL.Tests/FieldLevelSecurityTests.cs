@@ -49,6 +49,16 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void PatchComObjetoAninhado_TodosOsCaminhosEnviados()
+        {
+            var dto = new FuncionarioDto();
+
+            dto.EnhanceWithRequestJson("{\"Nome\":\"Ana\",\"Endereco\":{\"Rua\":\"A\",\"Numero\":1}}");
+
+            Assert.Equal(new[] { "Nome", "Endereco.Rua", "Endereco.Numero" }, dto.PropertiesSentByTheUser);
+        }
+
+        [Fact]
         public void CampoBloqueadoVoltaAoDefaultNaInclusao()
         {
             var dto = new FuncionarioDto { Nome = "Ana", Salario = 5000m };
