@@ -13,6 +13,7 @@ namespace GARMEREL.Tests
     {
         public class Funcionario
         {
+            public string Chapa { get; set; }
             public string Nome { get; set; }
             public decimal Salario { get; set; }
         }
@@ -23,9 +24,12 @@ namespace GARMEREL.Tests
             public decimal Salario { get; set; }
         }
 
-        private static IFieldLevelSecurityChecker<FuncionarioDto> CriaChecker()
+        private static IFieldLevelSecurityChecker<FuncionarioDto> CriaChecker(bool comCampoSoDaEntidade = false)
         {
             var mapper = new ClassMapper<Funcionario>();
+            // Campo só da entidade (sem DTO): mapeado como PropertyMap simples, antes dos campos do DTO
+            if (comCampoSoDaEntidade)
+                mapper.MappedProperties.Add(new PropertyMap(typeof(Funcionario).GetProperty("Chapa"), mapper, "PFUNC").Table("PFUNC").Column("CHAPA"));
             foreach (string nome in new[] { "Nome", "Salario" })
             {
                 var map = new MVVMPropertyMap(typeof(Funcionario).GetProperty(nome), typeof(FuncionarioDto).GetProperty(nome), new[] { nome }, mapper, "PFUNC");
@@ -67,6 +71,19 @@ namespace GARMEREL.Tests
 
             Assert.Equal(0m, dto.Salario);
             Assert.Equal("Ana", dto.Nome);
+        }
+
+        [Fact]
+        public void CampoSoDaEntidadeAntesNaoTiraASegurancaDosCamposSeguintes()
+        {
+            var checker = CriaChecker(comCampoSoDaEntidade: true);
+            var restricoes = new[] { Restricao("CHAPA"), Restricao("SALARIO") };
+
+            Assert.Equal(new[] { "Salario" }, checker.GetDeniedViewItems(restricoes).ToList());
+
+            var dto = new FuncionarioDto { Nome = "Ana", Salario = 5000m };
+            checker.CheckForInsert(dto, restricoes);
+            Assert.Equal(0m, dto.Salario);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using GARMEREL.Lib;
 using GARMEREL.Lib.ConfigOptions;
@@ -81,6 +82,19 @@ namespace GARMEREL.Tests
 
             using (WebClient cliente = new WebClient())
                 Assert.Equal("framework", (string)JObject.Parse(cliente.DownloadString(Dados + "app/getUserData"))["login"]);
+        }
+
+        [Fact]
+        public void Servicos_ListaRespeitaInicioELimite()
+        {
+            using (WebClient cliente = new WebClient())
+            {
+                // Dois serviços na lista (GLB e SOLRITRA): o limite corta e o início sem limite traz o resto
+                JArray primeiro = JArray.Parse(cliente.DownloadString(Dados + "GetAvailableServices?start=0&limit=1"));
+                Assert.Equal(new[] { "GLB" }, primeiro.Select(s => (string)s["name"]).ToArray());
+                JArray resto = JArray.Parse(cliente.DownloadString(Dados + "GetAvailableServices?start=1&limit=0"));
+                Assert.Equal(new[] { "SOLRITRA" }, resto.Select(s => (string)s["name"]).ToArray());
+            }
         }
 
         /// <summary> Senha de serviço errada enquanto ativo. </summary>

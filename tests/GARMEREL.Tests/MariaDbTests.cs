@@ -27,6 +27,17 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void DbServices_NovoDbServicesNaMesmaConexaoExecutaConsulta()
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", ConnectionString))
+            {
+                IDbServices novo = dbs.CreateNewDbServices(dbs);
+                Assert.Equal(ProviderType.MysqlClient, novo.ProviderType);
+                Assert.Equal(1L, Convert.ToInt64(novo.QueryValue(null, "SELECT 1")));
+            }
+        }
+
+        [Fact]
         public void DbServices_PreencheDataSetEGravaAlteracao()
         {
             using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", ConnectionString))
