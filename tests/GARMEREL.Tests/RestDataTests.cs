@@ -9,10 +9,12 @@ using GARMEREL.Lib;
 using GARMEREL.Lib.ConfigOptions;
 using GARMEREL.Lib.Data;
 using GARMEREL.Lib.Data.ORM;
+using GARMEREL.Lib.Interfaces.ORM;
 using GARMEREL.Lib.Interfaces.RestService;
 using GARMEREL.Lib.Server;
 using GARMEREL.Lib.Server.FrameHTML;
 using GARMEREL.Lib.Server.NotifyServer.Domain;
+using GARMEREL.Lib.Server.NotifyServer.Infra;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -257,6 +259,15 @@ namespace GARMEREL.Tests
                     "SELECT NotifyServerName, ExecutorName, ServerName, LastPoolDate FROM GNOTIFYSERVEREXECUTION " +
                     "WHERE NotifyServerName = 'ZTESTEREST' ORDER BY ExecutorName", 2, 2);
                 Assert.Equal(new[] { "E3", "E4" }, pagina.Select(c => c.ExecutorName).ToArray());
+
+                // Coluna de ordenação do mapeamento: pedida crescente vem crescente; com "-", decrescente
+                var mapa = new ControllerClassMapper();
+                mapa.CustomOrderColumnsDictionary["servidor"] = new[] { new OrderByProperty(mapa.GetPropertyMap("ServerName")) };
+                var filtro = new NameValueCollection { { "NotifyServerName", "ZTESTEREST" } };
+                string sql = orm.SqlBuilder.SqlSelectFieldsAndOrdered(mapa, null, new[] { "servidor" }, filtro, out IDictionary<string, object> args);
+                Assert.Equal(new[] { "S1", "S2", "S3", "S4", "S5" }, orm.GetList<ControllerModel>(sql, 0, 10, args).Select(c => c.ServerName).ToArray());
+                sql = orm.SqlBuilder.SqlSelectFieldsAndOrdered(mapa, null, new[] { "-servidor" }, filtro, out args);
+                Assert.Equal(new[] { "S5", "S4", "S3", "S2", "S1" }, orm.GetList<ControllerModel>(sql, 0, 10, args).Select(c => c.ServerName).ToArray());
 
                 dbs.QueryExec("DELETE FROM GNOTIFYSERVEREXECUTION WHERE NOTIFYSERVERNAME = 'ZTESTEREST'");
             }
