@@ -163,6 +163,32 @@ namespace GARMEREL.Tests
             }
         }
 
+        [Fact]
+        public void FiltroDoUsuario_EntraNoWhereEOResto_DaConsultaFica()
+        {
+            // Filtro 99013 do usuário na tabela GUSUARIO: só o próprio usuário
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GFILTROUSUARIO WHERE CODCOLIGADA = 1 AND CODUSUARIO = :1", Usuario);
+                dbs.QueryExec("DELETE FROM GCONDICAO WHERE CODCOLIGADA = 1 AND IDFILTRO = 99013");
+                dbs.QueryExec("DELETE FROM GFILTROS WHERE CODCOLIGADA = 1 AND ID = 99013");
+                dbs.QueryExec("INSERT INTO GFILTROS (CODCOLIGADA, ID, CODAPLICACAO, TABELA, DESCRICAO, CODUSUARIO, " + Controle + ") " +
+                              "VALUES (1, 99013, 'G', 'GUSUARIO', 'Só o usuário', :1, " + Valores + ")", Usuario);
+                dbs.QueryExec("INSERT INTO GCONDICAO (CODCOLIGADA, IDFILTRO, ID, CAMPO, OPERADOR, VALOR, ORDEM, " + Controle + ") " +
+                              "VALUES (1, 99013, 1, 'CODUSUARIO', '=', :1, 1, " + Valores + ")", Usuario);
+                dbs.QueryExec("INSERT INTO GFILTROUSUARIO (CODCOLIGADA, CODUSUARIO, TABELA, IDFILTRO, " + Controle + ") " +
+                              "VALUES (1, :1, 'GUSUARIO', 99013, " + Valores + ")", Usuario);
+
+                DataTable tabela = new DataTable("GUSUARIO");
+                tabela.Columns.Add("CODUSUARIO", typeof(string));
+                string sql = SOLRITRAUserFilter.AddFilter(dbs, 1, "G", Usuario, tabela,
+                    "SELECT CODUSUARIO FROM GUSUARIO /*WHERE*/ ORDER BY CODUSUARIO");
+
+                Assert.Contains("WHERE", sql);
+                Assert.EndsWith("ORDER BY CODUSUARIO", sql.TrimEnd());
+            }
+        }
+
         #endregion
 
         #region Job 15: chat de mensagens
@@ -186,6 +212,30 @@ namespace GARMEREL.Tests
                 Assert.Equal(Usuario, gravada["CODUSUARIOTO"]);
                 Assert.NotEqual(DBNull.Value, gravada["DATEREAD"]);
             }
+        }
+
+        [Fact]
+        public void Chat_MensagemGravadaAntesDaPartidaLidaEArquivadaSemCache()
+        {
+            // Mensagem que já estava no banco quando o Host subiu: o destinatário não tem nada no cache
+            const string destino = "ztchatsemcache";
+            int codigo = 990000 + new Random().Next(9999);
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GMESSAGECHAT WHERE CODUSUARIOTO = :1 OR CODMESSAGE = :2", destino, codigo);
+                dbs.QueryExec("INSERT INTO GMESSAGECHAT (CODMESSAGE, MESSAGETEXT, MESSAGEDATE, CODUSUARIOSENDER, CODUSUARIOTO, PUSHTOCLIENT, " + Controle + ") " +
+                              "VALUES (:1, 'Olá', $DATE, 'mestre', :2, 1, " + Valores + ")", codigo, destino);
+            }
+
+            using (var server = new SOLRITRAMessageChatServer())
+            {
+                server.MarkMessageAsRead(destino, codigo);
+                server.ArchiveMessage(destino, codigo);
+                Assert.Equal(0, server.GetUsersCount(new List<GARMEREL.Lib.Interfaces.Server.SOLRITRAMessageChatProfile>()));
+            }
+
+            using (IDbServices dbs = NovoDbs())
+                Assert.Equal(0, Convert.ToInt32(dbs.QueryValue(-1, "SELECT PUSHTOCLIENT FROM GMESSAGECHAT WHERE CODMESSAGE = :1", codigo)));
         }
 
         #endregion
