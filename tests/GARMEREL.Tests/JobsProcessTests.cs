@@ -132,5 +132,21 @@ namespace GARMEREL.Tests
             Assert.Null(proc.Exception);
             Assert.Null(proc.StatusMessage);
         }
+
+        [Fact]
+        public void LogEmArquivo_LidoEnquantoOProcessoAindaEscreve()
+        {
+            IRMSServerLog log = SOLRITRAServerLog.CreateSOLRITRAServerLog("ztprocesso", Guid.NewGuid().ToString("N"));
+            log.Open("LOG");
+            try
+            {
+                log.Write("LOG", "primeira etapa concluída");
+                Assert.Contains("primeira etapa concluída", log.GetLog("LOG"));
+            }
+            finally
+            {
+                log.Close("LOG");
+            }
+        }
     }
 }
