@@ -105,6 +105,33 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void Mail_HtmlComImagemDeArquivoChegaAoSmtp()
+        {
+            using (var smtp = new LicenceMailTests.SmtpListener())
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GSERVIDOREMAIL WHERE CODCOLIGADA IN (0, 1)");
+                dbs.QueryExec("INSERT INTO GSERVIDOREMAIL (CODCOLIGADA, SERVIDOR, PORTA, USARSSL, AUTENTICA, NOMEREMETENTE, EMAILREMETENTE, " +
+                              "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (0, '127.0.0.1', :1, 'F', 'F', 'Sistema', " +
+                              "'sistema@garmerel.local', 'teste', $DATE, 'teste', $DATE)", smtp.Port);
+                var mail = Servidor<IRMSMailServer>("SOLRITRAMailServer");
+                mail.ClearCache();
+
+                // Imagem cujo nome de arquivo tem "base64" (não é um data URI): o envio não pode ficar preso nela
+                var envio = System.Threading.Tasks.Task.Run(() => mail.Send(new SOLRITRAMailParams
+                {
+                    CodColigada = 1, CodSistema = "G", CodUsuario = Usuario, Subject = "Aviso com logo", IsHTMLBody = true,
+                    Body = "<html><body><p>Relatório</p><img src=\"logo_base64.png\" /></body></html>",
+                    To = new List<string> { "ana@garmerel.local" }, Timeout = 10000
+                }));
+
+                Assert.True(envio.Wait(30000));
+                Assert.True(smtp.Session.Wait(10000));
+                Assert.Contains("Aviso com logo", smtp.Data);
+            }
+        }
+
+        [Fact]
         public void Nps_UsuarioComPessoaEnviaOsDadosDaPessoa()
         {
             using (IDbServices dbs = NovoDbs())
