@@ -78,6 +78,8 @@ namespace GARMEREL.Tests
 
             protected override Type GetApplicationParamsType() => typeof(ParametrosTeste);
 
+            public void MarcaModificado(string id) => SetCacheModified(id);
+
             protected override void DoReadData(DataSet dataSet, params object[] parameters)
                 => DBS.QueryFill(dataSet, "GPARAMETROSSISTEMA", "SELECT * FROM GPARAMETROSSISTEMA WHERE CODIGO LIKE :1", parameters[0] + ".%");
         }
@@ -103,6 +105,28 @@ namespace GARMEREL.Tests
             Assert.Equal("depois", Convert.ToString(_dbs.QueryValue(null, "SELECT VALOR FROM GPARAMETROSSISTEMA WHERE ID = 990001")));
             Assert.Equal(1, Convert.ToInt32(_dbs.QueryValue(0, "SELECT COUNT(*) FROM GCACHEPARAMS WHERE CLASSNAME = :1", typeof(ParametrosTeste).FullName)));
             Assert.Equal("depois", ((ParametrosTeste)SOLRITRAApplicationParamsBase.ReadParams(nameof(ParamsServerTeste), "ZTJOBSB")).Url);
+
+            _dbs.QueryExec("DELETE FROM GPARAMETROSSISTEMA WHERE ID = 990001");
+        }
+
+        [Fact]
+        public void Params_MarcadoComoModificadoPeloServidor_ReleOValorDoBanco()
+        {
+            Registrar(typeof(ParamsServerTeste));
+            _dbs.QueryExec("DELETE FROM GPARAMETROSSISTEMA WHERE ID = 990001");
+            _dbs.QueryExec("INSERT INTO GPARAMETROSSISTEMA (ID, CODIGO, VALOR, TIPO) VALUES (990001, 'ZTJOBSB.URL', 'antes', 'S')");
+            _dbs.QueryExec("DELETE FROM GCACHEPARAMS WHERE CLASSNAME = :1", typeof(ParametrosTeste).FullName);
+            SOLRITRAParamsCacheServer.ClearCacheByClassName(typeof(ParametrosTeste).FullName, new object[] { "ZTJOBSB" });
+            Assert.Equal("antes", ((ParametrosTeste)SOLRITRAApplicationParamsBase.ReadParams(nameof(ParamsServerTeste), "ZTJOBSB")).Url);
+
+            // Alterado por fora e marcado como modificado pelo servidor: sai do cache deste processo e fica marcado para os outros
+            _dbs.QueryExec("UPDATE GPARAMETROSSISTEMA SET VALOR = 'por fora' WHERE ID = 990001");
+            using (var server = new ParamsServerTeste())
+                server.MarcaModificado("ZTJOBSB");
+
+            Assert.Equal("por fora", ((ParametrosTeste)SOLRITRAApplicationParamsBase.ReadParams(nameof(ParamsServerTeste), "ZTJOBSB")).Url);
+            Assert.Equal(1, Convert.ToInt32(_dbs.QueryValue(0, "SELECT COUNT(*) FROM GCACHEPARAMS WHERE CLASSNAME = :1 AND UNIQUEID = :2",
+                typeof(ParametrosTeste).FullName, typeof(ParametrosTeste).FullName + "-ZTJOBSB")));
 
             _dbs.QueryExec("DELETE FROM GPARAMETROSSISTEMA WHERE ID = 990001");
         }
