@@ -7,8 +7,7 @@ namespace GARMEREL.Lib.Data
     public static class SOLRITRALogConfig
     {
         /// <summary>
-        /// Indica se o log de servidor está configurado. A configuração virá do Settings (G5);
-        /// até lá o log de servidor fica desligado, a menos que o host o ligue.
+        /// Indica se o log de servidor está configurado: desligado, a menos que o host o ligue.
         /// </summary>
         public static bool ServerConfigurationExists { get; set; }
     }

@@ -10,7 +10,7 @@ namespace GARMEREL.Lib.Monitoring.Tracklog
     /// </para>
     /// <para>
     /// Os perfis (Database_Query, SOLRITRAInitAll, UseClientConfig, Production, Cloud, Audit, OperationTarget)
-    /// identificam a origem da entrada; os destinos de cada perfil virão do Settings (G5). Até lá seguem o destino padrão.
+    /// identificam a origem da entrada e seguem o destino padrão.
     /// </para>
     /// </summary>
     [Flags]

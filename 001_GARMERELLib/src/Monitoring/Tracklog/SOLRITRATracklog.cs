@@ -37,7 +37,7 @@ namespace GARMEREL.Lib.Monitoring.Tracklog
 
         /// <summary>
         /// Nível mínimo gravado: Verbose e Debug ficam de fora.
-        /// Virá do Settings (G5); até lá vale Information.
+        /// Não vem do Settings.
         /// </summary>
         private const Level MinimumLevel = Level.Information;
 
@@ -47,7 +47,7 @@ namespace GARMEREL.Lib.Monitoring.Tracklog
 
         /// <summary>
         /// Pasta dos arquivos de log. Padrão: pasta "Log" ao lado dos assemblies
-        /// (o LOGPATH da configuração substituirá o padrão quando o Settings (G5) existir).
+        /// (o LOGPATH do Settings não a muda).
         /// </summary>
         public static string LogPath
         {
