@@ -1,4 +1,4 @@
--- Área 12: jobs e processos (issue 14, grupo G12).
+-- Jobs e processos.
 -- Tabelas que o servidor de jobs, os dados de jobs (SOLRITRAJobData), o log dos processos (SOLRITRAServerLog),
 -- o progresso (SOLRITRAExecProgress), o fatiamento (SOLRITRASliceableData), a fila antiga (SOLRITRAOldJobServer),
 -- o verificador de agendamento de relatórios e o diagnóstico dos servidores de jobs leem e gravam,

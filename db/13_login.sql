@@ -1,7 +1,7 @@
--- Área 13: login, segurança e senha (issue 15, grupo G13).
+-- Login, segurança e senha.
 -- Tabelas que SOLRITRALogin, SOLRITRALoginServer, a troca/recuperação de senha e a checagem de CRC leem,
 -- com as colunas que o SQL do código usa, na forma mais simples (MariaDB). Aplicado por db/start-mariadb.sh.
--- CREATE TABLE IF NOT EXISTS: outras áreas podem criar as mesmas tabelas (GPARAMS, GCOLIGADA, GSISTEMA...).
+-- CREATE TABLE IF NOT EXISTS: outros arquivos de db/ podem criar as mesmas tabelas (GPARAMS, GCOLIGADA, GSISTEMA...).
 
 -- Usuários
 CREATE TABLE IF NOT EXISTS GUSUARIO (

@@ -1,4 +1,4 @@
--- GARMEREL - esquema do menu (G14), MariaDB.
+-- GARMEREL - esquema do menu, MariaDB.
 -- Tabelas lidas pelo SOLRITRAMenuServer, SOLRITRAMenuServerMetadataServer e SOLRITRAMenuBaseController:
 -- GMODULO (módulos), GSEGMENTO (segmentos dos módulos), GMENU (controladores de menu por módulo),
 -- GMENUCUSTOM (customização dos menus web) e GMENUHTML (menu HTML).

@@ -1,4 +1,4 @@
--- Área 15: log crítico (issue 5, grupo G4).
+-- Log crítico.
 -- Registros do log crítico que o SOLRITRASnowdenServer leva ao banco a partir dos arquivos "CriticalLog" da pasta de log
 -- (gravados pelo SOLRITRASnowden) e envia ao fabricante (DATAENVIO); o SOLRITRACriticalLogServer apaga os de mais de 15 dias.
 -- Aplicado por db/start-mariadb.sh; idempotente.

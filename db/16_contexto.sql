@@ -1,4 +1,4 @@
--- Área 16: contexto do usuário (SOLRITRAContextServer: opções de cada propriedade do contexto, CheckCRCNewCol,
+-- Contexto do usuário (SOLRITRAContextServer: opções de cada propriedade do contexto, CheckCRCNewCol,
 -- GetCurrentContextStr) e pessoa do usuário (NpsService.GetUserInfo).
 -- As opções do contexto leem tabelas de outros produtos (filial, localidade, projeto, biblioteca, educacional, folha,
 -- contabilidade): aqui só as colunas que o SQL do servidor nomeia. Sem linhas, a propriedade fica sem opções.

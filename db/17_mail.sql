@@ -1,4 +1,4 @@
--- Área 17: e-mail (grupo G17).
+-- E-mail.
 -- Parâmetros do servidor SMTP por coligada (coligada 0: os globais) que o SOLRITRAMailModule lê a cada envio, e o log
 -- dos e-mails enviados, gravado quando GPARAMS.GRAVALOGEMAIL = 1. Aplicado por db/start-mariadb.sh; idempotente.
 

@@ -1,4 +1,4 @@
--- Área 18: filtros de segurança por usuário e por perfil (SOLRITRAUserFilter, SOLRITRAContextServer, SOLRITRAExtSecurity),
+-- Filtros de segurança por usuário e por perfil (SOLRITRAUserFilter, SOLRITRAContextServer, SOLRITRAExtSecurity),
 -- ações sugeridas por coluna (SOLRITRAFilterServer.GetSugestedAction) e anexos de actions, os "detail actions"
 -- (SOLRITRAActionInfServer), nos escopos global, por perfil e por usuário. Os filtros nomeados (IDFILTRO) são os de
 -- GFILTROS/GCONDICAO. Aplicado por db/start-mariadb.sh; idempotente.

@@ -1,6 +1,6 @@
--- Área 19: REST de dados do FrameHTML e ORM (issues 11 e 13).
+-- REST de dados do FrameHTML e ORM.
 -- Tabela do modelo ORM ControllerModel (ControllerClassMapper): controladores dos executores do NotifyServer.
--- CREATE TABLE IF NOT EXISTS: a área do NotifyServer pode criar a mesma tabela.
+-- CREATE TABLE IF NOT EXISTS: o arquivo do NotifyServer (24_notify.sql) pode criar a mesma tabela.
 
 CREATE TABLE IF NOT EXISTS GNOTIFYSERVEREXECUTION (
   NOTIFYSERVERNAME VARCHAR(100) NOT NULL,

@@ -1,4 +1,4 @@
--- Área 23: utilidades de segurança e segurança de campos (issue 8, grupo G7), imagens (SOLRITRAImageModule).
+-- Utilidades de segurança e segurança de campos, imagens (SOLRITRAImageModule).
 -- Tabelas que SOLRITRASecurityUtilsMod, SOLRITRAFieldLevelSecurityModule e SOLRITRAImageModule leem e gravam,
 -- com as colunas que o SQL do código usa, na forma mais simples (MariaDB). Aplicado por db/start-mariadb.sh.
 -- GUSUARIO, GPERMIS, GPERFIL e GUSRPERFIL vêm de 13_login.sql.

@@ -1,7 +1,7 @@
--- Área 24: serviços em segundo plano (notify servers), alertas e histórico de gráficos (issue 20, grupo G18).
+-- Serviços em segundo plano (notify servers), alertas e histórico de gráficos.
 -- GNOTIFYSERVEREXECUTION: controlador eleito de cada executor de notify server (um servidor por executor e alias),
 -- lido e gravado por NotifyServer/Infra/ControllerRepository.
--- CREATE TABLE IF NOT EXISTS: outras áreas podem criar as mesmas tabelas.
+-- CREATE TABLE IF NOT EXISTS: outros arquivos de db/ podem criar as mesmas tabelas.
 
 CREATE TABLE IF NOT EXISTS GNOTIFYSERVEREXECUTION (
   NOTIFYSERVERNAME VARCHAR(100) NOT NULL,

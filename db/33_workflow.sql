@@ -1,7 +1,7 @@
--- Área 33: fluxos de trabalho de DataServer (issue 17, grupo G15).
+-- Fluxos de trabalho de DataServer.
 -- Tabelas que o SOLRITRADataServerWorkflowServer e os módulos de fluxo (SOLRITRADataServerWorkflowECMModule)
 -- leem e gravam, com as colunas que o SQL do código usa, na forma mais simples (MariaDB).
--- CREATE TABLE IF NOT EXISTS: as tabelas gerais (GPARAMETROSSISTEMA, GAUTOINC) podem vir de outras áreas.
+-- CREATE TABLE IF NOT EXISTS: as tabelas gerais (GPARAMETROSSISTEMA, GAUTOINC) podem vir de outros arquivos de db/.
 
 -- Fluxo configurado para um DataServer/ação (TIPO: 1 = RM CRM, 2 = VALRELIN ECM).
 CREATE TABLE IF NOT EXISTS GDATASERVERWORKFLOW (
@@ -123,7 +123,7 @@ CREATE TABLE IF NOT EXISTS GPARAMETROSSISTEMA (
 );
 
 -- O SOLRITRASystemParamsManager grava e lê TIPO como um caractere ('C' lógico, 'I' inteiro, 'T' texto, 'L' lookup, 'P' senha...):
--- acerta a coluna quando outra área a criou como INT.
+-- acerta a coluna quando outro arquivo de db/ a criou como INT.
 ALTER TABLE GPARAMETROSSISTEMA MODIFY COLUMN TIPO CHAR(1) NULL;
 
 -- Autoincrementos (SOLRITRAAutoInc): IDDATASERVERWORKFLOW, IDDATASERVERWORKFLOWSTATE, IDDATASERVERWORKFLOWITEM.

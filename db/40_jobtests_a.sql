@@ -1,7 +1,7 @@
--- Tabelas dos jobs 10, 11, 13 e 15 (JOBS.md) com as colunas que o SQL do produto nomeia.
+-- Tabelas do MDI, do último contexto do usuário, dos filtros salvos e do chat, com as colunas que o SQL do produto nomeia.
 -- Idempotente: CREATE TABLE IF NOT EXISTS / ADD COLUMN IF NOT EXISTS.
 
--- Job 10: blobs de layout do MDI (RMMdiServer.SaveMDIInfo/GetMDIInfo)
+-- Blobs de layout do MDI (RMMdiServer.SaveMDIInfo/GetMDIInfo)
 CREATE TABLE IF NOT EXISTS GMDIINFO (
   CODUSUARIO VARCHAR(50) NOT NULL,
   NOME VARCHAR(100) NOT NULL,
@@ -13,7 +13,7 @@ CREATE TABLE IF NOT EXISTS GMDIINFO (
   PRIMARY KEY (CODUSUARIO, NOME)
 );
 
--- Job 11: último contexto do usuário (SOLRITRAContextServer.SetLastContext/GetLastContext)
+-- Último contexto do usuário (SOLRITRAContextServer.SetLastContext/GetLastContext)
 ALTER TABLE GULTIMOCONTEXTOUSUARIO
   ADD COLUMN IF NOT EXISTS CODUSUARIOSERVICO VARCHAR(50) NULL,
   ADD COLUMN IF NOT EXISTS IDPRJ INT NULL,
@@ -30,7 +30,7 @@ ALTER TABLE GULTIMOCONTEXTOUSUARIO
   ADD COLUMN IF NOT EXISTS RECMODIFIEDBY VARCHAR(50) NULL,
   ADD COLUMN IF NOT EXISTS RECMODIFIEDON DATETIME NULL;
 
--- Job 13: filtros salvos (SOLRITRAFilterServer)
+-- Filtros salvos (SOLRITRAFilterServer)
 CREATE TABLE IF NOT EXISTS GFILTROS (
   CODCOLIGADA SMALLINT NOT NULL,
   ID INT NOT NULL,
@@ -76,7 +76,7 @@ CREATE TABLE IF NOT EXISTS GCONDICAO (
   PRIMARY KEY (CODCOLIGADA, IDFILTRO, ID)
 );
 
--- Job 15: mensagens do chat (SOLRITRAMessageChatServer)
+-- Mensagens do chat (SOLRITRAMessageChatServer)
 CREATE TABLE IF NOT EXISTS GMESSAGECHAT (
   CODMESSAGE INT NOT NULL,
   MESSAGETEXT VARCHAR(4000) NULL,
@@ -92,7 +92,7 @@ CREATE TABLE IF NOT EXISTS GMESSAGECHAT (
   PRIMARY KEY (CODMESSAGE)
 );
 
--- Job 10: uso das ações pelo usuário (SOLRITRAUserActionPrefServer, RMMdiServer)
+-- Uso das ações pelo usuário (SOLRITRAUserActionPrefServer, RMMdiServer)
 CREATE TABLE IF NOT EXISTS GBKACTION (
   IDACTION VARCHAR(100) NOT NULL,
   DESCRICAO VARCHAR(255) NULL,

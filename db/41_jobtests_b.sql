@@ -1,7 +1,7 @@
--- Tabelas dos jobs 19 (GCACHEPARAMS), 20 (preferências do usuário), 22 (CEP), 33 (proteção de dados) e 35 (NPS),
+-- Tabelas do cache de parâmetros (GCACHEPARAMS), das preferências do usuário, do CEP, da proteção de dados e do NPS,
 -- com as colunas que o SQL do produto nomeia. Idempotente: só cria o que falta.
 
--- Job 19: marca de modificação do cache das classes de parâmetros (SOLRITRAParamsServer)
+-- Marca de modificação do cache das classes de parâmetros (SOLRITRAParamsServer)
 CREATE TABLE IF NOT EXISTS GCACHEPARAMS (
   CLASSNAME VARCHAR(255) NOT NULL,
   UNIQUEID VARCHAR(500) NOT NULL,
@@ -10,7 +10,7 @@ CREATE TABLE IF NOT EXISTS GCACHEPARAMS (
   PRIMARY KEY (CLASSNAME, UNIQUEID)
 );
 
--- Job 20: preferências (linhas), layouts e ações de grade, preferências de copiar/colar (SOLRITRAUserPrefsServer)
+-- Preferências (linhas), layouts e ações de grade, preferências de copiar/colar (SOLRITRAUserPrefsServer)
 CREATE TABLE IF NOT EXISTS GUSRPAR (
   CODUSUARIO VARCHAR(20) NOT NULL,
   CODSISTEMA VARCHAR(1) NOT NULL,
@@ -42,7 +42,7 @@ CREATE TABLE IF NOT EXISTS GUSRCOPYPASTEPREFS (
   PRIMARY KEY (CODUSUARIO, EDITFORMNAME)
 );
 
--- Job 22: base de CEP (RMSCEPServer)
+-- Base de CEP (RMSCEPServer)
 CREATE TABLE IF NOT EXISTS GETD (
   CODETD VARCHAR(2) NOT NULL PRIMARY KEY,
   NOME VARCHAR(60) NULL,
@@ -89,7 +89,7 @@ CREATE TABLE IF NOT EXISTS GCEPESPECIAL (
   RECCREATEDBY VARCHAR(50) NULL, RECCREATEDON DATETIME NULL, RECMODIFIEDBY VARCHAR(50) NULL, RECMODIFIEDON DATETIME NULL
 );
 
--- Job 33: dicionário (GDIC, também lido por filtros e campos do usuário) e log de leitura de dados protegidos
+-- Dicionário (GDIC, também lido por filtros e campos do usuário) e log de leitura de dados protegidos
 CREATE TABLE IF NOT EXISTS GDIC (
   TABELA VARCHAR(30) NOT NULL,
   COLUNA VARCHAR(30) NOT NULL,
@@ -108,7 +108,7 @@ ALTER TABLE GDIC ADD COLUMN IF NOT EXISTS ACTION VARCHAR(100) NULL, ADD COLUMN I
   ADD COLUMN IF NOT EXISTS ACTIONSEARCHFIELD VARCHAR(255) NULL, ADD COLUMN IF NOT EXISTS SECCOLNAME VARCHAR(30) NULL,
   ADD COLUMN IF NOT EXISTS SECCOLIGADACOLUMN VARCHAR(30) NULL;
 
--- Job 35: histórico de respostas da pesquisa NPS (NpsAnswerHistoryRepository grava sem as colunas de controle)
+-- Histórico de respostas da pesquisa NPS (NpsAnswerHistoryRepository grava sem as colunas de controle)
 CREATE TABLE IF NOT EXISTS GNPSANSWERHISTORY (
   ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   PRODUCTNAME VARCHAR(100) NULL,
@@ -118,7 +118,7 @@ CREATE TABLE IF NOT EXISTS GNPSANSWERHISTORY (
   RECCREATEDBY VARCHAR(50) NULL, RECCREATEDON DATETIME NULL, RECMODIFIEDBY VARCHAR(50) NULL, RECMODIFIEDON DATETIME NULL
 );
 
--- Job 33: configuração da auditoria (sem linha: auditoria desligada) e log de leitura de dados protegidos
+-- Configuração da auditoria (sem linha: auditoria desligada) e log de leitura de dados protegidos
 -- (SOLRITRADataProtectionModule.WriteViewLog grava com a auditoria ligada)
 CREATE TABLE IF NOT EXISTS ZAUDITCONFIG (
   AUDITSCHEMANAME VARCHAR(128) NULL,

@@ -1,4 +1,4 @@
--- Tabelas do job 32 (campos complementares: GDEFCOMPL, GCAMPOS, GCONSIST, GDICDATAPROTECTION), com as colunas que o
+-- Tabelas dos campos complementares (GDEFCOMPL, GCAMPOS, GCONSIST, GDICDATAPROTECTION), com as colunas que o
 -- SQL do produto nomeia (SOLRITRAUserFieldsDefComplServer, SOLRITRAUserFieldsSchema). Idempotente: só cria o que falta.
 
 CREATE TABLE IF NOT EXISTS GDEFCOMPL (
@@ -51,7 +51,7 @@ CREATE TABLE IF NOT EXISTS GDICDATAPROTECTION (
   PRIMARY KEY (TABELA, COLUNA)
 );
 
--- Tabela de dados com um campo complementar, usada pelos testes do job 32
+-- Tabela de dados com um campo complementar, usada pelos testes dos campos complementares
 CREATE TABLE IF NOT EXISTS ZTJOBSCCOMPL (
   CODCOLIGADA SMALLINT NOT NULL,
   ID INT NOT NULL,
