@@ -8,10 +8,10 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Membros deixados para depois pelos grupos G2, G4 e G7: senha (BCrypt) no login, claims do principal,
+    /// Senha (BCrypt) no login, claims do principal,
     /// variáveis de contexto dos filtros, alias sem principal, isolamento de cache por banco e criptografia por chave de código.
     /// </summary>
-    public class LeftoversTests : IDisposable
+    public class ContextAndCryptTests : IDisposable
     {
         private readonly System.Security.Principal.IPrincipal _principalOriginal = Thread.CurrentPrincipal;
 
