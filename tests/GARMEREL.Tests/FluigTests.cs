@@ -12,7 +12,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Integração com o Fluig (G15): os parâmetros do Fluig vêm de GPARAMS (SOLRITRAFluigMod.GetParamsFluig, que valida o
+    /// Integração com o Fluig: os parâmetros do Fluig vêm de GPARAMS (SOLRITRAFluigMod.GetParamsFluig, que valida o
     /// administrador no ECMColleagueService); as atividades do usuário numa solicitação (GetActiveStatesColleagueID) pedem ao
     /// SOLRITRAFluigIntegrationServer o colaborador do Fluig ligado ao usuário do RM (GUSUARIO, pelo ColleagueService) e
     /// consultam o WorkflowEngineService com ele; o RMSECMServices lê as pastas e envia documentos ao ECM; tudo contra o

@@ -10,7 +10,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Jobs 6, 10, 11, 13, 15 e 16 (JOBS.md) no MariaDB, pelos servidores do produto no contexto de um usuário
+    /// Integridade por CRC, MDI, contexto do usuário, filtros, chat de mensagens e hash das senhas no MariaDB, pelos servidores do produto no contexto de um usuário
     /// do alias CorporeRM (tabelas em db/40_jobtests_a.sql).
     /// </summary>
     public class JobsATests : IDisposable
@@ -37,7 +37,7 @@ namespace GARMEREL.Tests
             return SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString);
         }
 
-        #region Job 6: integridade por CRC
+        #region Integridade por CRC
 
         [Fact]
         public void CrcAutzMenu_LinhaEditadaAMaoNaoConfereMais()
@@ -68,7 +68,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 10: MDI
+        #region MDI
 
         [Fact]
         public void Mdi_LayoutGravadoELidoDeVolta()
@@ -109,7 +109,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 11: contexto do usuário
+        #region Contexto do usuário
 
         [Fact]
         public void Contexto_UltimoContextoGravadoELidoDeVolta()
@@ -138,7 +138,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 13: filtros
+        #region Filtros
 
         [Fact]
         public void Filtro_SalvoELidoPeloSeuUsuarioENaoPorOutro()
@@ -191,7 +191,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 15: chat de mensagens
+        #region Chat de mensagens
 
         [Fact]
         public void Chat_MensagemEnviadaAoUsuarioELidaPorEle()
@@ -240,7 +240,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 16: hash das senhas
+        #region Hash das senhas
 
         [Fact]
         public void Hash_ComParametroDoNovoHash_SenhaMD5PassaASHA512()

@@ -18,7 +18,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Jobs 19–22, 33, 35 e 36 no MariaDB, pelo código do produto: auto-incremento (GAUTOINC), CEP, parâmetros de aplicação
+    /// No MariaDB, pelo código do produto: auto-incremento (GAUTOINC), CEP, parâmetros de aplicação
     /// (GCACHEPARAMS), preferências do usuário, proteção de dados (GDIC), NPS e multi-tenant (GPARAMS.TENANTID).
     /// </summary>
     public class JobsBTests : IDisposable
@@ -61,7 +61,7 @@ namespace GARMEREL.Tests
             Thread.CurrentPrincipal = _principalOriginal;
         }
 
-        #region Job 19: parâmetros de aplicação
+        #region Parâmetros de aplicação
 
         /// <summary> Classe de parâmetros de um sistema: um valor por linha de GPARAMETROSSISTEMA (CODIGO → VALOR). </summary>
         public class ParametrosTeste : SOLRITRAApplicationParamsBase
@@ -133,7 +133,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 20: preferências do usuário
+        #region Preferências do usuário
 
         [Fact]
         public void GridLayout_GravadoParaOUsuarioDoContexto_VoltaPeloNome()
@@ -153,7 +153,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 33: proteção de dados
+        #region Proteção de dados
 
         [Fact]
         public void ProtecaoDeDados_SoCamposAnonimizaveisDoGDIC()
@@ -204,7 +204,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 35: NPS
+        #region NPS
 
         [Fact]
         public async System.Threading.Tasks.Task Nps_RespostaPublicadaFicaNoHistoricoEAdiaAProximaPesquisa()
@@ -229,7 +229,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 36: multi-tenant
+        #region Multi-tenant
 
         [Fact]
         public void MultiTenant_SemTenantId_OExecutorCriaUmEOCrcDoGParamsSegueValido()
@@ -251,7 +251,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 21: auto-incremento
+        #region Auto-incremento
 
         [Fact]
         public void AutoInc_NovoContadorComecaEm1EDepoisSegueConsecutivo()
@@ -269,7 +269,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 22: CEP
+        #region CEP
 
         [Fact]
         public void Cep_PorCodigo_DevolveLogradouroBairroCidadeEUf()

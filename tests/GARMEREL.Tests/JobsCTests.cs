@@ -12,7 +12,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Jobs 32, 34, 37 e 38 no MariaDB, pelo código do produto: campos complementares (GDEFCOMPL/GDIC), exportação de
+    /// No MariaDB, pelo código do produto: campos complementares (GDEFCOMPL/GDIC), exportação de
     /// documento para a máquina local, versão do banco (GPARAMS.VERSAOBASE), armazenamento de arquivos do servidor e locale.
     /// </summary>
     public class JobsCTests : IDisposable
@@ -46,7 +46,7 @@ namespace GARMEREL.Tests
             Thread.CurrentPrincipal = _principalOriginal;
         }
 
-        #region Job 32: campos complementares
+        #region Campos complementares
 
         /// <summary> Campo complementar OBSERVACAO (varchar 40) de ZTJOBSCCOMPL, registrado em GDEFCOMPL e GDIC. </summary>
         private DataSet LeCampo(IRMSUserFieldsDefComplServer server)
@@ -145,7 +145,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 34: exportação de documento
+        #region Exportação de documento
 
         /// <summary> Fonte de dados da exportação: a tabela que o cliente mostra na grade. </summary>
         [Serializable]
@@ -186,7 +186,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 37: versão do banco
+        #region Versão do banco
 
         [Fact]
         public void Versao_DoBanco_VemDeGParams()
@@ -197,7 +197,7 @@ namespace GARMEREL.Tests
 
         #endregion
 
-        #region Job 38: servidor de arquivos
+        #region Servidor de arquivos
 
         [Fact]
         public void Arquivo_GravadoEmPartes_VoltaInteiroEDepoisDeExcluidoSome()

@@ -9,7 +9,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Jobs e processos (G12): periodicidade dos jobs, leitura da situação de um job, tarefa periódica e parâmetros.
+    /// Jobs e processos: periodicidade dos jobs, leitura da situação de um job, tarefa periódica e parâmetros.
     /// </summary>
     public class JobsTests
     {

@@ -15,7 +15,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Login (G13): complexidade de senha, token de "esqueci minha senha", exceção de login,
+    /// Login: complexidade de senha, token de "esqueci minha senha", exceção de login,
     /// validação de e-mail, login anônimo de serviço e cliente OAuth2. Os testes de login no
     /// MariaDB (senha certa/errada, usuário desconhecido, DATAEXPIRACAO) aguardam IDbServices.
     /// </summary>

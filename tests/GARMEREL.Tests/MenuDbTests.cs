@@ -27,7 +27,7 @@ namespace GARMEREL.Tests
     }
 
     /// <summary>
-    /// Servidor de menu (G14) no MariaDB: o menu do usuário segue GPERMIS (módulo) e GAUTZMENU do seu perfil (itens), o do
+    /// Servidor de menu no MariaDB: o menu do usuário segue GPERMIS (módulo) e GAUTZMENU do seu perfil (itens), o do
     /// supervisor do sistema tem todos os itens;
     /// a árvore de funcionalidades do módulo aninha página, grupo, item e subitem.
     /// </summary>

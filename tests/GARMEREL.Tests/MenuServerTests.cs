@@ -10,7 +10,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Servidor de menu (G14) sem banco: árvore de funcionalidades montada a partir de um menu em memória
+    /// Servidor de menu sem banco: árvore de funcionalidades montada a partir de um menu em memória
     /// e filtro das políticas no menu HTML sobre linhas de GMENUHTML em memória.
     /// </summary>
     public class MenuServerTests

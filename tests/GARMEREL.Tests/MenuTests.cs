@@ -11,7 +11,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Menu (G14): coleções do menu, customização dos menus web (GMENUCUSTOM em memória),
+    /// Menu: coleções do menu, customização dos menus web (GMENUCUSTOM em memória),
     /// políticas do item, códigos do tipo de menu, mapeamento dos metadados e transporte do menu.
     /// </summary>
     public class MenuTests

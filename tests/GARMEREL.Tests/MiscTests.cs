@@ -9,7 +9,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Recursos menores (G18): exportação/importação de objetos e lista de atualização.
+    /// Recursos menores: exportação/importação de objetos e lista de atualização.
     /// </summary>
     public class MiscTests
     {

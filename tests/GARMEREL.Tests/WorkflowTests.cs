@@ -12,7 +12,7 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Fluxos de trabalho (G15): fluxo de DataServer do tipo RM CRM gravado no MariaDB bloqueando um processo
+    /// Fluxos de trabalho: fluxo de DataServer do tipo RM CRM gravado no MariaDB bloqueando um processo
     /// conforme a etapa do registro, e os triggers de workflow das APIs (Api*Pre/Api*Post) disparados pelo SOLRITRACrudServer.
     /// O módulo do RM CRM e o módulo de execução de workflow (GlbWorkflowExecModule) são de outros produtos:
     /// entram registrados no SOLRITRABrokerContainer, como o broker pede nos testes unitários.
