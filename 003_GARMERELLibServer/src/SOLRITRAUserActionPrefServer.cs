@@ -74,21 +74,19 @@ namespace GARMEREL.Lib.Server
 		private int CompareRows(DataRow Dr1, DataRow Dr2)
 		{
 			int result;
-			if ((object)Dr1 == (object)Dr2)
+			if (Dr1 == Dr2)
 			{
 				result = 0;
 			}
 			else
 			{
-				bool flag = Dr2 == null;
-				if (flag)
+				if (Dr2 == null)
 				{
 					result = -1;
 				}
 				else
 				{
-					bool flag2 = Dr1 == null;
-					if (flag2)
+					if (Dr1 == null)
 					{
 						result = 1;
 					}
@@ -106,8 +104,7 @@ namespace GARMEREL.Lib.Server
 						}
 
 						int nCompare1 = String.Compare(Convert.ToString(Dr2["Fixo"]), Convert.ToString(Dr1["Fixo"]));
-						bool flag3 = nCompare1 != 0;
-						if (flag3)
+						if (nCompare1 != 0)
 						{
 							result = nCompare1;
 						}
@@ -116,63 +113,53 @@ namespace GARMEREL.Lib.Server
 							string DefaultName = Convert.ToString(Dr1.Table.ExtendedProperties["DefaultUserName"]);
 							string Username1 = Convert.ToString(Dr1["CODUSUARIO"]);
 							string Username2 = Convert.ToString(Dr2["CODUSUARIO"]);
-							bool flag4 = Username1 == DefaultName && Username2 != DefaultName;
-							if (flag4)
+							if (Username1 == DefaultName && Username2 != DefaultName)
 							{
 								result = 1;
 							}
 							else
 							{
-								bool flag5 = Username2 == DefaultName && Username1 != DefaultName;
-								if (flag5)
+								if (Username2 == DefaultName && Username1 != DefaultName)
 								{
 									result = -1;
 								}
 								else
 								{
 									DateTime UltimoAcesso1 = DateTime.MinValue;
-									bool flag6 = Dr1["ULTIMOACESSO"] != DBNull.Value;
-									if (flag6)
+									if (Dr1["ULTIMOACESSO"] != DBNull.Value)
 									{
 										UltimoAcesso1 = Convert.ToDateTime(Dr1["ULTIMOACESSO"]);
 									}
 									DateTime PenultimoAcesso1 = DateTime.MinValue;
-									bool flag7 = Dr1["PENULTIMOACESSO"] != DBNull.Value;
-									if (flag7)
+									if (Dr1["PENULTIMOACESSO"] != DBNull.Value)
 									{
 										PenultimoAcesso1 = Convert.ToDateTime(Dr1["PENULTIMOACESSO"]);
 									}
 									DateTime AntePenultimoAcesso1 = DateTime.MinValue;
-									bool flag8 = Dr1["ANTEPENULTIMOACESSO"] != DBNull.Value;
-									if (flag8)
+									if (Dr1["ANTEPENULTIMOACESSO"] != DBNull.Value)
 									{
 										AntePenultimoAcesso1 = Convert.ToDateTime(Dr1["ANTEPENULTIMOACESSO"]);
 									}
 									int NumeroAcessos1 = Convert.ToInt32(Dr1["NUMEROACESSOS"]);
 									DateTime UltimoAcesso2 = DateTime.MinValue;
-									bool flag9 = Dr2["ULTIMOACESSO"] != DBNull.Value;
-									if (flag9)
+									if (Dr2["ULTIMOACESSO"] != DBNull.Value)
 									{
 										UltimoAcesso2 = Convert.ToDateTime(Dr2["ULTIMOACESSO"]);
 									}
 									DateTime PenultimoAcesso2 = DateTime.MinValue;
-									bool flag10 = Dr2["PENULTIMOACESSO"] != DBNull.Value;
-									if (flag10)
+									if (Dr2["PENULTIMOACESSO"] != DBNull.Value)
 									{
 										PenultimoAcesso2 = Convert.ToDateTime(Dr2["PENULTIMOACESSO"]);
 									}
 									DateTime AntePenultimoAcesso2 = DateTime.MinValue;
-									bool flag11 = Dr2["ANTEPENULTIMOACESSO"] != DBNull.Value;
-									if (flag11)
+									if (Dr2["ANTEPENULTIMOACESSO"] != DBNull.Value)
 									{
 										AntePenultimoAcesso2 = Convert.ToDateTime(Dr2["ANTEPENULTIMOACESSO"]);
 									}
 									int NumeroAcessos2 = Convert.ToInt32(Dr2["NUMEROACESSOS"]);
-									bool flag12 = UltimoAcesso1 > UltimoAcesso2;
-									if (flag12)
+									if (UltimoAcesso1 > UltimoAcesso2)
 									{
-										bool flag13 = PenultimoAcesso2 > PenultimoAcesso1 && NumeroAcessos2 > NumeroAcessos1 * 5 || (AntePenultimoAcesso2 > AntePenultimoAcesso1 && NumeroAcessos2 > NumeroAcessos1 * 25);
-										if (flag13)
+										if (PenultimoAcesso2 > PenultimoAcesso1 && NumeroAcessos2 > NumeroAcessos1 * 5 || (AntePenultimoAcesso2 > AntePenultimoAcesso1 && NumeroAcessos2 > NumeroAcessos1 * 25))
 										{
 											result = 1;
 										}
@@ -183,11 +170,9 @@ namespace GARMEREL.Lib.Server
 									}
 									else
 									{
-										bool flag14 = UltimoAcesso2 > UltimoAcesso1;
-										if (flag14)
+										if (UltimoAcesso2 > UltimoAcesso1)
 										{
-											bool flag15 = PenultimoAcesso1 > PenultimoAcesso2 && NumeroAcessos1 > NumeroAcessos2 * 5 || (AntePenultimoAcesso1 > AntePenultimoAcesso2 && NumeroAcessos1 > NumeroAcessos2 * 25);
-											if (flag15)
+											if (PenultimoAcesso1 > PenultimoAcesso2 && NumeroAcessos1 > NumeroAcessos2 * 5 || (AntePenultimoAcesso1 > AntePenultimoAcesso2 && NumeroAcessos1 > NumeroAcessos2 * 25))
 											{
 												result = -1;
 											}
@@ -198,8 +183,7 @@ namespace GARMEREL.Lib.Server
 										}
 										else
 										{
-											bool flag16 = NumeroAcessos1 > NumeroAcessos2;
-											if (flag16)
+											if (NumeroAcessos1 > NumeroAcessos2)
 											{
 												result = -1;
 											}
