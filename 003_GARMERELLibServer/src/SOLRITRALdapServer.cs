@@ -67,15 +67,15 @@ namespace GARMEREL.Lib.Server
             {
                 DataTable parameters = new DataTable("GUSUARIO");
                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                foreach (string str1 in userData.Split(';'))
+                foreach (string entry in userData.Split(';'))
                 {
-                    string str2 = str1;
-                    if (str1[0] == '"')
-                        str2 = str1.Substring(1, str1.Length - 2);
-                    string str3 = str2.Split('=')[0];
-                    string str4 = str2.Split('=')[1];
-                    dictionary.Add(str3, str4);
-                    parameters.Columns.Add(str3);
+                    string pair = entry;
+                    if (entry[0] == '"')
+                        pair = entry.Substring(1, entry.Length - 2);
+                    string name = pair.Split('=')[0];
+                    string value = pair.Split('=')[1];
+                    dictionary.Add(name, value);
+                    parameters.Columns.Add(name);
                 }
                 DataRow row = parameters.NewRow();
                 foreach (KeyValuePair<string, string> keyValuePair in dictionary)

@@ -84,9 +84,9 @@ namespace GARMEREL.Lib.Data.Interceptors
             {
                 StringBuilder builder = new StringBuilder();
                 System.Collections.IDictionary dictionary = connection.RetrieveStatistics();
-                foreach (object obj2 in dictionary.Keys)
+                foreach (object key in dictionary.Keys)
                 {
-                    builder.AppendLine(string.Format("[{0}] = {1}", obj2, dictionary[obj2]));
+                    builder.AppendLine(string.Format("[{0}] = {1}", key, dictionary[key]));
                 }
                 return builder.ToString();
             }

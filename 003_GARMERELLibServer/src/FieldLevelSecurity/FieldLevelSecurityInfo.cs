@@ -27,8 +27,8 @@ namespace GARMEREL.Lib.Server.FieldLevelSecurity
                 return false;
             }
 
-            var obj2 = obj as FieldLevelSecurityInfo;
-            return this.FieldIdentity.Equals(obj2.FieldIdentity);
+            var other = obj as FieldLevelSecurityInfo;
+            return this.FieldIdentity.Equals(other.FieldIdentity);
         }
 
         public override int GetHashCode()
