@@ -28,6 +28,9 @@ namespace GARMEREL.Tests
 
         public FluigTests()
         {
+            // No Mono a primeira chamada SOAP passa o ConfigurationManager ao System.Web, cujas appSettings (do web.config, que
+            // não há) vêm vazias: as do app.config entram antes nas configurações e no catálogo do broker, como no Host ao subir
+            CriticalLogTests.MontaBroker();
             System.Threading.Thread.CurrentPrincipal = new CorporePrincipal(new CorporeIdentity("mestre"))
             {
                 CodColigada = 1, CodSistema = "G", NetDomain = "@#TESTES_UNITARIOS#@", UnitTestsSessionToken = Guid.NewGuid().ToString()
