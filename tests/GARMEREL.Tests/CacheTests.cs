@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using GARMEREL.Lib.Cache;
 using GARMEREL.Lib.Cache.KVSCache;
 using GARMEREL.Lib.KVStorage;
@@ -117,6 +121,31 @@ namespace GARMEREL.Tests
             var cache = new KVSCacheImpl(null, null);
 
             Assert.Equal(1.25m, cache.FromKVSValue<decimal>(cache.ToKVSValue(1.25m)));
+        }
+
+        [Fact]
+        public void ValorKVS_CampoObjectVoltaSoComTipoDoProduto()
+        {
+            // Num campo object o resolvedor do cache nomeia o tipo do valor por "-assembly-namespace-classe" (o Mono grava
+            // o nome de contrato padrão, trocado aqui pelo do resolvedor) e o lê de volta por esse nome
+            var serializador = new MSDataContractSerializer();
+            Func<object, object> idaEVolta = valor =>
+            {
+                Type tipo = valor.GetType();
+                XDocument xml = XDocument.Parse(Encoding.UTF8.GetString((byte[])serializador.Serialize(new ItemObjeto { Valor = valor }, typeof(ItemObjeto))));
+                XElement campo = xml.Root.Elements().Single();
+                campo.SetAttributeValue(XNamespace.Xmlns + "r", "-" + tipo.Assembly.FullName + "-" + tipo.Namespace + "-" + tipo.FullName);
+                campo.SetAttributeValue(XNamespace.Get("http://www.w3.org/2001/XMLSchema-instance") + "type", "r:" + tipo.Name);
+                return ((ItemObjeto)serializador.Deserialize(typeof(ItemObjeto), Encoding.UTF8.GetBytes(xml.ToString()))).Valor;
+            };
+
+            Assert.Equal(5, ((ItemCache)idaEVolta(new ItemCache { Codigo = 5 })).Codigo);
+            Assert.Throws<SerializationException>(() => idaEVolta(new StringBuilder("texto")));
+        }
+
+        public class ItemObjeto
+        {
+            public object Valor { get; set; }
         }
 
         public class ItemCache

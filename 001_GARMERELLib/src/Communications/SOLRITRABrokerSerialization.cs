@@ -122,7 +122,7 @@ namespace GARMEREL.Lib.Communications
                 ?? (clrName != null && typeName.EndsWith("Exception", StringComparison.Ordinal) ? typeof(Exception) : null);
         }
 
-        private static bool IsProductType(Type type)
+        internal static bool IsProductType(Type type)
         {
             if (type.IsArray)
                 return IsProductType(type.GetElementType());

@@ -197,8 +197,9 @@ namespace GARMEREL.Lib.Communications
                     string namespc = asms[asms.Length - 2];
                     string myclass = asms[asms.Length - 1];
 
+                    // Pelo nome vindo da mensagem só se carrega assembly do produto
                     Assembly assembly = null;
-                    try { assembly = AppDomain.CurrentDomain.Load(asm); }
+                    try { if (new AssemblyName(asm).Name.StartsWith("GARMEREL", StringComparison.OrdinalIgnoreCase)) assembly = AppDomain.CurrentDomain.Load(asm); }
                     catch { }
                     if (assembly != null)
                     {
@@ -221,6 +222,10 @@ namespace GARMEREL.Lib.Communications
                     {
                         type = SOLRITRAUtils.GetTypeInLoadedAssemblies(myclass, SOLRITRAUtils.RMSGETASSEMBLYTYPE.ALL);
                     }
+
+                    // Só os tipos do produto (a regra do broker); os outros ficam como o tipo declarado
+                    if (type != null && !SOLRITRABrokerTypeResolver.IsProductType(type))
+                        type = null;
                 }
             }
 
