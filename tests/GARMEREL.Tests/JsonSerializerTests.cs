@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.ServiceModel.Description;
 using System.Text;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Communications;
@@ -115,6 +116,26 @@ namespace GARMEREL.Tests
             Assert.Equal(Dump(ds), Dump(lido));
             Assert.Equal("Nome obrigatório", lido.Tables["PFDEPEND"].Rows[1].RowError);
             Assert.Equal("SELECT CODCOLIGADA, CHAPA, SALARIO FROM PFUNC", lido.Tables["PFUNC"].ExtendedProperties["@SQL"]);
+        }
+
+        [Fact]
+        public void SerializadorDaOperacao_LeOsTiposDoProdutoESoEles()
+        {
+            var comportamento = new SOLRITRACustomSerializerOperationBehavior(new OperationDescription("Operacao", new ContractDescription("Contrato")));
+            Func<Type, object, object> idaEVolta = (tipo, valor) =>
+            {
+                XmlObjectSerializer serializer = comportamento.CreateSerializer(tipo, "valor", "http://tempuri.org/", null);
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    serializer.WriteObject(stream, valor);
+                    stream.Position = 0;
+                    return serializer.ReadObject(stream);
+                }
+            };
+
+            Assert.Equal(Dump(CriaDataSet()), Dump((DataSet)idaEVolta(typeof(DataSet), CriaDataSet())));
+            Assert.Equal("Acao", ((ParamsProcTests.Transporte)idaEVolta(typeof(object), new ParamsProcTests.Transporte { ActionModule = "Acao" })).ActionModule);
+            Assert.Throws<SerializationException>(() => idaEVolta(typeof(object), new StringBuilder("texto")));
         }
     }
 }

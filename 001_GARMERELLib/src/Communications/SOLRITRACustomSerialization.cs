@@ -135,7 +135,7 @@ namespace GARMEREL.Lib.Communications
         {
             if (g_DefaultSerializer == null)
             {
-                g_DefaultSerializer = new System.Runtime.Serialization.NetDataContractSerializer();
+                g_DefaultSerializer = new System.Runtime.Serialization.NetDataContractSerializer() { Binder = new SOLRITRAProductTypeBinder() };
             }
             return g_DefaultSerializer;
         }
@@ -251,6 +251,22 @@ namespace GARMEREL.Lib.Communications
                 }
             }
             return result;
+        }
+    }
+
+    /// <summary>
+    /// Na leitura, só os tipos do produto (a regra do broker, <see cref="SOLRITRABrokerTypeResolver"/>), os enums e a Version
+    /// (que o DataSet grava na sua serialização); outro tipo nomeado no conteúdo interrompe a leitura.
+    /// No NetDataContractSerializer o assembly "0" é o mscorlib.
+    /// </summary>
+    internal class SOLRITRAProductTypeBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = assemblyName == "0" ? typeof(object).Assembly.GetType(typeName, false) : Type.GetType(typeName + ", " + assemblyName, false);
+            if (type == null || !(type.IsEnum || type == typeof(Version) || SOLRITRABrokerTypeResolver.IsProductType(type)))
+                throw new SerializationException(string.Format("Tipo não permitido na leitura: {0}, {1}", typeName, assemblyName));
+            return type;
         }
     }
 
