@@ -86,5 +86,26 @@ namespace GARMEREL.Tests
             using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
                 Assert.Equal(original.Rows.Cast<DataRow>().Select(r => r.ItemArray), Consultas(dbs).Rows.Cast<DataRow>().Select(r => r.ItemArray));
         }
+
+        [Fact]
+        public void ArquivoComTipoForaDoProduto_NaoEImportado()
+        {
+            // Arquivo de um item como o da exportação, com um valor de tipo que não é do produto nos parâmetros
+            var item = new SOLRITRAImpExpDataItem { Provider = nameof(SOLRITRAImpExpConsSqlProvider), OriginalKey = new object[] { 0, "G", Sentencas[0] }, IsObjectManagement = true };
+            item.ImportParams["Texto"] = new System.Text.StringBuilder("texto");
+            var data = new SOLRITRAImpExpData();
+            data.ImpExpItems.Add(item);
+            byte[] conteudo = data.Export();
+            Guid arquivo = Guid.NewGuid();
+            new SOLRITRAFileServer().Upload(arquivo, conteudo, conteudo.Length);
+
+            var importacao = new SOLRITRAImpExpImportProcParam { CodUsuario = "ztlogin_ok" };
+            importacao.FilesId.Add(arquivo);
+            SOLRITRAParamsProc parametros = importacao;
+            Exception erro = Record.Exception(() => Servidor<IRMSProcess>(nameof(SOLRITRAImpExpImportProcServer)).Execute(ref parametros));
+
+            Assert.NotNull(erro);
+            Assert.Contains(GARMEREL.Lib.Server.Properties.Resources.sLibErroInconsistenciaNaImportacaoObjetoGerencial, erro.Message);
+        }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Text;
 using GARMEREL.Lib.ImpExp;
 using GARMEREL.Lib.Server;
 using Xunit;
@@ -62,6 +64,17 @@ namespace GARMEREL.Tests
             Assert.Equal(item.GetSerializedData(true, false), volta.GetSerializedData(true, false));
             Assert.Single(volta.DependenceItens);
             Assert.Equal(42, volta.DependenceItens[0].Data.Tables["GDEP"].Rows[0]["ID"]);
+        }
+
+        [Fact]
+        public void ImportacaoNaoLeTipoForaDoProduto()
+        {
+            var item = NovoItem();
+            item.ImportParams["Texto"] = new StringBuilder("texto");
+            var data = new SOLRITRAImpExpData();
+            data.ImpExpItems.Add(item);
+
+            Assert.Throws<SerializationException>(() => SOLRITRAImpExpData.Import(data.Export()));
         }
 
         [Fact]

@@ -53,7 +53,7 @@ namespace GARMEREL.Lib.ImpExp
         public static SOLRITRAImpExpData Import(byte[] content)
         {
             var data = new SOLRITRAImpExpData();
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter() { Binder = new GARMEREL.Lib.Communications.SOLRITRAProductTypeBinder() };
             using (var stream = new MemoryStream(content))
             {
                 while (stream.Position < stream.Length)

@@ -52,7 +52,7 @@ namespace GARMEREL.Lib.Server.ImpExp
                     {
                         using (System.IO.FileStream mFile = new System.IO.FileStream(arqName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                         {
-                            BinaryFormatter bf = new BinaryFormatter();
+                            BinaryFormatter bf = new BinaryFormatter() { Binder = new GARMEREL.Lib.Communications.SOLRITRAProductTypeBinder() };
                             SOLRITRAImpExpDataItem item = (SOLRITRAImpExpDataItem)bf.Deserialize(mFile);
                             item.FilesCount = impPar.FilesId.Count;
 
