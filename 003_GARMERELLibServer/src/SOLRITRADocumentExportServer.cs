@@ -53,9 +53,9 @@ namespace GARMEREL.Lib.Server
                     IRMSGraficoServer graph = SOLRITRABroker.CreateLocalObject("GlbGraficoServer") as IRMSGraficoServer;
                     byte[] image = graph.GetChartImage(chartSource.CharPrimaryKey, pars.Context);
                     if(pars.FileType == ExportFileType.PNG)
-                        pathLocal += ".jpg";
-                    else
                         pathLocal += ".png";
+                    else
+                        pathLocal += ".jpg";
                     using (FileStream fs = new FileStream(pathLocal, FileMode.OpenOrCreate))
                     {
                         fs.Write(image, 0, image.Length);

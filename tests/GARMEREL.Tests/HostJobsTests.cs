@@ -194,6 +194,27 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void Exportacao_GraficoLevaAExtensaoDoTipoEscolhido()
+        {
+            NotifyServerTests.RegistrarNoBroker(typeof(NotifyServerTests.GraficoServerTeste));
+            foreach (var tipo in new[] { Tuple.Create(ExportFileType.PNG, "ztgrafico.png"), Tuple.Create(ExportFileType.JPG, "ztgrafico.jpg") })
+            {
+                string arquivo = System.IO.Path.Combine(SOLRITRAGoogleDocsServices.StorePath, Usuario, tipo.Item2);
+                System.IO.File.Delete(arquivo);
+
+                SOLRITRAParamsProc p = new SOLRITRAParamsDocumentExport
+                {
+                    DataSource = new SOLRITRADocumentExportChartSource { CharPrimaryKey = new object[] { 1, 1 } },
+                    FileName = "ztgrafico", FileType = tipo.Item1, ExportDestination = ExportDestination.GoogleDocs, Replace = true,
+                    User = Usuario, Password = new GARMEREL.Lib.Criptografia.SOLRITRACriptografia().EncryptCorporeLogin("google"), Context = Contexto()
+                };
+                Servidor<IRMSProcess>("SOLRITRADocumentExportServer").Execute(ref p);
+
+                Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, System.IO.File.ReadAllBytes(arquivo));
+            }
+        }
+
+        [Fact]
         public void Contexto_ColigadaConfereEContextoAtualVemDasOpcoes()
         {
             using (IDbServices dbs = NovoDbs())

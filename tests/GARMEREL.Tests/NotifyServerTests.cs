@@ -229,7 +229,7 @@ namespace GARMEREL.Tests
     
         #region Alerta de gráfico
 
-        /// <summary> Servidor de gráficos (o GlbGraficoServer é do produto): o gauge vale <see cref="Valor"/>. </summary>
+        /// <summary> Servidor de gráficos (o GlbGraficoServer é do produto): o gauge vale <see cref="Valor"/>; a imagem é a assinatura do PNG. </summary>
         public class GraficoServerTeste : IRMSGraficoServer
         {
             public static double Valor;
@@ -242,7 +242,7 @@ namespace GARMEREL.Tests
             }
             public DataTable GetProviderParameters(object[] pkProvider, object[] internalParams, SOLRITRAContext context) => new DataTable();
             public string GetGaugeValueColumn(int codColigada, int codGrafico) => "VALOR";
-            public byte[] GetChartImage(object[] primaryKey, SOLRITRAContext context) => throw new NotSupportedException();
+            public byte[] GetChartImage(object[] primaryKey, SOLRITRAContext context) => new byte[] { 0x89, 0x50, 0x4E, 0x47 };
             public bool Implements(Type type) => type.IsInstanceOfType(this);
             public bool CheckServiceActivity() => true;
             public void Dispose() { }
