@@ -121,8 +121,11 @@ namespace GARMEREL.Lib.Server
                 {
                     using (IRMSHashModule Hash = CreateModule<IRMSHashModule>("SOLRITRAHashModule"))
                     {
-                        string internalValue = Hash.GeneratePasswordWithDefinedHashAlgorithm(RecoverPassArgs.Key);
+                        //A chave é gerada pelo servidor e só segue no link do e-mail, no lugar da que o chamador pôs no link
+                        string key = Guid.NewGuid().ToString("N");
+                        string internalValue = Hash.GeneratePasswordWithDefinedHashAlgorithm(key);
                         SetValidationKey(RecoverPassArgs, internalValue);
+                        url = url.Replace(RecoverPassArgs.Key, key);
                     }
 
                     string Body = GetMailBody(RecoverPassArgs, IP, NameMac, url);

@@ -64,7 +64,7 @@ namespace GARMEREL.Tests
 
                 string senha = hash.GeneratePasswordWithDefinedHashAlgorithm(Senha);
                 // ztlogin_expirada: senha com validade de 30 dias, vencida (o login responde SenhaExpirada)
-                foreach (string usuario in new[] { "ztlogin_ok", "ztlogin_vencido", "ztlogin_troca", "ztlogin_expirada", "ztlogin_esqueci", "ztlogin_email" })
+                foreach (string usuario in new[] { "ztlogin_ok", "ztlogin_vencido", "ztlogin_troca", "ztlogin_expirada", "ztlogin_esqueci", "ztlogin_email", "ztlogin_recupera" })
                 {
                     dbs.QueryExec("DELETE FROM GUSUARIO WHERE CODUSUARIO = :1", usuario);
                     dbs.QueryExec("DELETE FROM GPERMIS WHERE CODUSUARIO = :1", usuario);
@@ -282,6 +282,47 @@ namespace GARMEREL.Tests
             }
             Assert.Equal(SOLRITRALoginErrorCode.OK, LoginPeloCliente("ztlogin_esqueci", "Nova#4567"));
             Assert.Equal(SOLRITRALoginErrorCode.UsuarioNaoCadastrado, LoginPeloCliente("ztlogin_esqueci", LoginServerFixture.Senha));
+        }
+
+        [Fact]
+        public void RecuperacaoDeSenha_ChaveDoLinkDoEmailGeradaPeloServidorTrocaASenha()
+        {
+            var args = new SOLRITRARecoverPassArgs { Alias = LoginServerFixture.Alias, User = "ztlogin_recupera", Key = "chavedocliente", Sender = "System" };
+            string chave;
+            using (var smtp = new LicenceMailTests.SmtpListener())
+            {
+                using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices("MySql.Data.MySqlClient", MariaDbTests.ConnectionString))
+                {
+                    dbs.QueryExec("DELETE FROM GSERVIDOREMAIL WHERE CODCOLIGADA IN (0, 1)");
+                    dbs.QueryExec("INSERT INTO GSERVIDOREMAIL (CODCOLIGADA, SERVIDOR, PORTA, USARSSL, AUTENTICA, NOMEREMETENTE, EMAILREMETENTE, " +
+                                  "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (0, '127.0.0.1', :1, 'F', 'F', 'Sistema', " +
+                                  "'sistema@garmerel.local', 'teste', $DATE, 'teste', $DATE)", smtp.Port);
+                }
+                new GARMEREL.Lib.Mail.SOLRITRAMailModule().ClearCache();
+
+                ClienteRecuperacao().SendRecoverPassMail(null, args, "ztlogin_recupera@exemplo.com", "127.0.0.1", "maquina", "http://127.0.0.1/recuperar?chave=chavedocliente");
+                Assert.True(smtp.Session.Wait(10000));
+                Assert.Equal(new[] { "ztlogin_recupera@exemplo.com" }, smtp.Recipients.ToArray());
+                // A chave do link que o usuário lê no e-mail (corpo em base64, depois dos cabeçalhos)
+                string corpo = Encoding.UTF8.GetString(Convert.FromBase64String(smtp.Data.Substring(smtp.Data.IndexOf("\n\n", StringComparison.Ordinal))));
+                chave = System.Text.RegularExpressions.Regex.Match(corpo, "chave=(\\w+)").Groups[1].Value;
+            }
+
+            // A chave escolhida pelo chamador não troca a senha: só a do link que chegou no e-mail
+            Assert.Contains(GARMEREL.Lib.Server.Properties.Resources.KeyNotConfer,
+                Assert.ThrowsAny<Exception>(() => ClienteRecuperacao().RecoverPassword(null, args, "Nova#4567", "Nova#4567")).Message);
+            Assert.Equal(SOLRITRALoginErrorCode.OK, LoginPeloCliente("ztlogin_recupera", LoginServerFixture.Senha));
+
+            args.Key = chave;
+            ClienteRecuperacao().RecoverPassword(null, args, "Nova#4567", "Nova#4567");
+            Assert.Equal(SOLRITRALoginErrorCode.OK, LoginPeloCliente("ztlogin_recupera", "Nova#4567"));
+        }
+
+        private static IRMSRecoverPassBaseServer ClienteRecuperacao()
+        {
+            SOLRITRAContextManager.SetContextData(null);
+            return (IRMSRecoverPassBaseServer)SOLRITRABroker.GetServerInstance(typeof(IRMSRecoverPassBaseServer), "SOLRITRARecoverPassCorpore", false,
+                new SOLRITRAHostConnection("127.0.0.1", 18051));
         }
     }
 }
