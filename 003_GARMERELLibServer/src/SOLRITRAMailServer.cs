@@ -221,6 +221,10 @@ namespace GARMEREL.Lib.Server
                                 }
                                 else
                                 {
+                                    // imagem de arquivo: somente de dentro da pasta do servidor
+                                    if (!Path.GetFullPath(partes[i + 1]).StartsWith(Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory), StringComparison.Ordinal))
+                                        throw new FileNotFoundException(partes[i + 1]);
+
                                     byte[] data = File.ReadAllBytes(partes[i + 1]);
 
                                     imagens.Add(new object[] { partes[i + 1], data });

@@ -132,6 +132,43 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void Mail_HtmlSoEmbuteImagemDeArquivoDaPastaDoServidor()
+        {
+            string dentro = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ztlogo_dentro.png");
+            string fora = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ztlogo_fora.png");
+            System.IO.File.WriteAllText(dentro, "imagem da pasta do servidor");
+            System.IO.File.WriteAllText(fora, "arquivo de fora da pasta");
+            try
+            {
+                using (var smtp = new LicenceMailTests.SmtpListener())
+                using (IDbServices dbs = NovoDbs())
+                {
+                    dbs.QueryExec("DELETE FROM GSERVIDOREMAIL WHERE CODCOLIGADA IN (0, 1)");
+                    dbs.QueryExec("INSERT INTO GSERVIDOREMAIL (CODCOLIGADA, SERVIDOR, PORTA, USARSSL, AUTENTICA, NOMEREMETENTE, EMAILREMETENTE, " +
+                                  "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON) VALUES (0, '127.0.0.1', :1, 'F', 'F', 'Sistema', " +
+                                  "'sistema@garmerel.local', 'teste', $DATE, 'teste', $DATE)", smtp.Port);
+                    var mail = Servidor<IRMSMailServer>("SOLRITRAMailServer");
+                    mail.ClearCache();
+                    mail.Send(new SOLRITRAMailParams
+                    {
+                        CodColigada = 1, CodSistema = "G", CodUsuario = Usuario, Subject = "Aviso com imagens", IsHTMLBody = true,
+                        Body = "<html><body><img src=\"" + dentro + "\" /><img src=\"" + fora + "\" /></body></html>",
+                        To = new List<string> { "ana@garmerel.local" }, Timeout = 10000
+                    });
+
+                    Assert.True(smtp.Session.Wait(10000));
+                    Assert.Contains(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("imagem da pasta do servidor")), smtp.Data);
+                    Assert.DoesNotContain(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("arquivo de fora da pasta")), smtp.Data);
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(dentro);
+                System.IO.File.Delete(fora);
+            }
+        }
+
+        [Fact]
         public void Nps_UsuarioComPessoaEnviaOsDadosDaPessoa()
         {
             using (IDbServices dbs = NovoDbs())
