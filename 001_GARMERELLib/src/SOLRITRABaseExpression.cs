@@ -143,9 +143,11 @@ namespace GARMEREL.Lib
                     return null;
                 case SOLRITRAExprType.Integer:
                 case SOLRITRAExprType.Decimal:
-                case SOLRITRAExprType.String:
                     int? intValue = ToInteger();
                     return (intValue.HasValue ? (decimal?)intValue.Value : null);
+                case SOLRITRAExprType.String:
+                    string text = ToString();
+                    return (text != null ? (decimal?)Convert.ToDecimal(text) : null);
                 default:
                     throw new SOLRITRAExprParserException(GARMEREL.Lib.Properties.Resources.SLibNaoEPossivelConverterOTipo0Para1, ExprType.ToString(), "decimal");
             }

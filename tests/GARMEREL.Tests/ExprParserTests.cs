@@ -89,6 +89,13 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void TextoLidoComoDecimal()
+        {
+            Assert.Equal(42m, new SOLRITRAExprParser().Execute("'42'").ToDecimal());
+            Assert.Equal(7m, new SOLRITRAExprParser().Execute("IF(1 < 2, '7', 'x')").ToDecimal());
+        }
+
+        [Fact]
         public void OperadorIncompativelComOTipo_LancaExcecaoDoParser()
         {
             SOLRITRABaseExpression expr = new SOLRITRAExprParser().Execute("'abc' - 1");
