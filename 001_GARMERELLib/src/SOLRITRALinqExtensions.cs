@@ -73,7 +73,7 @@ namespace GARMEREL.Lib {
         public static IEnumerable<IEnumerable<T>> Split<T>(this IEnumerable<T> source, int numberOfGroup) {
 
             var enumerable = source.Select((x, i) => new { Index = i, Value = x })
-               .GroupBy(x => x.Index / numberOfGroup)
+               .GroupBy(x => x.Index % numberOfGroup)
                .Select(x => x.Select(v => v.Value).ToList());
 
             return enumerable;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using GARMEREL.Lib;
 using Xunit;
@@ -6,7 +7,8 @@ using Xunit;
 namespace GARMEREL.Tests
 {
     /// <summary>
-    /// Regras de conversão de SOLRITRAConvert e busca de atributos de SOLRITRAReflectionUtils.
+    /// Regras de conversão de SOLRITRAConvert, busca de atributos de SOLRITRAReflectionUtils e divisão de listas em grupos
+    /// (SOLRITRALinqExtensions).
     /// </summary>
     public class ConvertTests
     {
@@ -63,6 +65,16 @@ namespace GARMEREL.Tests
 
             Assert.Equal("A", SOLRITRAReflectionUtils.GetAtrribute<SOLRITRAEnumItemAttribute>(ativo).Code);
             Assert.Null(SOLRITRAReflectionUtils.GetAtrribute<SOLRITRAEnumItemAttribute>(inativo));
+        }
+
+        [Fact]
+        public void Split_DivideNoNumeroDeGruposPedido()
+        {
+            var grupos = Enumerable.Range(1, 10).Split(3).ToList();
+            Assert.Equal(3, grupos.Count);
+            Assert.Equal(Enumerable.Range(1, 10), grupos.SelectMany(g => g).OrderBy(n => n));
+
+            Assert.Equal(2, new[] { 5, 3, 1, 4, 2 }.SplitSorted(2, n => n).Count());
         }
     }
 }
