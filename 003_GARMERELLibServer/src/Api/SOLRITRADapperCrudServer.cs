@@ -112,28 +112,32 @@ namespace GARMEREL.Lib.Server.Api
 			DBS.SqlBuilder.FieldSecurityProvider = this;
 			IDTOClassMapper<TEntity, TDto> classMapper = GetCachedClassMapper();
 
-			if (filteredFlags == FilteredFlags.IsLookup)
+			// O mapeador do cache é o mesmo para todas as requisições: os campos desta valem até o SQL montado.
+			lock (classMapper)
 			{
-				classMapper.MappedProperties = deniedViewLookupPropertyMap ?? CacheDeniedViewLookupPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey());
-			}
-			else
-			{
-				classMapper.MappedProperties = deniedViewPropertyMap ?? CacheDeniedViewPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey());
-			}
-			// Os campos negados valem só para esta requisição: a próxima da thread não os herda.
-			deniedViewPropertyMap = deniedViewLookupPropertyMap = null;
+				if (filteredFlags == FilteredFlags.IsLookup)
+				{
+					classMapper.MappedProperties = deniedViewLookupPropertyMap ?? CacheDeniedViewLookupPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey());
+				}
+				else
+				{
+					classMapper.MappedProperties = deniedViewPropertyMap ?? CacheDeniedViewPropertyMap.Get<List<MVVMPropertyMap>>(GetClassMapperCacheKey());
+				}
+				// Os campos negados valem só para esta requisição: a próxima da thread não os herda.
+				deniedViewPropertyMap = deniedViewLookupPropertyMap = null;
 
-			//Executa o parse para SQL.
-			SqlSelectFieldsAndOrderedArgs sqlArgs = new SqlSelectFieldsAndOrderedArgs
-			{
-				mapping = classMapper,
-				selectedFieldNames = fieldsToShow,
-				orderFields = fieldsOrder,
-				selectedFilters = filterValues,
-				contextWhereClauses = ContextFilter,
-				filteredFlags = filteredFlags
-			};
-			return DBS.SqlBuilder.SqlSelectFieldsAndOrdered(sqlArgs, out queryParameters);
+				//Executa o parse para SQL.
+				SqlSelectFieldsAndOrderedArgs sqlArgs = new SqlSelectFieldsAndOrderedArgs
+				{
+					mapping = classMapper,
+					selectedFieldNames = fieldsToShow,
+					orderFields = fieldsOrder,
+					selectedFilters = filterValues,
+					contextWhereClauses = ContextFilter,
+					filteredFlags = filteredFlags
+				};
+				return DBS.SqlBuilder.SqlSelectFieldsAndOrdered(sqlArgs, out queryParameters);
+			}
 		}
 
 		/// <summary>
@@ -151,7 +155,8 @@ namespace GARMEREL.Lib.Server.Api
 				CacheDeniedViewPropertyMap.Put(cacheKey, classMapper.MappedProperties.ToList());
 				CacheDeniedViewLookupPropertyMap.Put(cacheKey, classMapper.MappedProperties.ToList());
 			}
-			classMapper.MappedProperties = CacheDefaultPropertyMap.Get<List<MVVMPropertyMap>>(cacheKey);
+			lock (classMapper)
+				classMapper.MappedProperties = CacheDefaultPropertyMap.Get<List<MVVMPropertyMap>>(cacheKey);
 			return classMapper;
 		}
 		/// <summary>
@@ -239,7 +244,11 @@ namespace GARMEREL.Lib.Server.Api
 		protected override int OnGetTotalRecords(SOLRITRAApiQuery query)
 		{
 			System.Collections.Specialized.NameValueCollection filter = query.Filter;
-			string count = DBS.SqlBuilder.Count(GetCachedClassMapper(), filter, ContextFilter, out IDictionary<string, object> args);
+			string count;
+			IDictionary<string, object> args;
+			// Os campos padrão do mapeador do cache valem até o SQL do Count montado.
+			lock (GetCachedClassMapper())
+				count = DBS.SqlBuilder.Count(GetCachedClassMapper(), filter, ContextFilter, out args);
 			int total = DBS.Count<TEntity>(count, args);
 			return total;
 		}
