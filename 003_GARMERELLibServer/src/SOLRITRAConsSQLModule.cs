@@ -560,8 +560,8 @@ namespace GARMEREL.Lib.Server
         {
             foreach (DataColumn col in table.Columns)
             {
-                string fieldName = SOLRITRAConvert.ToString(col.GetProps(ColProps.FieldName));
-                if (SOLRITRAConvert.ToString(col.GetProps(ColProps.TableName)) == tableName && fieldName == exp.FieldName && !SOLRITRAConvert.ToBoolean(col.GetProps(ColProps.SecurityIgnoringColumn)))
+                string fieldName = SOLRITRAConvert.ToString(col.GetProps(ColProps.OriginalColumnName));
+                if (SOLRITRAConvert.ToString(col.GetProps(ColProps.OriginName)) == tableName && fieldName == exp.FieldName && !SOLRITRAConvert.ToBoolean(col.GetProps(ColProps.SecurityIgnoringColumn)))
                 {
                     exp.FieldName = col.ColumnName;
                     return true;
@@ -710,7 +710,7 @@ namespace GARMEREL.Lib.Server
             List<string> originTables = new List<string>();
             foreach (DataColumn col in table.Columns)
             {
-                string origin = Convert.ToString(col.GetProps(ColProps.OriginTable));
+                string origin = Convert.ToString(col.GetProps(ColProps.Origin));
                 if (origin.Contains("."))
                 {
                     origin = origin.Substring(0, origin.IndexOf('.'));

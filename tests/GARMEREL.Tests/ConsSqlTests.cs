@@ -20,6 +20,9 @@ namespace GARMEREL.Tests
     public class ConsSqlTests : IDisposable
     {
         private const string Driver = "MySql.Data.MySqlClient";
+        private const string Controle = "RECCREATEDBY, RECCREATEDON, RECMODIFIEDBY, RECMODIFIEDON";
+        private const string Valores = "'teste', $DATE, 'teste', $DATE";
+        private const string SqlDasConsultas = "SELECT CODSENTENCA, APLICACAO FROM GCONSSQL WHERE CODSENTENCA LIKE 'ZTCONS%' ORDER BY CODSENTENCA";
 
         public ConsSqlTests()
         {
@@ -117,6 +120,80 @@ namespace GARMEREL.Tests
             {
                 var ex = Assert.ThrowsAny<Exception>(() => server.ExecSQLWithParamsNameValue(1, "G", "ZTCONS.01", "ztcons_sem", null, "APLICACAO=G", "PREFIXO=ZTCONS%"));
                 Assert.Equal(GARMEREL.Lib.Properties.Resources.SLibValidSemPermissaoParaExecutarAction, ex.Message);
+            }
+        }
+
+        [Fact]
+        public void FiltrosDoUsuarioEDoPerfil_ConsultaDevolveSoAsLinhasDoFiltro()
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
+            {
+                InserirFiltro(dbs, 99401, "ZTCONS.01");
+                FiltroDoUsuario(dbs, "ztcons_usu", 99401);
+                InserirFiltro(dbs, 99402, "ZTCONS.02");
+                FiltroDoPerfil(dbs, "ztcons_perf", 99402);
+            }
+            ComSegurancaDaConsulta(server =>
+            {
+                Assert.Equal(new[] { "ZTCONS.01" }, server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_usu").Rows.Cast<DataRow>().Select(r => Convert.ToString(r["CODSENTENCA"])).ToArray());
+                Assert.Equal(new[] { "ZTCONS.02" }, server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_perf").Rows.Cast<DataRow>().Select(r => Convert.ToString(r["CODSENTENCA"])).ToArray());
+            });
+        }
+
+        /// <summary>
+        /// Filtro <paramref name="id"/> em GCONSSQL: só a consulta <paramref name="codSentenca"/> e, com <paramref name="subconsulta"/>,
+        /// a aplicação no resultado dela (INNER JOIN).
+        /// </summary>
+        private static void InserirFiltro(IDbServices dbs, int id, string codSentenca, string subconsulta = null)
+        {
+            dbs.QueryExec("DELETE FROM GCONDICAO WHERE CODCOLIGADA = 1 AND IDFILTRO = :1", id);
+            dbs.QueryExec("DELETE FROM GFILTROS WHERE CODCOLIGADA = 1 AND ID = :1", id);
+            dbs.QueryExec("INSERT INTO GFILTROS (CODCOLIGADA, ID, CODAPLICACAO, TABELA, DESCRICAO, " + Controle + ") VALUES (1, :1, 'G', 'GCONSSQL', 'Filtro do teste', " + Valores + ")", id);
+            dbs.QueryExec("INSERT INTO GCONDICAO (CODCOLIGADA, IDFILTRO, ID, CAMPO, OPERADOR, VALOR, ORDEM, " + Controle + ") VALUES (1, :1, 1, 'CODSENTENCA', '=', :2, 1, " + Valores + ")", id, codSentenca);
+            if (subconsulta != null)
+                dbs.QueryExec("INSERT INTO GCONDICAO (CODCOLIGADA, IDFILTRO, ID, CAMPO, OPERADOR, VALOR, ORDEM, " + Controle + ") VALUES (1, :1, 2, 'APLICACAO', 'INNER JOIN', :2, 2, " + Valores + ")", id, subconsulta);
+        }
+
+        private static void FiltroDoUsuario(IDbServices dbs, string codUsuario, int id)
+        {
+            dbs.QueryExec("DELETE FROM GFILTROUSUARIO WHERE CODUSUARIO = :1", codUsuario);
+            dbs.QueryExec("INSERT INTO GFILTROUSUARIO (CODCOLIGADA, CODUSUARIO, TABELA, IDFILTRO, " + Controle + ") VALUES (1, :1, 'GCONSSQL', :2, " + Valores + ")", codUsuario, id);
+        }
+
+        /// <summary>
+        /// Perfil ativo com o nome do usuário, só dele, com o filtro <paramref name="id"/> em GCONSSQL.
+        /// </summary>
+        private static void FiltroDoPerfil(IDbServices dbs, string codUsuario, int id)
+        {
+            dbs.QueryExec("DELETE FROM GPERFIL WHERE CODSISTEMA = 'G' AND CODPERFIL = :1", codUsuario);
+            dbs.QueryExec("DELETE FROM GUSRPERFIL WHERE CODUSUARIO = :1", codUsuario);
+            dbs.QueryExec("DELETE FROM GFILTROPERFIL WHERE CODPERFIL = :1", codUsuario);
+            dbs.QueryExec("INSERT INTO GPERFIL (CODSISTEMA, CODPERFIL, NOME, STATUS, " + Controle + ") VALUES ('G', :1, 'Perfil do teste', 1, " + Valores + ")", codUsuario);
+            dbs.QueryExec("INSERT INTO GUSRPERFIL (CODCOLIGADA, CODSISTEMA, CODUSUARIO, CODPERFIL, " + Controle + ") VALUES (1, 'G', :1, :1, " + Valores + ")", codUsuario);
+            dbs.QueryExec("INSERT INTO GFILTROPERFIL (CODCOLIGADA, CODSISTEMA, CODPERFIL, TABELA, IDFILTRO, " + Controle + ") VALUES (1, 'G', :1, 'GCONSSQL', :2, " + Valores + ")", codUsuario, id);
+        }
+
+        /// <summary>
+        /// Executa com a segurança da consulta SQL ligada em GPARAMS (USASEGCONSSQL) e a desliga no fim.
+        /// </summary>
+        private static void ComSegurancaDaConsulta(Action<SOLRITRAConsSQLExecServer> executar)
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
+            using (var gparams = new GARMEREL.Lib.GParams.GParamsModule())
+            {
+                gparams.SetDbServices(dbs);
+                try
+                {
+                    dbs.QueryExec("UPDATE GPARAMS SET USASEGCONSSQL = 1, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE");
+                    gparams.ClearGParamsCache();
+                    using (var server = new SOLRITRAConsSQLExecServer())
+                        executar(server);
+                }
+                finally
+                {
+                    dbs.QueryExec("UPDATE GPARAMS SET USASEGCONSSQL = 0, RECMODIFIEDBY = 'teste', RECMODIFIEDON = $DATE");
+                    gparams.ClearGParamsCache();
+                }
             }
         }
 
