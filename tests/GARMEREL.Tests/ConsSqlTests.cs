@@ -140,6 +140,18 @@ namespace GARMEREL.Tests
             });
         }
 
+        [Fact]
+        public void FiltroDoUsuario_SubconsultaQueFalha_EhErroENaoAsLinhasSemFiltro()
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
+            {
+                InserirFiltro(dbs, 99403, "ZTCONS.01", "SELECT APLICACAO FROM ZTCONSNAOEXISTE");
+                FiltroDoUsuario(dbs, "ztcons_usu2", 99403);
+            }
+            ComSegurancaDaConsulta(server =>
+                Assert.Contains("ztconsnaoexiste", Assert.ThrowsAny<Exception>(() => server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_usu2")).Message.ToLower()));
+        }
+
         /// <summary>
         /// Filtro <paramref name="id"/> em GCONSSQL: só a consulta <paramref name="codSentenca"/> e, com <paramref name="subconsulta"/>,
         /// a aplicação no resultado dela (INNER JOIN).
