@@ -512,7 +512,7 @@ namespace GARMEREL.Lib.Server
                             }
                             catch
                             {
-                                hasNoLockException = true;
+                                throw; // a subconsulta do filtro que falha é erro: sem ela o filtro não se aplica e viriam linhas que o perfil não pode ver
                             }
                             resultReplaceQueryStatement += resultReplaceQueryStatement != string.Empty ? "'" : "''";
                             replacedQueryStatements.Add(exp.QueryStatement, resultReplaceQueryStatement);

@@ -152,6 +152,18 @@ namespace GARMEREL.Tests
                 Assert.Contains("ztconsnaoexiste", Assert.ThrowsAny<Exception>(() => server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_usu2")).Message.ToLower()));
         }
 
+        [Fact]
+        public void FiltroDoPerfil_SubconsultaQueFalha_EhErroENaoAsLinhasSemFiltro()
+        {
+            using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
+            {
+                InserirFiltro(dbs, 99404, "ZTCONS.02", "SELECT APLICACAO FROM ZTCONSNAOEXISTE");
+                FiltroDoPerfil(dbs, "ztcons_perf2", 99404);
+            }
+            ComSegurancaDaConsulta(server =>
+                Assert.Contains("ztconsnaoexiste", Assert.ThrowsAny<Exception>(() => server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_perf2")).Message.ToLower()));
+        }
+
         /// <summary>
         /// Filtro <paramref name="id"/> em GCONSSQL: só a consulta <paramref name="codSentenca"/> e, com <paramref name="subconsulta"/>,
         /// a aplicação no resultado dela (INNER JOIN).
