@@ -3148,7 +3148,7 @@ namespace GARMEREL.Lib.Server
 
                 private bool WaitForLB()
                 {
-                    while (!goal && ((str[i - 2] != '\n') || (chr != '\r')))
+                    while (!goal && (chr != '\n') && (chr != '\r'))
                         ReadNext();
                     return !goal;
                 }

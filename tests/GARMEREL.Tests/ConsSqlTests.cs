@@ -278,6 +278,16 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void SoSelect_AceitaConsultaComComentarioERecusaComandoQueAltera()
+        {
+            using (SOLRITRAConsSQLModule module = new SOLRITRAConsSQLModule())
+            {
+                Assert.True(module.IsSelect("SELECT CODSENTENCA FROM GCONSSQL -- consultas\r\nWHERE APLICACAO = 'G'"));
+                Assert.False(module.IsSelect("SELECT CODSENTENCA FROM GCONSSQL -- consultas\r\nDELETE FROM GCONSSQL"));
+            }
+        }
+
+        [Fact]
         public void VerificarSintaxeSql_RecusaParenteseSemFechamentoEAceitaSqlValido()
         {
             // O parser só atende SQL Server, Oracle e DB2: um DbServices do driver de SQL Server, sem abrir a conexão
