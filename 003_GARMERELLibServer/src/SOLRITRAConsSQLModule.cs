@@ -3034,7 +3034,7 @@ namespace GARMEREL.Lib.Server
             private void ParserSQL()
             {
                 bool isOk = true;
-                char[] separators = new char[] { ' ', '\n', '\r', '\t' };
+                char[] separators = new char[] { ' ', '\n', '\r', '\t', ';', '(', ')' };
 
                 string[] sqlStringDistinct = _sql.Split(separators, StringSplitOptions.RemoveEmptyEntries).Distinct().ToArray();
 

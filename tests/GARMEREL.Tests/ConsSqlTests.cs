@@ -284,6 +284,9 @@ namespace GARMEREL.Tests
             {
                 Assert.True(module.IsSelect("SELECT CODSENTENCA FROM GCONSSQL -- consultas\r\nWHERE APLICACAO = 'G'"));
                 Assert.False(module.IsSelect("SELECT CODSENTENCA FROM GCONSSQL -- consultas\r\nDELETE FROM GCONSSQL"));
+                Assert.True(module.IsSelect("SELECT CODSENTENCA FROM GCONSSQL WHERE APLICACAO IN (SELECT CODSISTEMA FROM GSISTEMA)"));
+                Assert.False(module.IsSelect("SELECT CODSENTENCA FROM GCONSSQL;DELETE FROM GCONSSQL"));
+                Assert.False(module.IsSelect("SELECT CODSENTENCA FROM GCONSSQL WHERE APLICACAO IN (SELECT CODSISTEMA FROM GSISTEMA)DELETE FROM GCONSSQL"));
             }
         }
 
