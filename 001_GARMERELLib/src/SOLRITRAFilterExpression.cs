@@ -186,7 +186,7 @@ namespace GARMEREL.Lib.Server
 
         /// <summary>
         /// Filtro como expressão de DataTable (DataTable.Select, DataView.RowFilter). As junções com outras
-        /// consultas não podem ser avaliadas na tabela e ficam de fora.
+        /// consultas ficam com a subconsulta no texto, para o chamador trocá-la pelos valores que ela devolve.
         /// </summary>
         public string GetDataSetExpression()
         {
@@ -238,10 +238,13 @@ namespace GARMEREL.Lib.Server
 
         private string ConditionToDataSet(CultureInfo culture)
         {
-            if (Operator == SOLRITRAExpressionOperator.InnerJoin || Operator == SOLRITRAExpressionOperator.LeftJoin)
-                return string.Empty;
-
             string field = "[" + FieldName + "]";
+            // Junção: a subconsulta fica no texto para o chamador trocá-la pelos valores que ela devolve (ConsSQL)
+            if (Operator == SOLRITRAExpressionOperator.InnerJoin)
+                return string.Format("{0} IN ({1})", field, QueryStatement);
+            if (Operator == SOLRITRAExpressionOperator.LeftJoin)
+                return string.Format("{0} IS NULL OR {0} IN ({1})", field, QueryStatement);
+
             SOLRITRAExpressionOperator op = Operator == SOLRITRAExpressionOperator.Between ? SOLRITRAExpressionOperator.GreaterOrEqual : Operator;
             string result = Compare(field, op, Value, null, v => DataSetLiteral(v, culture));
             if (Operator == SOLRITRAExpressionOperator.Between)

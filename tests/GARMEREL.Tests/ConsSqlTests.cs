@@ -132,9 +132,12 @@ namespace GARMEREL.Tests
                 FiltroDoUsuario(dbs, "ztcons_usu", 99401);
                 InserirFiltro(dbs, 99402, "ZTCONS.02");
                 FiltroDoPerfil(dbs, "ztcons_perf", 99402);
+                InserirFiltro(dbs, 99405, "ZTCONS.01", "SELECT 'NADA'");
+                FiltroDoUsuario(dbs, "ztcons_usu3", 99405);
             }
             ComSegurancaDaConsulta(server =>
             {
+                Assert.Empty(server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_usu3").Rows); // a junção vale: nenhuma aplicação é 'NADA'
                 Assert.Equal(new[] { "ZTCONS.01" }, server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_usu").Rows.Cast<DataRow>().Select(r => Convert.ToString(r["CODSENTENCA"])).ToArray());
                 Assert.Equal(new[] { "ZTCONS.02" }, server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_perf").Rows.Cast<DataRow>().Select(r => Convert.ToString(r["CODSENTENCA"])).ToArray());
             });
