@@ -237,13 +237,15 @@ namespace GARMEREL.Lib.Server
           break;
         case 2:
           decimal.TryParse(value?.ToString(), out var decimalValue);
-          value = decimalValue;
+          if (value != DBNull.Value)
+            value = decimalValue;
           tipoCampo = isOracle ? "NUMBER(15,4)" : "RMDVALOR4";
 
           break;
         case 3:
           int.TryParse(value?.ToString(), out var intValue);
-          value = intValue;
+          if (value != DBNull.Value)
+            value = intValue;
           tipoCampo = isOracle ? "NUMBER(10,0)" : "INT";
 
           break;
@@ -252,7 +254,8 @@ namespace GARMEREL.Lib.Server
           break;
         case 5:
           short.TryParse(value?.ToString(), out var shortValue);
-          value = shortValue;
+          if (value != DBNull.Value)
+            value = shortValue;
           tipoCampo = "SMALLINT";
 
           break;

@@ -113,7 +113,7 @@ namespace GARMEREL.Tests
         public void CampoComplementar_DefinidoPelaTela_CriaAColunaComTipoETamanho_EDefinidoDeNovoERecusado()
         {
             PreparaCampo();
-            _dbs.QueryExec("ALTER TABLE ZTJOBSCCOMPL DROP COLUMN IF EXISTS CAMPOTXT, DROP COLUMN IF EXISTS CAMPOINT, DROP COLUMN IF EXISTS CAMPODATA");
+            _dbs.QueryExec("ALTER TABLE ZTJOBSCCOMPL DROP COLUMN IF EXISTS CAMPOTXT, DROP COLUMN IF EXISTS CAMPOINT, DROP COLUMN IF EXISTS CAMPODATA, DROP COLUMN IF EXISTS CAMPOVALOR");
             _dbs.QueryExec("DELETE FROM ZTJOBSCCOMPL");
             _dbs.QueryExec("INSERT INTO ZTJOBSCCOMPL (CODCOLIGADA, ID) VALUES (1, 1)");
             using (var server = SOLRITRABroker.CreateServer<IRMSUserFieldsDefComplServer>("SOLRITRAUserFieldsDefComplServer"))
@@ -121,6 +121,7 @@ namespace GARMEREL.Tests
                 DefineCampo(server, "CAMPOTXT", 0, 20, null);
                 DefineCampo(server, "CAMPOINT", 3, 0, "7");
                 DefineCampo(server, "CAMPODATA", 1, 0, "2026-01-15");
+                DefineCampo(server, "CAMPOVALOR", 2, 0, null);
 
                 // O campo de texto aumentado de 20 para 50 com outra descrição
                 DataSet ds = server.ReadRecord(Contexto, new object[] { 0, "CAMPOTXT", "ZTJOBSCCOMPL", "G" }, "ZTJOBSCCOMPL");
@@ -141,6 +142,9 @@ namespace GARMEREL.Tests
             Assert.Equal("varchar(50) datetime", Convert.ToString(_dbs.QueryValue(null, "SELECT GROUP_CONCAT(COLUMN_TYPE ORDER BY COLUMN_NAME DESC SEPARATOR ' ') FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'ZTJOBSCCOMPL' AND COLUMN_NAME IN ('CAMPOTXT', 'CAMPODATA')")));
             // A linha que já existia recebe o default da data
             Assert.Equal(new DateTime(2026, 1, 15), Convert.ToDateTime(_dbs.QueryValue(null, "SELECT CAMPODATA FROM ZTJOBSCCOMPL")));
+            // O campo numérico sem default fica nulo na linha que já existia e nas novas
+            _dbs.QueryExec("INSERT INTO ZTJOBSCCOMPL (CODCOLIGADA, ID) VALUES (1, 2)");
+            Assert.Equal(2, Convert.ToInt32(_dbs.QueryValue(0, "SELECT COUNT(*) FROM ZTJOBSCCOMPL WHERE CAMPOVALOR IS NULL")));
         }
 
         #endregion
