@@ -116,7 +116,7 @@ namespace GARMEREL.Lib.Server
 
                         if (!readonlyable)
                         {
-                            column.ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY] = row[column];
+                            column.ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY + table.Rows.IndexOf(row)] = row[column];
                             row[column] = value;
                         }
                     }
@@ -156,7 +156,7 @@ namespace GARMEREL.Lib.Server
 
                     if (readOnly)
                     {
-                        RevertColumnChange(table, column, row => (row[column] != DBNull.Value) && (row.Table.Columns[column.ToString()].ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY] != null) && !row.Table.Columns[column.ToString()].ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY].Equals(row[column]) && !row[column].Equals(column.DefaultValue));
+                        RevertColumnChange(table, column, row => (row[column] != DBNull.Value) && (row.Table.Columns[column.ToString()].ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY + row.Table.Rows.IndexOf(row)] != null) && !row.Table.Columns[column.ToString()].ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY + row.Table.Rows.IndexOf(row)].Equals(row[column]) && !row[column].Equals(column.DefaultValue));
                     }
                     else
                     {
@@ -189,7 +189,7 @@ namespace GARMEREL.Lib.Server
                         throw new SOLRITRAFieldsSecurityException(string.Format(GARMEREL.Lib.Server.Properties.Resources.SLibFieldSecurityUserCanNotModify, caption));
                     }
 
-                    if (column.ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY] == null)
+                    if (column.ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY + table.Rows.IndexOf(row)] == null)
                     {
                         if (rowState == DataRowState.Added)
                         {
@@ -216,9 +216,9 @@ namespace GARMEREL.Lib.Server
                     }
                     else
                     {
-                        SetOriginalValue(row, column, column.ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY]);
+                        SetOriginalValue(row, column, column.ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY + table.Rows.IndexOf(row)]);
 
-                        row[column] = column.ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY];
+                        row[column] = column.ExtendedProperties[ORIGINALVALUEEXTENDEDPROPERTY + table.Rows.IndexOf(row)];
 
                         var newRowState = row.RowState;
 

@@ -113,6 +113,25 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void CampoEscondido_CadaLinhaVoltaComOSeuValorNaGravacao()
+        {
+            var ds = new DataSet();
+            DataTable funcionarios = ds.Tables.Add("ZPFUNC");
+            funcionarios.Columns.Add("NOME", typeof(string));
+            funcionarios.Columns.Add("SALARIO", typeof(decimal));
+            funcionarios.Rows.Add("Ana", 5000m);
+            funcionarios.Rows.Add("Bia", 7000m);
+            funcionarios.AcceptChanges();
+
+            Modulo<SOLRITRASecurityUtilsMod>().ReadSecurityData(funcionarios, 1, Usuario);
+            SOLRITRAFieldsSecurity.Instance.ApplySecurity(ds, SecurityContext.Reading);
+            funcionarios.Rows[1]["NOME"] = "Beatriz";
+            SOLRITRAFieldsSecurity.Instance.ApplySecurity(ds, SecurityContext.Writing);
+
+            Assert.Equal(new object[] { 5000m, 7000m }, funcionarios.Rows.Cast<DataRow>().Select(r => r["SALARIO"]));
+        }
+
+        [Fact]
         public void Imagem_AlteradaVoltaDoBancoEAMesmaNaoRegrava()
         {
             const int id = 990001;
