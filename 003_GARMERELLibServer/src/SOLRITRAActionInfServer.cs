@@ -465,7 +465,7 @@ namespace GARMEREL.Lib.Server {
 				                             "                Where GBKDETAILACTIONPREFPERF.ID = :ID\r\n" +
 				                             "                  And GBKDETAILACTIONPREFPERF.CODPERFIL = :CODPERFIL", new object[] { id, codPerfil })) {
 				dataTable.PrimaryKey = new[] { dataTable.Columns["ID"], dataTable.Columns["CODSISTEMA"], dataTable.Columns["CODPERFIL"] };
-				if (dataTable.Rows.Count == 0) {
+				if (dataTable.Rows.Find(new object[] { id, codSistema, codPerfil }) == null) {
 					DataRow newRow = dataTable.NewRow();
 					newRow["ID"] = id;
 					newRow["CODPERFIL"] = codPerfil;

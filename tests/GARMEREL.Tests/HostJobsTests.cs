@@ -293,6 +293,39 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void DetailAction_DoPerfilGravadaNoSistemaQueOPerfilSoTinhaEmOutro()
+        {
+            using (IDbServices dbs = NovoDbs())
+            {
+                dbs.QueryExec("DELETE FROM GBKDETAILACTIONPREFPERF WHERE CODPERFIL = 'ZTPERFDA'");
+                dbs.QueryExec("DELETE FROM GBKDETAILACTION WHERE IDACTION = 'ZtAcaoPerfil'");
+                dbs.SkipControlColumns = true;
+                dbs.QueryExec("INSERT IGNORE INTO GPERFIL (CODSISTEMA, CODPERFIL, NOME, STATUS) VALUES ('G', 'ZTPERFDA', 'Perfil', 1), ('P', 'ZTPERFDA', 'Perfil', 1)");
+                dbs.QueryExec("INSERT IGNORE INTO GUSRPERFIL (CODCOLIGADA, CODSISTEMA, CODUSUARIO, CODPERFIL, INDICE) VALUES (1, 'G', 'ztperfda', 'ZTPERFDA', 0)");
+            }
+            var config = Servidor<IRMSDetailActionConfigServer>("SOLRITRAActionInfServer");
+            // O mesmo anexo no perfil: primeiro no sistema P sem carga automática, depois no G com ela
+            foreach (var sistema in new[] { Tuple.Create("P", "F"), Tuple.Create("G", "T") })
+            {
+                DataTable anexos = config.GetProfileDetailActions("ZtAcaoPerfil", sistema.Item1, sistema.Item1, "ZTPERFDA");
+                DataRow row = anexos.NewRow();
+                row["ID"] = 0; row["IDACTION"] = "ZtAcaoPerfil"; row["IDDETAILACTION"] = "ZtAcaoDetalhe"; row["GROUPNAME"] = "Anexos";
+                row["GROUPINDEX"] = 1; row["DETAILTYPE"] = "A"; row["ACTIVE"] = "T"; row["REQUIRED"] = "F"; row["AUTOLOAD"] = sistema.Item2;
+                row["MASTERFIELDS"] = "CODCOLIGADA"; row["DETAILFIELDS"] = "CODCOLIGADA"; row["SCOPE"] = "P"; row["SCOPEVALUE"] = "ZTPERFDA";
+                anexos.Rows.Add(row);
+                var ds = new DataSet();
+                ds.Tables.Add(anexos);
+                config.SaveDetailActions(ds, sistema.Item1);
+            }
+
+            SOLRITRAActionInf anexo = Servidor<IRMSActionInfServer>("SOLRITRAActionInfServer").LoadDetailActions(1, "G", "ztperfda", "ZtAcaoPerfil").Single();
+            Assert.Equal(2, anexo.Nivel);
+            Assert.True(anexo.AutoLoad);
+            using (IDbServices dbs = NovoDbs())
+                Assert.Equal("F", dbs.QueryValue(null, "SELECT AUTOLOAD FROM GBKDETAILACTIONPREFPERF WHERE CODPERFIL = 'ZTPERFDA' AND CODSISTEMA = 'P'"));
+        }
+
+        [Fact]
         public void AcaoSugerida_DoUsuarioAntesDaDoDicionario()
         {
             using (IDbServices dbs = NovoDbs())
