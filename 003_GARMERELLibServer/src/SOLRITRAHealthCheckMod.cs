@@ -364,6 +364,14 @@ namespace GARMEREL.Lib.Server
                     SOLRITRAContextManager.SetContextData(SOLRITRAContextManager.Principal);
                 }
             }
+            else
+            {
+                //Contexto já autenticado: o teste do banco (login do serviço no alias) é feito do mesmo modo, e o contexto de quem chamou volta
+                CorporePrincipal principal = SOLRITRAContextManager.GetContextData();
+                using (IRMSLoginAsServiceModule loginAsServiceModule = SOLRITRABroker.CreateObject<IRMSLoginAsServiceModule>("SOLRITRALoginAsServiceModule"))
+                    loginAsServiceModule.ExecuteService(string.IsNullOrWhiteSpace(alias) ? SOLRITRAUtils.GetCurrentAliasWithoutPrincipal() : alias, "RMServices", true);
+                SOLRITRAContextManager.SetContextData(principal);
+            }
         }
 
     }

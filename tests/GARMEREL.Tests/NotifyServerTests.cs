@@ -227,6 +227,24 @@ namespace GARMEREL.Tests
             }
         }
     
+        [Fact]
+        public void HealthCheck_BancoComContextoJaAutenticado_TestaOAliasInformado()
+        {
+            CorporePrincipal principal;
+            using (var login = SOLRITRABroker.CreateObject<IRMSLoginAsServiceModule>("SOLRITRALoginAsServiceModule"))
+                SOLRITRAContextManager.SetContextData(principal = login.ExecuteService(Alias, "RMServices"));
+
+            // Como api/v1/healthcheck/Database/{aliasName}, mas com o contexto da chamada já autenticado
+            using (IRMSHealthCheckServer server = SOLRITRABroker.CreateServer<IRMSHealthCheckServer>("SOLRITRAHealthCheckServer"))
+            {
+                var semAlias = server.CheckDatabase("AliasInexistente");
+                Assert.Equal(HttpStatusCode.InternalServerError, semAlias.StatusCode);
+                Assert.Equal("FE009", semAlias.Message.Code);
+                Assert.Equal("FI003", server.CheckDatabase(Alias).Item.Message.Code);
+            }
+            Assert.Same(principal, SOLRITRAContextManager.GetContextData());
+        }
+    
         #region Alerta de gráfico
 
         /// <summary> Servidor de gráficos (o GlbGraficoServer é do produto): o gauge vale <see cref="Valor"/>; a imagem é a assinatura do PNG. </summary>
