@@ -265,6 +265,12 @@ namespace GARMEREL.Tests
                 Assert.Equal(2, server.AutoInc.GetNewValue("G", 1, "ztjobsb", "ZTABELA", "ID"));
             }
             Assert.Equal(2, Convert.ToInt32(_dbs.QueryValue(0, "SELECT VALAUTOINC FROM GAUTOINC WHERE CODCOLIGADA = 1 AND CODSISTEMA = 'G' AND CODAUTOINC = 'ZTJOBSB'")));
+            // Pelo módulo: sem pedir valor novo, o valor atual, sem gastar um número
+            using (var modulo = new SOLRITRAAutoIncModule { DBS = _dbs })
+            {
+                Assert.Equal(2, modulo.GetAutoIncValue("G", 1, "ztjobsb", false));
+                Assert.Equal(3, modulo.GetAutoIncValue("G", 1, "ztjobsb"));
+            }
         }
 
         #endregion
