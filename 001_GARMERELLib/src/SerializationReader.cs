@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
+using GARMEREL.Lib.Communications;
 
 namespace GARMEREL.Lib
 {
@@ -101,7 +102,7 @@ namespace GARMEREL.Lib
                     return new TimeSpan(ReadInt64());
                 case SerializationWriter.OBJECT_SERIALIZABLE:
                     using (MemoryStream stream = new MemoryStream(ReadBytes(ReadInt32())))
-                        return new BinaryFormatter().Deserialize(stream);
+                        return new BinaryFormatter { Binder = new SOLRITRAProductTypeBinder() }.Deserialize(stream);
                 default:
                     throw new SerializationException(string.Format("Subtipo de objeto inválido no fluxo: {0}", kind));
             }

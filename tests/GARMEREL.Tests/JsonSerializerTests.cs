@@ -103,6 +103,7 @@ namespace GARMEREL.Tests
             ds.Tables["PFDEPEND"].Rows[1].RowError = "Nome obrigatório";
             // O SQL da leitura vai e volta com a tabela: é com ele que o DbServices grava as alterações
             ds.Tables["PFUNC"].ExtendedProperties["@SQL"] = "SELECT CODCOLIGADA, CHAPA, SALARIO FROM PFUNC";
+            ds.Tables["PFUNC"].ExtendedProperties["Tipo"] = typeof(decimal);
 
             SOLRITRADataSetSerializer serializer = new SOLRITRADataSetSerializer(new NetDataContractSerializer());
             DataSet lido;
@@ -116,6 +117,16 @@ namespace GARMEREL.Tests
             Assert.Equal(Dump(ds), Dump(lido));
             Assert.Equal("Nome obrigatório", lido.Tables["PFDEPEND"].Rows[1].RowError);
             Assert.Equal("SELECT CODCOLIGADA, CHAPA, SALARIO FROM PFUNC", lido.Tables["PFUNC"].ExtendedProperties["@SQL"]);
+            Assert.Equal(typeof(decimal), lido.Tables["PFUNC"].ExtendedProperties["Tipo"]);
+
+            // Um valor serializável de tipo que não é do produto não é lido
+            ds.Tables["PFUNC"].ExtendedProperties["Texto"] = new StringBuilder("texto");
+            using (MemoryStream stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, ds);
+                stream.Position = 0;
+                Assert.ThrowsAny<SerializationException>(() => serializer.ReadObject(stream));
+            }
         }
 
         [Fact]
