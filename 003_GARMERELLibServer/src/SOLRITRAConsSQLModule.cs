@@ -762,25 +762,34 @@ namespace GARMEREL.Lib.Server
 
         public virtual DataTable ExecSQL(string sql, int coligada, string sistema, string codUsuario, bool skipSecurity, Type securityProviderType, params object[] parameters)
         {
-            DBS.SkipSecurity = skipSecurity;
-            DataTable table = null;
+            bool oldValue = DBS.SkipSecurity;
 
-            table = ExecSQL(sql, parameters);
-
-            if (!skipSecurity)
+            try
             {
-                DateTime t = DateTime.Now;
-                if (securityProviderType == typeof(SOLRITRASecurityUtilsMod))
-                    table = ApplyUserFilterAndFieldSecurity(table, coligada, sistema, codUsuario, securityProviderType, skipSecurity, DBS.SkipSecurityCollumns);//Remove as colunas do DataTable relacionadas ao codColigada caso o mesmo não esteja vinculado a segurança.
-                else
-                {
-                    IRMSSecurityProvider provider = Activator.CreateInstance(securityProviderType) as IRMSSecurityProvider;
-                    provider.ApplySecurity(table, coligada, codUsuario);
-                }
-                table.AddExtendedProperty("##ExecSqlServerSecurity", (DateTime.Now - t).ToString());
-            }
+                DBS.SkipSecurity = skipSecurity;
+                DataTable table = null;
 
-            return table;
+                table = ExecSQL(sql, parameters);
+
+                if (!skipSecurity)
+                {
+                    DateTime t = DateTime.Now;
+                    if (securityProviderType == typeof(SOLRITRASecurityUtilsMod))
+                        table = ApplyUserFilterAndFieldSecurity(table, coligada, sistema, codUsuario, securityProviderType, skipSecurity, DBS.SkipSecurityCollumns);//Remove as colunas do DataTable relacionadas ao codColigada caso o mesmo não esteja vinculado a segurança.
+                    else
+                    {
+                        IRMSSecurityProvider provider = Activator.CreateInstance(securityProviderType) as IRMSSecurityProvider;
+                        provider.ApplySecurity(table, coligada, codUsuario);
+                    }
+                    table.AddExtendedProperty("##ExecSqlServerSecurity", (DateTime.Now - t).ToString());
+                }
+
+                return table;
+            }
+            finally
+            {
+                DBS.SkipSecurity = oldValue;
+            }
         }
 
         public virtual DataTable ExecSQL(int coligada, string sistema, string codSentenca, string codUsuario, params object[] parameters)

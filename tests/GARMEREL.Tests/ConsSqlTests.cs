@@ -140,6 +140,15 @@ namespace GARMEREL.Tests
                 Assert.Empty(server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_usu3").Rows); // a junção vale: nenhuma aplicação é 'NADA'
                 Assert.Equal(new[] { "ZTCONS.01" }, server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_usu").Rows.Cast<DataRow>().Select(r => Convert.ToString(r["CODSENTENCA"])).ToArray());
                 Assert.Equal(new[] { "ZTCONS.02" }, server.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_perf").Rows.Cast<DataRow>().Select(r => Convert.ToString(r["CODSENTENCA"])).ToArray());
+
+                // Uma consulta sem segurança pelo módulo não deixa a segurança desligada no DbServices das consultas seguintes
+                using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
+                using (SOLRITRAConsSQLModule module = new SOLRITRAConsSQLModule())
+                {
+                    module.SetDbServices(dbs);
+                    Assert.Equal(2, module.ExecSQL(SqlDasConsultas, 1, "G", "ztcons_usu", true, typeof(SOLRITRASecurityUtilsMod)).Rows.Count);
+                    Assert.False(dbs.SkipSecurity);
+                }
             });
         }
 
