@@ -3,7 +3,7 @@ using GARMEREL.Lib.Criptografia;
 namespace GARMEREL.Lib;
 
 /// <summary>
-/// Criptografia por chave de código: com a chave secreta dos parâmetros, se informada; sem ela, com a chave fixa do código
+/// Criptografia por chave de código: com a chave secreta dos parâmetros, se informada; sem ela, com a chave da instalação
 /// (a mesma do login do banco de dados, <see cref="SOLRITRACriptografia.EncryptCorporeLogin"/>).
 /// </summary>
 public class SOLRITRACryptKeyCodeService : IRMSCryptService

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using GARMEREL.Lib;
 using GARMEREL.Lib.Cache;
+using GARMEREL.Lib.ConfigOptions;
 using GARMEREL.Lib.Criptografia;
 using Xunit;
 
@@ -119,6 +120,41 @@ namespace GARMEREL.Tests
             Assert.Equal("segredo", comChave.Decrypt(cifrado));
             Assert.Throws<SOLRITRAApplicationException>(() => chaveFixa.Decrypt(cifrado));
             Assert.Equal("segredo", chaveFixa.Decrypt(chaveFixa.Encrypt("segredo")));
+
+            // Com a chave da instalação (CRYPTKEY), o login do banco não fica com a chave fixa do código
+            var cripto = new SOLRITRACriptografia();
+            string doCodigo = cripto.EncryptCorporeLogin("garmerel");
+            var configuracao = new ChaveDaInstalacao { Chave = "chave-da-instalacao" };
+            Settings.Default.RegisterAdapter(configuracao);
+            try
+            {
+                Assert.Equal("garmerel", cripto.Decrypt(cripto.EncryptCorporeLogin("garmerel"), "chave-da-instalacao"));
+                Assert.Throws<SOLRITRAApplicationException>(() => cripto.DecryptCorporeLogin(doCodigo));
+            }
+            finally
+            {
+                configuracao.Chave = null;
+                Settings.Default.RegisterAdapter(configuracao); // descarta o valor já lido
+            }
+        }
+
+        private class ChaveDaInstalacao : ISettingsAdapter
+        {
+            public string Chave;
+
+            public void RegisterSetting(object data)
+            {
+            }
+
+            public object GetValue(string key)
+            {
+                return key == RMSCONFIGOPTIONSENUM.CRYPTKEY.ToString() ? Chave : null;
+            }
+
+            public string[] All
+            {
+                get { return new string[0]; }
+            }
         }
         #endregion
     }

@@ -90,6 +90,9 @@ namespace GARMEREL.Lib.ConfigOptions
 		[ConfigOptionsAttribute("indica se deve criar um dump de memória ao sair da aplicação", ConfigOptionsType.Boolean, "False", SideOptions.Client)]
 		CREATEDUMPONEXIT = 127500,
 
+		[ConfigOptionsAttribute("Chave da criptografia do login do banco de dados (GACESSO) e das senhas de conexão, a mesma em todas as máquinas que usam o banco; vazia, a chave fixa do código", ConfigOptionsType.Text, "", SideOptions.Both)]
+		CRYPTKEY = 127750,
+
 		[ConfigOptionsAttribute("DBSCOMMANDTIMEOUT", ConfigOptionsType.Numeric, "120", SideOptions.Server)]
 		DBSCOMMANDTIMEOUT = 130000,
 

@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
+using GARMEREL.Lib.ConfigOptions;
 
 namespace GARMEREL.Lib.Criptografia
 {
@@ -9,13 +10,13 @@ namespace GARMEREL.Lib.Criptografia
     /// login do banco de dados (GACESSO) e strings de conexão externas (GDBCONNECTION).
     /// O texto cifrado é AES-256 (CBC) com HMAC-SHA256, em Base64: IV, texto cifrado e HMAC.
     /// As duas chaves (AES e HMAC) derivam por PBKDF2 da chave informada ou, no login do banco e nas senhas de conexão,
-    /// da chave fixa do código.
+    /// da chave da configuração CRYPTKEY (sem ela, da chave fixa do código).
     /// </summary>
     public class SOLRITRACriptografia
     {
         #region Constantes
 
-        // Chave fixa do código: login do banco de dados e senhas de conexão.
+        // Chave fixa do código: login do banco de dados e senhas de conexão, quando a configuração CRYPTKEY não é informada.
         private const string CHAVEFIXA = "GARMEREL.Lib.Criptografia.SOLRITRACriptografia/8d1f4c27-5b3e-4a96-9e0d-2c7a61f3b845";
 
         private const int ITERACOES = 10000;
@@ -83,11 +84,11 @@ namespace GARMEREL.Lib.Criptografia
         }
 
         /// <summary>
-        /// Cifra o usuário ou a senha do banco de dados (GACESSO) com a chave fixa.
+        /// Cifra o usuário ou a senha do banco de dados (GACESSO) com a chave da instalação.
         /// </summary>
         public string EncryptCorporeLogin(string text)
         {
-            return Encripty(text, CHAVEFIXA);
+            return Encripty(text, ChaveDaInstalacao);
         }
 
         /// <summary>
@@ -95,15 +96,15 @@ namespace GARMEREL.Lib.Criptografia
         /// </summary>
         public string DecryptCorporeLogin(string text)
         {
-            return Decrypt(text, CHAVEFIXA);
+            return Decrypt(text, ChaveDaInstalacao);
         }
 
         /// <summary>
-        /// Decifra uma senha de conexão (servidor de e-mail, proxy…) cifrada com a chave fixa.
+        /// Decifra uma senha de conexão (servidor de e-mail, proxy…) cifrada com a chave da instalação.
         /// </summary>
         public string DecryptStringConn(string text)
         {
-            return Decrypt(text, CHAVEFIXA);
+            return Decrypt(text, ChaveDaInstalacao);
         }
 
         /// <summary>
@@ -113,7 +114,7 @@ namespace GARMEREL.Lib.Criptografia
         public string GetDecryptedConnectionString(string connectionString)
         {
             string decifrada;
-            if (string.IsNullOrEmpty(connectionString) || !TryDecrypt(connectionString, CHAVEFIXA, out decifrada))
+            if (string.IsNullOrEmpty(connectionString) || !TryDecrypt(connectionString, ChaveDaInstalacao, out decifrada))
                 return connectionString;
 
             return decifrada;
@@ -153,6 +154,16 @@ namespace GARMEREL.Lib.Criptografia
         #endregion
 
         #region Métodos privados
+
+        // Chave do login do banco de dados e das senhas de conexão: a da configuração CRYPTKEY ou, sem ela, a fixa do código.
+        private static string ChaveDaInstalacao
+        {
+            get
+            {
+                string chave = Settings.Default.GetValue<string>(RMSCONFIGOPTIONSENUM.CRYPTKEY);
+                return string.IsNullOrEmpty(chave) ? CHAVEFIXA : chave;
+            }
+        }
 
         private static bool TryDecrypt(string text, string key, out string decifrado)
         {
