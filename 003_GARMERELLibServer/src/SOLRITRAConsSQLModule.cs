@@ -1411,8 +1411,10 @@ namespace GARMEREL.Lib.Server
         {
             DataTable mainQueryParameters = consSQL.GetParameters(DBS, true);
             ArrayList mainQueryParametersValues = new ArrayList();
+            List<string> mainQueryParameterNames = mainQueryParameters.Rows.Cast<DataRow>().Select(p => Convert.ToString(p["Nome"])).ToList();
 
-            foreach (DataRow row in parametros.Rows)
+            // Os valores vão na ordem em que os parâmetros aparecem na consulta, e não na ordem em que foram informados
+            foreach (DataRow row in parametros.Rows.Cast<DataRow>().OrderBy(r => mainQueryParameterNames.IndexOf(SOLRITRAConvert.ToString(r["Nome"]).Trim())))
             {
                 string parameterName = SOLRITRAConvert.ToString(row["Nome"]).Trim();
                 object parameterValue = row["Valor"]; //Pega o valor.

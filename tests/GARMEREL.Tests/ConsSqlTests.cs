@@ -108,6 +108,14 @@ namespace GARMEREL.Tests
 
                 Assert.Equal(new[] { "ZTCONS.01", "ZTCONS.02" }, resultado.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["CODSENTENCA"])).ToArray());
                 Assert.Equal("Outra consulta", Convert.ToString(resultado.Rows[1]["TITULO"]));
+
+                // Parâmetros por nome, noutra ordem que a da consulta
+                DataTable parametros = new DataTable("tParams");
+                parametros.Columns.Add("Nome", typeof(string));
+                parametros.Columns.Add("Valor", typeof(object));
+                parametros.Rows.Add("PREFIXO", "ZTCONS%");
+                parametros.Rows.Add("APLICACAO", "G");
+                Assert.Equal(2, server.ExecSQL(0, "G", "ZTCONS.01", false, parametros).Rows.Count);
             }
         }
 
