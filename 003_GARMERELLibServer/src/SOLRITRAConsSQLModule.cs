@@ -99,12 +99,12 @@ namespace GARMEREL.Lib.Server
                     break;
 
                 case ">":
-                case ">=":
+                case "<=":
                     newExpr = GetDateExpression(dtFin);
                     break;
 
                 case "<":
-                case "<=":
+                case ">=":
                     newExpr = GetDateExpression(dtIni);
                     break;
 

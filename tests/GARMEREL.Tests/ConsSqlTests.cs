@@ -120,6 +120,13 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void ExpressaoDeData_MaiorOuIgualEMenorOuIgualIncluemODia()
+        {
+            using (SOLRITRAConsSQLExecServer server = new SOLRITRAConsSQLExecServer())
+                Assert.Equal(2, server.ExecSQL("SELECT CODSENTENCA FROM GCONSSQL WHERE CODSENTENCA LIKE 'ZTCONS%' AND RECCREATEDON >= $HOJE AND RECCREATEDON <= $HOJE", 1, "G", "mestre").Rows.Count);
+        }
+
+        [Fact]
         public void ConsultaPorNomeEValor_UsuarioSemPermissaoNemSupervisor_EhRecusado()
         {
             using (IDbServices dbs = SOLRITRAFluentFactory.Current.DbServices(Driver, MariaDbTests.ConnectionString))
