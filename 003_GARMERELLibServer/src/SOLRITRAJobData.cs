@@ -27,7 +27,8 @@ namespace GARMEREL.Lib.Server
         public SOLRITRAJobID SubmitJob(SOLRITRAContext context, string jobName, string processName, SOLRITRAParamsProc jobParams, DateTime? scheduleTo, RecurrencePattern rp, SOLRITRAProcessType jobType)
         {
             InitServer(context);
-            int idJob = Convert.ToInt32(DBS.QueryValue(0, "SELECT MAX(IDJOB) FROM GJOBX")) + 1;
+            // Número pelo autoincremento (GAUTOINC), dado a um pedido de cada vez; o primeiro segue o maior IDJOB já gravado
+            int idJob = AutoInc.GetNewValue("G", 0, "IDJOB", Convert.ToInt32(DBS.QueryValue(0, "SELECT MAX(IDJOB) FROM GJOBX")) + 1, "GJOBX", "IDJOB");
             SOLRITRAJobID jobID = new SOLRITRAJobID(idJob, 1, jobType == SOLRITRAProcessType.Priority) { IsolateJob = jobType == SOLRITRAProcessType.Isolated };
             jobParams.JobID = jobID;
             if (string.IsNullOrEmpty(jobParams.ServerName))

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -133,6 +134,14 @@ namespace GARMEREL.Tests
                 object log = dbs.QueryValue(null, "SELECT LOGTEXT FROM GJOBXLOG WHERE IDJOB = :IDJOB AND IDEXECUCAO = :IDEXECUCAO AND LOGNAME = :LOGNAME", id.ID, id.ExecID, "LOG");
                 Assert.Contains("Total de jobs migrados: ", Encoding.UTF8.GetString((byte[])log));
             }
+        }
+
+        [Fact]
+        public void ProcessosSubmetidosAoMesmoTempo_RecebemNumerosDiferentes()
+        {
+            int[] ids = Enumerable.Range(0, 8).AsParallel().WithDegreeOfParallelism(8).Select(i => Submeter(typeof(JobServerTestsProcessoQueFalha).Name).ID).ToArray();
+
+            Assert.Equal(8, ids.Distinct().Count());
         }
 
         [Fact]
