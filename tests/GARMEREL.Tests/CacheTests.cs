@@ -47,6 +47,19 @@ namespace GARMEREL.Tests
         }
 
         [Fact]
+        public void CacheLimitadoComTempo_TodasAsEntradasEALimpezaSoDoTipoPedido()
+        {
+            // O cache limitado guarda o seu contador (int) no mesmo cache temporizado das entradas
+            IRMSCacheService cache = CacheService.CreateLimitedSizeWithTimeoutCache(typeof(CacheTests), "limitadoComTempo", TimeSpan.FromMinutes(1), 2, CacheIsolation.NoIsolation, true);
+            cache.Put("a", "A");
+            cache.Put("b", "B");
+
+            Assert.Equal(new[] { "A", "B" }, cache.GetAll<string>().Values.OrderBy(v => v).ToArray());
+            cache.Clear<string>((chave, valor) => valor == "A");
+            Assert.Equal(new[] { "b" }, cache.GetAll<string>().Keys.ToArray());
+        }
+
+        [Fact]
         public void CacheLimitado_EntradaLimpaLiberaOLugar()
         {
             IRMSCacheService cache = CacheService.CreateLimitedSizeCache(typeof(CacheTests), "limitadoLimpo", 1, CacheIsolation.NoIsolation, true);

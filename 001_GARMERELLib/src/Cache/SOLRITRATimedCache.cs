@@ -74,7 +74,7 @@ namespace GARMEREL.Lib.Cache
                 IDictionary<string, object> keyValuePairs = memoryCache.ToDictionary(kv => kv.Key, kv => kv.Value);
                 foreach (KeyValuePair<string, object> item in keyValuePairs)
                 {
-                    if (predicate(item.Key, (T)item.Value))
+                    if (item.Value is T && predicate(item.Key, (T)item.Value))
                         memoryCache.Remove(item.Key);
                 }
             }
@@ -175,7 +175,8 @@ namespace GARMEREL.Lib.Cache
             {
                 var valuesToSend = memoryCache.DefaultIfEmpty().ToList();
 
-                foreach (var dic in valuesToSend)
+                // O cache é um só para todos os tipos: só as posições do tipo pedido
+                foreach (var dic in valuesToSend.Where(dic => dic.Value is T))
                 {
                     values.Add(dic.Key, (T)dic.Value);
                 }
