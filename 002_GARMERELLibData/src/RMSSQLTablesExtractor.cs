@@ -174,6 +174,8 @@ namespace GARMEREL.Lib.Data
 
                 if (state[1])
                 {
+                    string name = ReadDottedName(tokens, ref i);
+
                     // Função de tabela: "dbo.FN(...)"
                     if (i + 1 < tokens.Count && tokens[i + 1].Kind == TokenKind.Symbol && tokens[i + 1].Text == "(")
                     {
@@ -183,7 +185,6 @@ namespace GARMEREL.Lib.Data
                         continue;
                     }
 
-                    string name = ReadDottedName(tokens, ref i);
                     last = new TableRef { Name = name.ToUpperInvariant() };
                     result.Add(last);
                     state[1] = false;

@@ -24,6 +24,7 @@ namespace GARMEREL.Tests
                 FROM PFUNC F (NOLOCK)
                 INNER JOIN PSECAO S WITH (NOLOCK) ON S.CODIGO = F.CODSECAO
                 LEFT OUTER JOIN dbo.GCOLIGADA AS C ON C.CODCOLIGADA = F.CODCOLIGADA
+                CROSS APPLY dbo.FN_DEPENDENTES(F.CHAPA) FD
                 WHERE F.CHAPA IN (SELECT CHAPA FROM PFDEPEND D WHERE D.NOME LIKE 'FROM X%') -- FROM COMENTARIO";
             Hashtable aliases = new Hashtable();
 
